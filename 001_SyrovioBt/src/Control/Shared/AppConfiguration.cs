@@ -1,0 +1,36 @@
+using Syrovio.Bt.Core.Models.App;
+using Syrovio.Bt.Core.Models.Enums;
+using System;
+using System.Collections.Generic;
+using Xamarin.Forms;
+
+namespace Syrovio.Bt.Control.Shared
+{
+    public static class AppConfiguration
+    {
+        //List of app features
+        public static class Settings
+        {
+            public static IList<AppFeature> AppFeatures { get
+                { 
+                    return new List<AppFeature>
+                    {
+                        new AppFeature { FeatureName = AppFeaturesType.EditSingleLuminaire, Permission = UserPermissions.Customer},
+                        new AppFeature { FeatureName = AppFeaturesType.EditGroupOfLuminaires, Permission = UserPermissions.Customer},
+                        new AppFeature { FeatureName = AppFeaturesType.EditAllLuminaires, Permission = UserPermissions.Customer},
+                        new AppFeature { FeatureName = AppFeaturesType.StoredScenes, Permission = UserPermissions.Customer},
+                        new AppFeature { FeatureName = AppFeaturesType.TimeSchedules, Permission = UserPermissions.Customer},
+                        new AppFeature { FeatureName = AppFeaturesType.Favourites, Permission = UserPermissions.Customer},
+                        new AppFeature { FeatureName = AppFeaturesType.ImportSettings, Permission = UserPermissions.Customer},
+                        new AppFeature { FeatureName = AppFeaturesType.Settings, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.AboutUs, Permission = UserPermissions.Customer},
+                        new AppFeature { FeatureName = AppFeaturesType.Legals, Permission = UserPermissions.Customer},
+                        new AppFeature { FeatureName = AppFeaturesType.PrivacyPolicy, Permission = UserPermissions.Customer},
+                        new AppFeature { FeatureName = AppFeaturesType.Logout, Permission = UserPermissions.Customer },
+                    };
+                }
+            }
+            public static IList<ValueTuple<Enum, Color>> Styles = new List<ValueTuple<Enum, Color>>();
+        }
+    }
+}

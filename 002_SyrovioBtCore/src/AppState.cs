@@ -1,0 +1,8 @@
+namespace Syrovio.Bt.Core
+{
+    public enum AppState
+    {
+        Resumed,
+        Suspended
+    }
+}

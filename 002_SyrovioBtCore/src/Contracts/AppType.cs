@@ -1,0 +1,8 @@
+namespace Syrovio.Bt.Core.Contracts
+{
+    public enum AppType
+    {
+        Config,
+        Control
+    }
+}

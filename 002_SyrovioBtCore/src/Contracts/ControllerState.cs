@@ -1,0 +1,9 @@
+namespace Syrovio.Bt.Core.Contracts
+{
+    public enum ControllerState
+    {
+        Offline,
+        Demo,
+        Online
+    }
+}

@@ -1,0 +1,7 @@
+namespace Syrovio.Bt.Core.Contracts
+{
+    public interface IAndroidUtils
+    {
+        void CloseApp();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Globalization;
+
+namespace Syrovio.Bt.Core.Contracts
+{
+    public interface ILocalizationInfo
+    {
+        CultureInfo GetCurrentCultureInfo();
+    }
+}

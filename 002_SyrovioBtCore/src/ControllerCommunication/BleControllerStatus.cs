@@ -1,0 +1,12 @@
+namespace Syrovio.Bt.Core.ControllerCommunication
+{
+    public enum BleControllerStatus
+    {
+        Connecting,
+        Connected,
+        Disconnecting,
+        Disconnected,
+        Blinking,
+        Busy
+    }
+}

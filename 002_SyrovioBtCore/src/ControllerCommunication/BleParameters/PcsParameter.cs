@@ -1,0 +1,66 @@
+using System;
+using System.Threading.Tasks;
+
+namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
+{
+    public class PcsParameter<TValue> : PcsParameter
+    {
+        public PcsParameter(ParameterMetaData parameterMetaData, IPcsParameterHandler parameterHandler, TValue value)
+            : base(parameterMetaData, parameterHandler, value)
+        {
+        }
+
+        public TValue Value
+        {
+            get { return GetValue<TValue>(); }
+            set { SetValue(value); }
+        }
+
+
+        public override bool Equals(object obj)
+        {
+            if (ReferenceEquals(null, obj))
+            {
+                return false;
+            }
+            if (ReferenceEquals(this, obj))
+            {
+                return true;
+            }
+            if (obj.GetType() != this.GetType())
+            {
+                return false;
+            }
+            return Equals((PcsParameter<TValue>)obj);
+        }
+
+
+        private bool Equals(PcsParameter<TValue> other)
+        {
+            return Value.Equals(other.Value);
+        }
+
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        public Task<(bool success, TValue value)> GetAsync(bool forceUpdate=false)
+        {
+            return ParameterHandler.GetAsync<TValue>(this,forceUpdate);
+        }
+
+        public Task<bool> SetAsync(TValue value)
+        {
+            return ParameterHandler.SetAsync<TValue>(this, value);
+        }
+
+        public Task<bool> SetAsyncWithoutResponse(TValue value)
+        {
+            this.WithoutResponse = true;
+            return ParameterHandler.SetAsync<TValue>(this, value);
+        }
+        
+    }
+}

@@ -1,0 +1,11 @@
+namespace Syrovio.Bt.Core.ControllerCommunication.Controller
+{
+    public enum LightSensorPresent
+    {
+        //LS not present
+        Not = 1,
+
+        //LS present
+        Yes = 0,
+    };
+}

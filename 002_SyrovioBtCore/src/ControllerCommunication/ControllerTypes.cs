@@ -1,0 +1,30 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using System.Runtime.Serialization;
+
+
+namespace Syrovio.Bt.Core.ControllerCommunication
+{
+    [JsonConverter(typeof(StringEnumConverter))]
+    [DataContract(Name = "ControllerTypes", Namespace = "http://schemas.example/2017/03/LUXeye")]
+    public enum ControllerTypes
+    {
+        [EnumMember(Value = "Unknown")]
+        Unknown = 0,
+
+        [EnumMember(Value = "LUXeye Sense 10A BT")]
+        LuxEyeSwitch = 1,
+
+        [EnumMember(Value = "LUXeye Sense DALI BT")]
+        LuxEyeDali = 2,
+
+        [EnumMember(Value = "DALI Acu BT")]
+        DaliAcuBt = 3,
+
+        [EnumMember(Value = "DALI Eco BT")]
+        DaliEcoBt = 4,
+
+        [EnumMember(Value = "DALI Eco RTC BT")]
+        DaliEcoRtcBt = 5
+    }
+}

@@ -1,0 +1,11 @@
+using Syrovio.Bt.Core.Models.Ble;
+using Plugin.BLE.Abstractions.Contracts;
+
+namespace Syrovio.Bt.Core.Events
+{
+    public struct DeviceAttempts
+    {
+        public IDevice Device;
+        public int AttemptsNumber;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Syrovio.Bt.Core.Models.Enums
+{
+    public enum CommissioningsReportSourceType
+    {
+        FromProject,
+        FromControllers,
+        FromCommissionings
+    }
+}

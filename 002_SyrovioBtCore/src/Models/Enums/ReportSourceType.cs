@@ -1,0 +1,8 @@
+namespace Syrovio.Bt.Core.Models.Enums
+{
+    public enum ReportSourceType
+    {
+        FromProject,
+        FromControllers
+    }
+}

@@ -1,0 +1,9 @@
+namespace Syrovio.Bt.Core.Models
+{
+	using System;
+
+	public class RemoveBleDeviceAction
+	{
+		public Guid BleDeviceId { get; set; }
+	}
+}

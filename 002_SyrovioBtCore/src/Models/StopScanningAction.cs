@@ -1,0 +1,6 @@
+namespace Syrovio.Bt.Core.Models
+{
+	public class StopScanningAction
+	{ 
+	}
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Syrovio.Bt.Core.Contracts;
+using Syrovio.Bt.Core.Models.App;
+
+namespace Syrovio.Bt.Core.Services
+{
+    public class ControllersFeaturesLoaderService : IControllersFeaturesLoaderService
+    {
+        public virtual Task<List<ControllersFeatures>> LoadControllersFeatures()
+        {
+            return new Task<List<ControllersFeatures>>(() =>
+            {
+                return new List<ControllersFeatures>();
+            });
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Syrovio.Bt.Core.Utils
+{
+    public static class DataContainer
+    {
+        public static string OnConnectionMessage { get; set; }
+    }
+}

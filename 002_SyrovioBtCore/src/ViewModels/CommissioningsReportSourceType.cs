@@ -1,0 +1,9 @@
+namespace Syrovio.Bt.Core.ViewModels
+{
+    public enum CommissioningsReportSourceType
+    {
+        FromProject,
+        FromControllers,
+        FromCommissionings
+    }
+}

@@ -1,0 +1,6 @@
+namespace Syrovio.Bt.Core.ViewModels
+{
+	public class KnownDevice
+	{
+	}
+}

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Acr.UserDialogs;
+using Syrovio.Bt.Core.Resources;
+using Syrovio.Bt.Core.ViewModels.Common;
+using Syrovio.Bt.Core.ControllerCommunication.Controller;
+using Syrovio.Bt.Core.Contracts.Persistence;
+using Syrovio.Bt.Core.Extensions;
+using Syrovio.Bt.Core.Helpers;
+using Syrovio.Bt.Core.Models.App;
+using Xamarin.Forms;
+
+namespace Syrovio.Bt.Core.ViewModels
+{
+    public class ProjectsListViewModel : ListBaseViewModel<ProjectItemViewModel>
+    {
+        private readonly IProjectDataStore _projectDataStore;
+
+        private ProjectItemViewModel _currentProjectItemViewModel;
+        private ICommand _addNewProjectCommand;
+        private ICommand _sendPasswordReportCommand;
+        private ICommand _sendCommissioningsReport;
+
+        public ProjectsListViewModel(IProjectDataStore projectDataStore, IUserDialogs userDialogs) : base(userDialogs)
+        {
+            _projectDataStore = projectDataStore;
+            Title = AppResources.Projects;
+            Items = new ObservableCollectionEx<ProjectItemViewModel>();
+        }
+
+        protected override Func<ProjectItemViewModel, string> ItemSortNameSelector => p => p.Name;
+
+        protected override Func<ProjectItemViewModel, DateTime> ItemSortDateSelector => p => p.Project.CreationDate;
+
+        protected override string NoItemsAvailableTxt => AppResources.NoProjectsAvailable;
+
+        protected override string NoItemsAvailableForThisFilterTxt => AppResources.NoProjectsAvailableForThisFilter;
+
+        protected override async void ClickItemAction(ListItemViewModel selItemViewModel)
+        {
+            _currentProjectItemViewModel = (ProjectItemViewModel)selItemViewModel;
+            await _projectDataStore.LoadControllersAsync(_currentProjectItemViewModel.Project);
+
+            var par = new ProjectViewModel.Parameter(false) { Project = _currentProjectItemViewModel.Project, SaveProject = OnUpdateProjectAsync, ViewMode = ViewMode.Default, Title = AppResources.Project };
+            await ShowViewModel<ProjectViewModel>(par);
+        }
+
+        protected override async Task<List<ProjectItemViewModel>> LoadAllFromDataStoreAsync()
+        {
+            var projects = await _projectDataStore.LoadAllAsync();
+            return projects.Select(p =>
+                new ProjectItemViewModel(p, SelectItemAction, ClickItemAction)).ToList();
+        }
+
+        #region Context Menu Actions
+
+        protected override List<ActionSheetOption> AddContextMenuActions(List<ActionSheetOption> actions)
+        {
+            actions.Add(new ActionSheetOption(AppResources.InvertSelection, InvertSelection));
+            return actions;
+        }
+
+        #endregion
+
+        protected override Task RemoveItemFromDataStoreAsync(ProjectItemViewModel item)
+        {
+            return _projectDataStore.RemoveAsync(item.Project);
+        }
+
+        public ICommand AddNewProjectCommand => _addNewProjectCommand ?? (_addNewProjectCommand = new Command(AddNewProject));
+
+        private void AddNewProject()
+        {
+            var project = new Project { CreationDate = DateTime.Now };
+            var par = new ProjectViewModel.Parameter(true)
+            {
+                Project = project,
+                SaveProject = async () =>
+                {
+                    await SaveNewProjectAsync(project);
+                },
+                ViewMode = ViewMode.Create,
+                Title = AppResources.CreateProject
+            };
+            this.ShowModalViewModel<ProjectViewModel>(par);
+        }
+
+        public ICommand SendPasswordReportCommand => _sendPasswordReportCommand ?? (_sendPasswordReportCommand = new Command(SendPasswordReport));
+
+        private void SendPasswordReport()
+        {
+        }
+
+        public ICommand SendCommissioningsReport => _sendCommissioningsReport ?? (_sendCommissioningsReport = new Command(SendCommissionings));
+
+        private void SendCommissionings()
+        {
+        }
+
+        private async void OnUpdateProjectAsync()
+        {
+            try
+            {
+                await _projectDataStore.UpdateAsync(_currentProjectItemViewModel.Project);
+
+                _currentProjectItemViewModel.RaiseAllPropertiesChanged();
+                await _userDialogs.ShowSuccessDialogAsync();
+            }
+            catch (Exception e)
+            {
+                Track.TrackWarning(e, nameof(ProjectsListViewModel), nameof(OnUpdateProjectAsync));
+                await _userDialogs.ShowErrorDialogAsync(AppResources.UpdateProjectError);
+            }
+        }
+
+        private async Task SaveNewProjectAsync(Project project)
+        {
+            try
+            {
+                await _projectDataStore.InsertAsync(project);
+                var newProjectItem = new ProjectItemViewModel(project, SelectItemAction, ClickItemAction);
+                AllItems.Add(newProjectItem);
+
+                RefreshList();
+            }
+            catch (Exception e)
+            {
+                Track.TrackWarning(e, nameof(ProjectsListViewModel), nameof(SaveNewProjectAsync));
+                var msg = AppResources.SaveNewProjectError;
+                if (e is SQLite.SQLiteException dbEx && dbEx.Message == "Constraint")
+                {
+                    msg = msg + Environment.NewLine + AppResources.UseUniqueProjectName;
+                }
+                await _userDialogs.ShowErrorDialogAsync(msg);
+            }
+        }
+    }
+}

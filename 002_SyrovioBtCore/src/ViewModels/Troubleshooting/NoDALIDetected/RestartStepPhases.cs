@@ -1,0 +1,10 @@
+namespace Syrovio.Bt.Core.ViewModels.Troubleshooting.NoDALIDetected
+{
+    public enum RestartStepPhases
+    {
+        AskToRestart,
+        Restarting,
+        Reconnecting,
+        Reconnected
+    }
+}

@@ -1,0 +1,8 @@
+namespace Syrovio.Bt.Core.ViewModels
+{
+    public enum ViewMode
+    {
+        Default,
+        Create
+    }
+}

@@ -1,0 +1,8 @@
+namespace Syrovio.Bt.Core.ViewPresenter
+{
+    public enum ViewModelPresentationType
+    {
+        AllowMultipleInstances,
+        AllowSingleInstanceOnTop
+    }
+}

@@ -1,0 +1,19 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Syrovio.Bt.Core.ViewModels;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Syrovio.Bt.Core.Views.Common;
+
+namespace Syrovio.Bt.Core.Views
+{
+    [XamlFilePath("Views/AdvancedLightCalibrationView.xaml")]
+    public partial class AdvancedLightCalibrationView : BaseView
+    {
+        public AdvancedLightCalibrationView()
+        {
+            InitializeComponent();
+        }
+    }
+}

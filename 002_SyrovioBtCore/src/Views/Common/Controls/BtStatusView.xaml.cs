@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace Syrovio.Bt.Core.Views.Common.Controls
+{
+    public enum BtControllerStatus
+    {
+        Connected,
+        Disconnected,
+        Connecting,
+        Disconnecting,
+        Blinking,
+        Busy
+    }
+}

@@ -1,0 +1,7 @@
+namespace Syrovio.Bt.Core.Views.Common.Controls.Slider
+{
+    public enum Area
+    {
+        SliderArea, ButtonArea, NoKnownArea
+    }
+}

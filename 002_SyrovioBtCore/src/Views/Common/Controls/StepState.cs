@@ -1,0 +1,7 @@
+namespace Syrovio.Bt.Core.Views.Common.Controls
+{
+    public enum StepState
+    {
+        Closed, Opened, Hidden
+    }
+}

@@ -1,0 +1,4 @@
+namespace Syrovio.Bt.Core.Views.Common.Controls
+{
+    public delegate void SwipeLeftEventHandler();
+}

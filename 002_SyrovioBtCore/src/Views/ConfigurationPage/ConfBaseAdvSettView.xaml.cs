@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views.ConfigurationPage
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ConfBaseAdvSettView : ContentView
+    {
+        public ConfBaseAdvSettView()
+        {
+            InitializeComponent();
+        }
+    }
+}

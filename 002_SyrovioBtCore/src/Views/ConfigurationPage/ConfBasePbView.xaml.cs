@@ -1,0 +1,13 @@
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views.ConfigurationPage
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ConfBasePbView
+	{
+		public ConfBasePbView ()
+		{
+			InitializeComponent ();
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using Syrovio.Bt.Core.Resources;
+using Syrovio.Bt.Core.Views.Common;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views
+{
+    [XamlFilePath("Views/ControllerInfoView.xaml")]
+    public partial class ControllerInfoView : BaseView
+    {
+        public ControllerInfoView()
+        {
+            InitializeComponent();
+        }
+    }
+}

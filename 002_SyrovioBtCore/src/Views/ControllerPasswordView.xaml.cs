@@ -1,0 +1,16 @@
+using Syrovio.Bt.Core.Resources;
+using Syrovio.Bt.Core.Utilities;
+using Syrovio.Bt.Core.Views.Common;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views
+{
+    public partial class ControllerPasswordView : BaseView
+    {
+        public ControllerPasswordView()
+        {
+            InitializeComponent();
+        }
+    }
+}

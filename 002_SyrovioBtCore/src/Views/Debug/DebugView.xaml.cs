@@ -1,0 +1,10 @@
+namespace Syrovio.Bt.Core.Views.Debug
+{
+    public partial class DebugView : Common.BaseView
+    {
+        public DebugView ()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views.Debug
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SectionStateView : ContentView
+    {
+        public SectionStateView()
+        {
+            InitializeComponent();
+        }
+    }
+}

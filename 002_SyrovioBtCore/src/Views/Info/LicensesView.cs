@@ -1,0 +1,16 @@
+using MvvmCross.Base;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views.Info
+{
+    public partial class LicensesView : Syrovio.Bt.Core.Views.Common.BaseView
+    {
+        public LicensesView() => InitializeComponent();
+
+        protected override void OnBindingContextChanged() {
+            base.OnBindingContextChanged();
+            LicensesWebView.BindingContext = ((IMvxDataConsumer)BindingContext).DataContext;
+        }
+    }
+}

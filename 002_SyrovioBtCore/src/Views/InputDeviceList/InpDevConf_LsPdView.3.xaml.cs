@@ -1,0 +1,13 @@
+using Syrovio.Bt.Core.Converters;
+using Syrovio.Bt.Core.Utils;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views.InputDeviceList
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [Permission(Contracts.AppType.Config)]
+    public partial class InpDevConf_LsPdView : Common.Controls.ExpandableViewCell
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Syrovio.Bt.Core.ViewModels;
+using Syrovio.Bt.Core.ViewModels.Mucota;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views.Mucota
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MucotaPhActionsView : ContentView
+    {
+    }
+}

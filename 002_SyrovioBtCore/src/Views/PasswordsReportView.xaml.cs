@@ -1,0 +1,17 @@
+using Syrovio.Bt.Core.Converters;
+using Syrovio.Bt.Core.Views.Common;
+using Syrovio.Bt.Core.Views.Common.Controls;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PasswordsReportView
+    {
+        public PasswordsReportView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Syrovio.Bt.Core.Views.Common;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views
+{
+    public partial class SelectControllerView  : BaseView
+    {
+        public SelectControllerView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using MvvmCross.Forms.Views;
+using Syrovio.Bt.Core.Common.Constants;
+using Syrovio.Bt.Core.ViewModel.Troubleshooting.DaliShortCut;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views.Troubleshooting.DaliShortCut
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DaliShortcutTroubleshootingView
+            : Common.BaseView
+    {
+        public DaliShortcutTroubleshootingView(): base()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Syrovio.Bt.Core.Services.Translation;
+using Syrovio.Bt.Core.Views.Common.Controls;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views.Troubleshooting.NoDaliDetected
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CheckWiringStepView : BaseStepView
+    {
+        public CheckWiringStepView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using Syrovio.Bt.Core.Services.Navigation;
+using Syrovio.Bt.Core.Services.Settings;
+using Syrovio.Bt.Core.Services.Telemetry;
+using Syrovio.Bt.Core.Services.Translation;
+using Syrovio.Bt.Core.ViewModels.Common;
+using Syrovio.Bt.Core.Views.Common;
+using Prism.Events;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views.Troubleshooting.NoDaliDetected
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class NoDaliTroubleshootingView : BaseView
+    {
+        public NoDaliTroubleshootingView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Syrovio.Bt.Core.Views.Common.Controls;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views.Troubleshooting.NoDaliDetected
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TryDimmingStepView : BaseStepView
+    {
+        public TryDimmingStepView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Syrovio.Bt.Core.Views.Common;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Bt.Core.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TroubleshootingView : BaseView
+    {
+        public TroubleshootingView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Syrovio.TFTBackend.DataModel.Helper;
+
+namespace Syrovio.TFTBackend.DataModel.Feature.Contracts
+{
+    public class AdjustmentLevelOutput : CustomArray<int>
+    {
+        public AdjustmentLevelOutput() : base(-1, 8) { }
+    }
+}

@@ -1,0 +1,9 @@
+using Syrovio.TFTBackend.DataModel.Helper;
+
+namespace Syrovio.TFTBackend.DataModel.Feature.Contracts
+{
+    public class OutputLevel : CustomArray<int>
+    {
+        public OutputLevel() : base(-1, 5) { }
+    }
+}

@@ -1,0 +1,9 @@
+using Syrovio.TFTBackend.DataModel.Helper;
+
+namespace Syrovio.TFTBackend.DataModel.Feature.Contracts
+{
+    public class TimeOuput : CustomArray<int>
+    {
+        public TimeOuput() : base(-1, 8) { }
+    }
+}

@@ -1,0 +1,118 @@
+using Syrovio.TFTBackend.BaseTypes.Exceptions;
+using Syrovio.TFTBackend.CompressionService.Contracts;
+using Syrovio.TFTBackend.CryptographyService.Contracts;
+using Syrovio.TFTBackend.ImportService.Contracts;
+using Syrovio.TFTBackend.Messaging.Events;
+using Syrovio.TFTBackend.PersistenceService.Contracts;
+using System;
+using System.Threading.Tasks;
+using System.IO;
+using MvvmCross.Plugins.Messenger;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+
+namespace Syrovio.TFTBackend.ImportService
+{
+    public class ImportService : IImportService
+    {
+        private readonly ICryptographyService _cryptographyService;
+        private readonly ICompressionService _compressionService;
+        private readonly IPersistenceService _persistenceService;
+        private readonly IMvxMessenger _messenger;
+
+        public ImportService(ICompressionService compressionService, ICryptographyService cryptographyService, IPersistenceService persistenceService, IMvxMessenger messenger)
+        {
+            _compressionService = compressionService;
+            _cryptographyService = cryptographyService;
+            _persistenceService = persistenceService;
+            _messenger = messenger;
+        }
+
+        public async Task<bool> Import(string fileName, Stream configurationStream)
+        {
+            try
+            {   
+                Logger.Trace("ImportService.Import importing " + fileName);
+
+                if (_compressionService.Decompress(configurationStream))
+                {
+                    using (MemoryStream deflatedStreamInMemory = new MemoryStream())
+                    {
+                        // Ensure we have a stream position at beginning
+                        if (_compressionService.DecompressedXmlStream.CanSeek == true)
+                        {
+                            _compressionService.DecompressedXmlStream.Position = 0;
+                        }
+
+                        _compressionService.DecompressedXmlStream.CopyTo(deflatedStreamInMemory);
+                        String xmlData = PeekAtContentOfStream(deflatedStreamInMemory);
+
+                        // Peek at the xml. Could be enrypted or compressed. 
+                        if (_persistenceService != null && !string.IsNullOrEmpty(xmlData))
+                        {
+
+                            // if there isn't xml this may be an encrypted osrtup
+                            await _persistenceService.ImportConfiguration(fileName, (!IsValidXml(xmlData) ? _cryptographyService.Decrypt(deflatedStreamInMemory, "") : deflatedStreamInMemory), _compressionService.DecompressedPictureStream);
+
+                            _messenger.Publish<OsrtupImportFinished>(new OsrtupImportFinished(this));
+
+                            return true;
+                        }
+                    }
+                }
+                else
+                {
+                    Logger.Error("ImportService.Import Error in decompress " + fileName);
+                }
+            }
+            catch(OperationFailedException ofEx)
+            {
+                // This import was OK, but the operation failed due to "Max Elements".
+                // Just return true so the the toast is added to the system list.
+                Logger.Exception("Exception in ImportService.Import", ofEx);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger.Exception("Exception in ImportService.Import",ex);
+            }
+
+            return false;
+        }
+        
+        /// <summary>
+        /// Reads the content of the stream from its beginning. 
+        /// </summary>
+        private String PeekAtContentOfStream(MemoryStream memoryStream)
+        {
+            memoryStream.Position = 0;
+            return new StreamReader(memoryStream).ReadToEnd();
+        }
+
+
+        /// <summary>
+        /// Checks to see if a given string has valid Xml.
+        /// Method first checks for valid strings then checks to see if Regex matches an xml pattern.
+        /// </summary>
+        /// <param name="xmlString">XML string value that needs to be validated.</param>
+        /// <returns>Bool either True or False</returns>
+        public static bool IsValidXml(string xmlString)
+        {
+            Regex regex = new Regex(@"<\w+>[^<]+</\w+>");
+
+            if (string.IsNullOrEmpty(xmlString) || !regex.IsMatch(xmlString))
+            {
+                return false;
+            }
+            try
+            {
+                XDocument.Parse(xmlString);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+    }
+}

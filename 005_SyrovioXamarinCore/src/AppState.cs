@@ -1,0 +1,8 @@
+namespace Syrovio.Xamarin.Core
+{
+    public enum AppState
+    {
+        Resumed,
+        Suspended
+    }
+}

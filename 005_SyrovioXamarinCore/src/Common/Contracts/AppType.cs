@@ -1,0 +1,8 @@
+namespace Syrovio.Xamarin.Core.Common.Contracts
+{
+    public enum AppType
+    {
+        Config,
+        Control
+    }
+}

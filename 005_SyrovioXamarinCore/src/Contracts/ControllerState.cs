@@ -1,0 +1,9 @@
+namespace Syrovio.Xamarin.Core.Contracts
+{
+    public enum ControllerState
+    {
+        Offline,
+        Demo,
+        Online
+    }
+}

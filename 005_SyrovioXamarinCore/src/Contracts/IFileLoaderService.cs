@@ -1,0 +1,7 @@
+namespace Syrovio.Xamarin.Core.Contracts
+{
+	public interface IFileLoaderService
+	{
+		byte[] GetFileAsBytes(string fileFolder, string fileName);
+	}
+}

@@ -1,0 +1,12 @@
+using System.IO;
+
+namespace Syrovio.Xamarin.Core.Contracts
+{
+	public interface IImportService
+	{
+		void ImportProfile(Stream fileStream);
+		void ImportController(Stream fileStream);
+		void ImportSyrovioBtDataBase(Stream fileStream);
+		void ImportLuxEyeDataBase(Stream fileStream);
+	}
+}

@@ -1,0 +1,9 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication
+{
+	public enum AuthenticationResult
+	{
+		Ok,
+		Error,
+		Interrupted
+	}
+}

@@ -1,0 +1,12 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication
+{
+	public enum BleControllerStatus
+	{
+		Connecting,
+		Connected,
+		Disconnecting,
+		Disconnected,
+		Blinking,
+		Busy
+	}
+}

@@ -1,0 +1,8 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameterHandling
+{
+	public enum TransmissionError
+	{
+		NoError,
+		Error
+	}
+}

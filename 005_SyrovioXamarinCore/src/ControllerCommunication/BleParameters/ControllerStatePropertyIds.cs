@@ -1,0 +1,11 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters
+{
+	public enum ControllerStatePropertyIds : byte
+	{
+		Reboot,
+		CheckLampError,
+		StartCalibration,
+		StartPirTest,
+		StopPirTest
+	}
+}

@@ -1,0 +1,10 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.FirmwareUpdate
+{
+	public enum DeviceIdFlagsIndex
+	{
+		LUXeye,
+		Zigbee,
+		DALIecoBT,
+		DALIBT
+	}
+}

@@ -1,0 +1,31 @@
+using System.Linq;
+using Syrovio.Xamarin.Core.Common.Utils;
+using Syrovio.Xamarin.Core.ControllerCommunication.BleParameterHandling;
+
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network
+{
+    public class ControllerDescription : PcsParameter<byte[]>
+    {
+        public const int PackageSize = 64;
+
+        public ControllerDescription(IPcsParameterHandler parameterHandler, byte zIndex = 0)
+            : base(new ParameterMetaData(TopicIds.Network, (byte)NetworkPropertyIds.ControllerDescription, PropertyType.Long, nameof(ControllerDescription)),
+                parameterHandler, new byte[PackageSize])
+        {
+            ZIndex = zIndex;
+        }
+
+        public byte ZIndex
+        {
+            get => Data[0];
+            set => Data[0] = value;
+        }
+
+        public string Description
+        {
+            get => StringUtils.BytesToString(Data.Skip(1).Take(Data.Length - 1).ToArray());
+
+            set => Data = new[] { ZIndex }.Concat(StringUtils.StringToBytes(value)).ToArray();
+        }
+    }
+}

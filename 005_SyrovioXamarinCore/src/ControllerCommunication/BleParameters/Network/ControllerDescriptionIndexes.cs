@@ -1,0 +1,8 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network
+{
+	public enum ControllerDescriptionIndexes
+	{
+		ZIndex,
+		Data,
+	}
+}

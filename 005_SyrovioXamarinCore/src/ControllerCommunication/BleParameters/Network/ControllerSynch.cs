@@ -1,0 +1,178 @@
+using System;
+using Syrovio.Xamarin.Core.ControllerCommunication.BleParameterHandling;
+
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network
+{
+    public class ControllerSynch : PcsParameter<byte[]>
+    {
+        #region Constants
+
+        public const int PackageSize = 17 /* bytes */;
+
+        #endregion
+
+        #region Constructors
+
+        public ControllerSynch(IPcsParameterHandler parameterHandler, byte zIndex = 0x00)
+            : base(new ParameterMetaData(TopicIds.Network, 8, PropertyType.Medium, typeof(ControllersList).Name, StopCondition.None, 8), parameterHandler, new byte[PackageSize])
+        {
+            ZIndex = zIndex;
+        }
+
+        #endregion
+
+        #region Properties
+
+        public byte ZIndex
+        {
+            get
+            {
+                return Data[0];
+            }
+            set
+            {
+                Data[0] = value;
+            }
+        }
+
+        public SynchType PirSynchType
+        {
+            get
+            {
+                return GetPbSynchTypeFromByte(Data[1]);
+            }
+            set
+            {
+                Data[1] = SetPbSynchTypeToByte(Data[1], value);
+            }
+        }
+
+        public SynchType PbSynchType
+        {
+            get
+            {
+                return GetPirSynchTypeFromByte(Data[1]);
+            }
+            set
+            {
+                Data[1] = SetPirSynchTypeToByte(Data[1], value);
+            }
+        }
+
+        #endregion
+
+        #region Static methods
+
+        public static byte SetPbSynchTypeToByte(byte data, SynchType synchType)
+        {
+            switch (synchType)
+            {
+                case SynchType.NoSynch:
+                    {
+                        data = BitUtils.ResetBit(data, 0x08);
+                        data = BitUtils.ResetBit(data, 0x04);
+                        break;
+                    }
+                case SynchType.FullySynched:
+                    {
+                        data = BitUtils.SetBit(data, 0x08);
+                        data = BitUtils.SetBit(data, 0x04);
+                        break;
+                    }
+                case SynchType.OnlySend:
+                    {
+                        data = BitUtils.ResetBit(data, 0x08);
+                        data = BitUtils.SetBit(data, 0x04);
+                        break;
+                    }
+                case SynchType.OnlyListen:
+                    {
+                        data = BitUtils.SetBit(data, 0x08);
+                        data = BitUtils.ResetBit(data, 0x04);
+                        break;
+                    }
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(synchType), synchType, null);
+            }
+
+            return data;
+        }
+
+        public static byte SetPirSynchTypeToByte(byte data, SynchType synchType)
+        {
+            switch (synchType)
+            {
+                case SynchType.NoSynch:
+                    {
+                        data = BitUtils.ResetBit(data, 0x02);
+                        data = BitUtils.ResetBit(data, 0x01);
+                        break;
+                    }
+                case SynchType.FullySynched:
+                    {
+                        data = BitUtils.SetBit(data, 0x02);
+                        data = BitUtils.SetBit(data, 0x01);
+                        break;
+                    }
+                case SynchType.OnlySend:
+                    {
+                        data = BitUtils.ResetBit(data, 0x02);
+                        data = BitUtils.SetBit(data, 0x01);
+                        break;
+                    }
+                case SynchType.OnlyListen:
+                    {
+                        data = BitUtils.SetBit(data, 0x02);
+                        data = BitUtils.ResetBit(data, 0x01);
+                        break;
+                    }
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(synchType), synchType, null);
+            }
+
+            return data;
+        }
+
+        public static SynchType GetPbSynchTypeFromByte(byte data)
+        {
+            if (BitUtils.IsBitSet(data, 0x04))
+            {
+                if (BitUtils.IsBitSet(data, 0x08))
+                {
+                    return SynchType.FullySynched;
+                }
+
+                return SynchType.OnlySend;
+            }
+
+            if (BitUtils.IsBitSet(data, 0x08))
+            {
+                return SynchType.OnlyListen;
+            }
+
+            return SynchType.NoSynch;
+        }
+
+        public static SynchType GetPirSynchTypeFromByte(byte data)
+        {
+            if (BitUtils.IsBitSet(data, 0x01))
+            {
+                if (BitUtils.IsBitSet(data, 0x02))
+                {
+                    return SynchType.FullySynched;
+                }
+
+                return SynchType.OnlySend;
+            }
+
+            if (BitUtils.IsBitSet(data, 0x02))
+            {
+                return SynchType.OnlyListen;
+            }
+
+            return SynchType.NoSynch;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,67 @@
+using Syrovio.Xamarin.Core.ControllerCommunication.BleParameterHandling;
+
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network
+{
+    public class ControllersList : PcsParameter<byte[]>
+    {
+        public const int PackageSize = 17;
+
+        public ControllersList(IPcsParameterHandler parameterHandler, byte blockIndex = 0)
+            : base(new ParameterMetaData(TopicIds.Network, (byte)NetworkPropertyIds.ControllersList, PropertyType.Medium, nameof(ControllersList)),
+                parameterHandler, new byte[PackageSize])
+        {
+            BlockIndex = blockIndex;
+        }
+
+        public byte BlockIndex
+        {
+            get => Data[0];
+            set => Data[0] = value;
+        }
+
+        public SynchType GetPbSynchType(int index)
+        {
+            return ControllerSynch.GetPbSynchTypeFromByte(GetSynchTypeByte(index));
+        }
+
+        public SynchType GetPirSynchType(int index)
+        {
+            return ControllerSynch.GetPirSynchTypeFromByte(GetSynchTypeByte(index));
+        }
+
+        private byte GetSynchTypeByte(int index)
+        {
+            if ((index > 0) && (index < 8))
+            {
+                return Data[index];
+            }
+
+            return 0;
+        }
+
+        public ControllerType GetControllerType(int index)
+        {
+            if (Data[index] == 1)
+            {
+                return ControllerType.Dali;
+            }
+
+            if (Data[index] == 2)
+            {
+                return ControllerType.Switch;
+            }
+
+            if (Data[index] == 3)
+            {
+                return ControllerType.DaliEcoBt;
+            }
+
+            if (Data[index] == 4)
+            {
+                return ControllerType.DaliBt;
+            }
+
+            return ControllerType.Unknown;
+        }
+    }
+}

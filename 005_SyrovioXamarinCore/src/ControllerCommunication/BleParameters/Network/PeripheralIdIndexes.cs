@@ -1,0 +1,7 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network
+{
+	public enum PeripheralIdIndexes
+	{
+		ModelId
+	}
+}

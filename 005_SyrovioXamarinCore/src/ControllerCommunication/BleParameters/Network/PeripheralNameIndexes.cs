@@ -1,0 +1,9 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network
+{
+	public enum PeripheralNameIndexes
+	{
+		ZIndex,
+		GIndex,
+		Name
+	}
+}

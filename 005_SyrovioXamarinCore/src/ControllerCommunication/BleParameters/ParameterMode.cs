@@ -1,0 +1,8 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters
+{
+	public enum ParameterMode
+	{
+		Poti,
+		App
+	}
+}

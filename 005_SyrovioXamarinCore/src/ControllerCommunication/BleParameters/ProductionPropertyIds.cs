@@ -1,0 +1,9 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters
+{
+	public enum ProductionPropertyIds : byte
+	{
+		Code,
+		SerialNumber,
+		DefaultConfig
+	}
+}

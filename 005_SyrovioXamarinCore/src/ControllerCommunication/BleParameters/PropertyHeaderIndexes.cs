@@ -1,0 +1,11 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters
+{
+	public enum PropertyHeaderIndexes
+	{
+		TopicId,
+		PropertyId,
+		Flags,
+		PackageSize,
+		Address
+	}
+}

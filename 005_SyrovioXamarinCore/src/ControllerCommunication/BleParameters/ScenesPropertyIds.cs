@@ -1,0 +1,38 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters
+{
+	public enum ScenesPropertyIds : byte
+	{
+		SceneName01,
+		SceneName02,
+		SceneName03,
+		SceneName04,
+		SceneName05,
+		SceneName06,
+		SceneName07,
+		SceneName08,
+		SceneName09,
+		SceneName10,
+		SceneName11,
+		SceneName12,
+		SceneName13,
+		SceneName14,
+		SceneName15,
+		SceneName16,
+		SceneName17,
+		SceneName18,
+		SceneName19,
+		SceneName20,
+		SceneName21,
+		SceneName22,
+		SceneName23,
+		SceneName24,
+		ScenesDataPage1,
+		ScenesDataPage2,
+		ScenesDataPage3,
+		ScenesDataPage4,
+		ScenesDataPage5,
+		ScenesDataPage6,
+		ScenesMetadata,
+		DeleteScene,
+	}
+}

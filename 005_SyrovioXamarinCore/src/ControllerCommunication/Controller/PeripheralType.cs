@@ -1,0 +1,10 @@
+namespace Syrovio.Xamarin.Core.ControllerCommunication.Controller
+{
+	public enum PeripheralType
+	{
+		Lamp,
+		Button,
+		PresenceSensor,
+		LightSensor
+	}
+}

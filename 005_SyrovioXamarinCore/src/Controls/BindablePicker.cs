@@ -1,0 +1,133 @@
+using System.Collections;
+using System.Collections.Specialized;
+using Syrovio.Xamarin.Core.ViewModels.Common;
+using Xamarin.Forms;
+
+namespace Syrovio.Xamarin.Core.Controls
+{
+    public class BindablePicker : Picker
+    {
+        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(BindablePicker), null, BindingMode.OneWay, null, OnItemsSourcePropertyChanged);
+        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(BindablePicker), null, BindingMode.TwoWay, null, OnSelectedItemPropertyChanged);
+
+        public BindablePicker()
+        {
+            SelectedIndexChanged += OnSelectedIndexChanged;
+        }
+
+        public IEnumerable ItemsSource
+        {
+            get => (IEnumerable) GetValue(ItemsSourceProperty);
+            set => SetValue(ItemsSourceProperty, value);
+        }
+
+        public object SelectedItem
+        {
+            get => GetValue(SelectedItemProperty);
+            set => SetValue(SelectedItemProperty, value);
+        }
+
+        private static void OnItemsSourcePropertyChanged(BindableObject bindable, object value, object newValue)
+        {
+            var picker = (BindablePicker) bindable;
+            if (newValue is INotifyCollectionChanged obsCollection)
+            {
+                obsCollection.CollectionChanged += (sender, args) =>
+                {
+                    if (args.NewItems != null)
+                    {
+                        foreach (var o in args.NewItems)
+                        {
+                            picker.Items.Add((o ?? "").ToString());
+                        }
+                    }
+
+                    if (args.OldItems != null)
+                    {
+                        foreach (var o in args.OldItems)
+                        {
+                            picker.Items.Remove((o ?? "").ToString());
+                        }
+                    }
+                };
+            }
+
+            if (newValue == null)
+                return;
+
+            picker.Items.Clear();
+            foreach (var o in (IEnumerable)newValue)
+            {
+                picker.Items.Add((o ?? "").ToString());
+            }
+        }
+
+        static void OnSelectedItemPropertyChanged(BindableObject bindable, object value, object newValue)
+        {
+            var picker = (BindablePicker) bindable;
+
+            if (picker.ItemsSource != null)
+            {
+                picker.SelectedIndex = picker.IndexOf(picker.SelectedItem);
+            }
+        }
+
+        void OnSelectedIndexChanged(object sender, System.EventArgs eventArgs)
+        {
+            if (ItemsSource != null && SelectedIndex != -1)
+            {
+                SelectedItem = ElementAt(SelectedIndex);
+            }
+        }
+
+        private bool SpecialPickerItemEquals(object enumerableObj, object selectedItem)
+        {
+            if (enumerableObj is PickerItemViewModel picker)
+            {
+                return picker.Data.Equals(selectedItem);
+            }
+
+            return enumerableObj.Equals(selectedItem);
+        }
+
+        private object SpecialPickerItemGet(object obj)
+        {
+            if (obj is PickerItemViewModel picker)
+            {
+                return picker.Data;
+            }
+
+            return obj;
+        }
+
+        int IndexOf(object obj)
+        {
+            var enumerator = ItemsSource.GetEnumerator();
+            enumerator.Reset();
+            var index = 0;
+            while (enumerator.MoveNext())
+            {
+                if (SpecialPickerItemEquals(enumerator.Current, obj))
+                    return index;
+                index++;
+            }
+            return -1;
+        }
+
+        object ElementAt(int index)
+        {
+            var enumerator = ItemsSource.GetEnumerator();
+            enumerator.Reset();
+            var counter = 0;
+            while (enumerator.MoveNext())
+            {
+                if (counter == index)
+                {
+                    return SpecialPickerItemGet(enumerator.Current);
+                }
+                counter++;
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Syrovio.Xamarin.Core.Controls
+{
+    public enum BtControllerStatus
+    {
+        Connected,
+        Disconnected,
+        Connecting,
+        Disconnecting,
+        Blinking,
+        Busy
+    }
+}

@@ -1,0 +1,9 @@
+namespace Syrovio.Xamarin.Core.Controls.Cells
+{
+    public enum IconType
+    {
+        SmallIcon,
+        MediumIcon,
+        BigIcon
+    }
+}

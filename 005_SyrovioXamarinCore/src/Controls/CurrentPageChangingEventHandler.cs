@@ -1,0 +1,4 @@
+namespace Syrovio.Xamarin.Core.Controls
+{
+    public delegate void CurrentPageChangingEventHandler();
+}

@@ -1,0 +1,9 @@
+namespace Syrovio.Xamarin.Core.Controls.Slider
+{
+    public enum Area
+    {
+        SliderArea,
+        ButtonArea,
+        NoKnownArea
+    }
+}

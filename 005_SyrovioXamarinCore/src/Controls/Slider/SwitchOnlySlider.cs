@@ -1,0 +1,6 @@
+namespace Syrovio.Xamarin.Core.Controls.Slider
+{
+	public class SwitchOnlySlider : LightSlider
+	{
+	}
+}

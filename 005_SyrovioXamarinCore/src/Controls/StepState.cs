@@ -1,0 +1,9 @@
+namespace Syrovio.Xamarin.Core.Controls
+{
+    public enum StepState
+    {
+        Closed,
+        Opened,
+        Hidden
+    }
+}

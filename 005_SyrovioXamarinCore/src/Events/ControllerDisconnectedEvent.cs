@@ -1,0 +1,10 @@
+namespace Syrovio.Xamarin.Core.Events
+{
+    using Plugin.BLE.Abstractions.Contracts;
+
+    using Prism.Events;
+
+    public class ControllerDisconnectedEvent : PubSubEvent<IDevice>
+    {
+    }
+}

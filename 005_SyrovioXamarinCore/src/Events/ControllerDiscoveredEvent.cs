@@ -1,0 +1,10 @@
+namespace Syrovio.Xamarin.Core.Events
+{
+    using Messages.Bluetooth;
+
+    using Prism.Events;
+
+    public class ControllerDiscoveredEvent : PubSubEvent<ControllerDiscoveredMessage>
+    {
+    }
+}

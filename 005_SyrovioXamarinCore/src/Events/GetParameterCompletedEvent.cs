@@ -1,0 +1,10 @@
+namespace Syrovio.Xamarin.Core.Events
+{
+    using Messages.Debug;
+
+    using Prism.Events;
+
+    public class GetParameterCompletedEvent : PubSubEvent<GetParameterCompletedMessage>
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Syrovio.Xamarin.Core.Events
+{
+    using ControllerCommunication.BleParameters;
+
+    using Prism.Events;
+
+    public class LightRegulationStatusChangedEvent : PubSubEvent<PcsParameter>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Syrovio.Xamarin.Core.Events
+{
+    using Prism.Events;
+
+    public class SceneCollectionChangedEvent : PubSubEvent
+    {
+    }
+}

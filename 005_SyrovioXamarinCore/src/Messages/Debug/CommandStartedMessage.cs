@@ -1,0 +1,12 @@
+namespace Syrovio.Xamarin.Core.Messages.Debug
+{
+    using Contracts;
+
+    public class CommandStartedMessage : CommandMessageBase
+    {
+        public CommandStartedMessage(IBleCommand command)
+            : base(command)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Syrovio.Xamarin.Core.Models.App
+{
+    public enum PeriodType
+    {
+        All,
+        Day,
+        Period
+    }
+}

@@ -1,0 +1,9 @@
+namespace Syrovio.Xamarin.Core.Models
+{
+    public enum CommissioningsReportSourceType
+    {
+        FromProject,
+        FromControllers,
+        FromCommissionings
+    }
+}

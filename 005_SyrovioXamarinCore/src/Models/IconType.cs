@@ -1,0 +1,9 @@
+namespace Syrovio.Xamarin.Core.Models
+{
+    public enum IconType
+    {
+        SmallIcon,
+        MediumIcon,
+        BigIcon
+    }
+}

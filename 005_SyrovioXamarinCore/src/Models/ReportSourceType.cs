@@ -1,0 +1,8 @@
+namespace Syrovio.Xamarin.Core.Models
+{
+    public enum ReportSourceType
+    {
+        FromProject,
+        FromControllers
+    }
+}

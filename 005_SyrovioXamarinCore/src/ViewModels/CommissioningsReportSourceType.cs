@@ -1,0 +1,9 @@
+namespace Syrovio.Xamarin.Core.ViewModels
+{
+    public enum CommissioningsReportSourceType
+    {
+        FromProject,
+        FromControllers,
+        FromCommissionings
+    }
+}

@@ -1,0 +1,12 @@
+namespace Syrovio.Xamarin.Core.ViewModels.Common
+{
+    public enum RequestType
+    {
+        Root,
+        Modal,
+        Clean,
+        None,
+        PreAppStart,
+        MasterDetail
+    }
+}

@@ -1,0 +1,8 @@
+namespace Syrovio.Xamarin.Core.ViewModels
+{
+    public enum ControllerStatusReportSourceType
+    {
+        FromProject,
+        FromControllers
+    }
+}

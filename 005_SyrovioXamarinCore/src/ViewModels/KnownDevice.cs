@@ -1,0 +1,10 @@
+namespace Syrovio.Xamarin.Core.ViewModels
+{
+    public class KnownDevice
+    {
+        public KnownDevice()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Syrovio.Xamarin.Core.ViewModels
+{
+    public enum ReportSourceType
+    {
+        FromProject,
+        FromControllers
+    }
+}

@@ -1,0 +1,8 @@
+namespace Syrovio.Xamarin.Core.ViewModels.Troubleshooting.NoDALIDetected
+{
+    public enum CheckWiringStepPhases
+    {
+        CheckLight,
+        CheckCable
+    }
+}

@@ -1,0 +1,10 @@
+namespace Syrovio.Xamarin.Core.ViewModels.Troubleshooting.NoDALIDetected
+{
+    public enum RestartStepPhases
+    {
+        AskToRestart,
+        Restarting,
+        Reconnecting,
+        Reconnected
+    }
+}

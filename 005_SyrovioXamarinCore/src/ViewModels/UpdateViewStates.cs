@@ -1,0 +1,11 @@
+namespace Syrovio.Xamarin.Core.ViewModels
+{
+    internal enum UpdateViewStates
+    {
+        FirmwareInfo,
+        InProgress,
+        FinishedUpdating,
+        Broken,
+        Offline
+    }
+}

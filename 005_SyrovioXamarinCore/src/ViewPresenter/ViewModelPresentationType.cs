@@ -1,0 +1,8 @@
+namespace Syrovio.Xamarin.Core.ViewPresenter
+{
+    public enum ViewModelPresentationType
+    {
+        AllowMultipleInstances,
+        AllowSingleInstanceOnTop
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace Syrovio.Xamarin.Core.Views
+{
+    public partial class ConfigurationBaseView : ContentView
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Syrovio.Xamarin.Core.Views
+{
+    public partial class CreateNetworkView : Syrovio.Xamarin.Core.Views.Common.BaseView
+    {
+        
+        public CreateNetworkView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

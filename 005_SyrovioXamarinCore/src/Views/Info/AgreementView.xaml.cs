@@ -1,0 +1,15 @@
+using Syrovio.Xamarin.Core.Views.Common;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Syrovio.Xamarin.Core.Views.Info
+{
+  [XamlCompilation(XamlCompilationOptions.Compile)]
+  public partial class AgreementView : BaseView
+  {
+    public AgreementView()
+    {
+      InitializeComponent();
+    }
+  }
+}

@@ -1,0 +1,11 @@
+using Android.Content;
+using MvvmCross.Platform.Plugins;
+using MvvmCross.Plugins.BLE;
+
+namespace Syrovio.Xamarin.Core.Droid.Bootstrap
+{
+    public class BlePluginBootstrap : MvxPluginBootstrapAction<PluginLoader>
+	{
+		
+	}
+}

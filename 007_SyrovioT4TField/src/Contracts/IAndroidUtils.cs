@@ -1,0 +1,13 @@
+namespace Syrovio.T4TField.Contracts
+{
+    /// <summary>
+    /// Interface for Android utility functions
+    /// </summary>
+    public interface IAndroidUtils
+    {
+        /// <summary>
+        /// Close app!
+        /// </summary>
+        void CloseApp();
+    }
+}

@@ -1,0 +1,16 @@
+namespace Syrovio.T4TField.Contracts
+{
+    using System;
+
+    /// <summary>
+    /// Provides platform specific methods.
+    /// </summary>
+    public interface IPlatformSpecificCalls
+    {
+        /// <summary>
+        /// Calls a system method, because it can’t be allocated by the GC Collector.
+        /// </summary>
+        /// <param name="action">Action to be performed</param>
+        void BeginInvokeOnMainThread(Action action);
+    }
+}

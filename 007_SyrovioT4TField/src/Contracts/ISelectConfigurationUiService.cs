@@ -1,0 +1,21 @@
+namespace Syrovio.T4TField.Contracts
+{
+    using Syrovio.TFTBackend.BaseTypes;
+    using Syrovio.TFTBackend.ConfigurationService.Contracts;
+    using Syrovio.T4TField.ViewModels;
+    using System.Threading.Tasks;
+
+    /// <summary>
+    /// Provides a method to select a configuration from a list with configurations
+    /// </summary>
+    public interface ISelectConfigurationUiService
+    {
+        /// <summary>
+        /// Method to select a configuration from a list with configurations
+        /// </summary>
+        /// <param name="vm">The current viewmodel base class from where the method is called</param>
+        /// <param name="selector">With which selector should the configurations filter?</param>
+        /// <returns>Returns a configuration object depending of the users choice</returns>
+        Task<IConfiguration> SelectConfiguration(BaseViewModel vm, EcgSelector selector);
+    }
+}

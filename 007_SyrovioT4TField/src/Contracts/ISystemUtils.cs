@@ -1,0 +1,14 @@
+namespace Syrovio.T4TField.Contracts
+{
+    /// <summary>
+    /// Platform specific utility functions
+    /// </summary>
+    public interface ISystemUtils
+    {
+        /// <summary>
+        /// Prevent device from sleep? Keep screen always on!
+        /// </summary>
+        /// <param name="shouldPrevent">True or false</param>
+        void PreventDeviceSleep(bool shouldPrevent);
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using Xamarin.Forms;
+
+namespace Syrovio.T4TField.Controls
+{
+    public class IndicatorProgressBar : ProgressBar
+    {
+        public IndicatorProgressBar()
+        {
+        }
+        public static readonly BindableProperty IndeterminateProperty = BindableProperty.Create(
+            propertyName: "Indeterminate",
+            returnType: typeof(Boolean),
+            declaringType: typeof(IndicatorProgressBar),
+            defaultValue: true,
+            validateValue: null,
+            defaultBindingMode: BindingMode.TwoWay,
+              propertyChanged: null);
+
+        public bool Indeterminate
+        {
+            get
+            {
+                return (bool)GetValue(IndeterminateProperty);
+            }
+            set
+            {
+                SetValue(IndeterminateProperty, value);
+            }
+        }
+    }
+}

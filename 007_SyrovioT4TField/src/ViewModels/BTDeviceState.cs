@@ -1,0 +1,18 @@
+namespace Syrovio.T4TField.ViewModels
+{
+    /// <summary>
+    /// Provides the connection state of the Ble device
+    /// </summary>
+    public enum BTDeviceState
+    {
+        /// <summary>
+        /// Ble device is connected
+        /// </summary>
+        Connected,
+
+        /// <summary>
+        /// Ble device is disconnected
+        /// </summary>
+        Disconnected
+    }
+}

@@ -1,0 +1,18 @@
+namespace Syrovio.T4TField.ViewModels
+{
+    /// <summary>
+    /// Provides the state of the scanned Bluetooth device.
+    /// </summary>
+    public enum CurrentDeviceState
+    {
+        /// <summary>
+        /// Ble device is offline.
+        /// </summary>
+        Offline,
+
+        /// <summary>
+        /// Ble device is online.
+        /// </summary>
+        Online
+    }
+}

@@ -1,0 +1,18 @@
+namespace Syrovio.T4TField.ViewModels
+{
+    /// <summary>
+    /// Provides the two operation possibilities when communicating with a driver
+    /// </summary>
+    public enum ProgrammingType
+    {
+        /// <summary>
+        /// Type of operation: Read something from the driver
+        /// </summary>
+        Read,
+
+        /// <summary>
+        /// Type of operation: Write something to the driver
+        /// </summary>
+        Write,
+    }
+}

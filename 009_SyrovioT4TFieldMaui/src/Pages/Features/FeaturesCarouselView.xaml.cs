@@ -1,0 +1,70 @@
+using Syrovio.T4TFieldBackend;
+
+namespace Syrovio.T4TField.Maui.Pages.Features;
+
+using CarouselView.Abstractions;
+using CommunityToolkit.Mvvm.Messaging;
+using Syrovio.T4TField.Messaging.Events;
+using Syrovio.TFTBackend.DataModel.Feature.Contracts;
+using Syrovio.TFTBackend.DataModel.Feature.FeatureImplementation;
+using Syrovio.TFTBackend.DataModel.MessagingContracts;
+using Pages.Features.SubFeatures;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class FeaturesCarouselView: SelectableView
+{
+    private readonly FeaturesCarouselViewModel _featuresCarouselViewModel;
+    public FeaturesCarouselView(FeaturesCarouselViewModel featuresCarouselViewModel)
+    {
+        InitializeComponent();
+        BindingContext = featuresCarouselViewModel;
+        _featuresCarouselViewModel = featuresCarouselViewModel;
+
+    }
+
+    private void OnChangeAstroDimMode(SelectedAstroModeEvent ev)
+    {
+        if(ev.Mode == AstroDimMode.AstroBased)
+        {
+            FeaturesCarousel.Position = 0;
+            if(IsAdvancedMode)
+            {
+                FeaturesCarousel.ItemsSource.Add(IoCProvider.Resolve<AstroDimAstroBasedView>());
+            }                
+        }
+        else if (ev.Mode == AstroDimMode.TimeBased)
+        {
+            FeaturesCarousel.Position = 0;
+            if (IsAdvancedMode)
+            {
+                if (FeaturesCarousel.ItemsSource.GetCount() > 2)
+                {
+                    FeaturesCarousel.ItemsSource.RemoveAt(1);
+                }
+            }
+        }
+    }
+
+  
+    protected override void OnDisappearing()
+    {
+        WeakReferenceMessenger.Default.Unregister<SelectedAstroModeEvent>(this);
+        base.OnDisappearing();
+        
+    }
+    protected override void OnBindingContextChanged()
+    {
+        base.OnBindingContextChanged();
+    }
+
+    private void OnChidAddedd()
+    {
+        
+    }
+
+    protected override void OnAppearing()
+    {
+        WeakReferenceMessenger.Default.Register<SelectedAstroModeEvent>(this, (r, m) => { OnChangeAstroDimMode(m); });
+        base.OnAppearing();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Syrovio.TFTBackend.DataModel.Feature.Contracts
+{
+    public interface IEndOfLifeFeature : IFeature
+    {
+        long EndOfLifeTime { get; set; }
+    }
+}

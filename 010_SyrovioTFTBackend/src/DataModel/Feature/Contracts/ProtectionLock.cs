@@ -1,0 +1,9 @@
+namespace Syrovio.TFTBackend.DataModel.Feature.Contracts
+{
+    public enum ProtectionLock
+    {
+        None = 0,
+        Service = 1,
+        Master = 2
+    }
+}

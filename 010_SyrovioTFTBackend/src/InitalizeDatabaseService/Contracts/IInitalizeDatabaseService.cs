@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Syrovio.TFTBackend.InitalizeDatabaseService.Contracts
+{
+    public interface IInitalizeDatabaseService
+    {
+        Task Initialize();
+    }
+}

@@ -1,0 +1,11 @@
+using Syrovio.TFTBackend.NfcService.NfcDataTypes;
+
+namespace Syrovio.TFTBackend.Nfc2.Contracts
+{
+    public interface IWritable
+    {
+        bool IsModified { get; }
+
+        ByteArray GetMemoryArea();
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+
+namespace Syrovio.TFTBackend.Nfc3.TagStructures
+{
+    public class TagField
+    {
+        public int LengthInBits { get; set; }
+        public int OffsetInBytes { get; set; }
+        public int OffsetInBits { get; set; }
+
+        public bool IsReadable { get; set; }
+        public bool IsVisible { get; set; }
+        private UInt64 internalValue;
+        public UInt64 Value
+        {
+            get
+            {
+                return internalValue;
+            }
+            set
+            {
+                UInt64 number = (UInt64)Math.Pow(2, this.LengthInBits); // equal to Math.Pow(2,LengthInBits) -1
+                number--;
+                internalValue = value & number;
+            }
+        }
+
+        public TagField() { }
+
+        public TagField(int lengthInBits, int offsetInBytes, bool isReadable, bool isvisible, UInt64 value = 0)
+        {
+            LengthInBits = lengthInBits;
+            OffsetInBytes = offsetInBytes;
+            IsReadable = isReadable;
+            OffsetInBits = 0;
+            IsVisible = isvisible;
+            Value = value;
+        }
+
+        public TagField(int lengthInBits, int offsetInBytes, int offsetInBits, bool isReadable, bool isvisible, UInt64 value = 0)
+        {
+            LengthInBits = lengthInBits;
+            OffsetInBytes = offsetInBytes;
+            OffsetInBits = offsetInBits;
+            IsReadable = isReadable;
+            IsVisible = isvisible;
+            Value = value;
+        }
+
+
+    }
+
+
+}

@@ -1,0 +1,7 @@
+namespace Syrovio.TFTBackend.NfcService.Contracts
+{
+    public interface IMobileNfcReader
+    {
+        bool IsAvailable { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Syrovio.TFTBackend.NfcService.NfcDataTypes
+{
+    public enum NfcReaderType
+    {
+        Mobile, 
+        Bluetooth 
+    }
+}

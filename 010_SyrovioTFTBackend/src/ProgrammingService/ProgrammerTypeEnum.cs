@@ -1,0 +1,8 @@
+namespace Syrovio.TFTBackend.ProgrammingService
+{
+    public enum ProgrammerTypeEnum
+    {
+        NFC,
+        BL
+    }
+}
