@@ -7,7 +7,7 @@
  * used, falling back through parent cultures to the neutral resources. Calls need no set order,
  * but a change to Culture affects only strings read after it.
  */
-namespace Syrovio.Xamarin.Core.Resources {
+namespace Syrovio.Bt.Core.Resources {
     using System.Reflection;
     
     
@@ -67,7 +67,7 @@ namespace Syrovio.Xamarin.Core.Resources {
                     // Assembly property of its own; the extension comes from the System.Reflection
                     // using at the top. Satellite assemblies for other cultures are located by
                     // this assembly's name.
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Syrovio.Xamarin.Core.Resources.AppResources", typeof(AppResources).GetTypeInfo().Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Syrovio.Bt.Core.Resources.AppResources", typeof(AppResources).GetTypeInfo().Assembly);
                     resourceMan = temp;
                 }
                 // Every read after the first comes straight here. The manager caches the resource
@@ -4072,6 +4072,1800 @@ namespace Syrovio.Xamarin.Core.Resources {
         public static string YourName {
             get {
                 return ResourceManager.GetString("YourName", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_ColourControl {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_ColourControl", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_ConversionFromDigitalToDCVoltage {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_ConversionFromDigitalToDCVoltage", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_DischargeLamps {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_DischargeLamps", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_FluorescentLamps {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_FluorescentLamps", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_LedModules {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_LedModules", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_LowVoltageHalogenLamps {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_LowVoltageHalogenLamps", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_MultiDeviceTypeControlGear {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_MultiDeviceTypeControlGear", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_OpticalControl {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_OpticalControl", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_SelfContainedEmergencyLighting {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_SelfContainedEmergencyLighting", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_Sequencer {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_Sequencer", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_SupplyVoltageControllerForIncandescentLamps {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_SupplyVoltageControllerForIncandescentLamps", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_SwitchingFunction {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_SwitchingFunction", resourceCulture);
+            }
+        }
+        
+        public static string ActuatorDeviceType_Unknown {
+            get {
+                return ResourceManager.GetString("ActuatorDeviceType_Unknown", resourceCulture);
+            }
+        }
+        
+        public static string ApplyProfileMessage_DaliParamsWarning {
+            get {
+                return ResourceManager.GetString("ApplyProfileMessage_DaliParamsWarning", resourceCulture);
+            }
+        }
+        
+        public static string AuthenticationCancelledByUser {
+            get {
+                return ResourceManager.GetString("AuthenticationCancelledByUser", resourceCulture);
+            }
+        }
+        
+        public static string AuthenticationTentativesExpired {
+            get {
+                return ResourceManager.GetString("AuthenticationTentativesExpired", resourceCulture);
+            }
+        }
+        
+        public static string AuthorizeDisableLastLsMessage {
+            get {
+                return ResourceManager.GetString("AuthorizeDisableLastLsMessage", resourceCulture);
+            }
+        }
+        
+        public static string AuthorizeDisableLastLsTitle {
+            get {
+                return ResourceManager.GetString("AuthorizeDisableLastLsTitle", resourceCulture);
+            }
+        }
+        
+        public static string ButtonAll {
+            get {
+                return ResourceManager.GetString("ButtonAll", resourceCulture);
+            }
+        }
+        
+        public static string Configure {
+            get {
+                return ResourceManager.GetString("Configure", resourceCulture);
+            }
+        }
+        
+        public static string ControllerFirmware {
+            get {
+                return ResourceManager.GetString("ControllerFirmware", resourceCulture);
+            }
+        }
+        
+        public static string DaliParametersPowerOnLevel {
+            get {
+                return ResourceManager.GetString("DaliParametersPowerOnLevel", resourceCulture);
+            }
+        }
+        
+        public static string DaliParametersPowerOnLevelDescription {
+            get {
+                return ResourceManager.GetString("DaliParametersPowerOnLevelDescription", resourceCulture);
+            }
+        }
+        
+        public static string DaliParametersSystemFailureLevel {
+            get {
+                return ResourceManager.GetString("DaliParametersSystemFailureLevel", resourceCulture);
+            }
+        }
+        
+        public static string DaliParametersSystemFailureLevelDescription {
+            get {
+                return ResourceManager.GetString("DaliParametersSystemFailureLevelDescription", resourceCulture);
+            }
+        }
+        
+        public static string DaliParametersTitle {
+            get {
+                return ResourceManager.GetString("DaliParametersTitle", resourceCulture);
+            }
+        }
+        
+        public static string DefaultPasswordNotAccepted {
+            get {
+                return ResourceManager.GetString("DefaultPasswordNotAccepted", resourceCulture);
+            }
+        }
+        
+        public static string DefaultPasswordNotAcceptedTitle {
+            get {
+                return ResourceManager.GetString("DefaultPasswordNotAcceptedTitle", resourceCulture);
+            }
+        }
+        
+        public static string DiagnosticMainMenu {
+            get {
+                return ResourceManager.GetString("DiagnosticMainMenu", resourceCulture);
+            }
+        }
+        
+        public static string DialogFwMustBeUpdatedMessage {
+            get {
+                return ResourceManager.GetString("DialogFwMustBeUpdatedMessage", resourceCulture);
+            }
+        }
+        
+        public static string DialogFwMustBeUpdatedTitle {
+            get {
+                return ResourceManager.GetString("DialogFwMustBeUpdatedTitle", resourceCulture);
+            }
+        }
+        
+        public static string Error {
+            get {
+                return ResourceManager.GetString("Error", resourceCulture);
+            }
+        }
+        
+        public static string ErrorMaxNumberOfScenesReached {
+            get {
+                return ResourceManager.GetString("ErrorMaxNumberOfScenesReached", resourceCulture);
+            }
+        }
+        
+        public static string ErrorWhileUpdatingTheScene {
+            get {
+                return ResourceManager.GetString("ErrorWhileUpdatingTheScene", resourceCulture);
+            }
+        }
+        
+        public static string ExpertSettingsSwitchDescription {
+            get {
+                return ResourceManager.GetString("ExpertSettingsSwitchDescription", resourceCulture);
+            }
+        }
+        
+        public static string ExpertSettingsTitle {
+            get {
+                return ResourceManager.GetString("ExpertSettingsTitle", resourceCulture);
+            }
+        }
+        
+        public static string FirmWareWaitForControllerToRestart {
+            get {
+                return ResourceManager.GetString("FirmWareWaitForControllerToRestart", resourceCulture);
+            }
+        }
+        
+        public static string FunctionNotAvailable {
+            get {
+                return ResourceManager.GetString("FunctionNotAvailable", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_ActionTimeOut {
+            get {
+                return ResourceManager.GetString("Grouping_ActionTimeOut", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_AllGroups {
+            get {
+                return ResourceManager.GetString("Grouping_AllGroups", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_CmdActivate {
+            get {
+                return ResourceManager.GetString("Grouping_CmdActivate", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_CmdDisable {
+            get {
+                return ResourceManager.GetString("Grouping_CmdDisable", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_CmdStopSearching {
+            get {
+                return ResourceManager.GetString("Grouping_CmdStopSearching", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_DiscoveringDescMsg {
+            get {
+                return ResourceManager.GetString("Grouping_DiscoveringDescMsg", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_DiscoveringTitleMsg {
+            get {
+                return ResourceManager.GetString("Grouping_DiscoveringTitleMsg", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_Group {
+            get {
+                return ResourceManager.GetString("Grouping_Group", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_GroupSettingFailed {
+            get {
+                return ResourceManager.GetString("Grouping_GroupSettingFailed", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_IdentifyError {
+            get {
+                return ResourceManager.GetString("Grouping_IdentifyError", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_InfoDesc {
+            get {
+                return ResourceManager.GetString("Grouping_InfoDesc", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_InfoTitle {
+            get {
+                return ResourceManager.GetString("Grouping_InfoTitle", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_MnuMain {
+            get {
+                return ResourceManager.GetString("Grouping_MnuMain", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_NoEcgsAvailable {
+            get {
+                return ResourceManager.GetString("Grouping_NoEcgsAvailable", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_Search {
+            get {
+                return ResourceManager.GetString("Grouping_Search", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_SearchDesc {
+            get {
+                return ResourceManager.GetString("Grouping_SearchDesc", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_SetGroupNameAllErrMessage {
+            get {
+                return ResourceManager.GetString("Grouping_SetGroupNameAllErrMessage", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_SetGroupNameDescription {
+            get {
+                return ResourceManager.GetString("Grouping_SetGroupNameDescription", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_SetGroupNameEmptyErrMessage {
+            get {
+                return ResourceManager.GetString("Grouping_SetGroupNameEmptyErrMessage", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_SetGroupNameErrMessage {
+            get {
+                return ResourceManager.GetString("Grouping_SetGroupNameErrMessage", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_SetGroupNameTitle {
+            get {
+                return ResourceManager.GetString("Grouping_SetGroupNameTitle", resourceCulture);
+            }
+        }
+        
+        public static string Grouping_StoppingMsg {
+            get {
+                return ResourceManager.GetString("Grouping_StoppingMsg", resourceCulture);
+            }
+        }
+        
+        public static string HCL_ColorTemperature {
+            get {
+                return ResourceManager.GetString("HCL_ColorTemperature", resourceCulture);
+            }
+        }
+        
+        public static string HCL_CurveConfiguration {
+            get {
+                return ResourceManager.GetString("HCL_CurveConfiguration", resourceCulture);
+            }
+        }
+        
+        public static string HCL_CurveConfigurationDescription {
+            get {
+                return ResourceManager.GetString("HCL_CurveConfigurationDescription", resourceCulture);
+            }
+        }
+        
+        public static string HCL_CurveEnableSwitchDescriptionStatic {
+            get {
+                return ResourceManager.GetString("HCL_CurveEnableSwitchDescriptionStatic", resourceCulture);
+            }
+        }
+        
+        public static string HCL_CurveEnableSwitchName {
+            get {
+                return ResourceManager.GetString("HCL_CurveEnableSwitchName", resourceCulture);
+            }
+        }
+        
+        public static string HCL_CurvePointRemovalAlert {
+            get {
+                return ResourceManager.GetString("HCL_CurvePointRemovalAlert", resourceCulture);
+            }
+        }
+        
+        public static string HCL_FastPlayDemo {
+            get {
+                return ResourceManager.GetString("HCL_FastPlayDemo", resourceCulture);
+            }
+        }
+        
+        public static string HCL_FastPlayError {
+            get {
+                return ResourceManager.GetString("HCL_FastPlayError", resourceCulture);
+            }
+        }
+        
+        public static string HCL_FastPlayNoCurveConfiguredError {
+            get {
+                return ResourceManager.GetString("HCL_FastPlayNoCurveConfiguredError", resourceCulture);
+            }
+        }
+        
+        public static string HCL_FastPlaySpeedSelector {
+            get {
+                return ResourceManager.GetString("HCL_FastPlaySpeedSelector", resourceCulture);
+            }
+        }
+        
+        public static string HCL_FastPlaySpeedSelectorDescription {
+            get {
+                return ResourceManager.GetString("HCL_FastPlaySpeedSelectorDescription", resourceCulture);
+            }
+        }
+        
+        public static string HCL_LightLevel {
+            get {
+                return ResourceManager.GetString("HCL_LightLevel", resourceCulture);
+            }
+        }
+        
+        public static string HCL_LoadFromControllerError {
+            get {
+                return ResourceManager.GetString("HCL_LoadFromControllerError", resourceCulture);
+            }
+        }
+        
+        public static string HCL_MessMaxNrOfPointsReached {
+            get {
+                return ResourceManager.GetString("HCL_MessMaxNrOfPointsReached", resourceCulture);
+            }
+        }
+        
+        public static string HCL_MnuMain {
+            get {
+                return ResourceManager.GetString("HCL_MnuMain", resourceCulture);
+            }
+        }
+        
+        public static string HCL_PointEditor {
+            get {
+                return ResourceManager.GetString("HCL_PointEditor", resourceCulture);
+            }
+        }
+        
+        public static string HCL_SaveToControllerError {
+            get {
+                return ResourceManager.GetString("HCL_SaveToControllerError", resourceCulture);
+            }
+        }
+        
+        public static string HCL_Time {
+            get {
+                return ResourceManager.GetString("HCL_Time", resourceCulture);
+            }
+        }
+        
+        public static string HclAndLightRegulationRunningDoYouWantToStop {
+            get {
+                return ResourceManager.GetString("HclAndLightRegulationRunningDoYouWantToStop", resourceCulture);
+            }
+        }
+        
+        public static string HclAndLightRegulationSuspendedDoYouWantToStart {
+            get {
+                return ResourceManager.GetString("HclAndLightRegulationSuspendedDoYouWantToStart", resourceCulture);
+            }
+        }
+        
+        public static string HclAndLightRegulationUnknownState {
+            get {
+                return ResourceManager.GetString("HclAndLightRegulationUnknownState", resourceCulture);
+            }
+        }
+        
+        public static string HclMenuTitle {
+            get {
+                return ResourceManager.GetString("HclMenuTitle", resourceCulture);
+            }
+        }
+        
+        public static string HclRunningDoYouWantToStop {
+            get {
+                return ResourceManager.GetString("HclRunningDoYouWantToStop", resourceCulture);
+            }
+        }
+        
+        public static string HclSuspendedDoYouWantToStart {
+            get {
+                return ResourceManager.GetString("HclSuspendedDoYouWantToStart", resourceCulture);
+            }
+        }
+        
+        public static string InDevLsFunSet_Name {
+            get {
+                return ResourceManager.GetString("InDevLsFunSet_Name", resourceCulture);
+            }
+        }
+        
+        public static string InputDeveviceMType_MultiIntegrated {
+            get {
+                return ResourceManager.GetString("InputDeveviceMType_MultiIntegrated", resourceCulture);
+            }
+        }
+        
+        public static string InputDeveviceMType_MultiLsPd {
+            get {
+                return ResourceManager.GetString("InputDeveviceMType_MultiLsPd", resourceCulture);
+            }
+        }
+        
+        public static string InputDeveviceMType_MultiPushButton {
+            get {
+                return ResourceManager.GetString("InputDeveviceMType_MultiPushButton", resourceCulture);
+            }
+        }
+        
+        public static string InputDeveviceType_Buzzer {
+            get {
+                return ResourceManager.GetString("InputDeveviceType_Buzzer", resourceCulture);
+            }
+        }
+        
+        public static string InputDeveviceType_Encoder {
+            get {
+                return ResourceManager.GetString("InputDeveviceType_Encoder", resourceCulture);
+            }
+        }
+        
+        public static string InputDeveviceType_LightSensor {
+            get {
+                return ResourceManager.GetString("InputDeveviceType_LightSensor", resourceCulture);
+            }
+        }
+        
+        public static string InputDeveviceType_ManualAnalogInput {
+            get {
+                return ResourceManager.GetString("InputDeveviceType_ManualAnalogInput", resourceCulture);
+            }
+        }
+        
+        public static string InputDeveviceType_MotionDetector {
+            get {
+                return ResourceManager.GetString("InputDeveviceType_MotionDetector", resourceCulture);
+            }
+        }
+        
+        public static string InputDeveviceType_PushButton {
+            get {
+                return ResourceManager.GetString("InputDeveviceType_PushButton", resourceCulture);
+            }
+        }
+        
+        public static string InputDeveviceType_Unknown {
+            get {
+                return ResourceManager.GetString("InputDeveviceType_Unknown", resourceCulture);
+            }
+        }
+        
+        public static string InputDeviceManager_MnuMain {
+            get {
+                return ResourceManager.GetString("InputDeviceManager_MnuMain", resourceCulture);
+            }
+        }
+        
+        public static string IntegratedPushButtonDescription {
+            get {
+                return ResourceManager.GetString("IntegratedPushButtonDescription", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationCalibrationError {
+            get {
+                return ResourceManager.GetString("LightRegulationCalibrationError", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationCalibrationOngoing {
+            get {
+                return ResourceManager.GetString("LightRegulationCalibrationOngoing", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationCalibrationSuccess {
+            get {
+                return ResourceManager.GetString("LightRegulationCalibrationSuccess", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationGroupDescription {
+            get {
+                return ResourceManager.GetString("LightRegulationGroupDescription", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationGroupName {
+            get {
+                return ResourceManager.GetString("LightRegulationGroupName", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationGroupOffset {
+            get {
+                return ResourceManager.GetString("LightRegulationGroupOffset", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationGroupOffsetDescription {
+            get {
+                return ResourceManager.GetString("LightRegulationGroupOffsetDescription", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationGroupsCanActivateDescription {
+            get {
+                return ResourceManager.GetString("LightRegulationGroupsCanActivateDescription", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationGroupsStartWithNotAvailableNote {
+            get {
+                return ResourceManager.GetString("LightRegulationGroupsStartWithNotAvailableNote", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationStartWithGroup {
+            get {
+                return ResourceManager.GetString("LightRegulationStartWithGroup", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationStartWithNotAvailableNote {
+            get {
+                return ResourceManager.GetString("LightRegulationStartWithNotAvailableNote", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationValueDescription {
+            get {
+                return ResourceManager.GetString("LightRegulationValueDescription", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationValueOver100 {
+            get {
+                return ResourceManager.GetString("LightRegulationValueOver100", resourceCulture);
+            }
+        }
+        
+        public static string LightRegulationValueOver100Description {
+            get {
+                return ResourceManager.GetString("LightRegulationValueOver100Description", resourceCulture);
+            }
+        }
+        
+        public static string LrGroup {
+            get {
+                return ResourceManager.GetString("LrGroup", resourceCulture);
+            }
+        }
+        
+        public static string LrGroupMasterDescription {
+            get {
+                return ResourceManager.GetString("LrGroupMasterDescription", resourceCulture);
+            }
+        }
+        
+        public static string LrGroupSlaveDescription {
+            get {
+                return ResourceManager.GetString("LrGroupSlaveDescription", resourceCulture);
+            }
+        }
+        
+        public static string LrGroupSlaveStandbyLevelTo0 {
+            get {
+                return ResourceManager.GetString("LrGroupSlaveStandbyLevelTo0", resourceCulture);
+            }
+        }
+        
+        public static string LrGroupSlaveStandbyLevelToGp1 {
+            get {
+                return ResourceManager.GetString("LrGroupSlaveStandbyLevelToGp1", resourceCulture);
+            }
+        }
+        
+        public static string Manual {
+            get {
+                return ResourceManager.GetString("Manual", resourceCulture);
+            }
+        }
+        
+        public static string MdInhibitTime {
+            get {
+                return ResourceManager.GetString("MdInhibitTime", resourceCulture);
+            }
+        }
+        
+        public static string MdInhibitTimeDescription {
+            get {
+                return ResourceManager.GetString("MdInhibitTimeDescription", resourceCulture);
+            }
+        }
+        
+        public static string MotionDetectionAdvancedSettingsDescription {
+            get {
+                return ResourceManager.GetString("MotionDetectionAdvancedSettingsDescription", resourceCulture);
+            }
+        }
+        
+        public static string MucotaAbortProcess {
+            get {
+                return ResourceManager.GetString("MucotaAbortProcess", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActEnableLr {
+            get {
+                return ResourceManager.GetString("MucotaActEnableLr", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActEnableLrDesc {
+            get {
+                return ResourceManager.GetString("MucotaActEnableLrDesc", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActUseColorTempInfoOfDrivers {
+            get {
+                return ResourceManager.GetString("MucotaActUseColorTempInfoOfDrivers", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActUseColorTempInfoOfDriversDesc {
+            get {
+                return ResourceManager.GetString("MucotaActUseColorTempInfoOfDriversDesc", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActUseGroupAddressOfDrivers {
+            get {
+                return ResourceManager.GetString("MucotaActUseGroupAddressOfDrivers", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActUseGroupAddressOfDriversDesc {
+            get {
+                return ResourceManager.GetString("MucotaActUseGroupAddressOfDriversDesc", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsAdminPwd {
+            get {
+                return ResourceManager.GetString("MucotaActsAdminPwd", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsAdminPwdDesc {
+            get {
+                return ResourceManager.GetString("MucotaActsAdminPwdDesc", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsAdminPwdEnable {
+            get {
+                return ResourceManager.GetString("MucotaActsAdminPwdEnable", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsAdminPwdEnableDesc {
+            get {
+                return ResourceManager.GetString("MucotaActsAdminPwdEnableDesc", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsEnableProfile {
+            get {
+                return ResourceManager.GetString("MucotaActsEnableProfile", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsEnableProfileDesc {
+            get {
+                return ResourceManager.GetString("MucotaActsEnableProfileDesc", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsFwUpgrade {
+            get {
+                return ResourceManager.GetString("MucotaActsFwUpgrade", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsFwUpgradeDesc {
+            get {
+                return ResourceManager.GetString("MucotaActsFwUpgradeDesc", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsGroupDaliInterface {
+            get {
+                return ResourceManager.GetString("MucotaActsGroupDaliInterface", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsGroupFwUpdateReset {
+            get {
+                return ResourceManager.GetString("MucotaActsGroupFwUpdateReset", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsGroupPassword {
+            get {
+                return ResourceManager.GetString("MucotaActsGroupPassword", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsGroupProfileConfiguration {
+            get {
+                return ResourceManager.GetString("MucotaActsGroupProfileConfiguration", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsResetFactoryNew {
+            get {
+                return ResourceManager.GetString("MucotaActsResetFactoryNew", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsResetFactoryNewDesc {
+            get {
+                return ResourceManager.GetString("MucotaActsResetFactoryNewDesc", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsSetProfileSelect {
+            get {
+                return ResourceManager.GetString("MucotaActsSetProfileSelect", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsSetProfileSelectDescription {
+            get {
+                return ResourceManager.GetString("MucotaActsSetProfileSelectDescription", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsSynchronizeRtc {
+            get {
+                return ResourceManager.GetString("MucotaActsSynchronizeRtc", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsSynchronizeRtcDesc {
+            get {
+                return ResourceManager.GetString("MucotaActsSynchronizeRtcDesc", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsUserPwd {
+            get {
+                return ResourceManager.GetString("MucotaActsUserPwd", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsUserPwdDescription {
+            get {
+                return ResourceManager.GetString("MucotaActsUserPwdDescription", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsUserPwdEnable {
+            get {
+                return ResourceManager.GetString("MucotaActsUserPwdEnable", resourceCulture);
+            }
+        }
+        
+        public static string MucotaActsUserPwdEnableDesc {
+            get {
+                return ResourceManager.GetString("MucotaActsUserPwdEnableDesc", resourceCulture);
+            }
+        }
+        
+        public static string MucotaCancelUpdatePhase {
+            get {
+                return ResourceManager.GetString("MucotaCancelUpdatePhase", resourceCulture);
+            }
+        }
+        
+        public static string MucotaCtrsCommandAccessDenied {
+            get {
+                return ResourceManager.GetString("MucotaCtrsCommandAccessDenied", resourceCulture);
+            }
+        }
+        
+        public static string MucotaCtrsCommandKnownAdminPwd {
+            get {
+                return ResourceManager.GetString("MucotaCtrsCommandKnownAdminPwd", resourceCulture);
+            }
+        }
+        
+        public static string MucotaCtrsCommandSetPassword {
+            get {
+                return ResourceManager.GetString("MucotaCtrsCommandSetPassword", resourceCulture);
+            }
+        }
+        
+        public static string MucotaCtrsCommandUnknown {
+            get {
+                return ResourceManager.GetString("MucotaCtrsCommandUnknown", resourceCulture);
+            }
+        }
+        
+        public static string MucotaCtrsCommandUnknownState {
+            get {
+                return ResourceManager.GetString("MucotaCtrsCommandUnknownState", resourceCulture);
+            }
+        }
+        
+        public static string MucotaCtrsCommandUnlockPassword {
+            get {
+                return ResourceManager.GetString("MucotaCtrsCommandUnlockPassword", resourceCulture);
+            }
+        }
+        
+        public static string MucotaGoToBackPhase {
+            get {
+                return ResourceManager.GetString("MucotaGoToBackPhase", resourceCulture);
+            }
+        }
+        
+        public static string MucotaGoToFirstPhaseDone {
+            get {
+                return ResourceManager.GetString("MucotaGoToFirstPhaseDone", resourceCulture);
+            }
+        }
+        
+        public static string MucotaGoToNextPhase {
+            get {
+                return ResourceManager.GetString("MucotaGoToNextPhase", resourceCulture);
+            }
+        }
+        
+        public static string MucotaMenuTitle {
+            get {
+                return ResourceManager.GetString("MucotaMenuTitle", resourceCulture);
+            }
+        }
+        
+        public static string MucotaNoControllersAvailable {
+            get {
+                return ResourceManager.GetString("MucotaNoControllersAvailable", resourceCulture);
+            }
+        }
+        
+        public static string MucotaPhase1Title {
+            get {
+                return ResourceManager.GetString("MucotaPhase1Title", resourceCulture);
+            }
+        }
+        
+        public static string MucotaPhase1TitleDescription {
+            get {
+                return ResourceManager.GetString("MucotaPhase1TitleDescription", resourceCulture);
+            }
+        }
+        
+        public static string MucotaPhase2Title {
+            get {
+                return ResourceManager.GetString("MucotaPhase2Title", resourceCulture);
+            }
+        }
+        
+        public static string MucotaPhase2TitleDescription {
+            get {
+                return ResourceManager.GetString("MucotaPhase2TitleDescription", resourceCulture);
+            }
+        }
+        
+        public static string MucotaPhase3Title {
+            get {
+                return ResourceManager.GetString("MucotaPhase3Title", resourceCulture);
+            }
+        }
+        
+        public static string MucotaPhase3TitleDescription {
+            get {
+                return ResourceManager.GetString("MucotaPhase3TitleDescription", resourceCulture);
+            }
+        }
+        
+        public static string MucotaProcessAborted {
+            get {
+                return ResourceManager.GetString("MucotaProcessAborted", resourceCulture);
+            }
+        }
+        
+        public static string MucotaRestartOnlyActionInError {
+            get {
+                return ResourceManager.GetString("MucotaRestartOnlyActionInError", resourceCulture);
+            }
+        }
+        
+        public static string MucotaSetPasswordInvalidPassword {
+            get {
+                return ResourceManager.GetString("MucotaSetPasswordInvalidPassword", resourceCulture);
+            }
+        }
+        
+        public static string MucotaSetPasswordMessage {
+            get {
+                return ResourceManager.GetString("MucotaSetPasswordMessage", resourceCulture);
+            }
+        }
+        
+        public static string MucotaSetPasswordUnlockPlaceHolder {
+            get {
+                return ResourceManager.GetString("MucotaSetPasswordUnlockPlaceHolder", resourceCulture);
+            }
+        }
+        
+        public static string MucotaStartProcessConfirmation {
+            get {
+                return ResourceManager.GetString("MucotaStartProcessConfirmation", resourceCulture);
+            }
+        }
+        
+        public static string MucotaStartUpdatePhase {
+            get {
+                return ResourceManager.GetString("MucotaStartUpdatePhase", resourceCulture);
+            }
+        }
+        
+        public static string OptMnu_ResetInputDevices {
+            get {
+                return ResourceManager.GetString("OptMnu_ResetInputDevices", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_CT {
+            get {
+                return ResourceManager.GetString("PbCommand_CT", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_CtDown {
+            get {
+                return ResourceManager.GetString("PbCommand_CtDown", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_CtUp {
+            get {
+                return ResourceManager.GetString("PbCommand_CtUp", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_Dim {
+            get {
+                return ResourceManager.GetString("PbCommand_Dim", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_DimDown {
+            get {
+                return ResourceManager.GetString("PbCommand_DimDown", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_DimLrGroup {
+            get {
+                return ResourceManager.GetString("PbCommand_DimLrGroup", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_DimUp {
+            get {
+                return ResourceManager.GetString("PbCommand_DimUp", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_HclResume {
+            get {
+                return ResourceManager.GetString("PbCommand_HclResume", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_LrResume {
+            get {
+                return ResourceManager.GetString("PbCommand_LrResume", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_RecallSceneX {
+            get {
+                return ResourceManager.GetString("PbCommand_RecallSceneX", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_ScenesToggle {
+            get {
+                return ResourceManager.GetString("PbCommand_ScenesToggle", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_StartStopLR {
+            get {
+                return ResourceManager.GetString("PbCommand_StartStopLR", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_StoreSceneX {
+            get {
+                return ResourceManager.GetString("PbCommand_StoreSceneX", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_SwitchOff {
+            get {
+                return ResourceManager.GetString("PbCommand_SwitchOff", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_SwitchOn {
+            get {
+                return ResourceManager.GetString("PbCommand_SwitchOn", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_Toggle {
+            get {
+                return ResourceManager.GetString("PbCommand_Toggle", resourceCulture);
+            }
+        }
+        
+        public static string PbCommand_ToggleLrGroup {
+            get {
+                return ResourceManager.GetString("PbCommand_ToggleLrGroup", resourceCulture);
+            }
+        }
+        
+        public static string PbTarget {
+            get {
+                return ResourceManager.GetString("PbTarget", resourceCulture);
+            }
+        }
+        
+        public static string PbcCommand_Unknown {
+            get {
+                return ResourceManager.GetString("PbcCommand_Unknown", resourceCulture);
+            }
+        }
+        
+        public static string PbcFuncSet_ChannelName {
+            get {
+                return ResourceManager.GetString("PbcFuncSet_ChannelName", resourceCulture);
+            }
+        }
+        
+        public static string PbcFuncSet_Name {
+            get {
+                return ResourceManager.GetString("PbcFuncSet_Name", resourceCulture);
+            }
+        }
+        
+        public static string PbcFuncSet_PositionName {
+            get {
+                return ResourceManager.GetString("PbcFuncSet_PositionName", resourceCulture);
+            }
+        }
+        
+        public static string PbcFunctionSet_Unconfigured {
+            get {
+                return ResourceManager.GetString("PbcFunctionSet_Unconfigured", resourceCulture);
+            }
+        }
+        
+        public static string PbcMoreInfo {
+            get {
+                return ResourceManager.GetString("PbcMoreInfo", resourceCulture);
+            }
+        }
+        
+        public static string PercentPickerDisabled {
+            get {
+                return ResourceManager.GetString("PercentPickerDisabled", resourceCulture);
+            }
+        }
+        
+        public static string PushButtonCoupler {
+            get {
+                return ResourceManager.GetString("PushButtonCoupler", resourceCulture);
+            }
+        }
+        
+        public static string PushButtonCouplerDescription {
+            get {
+                return ResourceManager.GetString("PushButtonCouplerDescription", resourceCulture);
+            }
+        }
+        
+        public static string PushButtonMnuTitle {
+            get {
+                return ResourceManager.GetString("PushButtonMnuTitle", resourceCulture);
+            }
+        }
+        
+        public static string RTCMnuTitle {
+            get {
+                return ResourceManager.GetString("RTCMnuTitle", resourceCulture);
+            }
+        }
+        
+        public static string ResetInputDevicesConfiguration_Msg {
+            get {
+                return ResourceManager.GetString("ResetInputDevicesConfiguration_Msg", resourceCulture);
+            }
+        }
+        
+        public static string ResetToFNButtonText {
+            get {
+                return ResourceManager.GetString("ResetToFNButtonText", resourceCulture);
+            }
+        }
+        
+        public static string ResetToFNConfirm1 {
+            get {
+                return ResourceManager.GetString("ResetToFNConfirm1", resourceCulture);
+            }
+        }
+        
+        public static string ResetToFNConfirm2 {
+            get {
+                return ResourceManager.GetString("ResetToFNConfirm2", resourceCulture);
+            }
+        }
+        
+        public static string ResetToFNFinalAlert {
+            get {
+                return ResourceManager.GetString("ResetToFNFinalAlert", resourceCulture);
+            }
+        }
+        
+        public static string RtcButtonForceRestoreDefaultConfiguration {
+            get {
+                return ResourceManager.GetString("RtcButtonForceRestoreDefaultConfiguration", resourceCulture);
+            }
+        }
+        
+        public static string RtcControllerAutoSync {
+            get {
+                return ResourceManager.GetString("RtcControllerAutoSync", resourceCulture);
+            }
+        }
+        
+        public static string RtcControllerAutoSyncDesc {
+            get {
+                return ResourceManager.GetString("RtcControllerAutoSyncDesc", resourceCulture);
+            }
+        }
+        
+        public static string RtcControllerAutoSyncUserApp {
+            get {
+                return ResourceManager.GetString("RtcControllerAutoSyncUserApp", resourceCulture);
+            }
+        }
+        
+        public static string RtcControllerAutoSyncUserAppDesc {
+            get {
+                return ResourceManager.GetString("RtcControllerAutoSyncUserAppDesc", resourceCulture);
+            }
+        }
+        
+        public static string RtcControllerDataTime {
+            get {
+                return ResourceManager.GetString("RtcControllerDataTime", resourceCulture);
+            }
+        }
+        
+        public static string RtcDateTimeAutomaticDescription {
+            get {
+                return ResourceManager.GetString("RtcDateTimeAutomaticDescription", resourceCulture);
+            }
+        }
+        
+        public static string RtcDst {
+            get {
+                return ResourceManager.GetString("RtcDst", resourceCulture);
+            }
+        }
+        
+        public static string RtcDstDescription {
+            get {
+                return ResourceManager.GetString("RtcDstDescription", resourceCulture);
+            }
+        }
+        
+        public static string RtcIsInHardwareFault {
+            get {
+                return ResourceManager.GetString("RtcIsInHardwareFault", resourceCulture);
+            }
+        }
+        
+        public static string RtcIsInHardwareFaultDescription {
+            get {
+                return ResourceManager.GetString("RtcIsInHardwareFaultDescription", resourceCulture);
+            }
+        }
+        
+        public static string RtcIsUnconfigured {
+            get {
+                return ResourceManager.GetString("RtcIsUnconfigured", resourceCulture);
+            }
+        }
+        
+        public static string RtcIsUnconfiguredDescription {
+            get {
+                return ResourceManager.GetString("RtcIsUnconfiguredDescription", resourceCulture);
+            }
+        }
+        
+        public static string RtcOutOfSync {
+            get {
+                return ResourceManager.GetString("RtcOutOfSync", resourceCulture);
+            }
+        }
+        
+        public static string RtcOutOfSyncDesc {
+            get {
+                return ResourceManager.GetString("RtcOutOfSyncDesc", resourceCulture);
+            }
+        }
+        
+        public static string RtcTimeZone {
+            get {
+                return ResourceManager.GetString("RtcTimeZone", resourceCulture);
+            }
+        }
+        
+        public static string RtcTimeZoneOffset {
+            get {
+                return ResourceManager.GetString("RtcTimeZoneOffset", resourceCulture);
+            }
+        }
+        
+        public static string RtcWdFriday {
+            get {
+                return ResourceManager.GetString("RtcWdFriday", resourceCulture);
+            }
+        }
+        
+        public static string RtcWdMonday {
+            get {
+                return ResourceManager.GetString("RtcWdMonday", resourceCulture);
+            }
+        }
+        
+        public static string RtcWdSaturday {
+            get {
+                return ResourceManager.GetString("RtcWdSaturday", resourceCulture);
+            }
+        }
+        
+        public static string RtcWdSunday {
+            get {
+                return ResourceManager.GetString("RtcWdSunday", resourceCulture);
+            }
+        }
+        
+        public static string RtcWdThursday {
+            get {
+                return ResourceManager.GetString("RtcWdThursday", resourceCulture);
+            }
+        }
+        
+        public static string RtcWdTuesday {
+            get {
+                return ResourceManager.GetString("RtcWdTuesday", resourceCulture);
+            }
+        }
+        
+        public static string RtcWdWednesday {
+            get {
+                return ResourceManager.GetString("RtcWdWednesday", resourceCulture);
+            }
+        }
+        
+        public static string SelectAll {
+            get {
+                return ResourceManager.GetString("SelectAll", resourceCulture);
+            }
+        }
+        
+        public static string Start {
+            get {
+                return ResourceManager.GetString("Start", resourceCulture);
+            }
+        }
+        
+        public static string Stop {
+            get {
+                return ResourceManager.GetString("Stop", resourceCulture);
+            }
+        }
+        
+        public static string Success {
+            get {
+                return ResourceManager.GetString("Success", resourceCulture);
+            }
+        }
+        
+        public static string SwarmArea {
+            get {
+                return ResourceManager.GetString("SwarmArea", resourceCulture);
+            }
+        }
+        
+        public static string SwarmAreaDescription {
+            get {
+                return ResourceManager.GetString("SwarmAreaDescription", resourceCulture);
+            }
+        }
+        
+        public static string SwarmCentralOffCmd {
+            get {
+                return ResourceManager.GetString("SwarmCentralOffCmd", resourceCulture);
+            }
+        }
+        
+        public static string SwarmCentralOffCmdDescription {
+            get {
+                return ResourceManager.GetString("SwarmCentralOffCmdDescription", resourceCulture);
+            }
+        }
+        
+        public static string SwarmCentralOnCmd {
+            get {
+                return ResourceManager.GetString("SwarmCentralOnCmd", resourceCulture);
+            }
+        }
+        
+        public static string SwarmCentralOnCmdDescription {
+            get {
+                return ResourceManager.GetString("SwarmCentralOnCmdDescription", resourceCulture);
+            }
+        }
+        
+        public static string SwarmCommandDisable {
+            get {
+                return ResourceManager.GetString("SwarmCommandDisable", resourceCulture);
+            }
+        }
+        
+        public static string SwarmCommandRx {
+            get {
+                return ResourceManager.GetString("SwarmCommandRx", resourceCulture);
+            }
+        }
+        
+        public static string SwarmCommandTx {
+            get {
+                return ResourceManager.GetString("SwarmCommandTx", resourceCulture);
+            }
+        }
+        
+        public static string SwarmCommandTxRx {
+            get {
+                return ResourceManager.GetString("SwarmCommandTxRx", resourceCulture);
+            }
+        }
+        
+        public static string SwarmCommandUnknown {
+            get {
+                return ResourceManager.GetString("SwarmCommandUnknown", resourceCulture);
+            }
+        }
+        
+        public static string SwarmDisableMotionDetectionQuestion {
+            get {
+                return ResourceManager.GetString("SwarmDisableMotionDetectionQuestion", resourceCulture);
+            }
+        }
+        
+        public static string SwarmEnable {
+            get {
+                return ResourceManager.GetString("SwarmEnable", resourceCulture);
+            }
+        }
+        
+        public static string SwarmEnableDescription {
+            get {
+                return ResourceManager.GetString("SwarmEnableDescription", resourceCulture);
+            }
+        }
+        
+        public static string SwarmEnableQuestion {
+            get {
+                return ResourceManager.GetString("SwarmEnableQuestion", resourceCulture);
+            }
+        }
+        
+        public static string SwarmMDcmd {
+            get {
+                return ResourceManager.GetString("SwarmMDcmd", resourceCulture);
+            }
+        }
+        
+        public static string SwarmMDcmdDescription {
+            get {
+                return ResourceManager.GetString("SwarmMDcmdDescription", resourceCulture);
+            }
+        }
+        
+        public static string SwarmMenuTitle {
+            get {
+                return ResourceManager.GetString("SwarmMenuTitle", resourceCulture);
+            }
+        }
+        
+        public static string SwarmRepeatMessage {
+            get {
+                return ResourceManager.GetString("SwarmRepeatMessage", resourceCulture);
+            }
+        }
+        
+        public static string SwarmRepeatMessageDescription {
+            get {
+                return ResourceManager.GetString("SwarmRepeatMessageDescription", resourceCulture);
+            }
+        }
+        
+        public static string SwarmRoom {
+            get {
+                return ResourceManager.GetString("SwarmRoom", resourceCulture);
+            }
+        }
+        
+        public static string SwarmRoomDescription {
+            get {
+                return ResourceManager.GetString("SwarmRoomDescription", resourceCulture);
+            }
+        }
+        
+        public static string SwarmRtcSync {
+            get {
+                return ResourceManager.GetString("SwarmRtcSync", resourceCulture);
+            }
+        }
+        
+        public static string SwarmRtcSyncDescription {
+            get {
+                return ResourceManager.GetString("SwarmRtcSyncDescription", resourceCulture);
+            }
+        }
+        
+        public static string SwarmTriggerZones {
+            get {
+                return ResourceManager.GetString("SwarmTriggerZones", resourceCulture);
+            }
+        }
+        
+        public static string SwarmTriggerZonesDescription {
+            get {
+                return ResourceManager.GetString("SwarmTriggerZonesDescription", resourceCulture);
+            }
+        }
+        
+        public static string SwarmWarningParametersMessage {
+            get {
+                return ResourceManager.GetString("SwarmWarningParametersMessage", resourceCulture);
+            }
+        }
+        
+        public static string SwarmZone {
+            get {
+                return ResourceManager.GetString("SwarmZone", resourceCulture);
+            }
+        }
+        
+        public static string SwarmZoneDescription {
+            get {
+                return ResourceManager.GetString("SwarmZoneDescription", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioDaliAcuBtDescription {
+            get {
+                return ResourceManager.GetString("SyrovioDaliAcuBtDescription", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioDaliAcuBtName {
+            get {
+                return ResourceManager.GetString("SyrovioDaliAcuBtName", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioDaliAcuBtNameShort {
+            get {
+                return ResourceManager.GetString("SyrovioDaliAcuBtNameShort", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioDaliEcoBtDescription {
+            get {
+                return ResourceManager.GetString("SyrovioDaliEcoBtDescription", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioDaliEcoBtName {
+            get {
+                return ResourceManager.GetString("SyrovioDaliEcoBtName", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioDaliEcoBtNameShort {
+            get {
+                return ResourceManager.GetString("SyrovioDaliEcoBtNameShort", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioDaliEcoRtcBtDescription {
+            get {
+                return ResourceManager.GetString("SyrovioDaliEcoRtcBtDescription", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioDaliEcoRtcBtName {
+            get {
+                return ResourceManager.GetString("SyrovioDaliEcoRtcBtName", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioDaliEcoRtcBtNameShort {
+            get {
+                return ResourceManager.GetString("SyrovioDaliEcoRtcBtNameShort", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioLuxEyeDaliBtDescription {
+            get {
+                return ResourceManager.GetString("SyrovioLuxEyeDaliBtDescription", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioLuxEyeDaliBtName {
+            get {
+                return ResourceManager.GetString("SyrovioLuxEyeDaliBtName", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioLuxEyeDaliBtNameShort {
+            get {
+                return ResourceManager.GetString("SyrovioLuxEyeDaliBtNameShort", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioLuxEyeSwitchBtDescription {
+            get {
+                return ResourceManager.GetString("SyrovioLuxEyeSwitchBtDescription", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioLuxEyeSwitchBtName {
+            get {
+                return ResourceManager.GetString("SyrovioLuxEyeSwitchBtName", resourceCulture);
+            }
+        }
+        
+        public static string SyrovioLuxEyeSwitchBtNameShort {
+            get {
+                return ResourceManager.GetString("SyrovioLuxEyeSwitchBtNameShort", resourceCulture);
+            }
+        }
+        
+        public static string TimerMnuTitle {
+            get {
+                return ResourceManager.GetString("TimerMnuTitle", resourceCulture);
+            }
+        }
+        
+        public static string Timer_Enabled {
+            get {
+                return ResourceManager.GetString("Timer_Enabled", resourceCulture);
+            }
+        }
+        
+        public static string Timer_EnabledDesc {
+            get {
+                return ResourceManager.GetString("Timer_EnabledDesc", resourceCulture);
+            }
+        }
+        
+        public static string Timer_ErrOutOfRange {
+            get {
+                return ResourceManager.GetString("Timer_ErrOutOfRange", resourceCulture);
+            }
+        }
+        
+        public static string Timer_ErrSameValue {
+            get {
+                return ResourceManager.GetString("Timer_ErrSameValue", resourceCulture);
+            }
+        }
+        
+        public static string Timer_MnuMain {
+            get {
+                return ResourceManager.GetString("Timer_MnuMain", resourceCulture);
+            }
+        }
+        
+        public static string Timer_StartTime {
+            get {
+                return ResourceManager.GetString("Timer_StartTime", resourceCulture);
+            }
+        }
+        
+        public static string Timer_StartTimeDesc {
+            get {
+                return ResourceManager.GetString("Timer_StartTimeDesc", resourceCulture);
+            }
+        }
+        
+        public static string Timer_StopTime {
+            get {
+                return ResourceManager.GetString("Timer_StopTime", resourceCulture);
+            }
+        }
+        
+        public static string Timer_StopTimeDesc {
+            get {
+                return ResourceManager.GetString("Timer_StopTimeDesc", resourceCulture);
+            }
+        }
+        
+        public static string UmMinute {
+            get {
+                return ResourceManager.GetString("UmMinute", resourceCulture);
+            }
+        }
+        
+        public static string UmRssi {
+            get {
+                return ResourceManager.GetString("UmRssi", resourceCulture);
+            }
+        }
+        
+        public static string UnselectAll {
+            get {
+                return ResourceManager.GetString("UnselectAll", resourceCulture);
+            }
+        }
+        
+        public static string UpgradeOverhead {
+            get {
+                return ResourceManager.GetString("UpgradeOverhead", resourceCulture);
+            }
+        }
+        
+        public static string UpgradePacket {
+            get {
+                return ResourceManager.GetString("UpgradePacket", resourceCulture);
+            }
+        }
+        
+        public static string UpgradeSpeedRate {
+            get {
+                return ResourceManager.GetString("UpgradeSpeedRate", resourceCulture);
+            }
+        }
+        
+        public static string UpgradeTimeSummay {
+            get {
+                return ResourceManager.GetString("UpgradeTimeSummay", resourceCulture);
+            }
+        }
+        
+        public static string WrongPassword {
+            get {
+                return ResourceManager.GetString("WrongPassword", resourceCulture);
             }
         }
     }
