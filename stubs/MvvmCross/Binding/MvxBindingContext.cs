@@ -1,0 +1,32 @@
+// Stand-in for MvvmCross (Binding/BindingContext): a view's binding context, which holds its view model.
+using System;
+using MvvmCross.Base;
+
+namespace MvvmCross.Binding.BindingContext
+{
+    public interface IMvxBindingContext : IMvxDataConsumer
+    {
+        event EventHandler DataContextChanged;
+    }
+
+    public class MvxBindingContext : IMvxBindingContext
+    {
+        private object _dataContext;
+
+        public event EventHandler DataContextChanged;
+
+        public object DataContext
+        {
+            get => _dataContext;
+            set
+            {
+                if (ReferenceEquals(_dataContext, value))
+                {
+                    return;
+                }
+                _dataContext = value;
+                DataContextChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+    }
+}

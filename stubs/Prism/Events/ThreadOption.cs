@@ -1,0 +1,10 @@
+// Stand-in for Prism.Core (Events/ThreadOption): where a subscriber is called.
+namespace Prism.Events
+{
+    public enum ThreadOption
+    {
+        PublisherThread,
+        UIThread,
+        BackgroundThread
+    }
+}
