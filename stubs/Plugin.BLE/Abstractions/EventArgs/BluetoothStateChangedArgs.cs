@@ -1,0 +1,16 @@
+// Stand-in for the Plugin.BLE package (Bluetooth LE radio), which no registry serves here: only the members this project's code calls.
+namespace Plugin.BLE.Abstractions.EventArgs
+{
+    public class BluetoothStateChangedArgs : System.EventArgs
+    {
+        public BluetoothStateChangedArgs(BluetoothState oldState, BluetoothState newState)
+        {
+            OldState = oldState;
+            NewState = newState;
+        }
+
+        public BluetoothState OldState { get; }
+
+        public BluetoothState NewState { get; }
+    }
+}

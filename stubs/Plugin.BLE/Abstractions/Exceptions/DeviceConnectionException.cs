@@ -1,0 +1,18 @@
+// Stand-in for the Plugin.BLE package (Bluetooth LE radio), which no registry serves here: only the members this project's code calls.
+using System;
+
+namespace Plugin.BLE.Abstractions.Exceptions
+{
+    public class DeviceConnectionException : Exception
+    {
+        public DeviceConnectionException(Guid deviceId, string deviceName, string message) : base(message)
+        {
+            DeviceId = deviceId;
+            DeviceName = deviceName;
+        }
+
+        public Guid DeviceId { get; }
+
+        public string DeviceName { get; }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the Plugin.BLE package (Bluetooth LE radio), which no registry serves here: only the members this project's code calls.
+namespace Plugin.BLE.Abstractions
+{
+    public enum ScanMode
+    {
+        LowPower
+    }
+}
