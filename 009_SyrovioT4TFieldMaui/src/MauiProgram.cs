@@ -8,10 +8,11 @@ using CarouselView.Maui;
 using Camera.MAUI;
 using BluetoothLE = Plugin.BLE.CrossBluetoothLE;
 using Microsoft.Extensions.Configuration;
+#if ANDROID
 using Android.App;
+#endif
 using Microsoft.Maui.ApplicationModel;
 using CommunityToolkit.Maui;
-using Syrovio.T4TField.Maui.Services.Sql;
 using Syrovio.TFTBackend.RestService.Contracts;
 using LocalizationResourceManager.Maui;
 using Syrovio.T4TField.Maui.Resources;
@@ -20,30 +21,32 @@ using Syrovio.T4TField.Maui.Pages;
 using Syrovio.TFTBackend;
 using Syrovio.TFTBackend.InitalizeDatabaseService.Contracts;
 using Syrovio.TFTBackend.RestService;
+#if ANDROID
 using Syrovio.T4TField.Maui.Platforms.Android.Services.Nfc;
+#endif
 using Syrovio.T4TFieldBackend;
 using Syrovio.T4TField.Maui.Controls.SliderWheel;
 using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TField.Maui.Helpers;
+#if ANDROID
 using Syrovio.T4TField.Maui.Platforms.Android.Helpers;
-using Syrovio.T4TField.Maui.Pages.ProfileSetupPages;
+#endif
 using Syrovio.T4TField.Maui.Services;
 using Syrovio.TFTBackend.BluetoothService;
 using Syrovio.TFTBackend.BluetoothService.Contracts;
-using Command = Microsoft.Maui.Menus.Command;
-using Syrovio.T4TField.Maui.Pages.OTA;
-using Syrovio.T4TField.Maui.Pages.Grouping;
-using Syrovio.T4TField.Maui.Pages.ConfigurationPages;
+#if ANDROID
 using Syrovio.T4TField.Maui.Platforms.Android.Services;
-using Syrovio.T4TField.Maui.Services.RepoServices;
+#endif
 using System.IO.Compression;
+#if ANDROID
 using Syrovio.T4TField.Maui.Platforms.Android.Renderers;
+#endif
 using Syrovio.T4TField.Maui.Controls;
 using Microsoft.Maui.Handlers;
-using Syrovio.T4TFieldBackend.Domain.RepositoryServices;
-using Syrovio.T4TField.Maui.Repos;
 using Syrovio.TFTBackend.NfcService.Contracts;
+#if ANDROID
 using MobileNfcReader = Syrovio.T4TField.Maui.Platforms.Android.Services.Nfc.MobileNfcReader;
+#endif
 using Syrovio.TFTBackend.InitalizeDatabaseService;
 using Syrovio.TFTBackend;
 
@@ -55,7 +58,9 @@ namespace Syrovio.T4TField.Maui
         {
             var builder = MauiApp.CreateBuilder();
 
+#if ANDROID
             UserDialogs.Init(() => Platform.CurrentActivity);
+#endif
 
             builder.UseMauiApp<App>()
                   .UseMauiCarouselView()
@@ -74,6 +79,7 @@ namespace Syrovio.T4TField.Maui
                   })
                   .ConfigureMauiHandlers(handlers =>
                   {
+#if ANDROID
                       handlers.AddHandler<ButtonMultiline, ButtonMultilineRenderer>();
                       handlers.AddHandler<BindableDataPicker, BindableDataPikerRenderer>();
                       handlers.AddHandler<BindablePicker, BindablePickerRenderer>();
@@ -85,6 +91,7 @@ namespace Syrovio.T4TField.Maui
                       #endif
                       
                       handlers.AddHandler(typeof(SliderWheelView), typeof(JogWheelRenderer));
+#endif
                   });
 
             builder.Services.AddSingleton<INavigationService, NavigationService>();
@@ -95,11 +102,11 @@ namespace Syrovio.T4TField.Maui
 
             registerPlatformSpecificServices?.Invoke(builder);
            
-            var bluetoothNfc = new BluetoothNfcReader();
-           
-            builder.Services.AddSingleton<IBluetoothReader>(bluetoothNfc);
+            builder.Services.AddSingleton<IBluetoothReader, BluetoothNfcReader>();
 
+#if ANDROID
             builder.Services.AddSingleton<IMobileNfcReader, MobileNfcReader>();
+#endif
             builder.Services.AddSingleton<ComunicationProxy>(sp =>
             {
                 var bluetoothNfc = sp.GetService<IBluetoothReader>() as BluetoothNfcReader;
@@ -120,11 +127,15 @@ namespace Syrovio.T4TField.Maui
             builder.Services.AddSingleton(AppInfo.Current);
             builder.Services.AddSingleton<IT4THttpClient, T4THttpClient>();
             builder.Services.AddSingleton<IPlatformHelpers, PlatformHelpers>();
+#if ANDROID
             builder.Services.AddSingleton<IInfoUtils>(new Utils.InfoUtils());
+#endif
             builder.Services.AddSingleton<IPlatformSpecificCalls, PlatformSpecificCalls>();
             builder.Services.AddSingleton<ISelectConfigurationUiService, SelectConfigurationUiService>();
             builder.Services.AddSingleton<ILocalNotificationService,LocalNotificationService>();
+#if ANDROID
             builder.Services.AddSingleton<ILocalizationInfo,LocalizationInfo>();
+#endif
 
             var serviceCollection = builder.Services;
             var mauiApp = builder.Build();

@@ -1,4 +1,4 @@
-namespace Syrovio.T4TField.Contracts
+namespace Syrovio.T4TField.Maui.Contracts
 {
     /// <summary>
     /// Interface for Android utility functions

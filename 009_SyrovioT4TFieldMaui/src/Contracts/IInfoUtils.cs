@@ -1,4 +1,4 @@
-namespace Syrovio.T4TField.Contracts
+namespace Syrovio.T4TField.Maui.Contracts
 {
     using Syrovio.TFTBackend.NfcService.NfcDataTypes;
 

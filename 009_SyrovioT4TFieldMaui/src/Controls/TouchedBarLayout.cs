@@ -1,7 +1,7 @@
 using System.Windows.Input;
 using Xamarin.Forms;
 
-namespace Syrovio.T4TField.Controls
+namespace Syrovio.T4TField.Maui.Controls
 {
     public class TouchedBarLayout : View
     {

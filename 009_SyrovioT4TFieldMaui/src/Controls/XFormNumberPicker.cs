@@ -1,7 +1,7 @@
 using System;
 using Xamarin.Forms;
 
-namespace Syrovio.T4TField.Controls
+namespace Syrovio.T4TField.Maui.Controls
 {
     public class XFormNumberPicker : View
     {

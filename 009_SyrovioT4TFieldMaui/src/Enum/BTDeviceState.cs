@@ -1,4 +1,4 @@
-namespace Syrovio.T4TField.ViewModels
+namespace Syrovio.T4TField.Maui.Enum
 {
     /// <summary>
     /// Provides the connection state of the Ble device

@@ -1,4 +1,4 @@
-namespace Syrovio.T4TField.ViewModels
+namespace Syrovio.T4TField.Maui.Enum
 {
     /// <summary>
     /// Gives the information, if the bluetooth adapter of a smartphone is enabled or not.

@@ -1,4 +1,4 @@
-namespace Syrovio.T4TField.ViewModels
+namespace Syrovio.T4TField.Maui.Enum
 {
     /// <summary>
     /// Provides the state of the scanned Bluetooth device.

@@ -1,4 +1,4 @@
-namespace Syrovio.T4TField.ViewModels
+namespace Syrovio.T4TField.Maui.Enum
 {
     /// <summary>
     /// Provides the two operation possibilities when communicating with a driver

@@ -1,7 +1,7 @@
-namespace Syrovio.T4TField.Helpers
+namespace Syrovio.T4TField.Maui.Helpers
 {
     using System.Threading.Tasks;
-    using Xamarin.Essentials;
+    using Microsoft.Maui.ApplicationModel;
 
     /// <summary>
     /// Platform specific helper functions.
@@ -13,5 +13,11 @@ namespace Syrovio.T4TField.Helpers
         /// </summary>
         /// <returns>The and request bluetooth permissions.</returns>
         Task<PermissionStatus> CheckAndRequestBluetoothPermissions();
+
+        /// <summary>
+        /// Checks the and request storage permissions.
+        /// </summary>
+        /// <returns>The and request storage permissions.</returns>
+        Task<PermissionStatus> CheckAndRequestStoragePermissions();
     }
 }

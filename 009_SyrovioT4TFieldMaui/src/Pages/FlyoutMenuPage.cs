@@ -6,7 +6,6 @@ using Syrovio.T4TField.Maui.Controls.ListItem;
 using Syrovio.T4TField.Maui.Pages.About;
 using Syrovio.T4TField.Maui.Pages.EnableNfc;
 using Syrovio.T4TField.Maui.Pages.OnlineService;
-using Syrovio.T4TField.Maui.Pages.Settings;
 using Syrovio.T4TField.Maui.Resources;
 using Syrovio.T4TFieldBackend;
 using Syrovio.TFTBackend;

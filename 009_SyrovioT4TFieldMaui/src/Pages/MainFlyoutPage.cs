@@ -13,7 +13,6 @@ using Syrovio.T4TFieldBackend;
 using Syrovio.TFTBackend.BluetoothService;
 using Syrovio.TFTBackend.BluetoothService.Contracts;
 using Syrovio.TFTBackend.Messaging.Events;
-using Syrovio.TFTBackend.Models;
 using NfcReaderType = Syrovio.TFTBackend.NfcService.NfcDataTypes.NfcReaderType;
 using Rectangle = Microsoft.Maui.Graphics.Rect;
 

@@ -6,7 +6,7 @@
  * along; while that field is null, lookups follow the calling thread's CurrentUICulture. No call
  * order is needed, because the first property read builds the manager itself.
  */
-namespace Syrovio.T4TField.Resources {
+namespace Syrovio.T4TField.Maui.Resources {
     using System;
     using System.Reflection;
     
@@ -60,7 +60,7 @@ namespace Syrovio.T4TField.Resources {
                     // embedded in the assembly that defines this class. If it does not, lookups
                     // throw MissingManifestResourceException rather than returning null. Satellite
                     // assemblies for other cultures are located from the same base name.
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Syrovio.T4TField.Resources.AppResources", typeof(AppResources).GetTypeInfo().Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Syrovio.T4TField.Maui.Resources.AppResources", typeof(AppResources).GetTypeInfo().Assembly);
                     // Building into a local first means the shared field only ever receives a
                     // fully constructed manager.
                     resourceMan = temp;
@@ -5098,6 +5098,132 @@ namespace Syrovio.T4TField.Resources {
             {
                 // Link caption; the link target is not part of this string.
                 return ResourceManager.GetString("HyperlinkDDLabel", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The scanned code is not correct..
+        /// </summary>
+        public static string ErrorBarCodeNotCorrect {
+            get {
+                return ResourceManager.GetString("ErrorBarCodeNotCorrect", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Dim level (%).
+        /// </summary>
+        public static string F_DimPercentage {
+            get {
+                return ResourceManager.GetString("F_DimPercentage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The phone's own NFC reader reads the driver while the phone is held on the luminaire..
+        /// </summary>
+        public static string F_DisclaimerNFCiOS {
+            get {
+                return ResourceManager.GetString("F_DisclaimerNFCiOS", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Use the phone's NFC reader.
+        /// </summary>
+        public static string F_EnableNFC {
+            get {
+                return ResourceManager.GetString("F_EnableNFC", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Inspect.
+        /// </summary>
+        public static string F_Inspect {
+            get {
+                return ResourceManager.GetString("F_Inspect", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The operating current mode will be changed to fixed current..
+        /// </summary>
+        public static string F_LSChangeToFixedCurrent {
+            get {
+                return ResourceManager.GetString("F_LSChangeToFixedCurrent", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Type 4.
+        /// </summary>
+        public static string F_LuminaireInfoType4 {
+            get {
+                return ResourceManager.GetString("F_LuminaireInfoType4", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Type 5.
+        /// </summary>
+        public static string F_LuminaireInfoType5 {
+            get {
+                return ResourceManager.GetString("F_LuminaireInfoType5", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to No configuration file was found for this device..
+        /// </summary>
+        public static string F_OsrtupNotFound {
+            get {
+                return ResourceManager.GetString("F_OsrtupNotFound", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Delay (s).
+        /// </summary>
+        public static string F_PowerOnDelaySeconds {
+            get {
+                return ResourceManager.GetString("F_PowerOnDelaySeconds", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The NFC reader could not be switched..
+        /// </summary>
+        public static string F_SwitchEnableNFCError {
+            get {
+                return ResourceManager.GetString("F_SwitchEnableNFCError", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Menu.
+        /// </summary>
+        public static string Menu {
+            get {
+                return ResourceManager.GetString("Menu", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Power-on delay.
+        /// </summary>
+        public static string PowerOnDelay {
+            get {
+                return ResourceManager.GetString("PowerOnDelay", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Hold the camera over the code..
+        /// </summary>
+        public static string QrBottomText {
+            get {
+                return ResourceManager.GetString("QrBottomText", resourceCulture);
             }
         }
     }

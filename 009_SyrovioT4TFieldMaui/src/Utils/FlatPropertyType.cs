@@ -1,4 +1,4 @@
-namespace Syrovio.T4TField.Utils
+namespace Syrovio.T4TField.Maui.Utils
 {
     /// <summary>
     /// Types of entries for flat property tables.

@@ -10,7 +10,6 @@ using Syrovio.T4TField.Messaging.Events;
 using Syrovio.T4TFieldBackend;
 using Syrovio.TFTBackend.DataModel.Data.Contracts;
 using Syrovio.TFTBackend.DataModel.Feature.Contracts;
-using Syrovio.TFTBackend.DataModel.Item.Contracts;
 
 namespace Syrovio.T4TField.Maui.Controls.ListCell
 {

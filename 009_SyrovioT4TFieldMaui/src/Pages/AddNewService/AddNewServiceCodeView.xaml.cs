@@ -1,6 +1,5 @@
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Views;
-using Syrovio.T4TField.Maui.Common;
 using Syrovio.T4TField.Maui.Common.Behavior;
 
 namespace Syrovio.T4TField.Maui.Pages.AddNewService;

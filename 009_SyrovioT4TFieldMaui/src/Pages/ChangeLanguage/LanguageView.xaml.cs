@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using Microsoft.Maui.Controls;
 using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TField.Maui.Models;
-using Syrovio.TFTBackend.Services.Data;
 
 namespace Syrovio.T4TField.Maui.Pages.ChangeLanguage;
 

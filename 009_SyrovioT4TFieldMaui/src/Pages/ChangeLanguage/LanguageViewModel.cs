@@ -6,8 +6,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TField.Maui.Models;
 using Syrovio.TFTBackend.Messaging.Events;
-using Syrovio.TFTBackend.Services.BleDevice;
-using Syrovio.TFTBackend.Services.Data;
 using LocalizationResourceManager.Maui;
 using Microsoft.Maui.Storage;
 using System;

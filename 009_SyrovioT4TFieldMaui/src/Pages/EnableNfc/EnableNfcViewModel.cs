@@ -4,8 +4,6 @@ using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TField.Maui.Resources;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Syrovio.T4TField.Maui.MobileKits;
-using Syrovio.T4TField.Maui.Pages.Manual;
 
 namespace Syrovio.T4TField.Maui.Pages.EnableNfc
 {

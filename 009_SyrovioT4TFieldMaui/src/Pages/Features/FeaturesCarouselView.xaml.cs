@@ -6,8 +6,6 @@ using CarouselView.Abstractions;
 using CommunityToolkit.Mvvm.Messaging;
 using Syrovio.T4TField.Messaging.Events;
 using Syrovio.TFTBackend.DataModel.Feature.Contracts;
-using Syrovio.TFTBackend.DataModel.Feature.FeatureImplementation;
-using Syrovio.TFTBackend.DataModel.MessagingContracts;
 using Pages.Features.SubFeatures;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]

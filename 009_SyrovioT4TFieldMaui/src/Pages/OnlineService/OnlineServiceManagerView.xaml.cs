@@ -1,5 +1,3 @@
-using Syrovio.T4TField.Maui.Pages.Home;
-using Syrovio.BlueFlash.Core;
 using Syrovio.TFTBackend.RestService.Contracts;
 using Acr.UserDialogs;
 using System.Net.Sockets;

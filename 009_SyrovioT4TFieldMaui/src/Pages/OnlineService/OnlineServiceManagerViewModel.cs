@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using LocalizationResourceManager.Maui;
-using Syrovio.BlueFlash.Core;
 using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.TFTBackend.RestService.Contracts;
 using System.Diagnostics.CodeAnalysis;

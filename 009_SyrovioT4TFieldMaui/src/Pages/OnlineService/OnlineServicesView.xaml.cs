@@ -3,7 +3,6 @@ using Microsoft.Maui.Graphics;
 using Syrovio.T4TField.Maui;
 using Syrovio.T4TField.Maui.Resources;
 using CommunityToolkit.Maui;
-using CommunityToolkit.Maui.Core.Extensions;
 using CommunityToolkit.Maui.Views;
 using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TFieldBackend;

@@ -6,9 +6,7 @@ using MauiButton = Microsoft.Maui.Controls.Button;
 using MauiProgressBar = Microsoft.Maui.Controls.ProgressBar;
 using MauiLabel = Microsoft.Maui.Controls.Label;
 using MauiStackLayout = Microsoft.Maui.Controls.StackLayout;
-using CommunityToolkit.Maui.Alerts;
 using Syrovio.T4TField.Maui.Pages.Protection;
-using Syrovio.TFTBackend.Protection;
 using Newtonsoft.Json;
 using Syrovio.TFTBackend.PasswordService.Contracts;
 

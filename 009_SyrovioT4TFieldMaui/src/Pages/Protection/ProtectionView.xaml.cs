@@ -1,4 +1,3 @@
-using Syrovio.T4TField.Maui.Helper;
 
 namespace Syrovio.T4TField.Maui.Pages.Protection;
 

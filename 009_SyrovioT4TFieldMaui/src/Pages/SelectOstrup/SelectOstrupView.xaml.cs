@@ -3,7 +3,6 @@ using CarouselView.Maui;
 
 using Syrovio.T4TField.Maui.Pages.TemplateSelectors;
 using Syrovio.T4TField.Maui.Resources;
-using CommunityToolkit.Maui.Core.Extensions;
 using Syrovio.T4TField.Maui.Controls.ListItem;
 
 namespace Syrovio.T4TField.Maui.Pages.SelectOstrup;

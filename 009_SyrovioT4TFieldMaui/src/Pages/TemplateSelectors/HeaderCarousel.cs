@@ -1,4 +1,4 @@
-namespace Syrovio.T4TField.Views.TemplateSelectors
+namespace Syrovio.T4TField.Maui.Pages.TemplateSelectors
 {
     /// <summary>
     ///  Provides the selection, which header of the main admin page should be shown inside the Carousel

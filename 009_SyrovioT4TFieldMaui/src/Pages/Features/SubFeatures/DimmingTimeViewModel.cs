@@ -3,7 +3,6 @@ using System.Globalization;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Syrovio.T4TField.Maui.Contracts;
-using Syrovio.T4TField.Maui.Resources.Localization;
 using Syrovio.TFTBackend.DataModel.Feature.Contracts;
 using Syrovio.TFTBackend.DataModel.Helper;
 using static Syrovio.T4TField.Maui.Pages.Features.SubFeatures.AstroDimViewModel;

@@ -19,7 +19,6 @@ using Microsoft.Maui.Devices.Sensors;
 
 using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TField.Maui.Pages.LuminaireInfoQrScanner;
-using Syrovio.T4TField.Maui.ToolService;
 using Syrovio.T4TField.Messaging.Events;
 using Syrovio.TFTBackend;
 using Syrovio.TFTBackend.ConfigurationService.Contracts;

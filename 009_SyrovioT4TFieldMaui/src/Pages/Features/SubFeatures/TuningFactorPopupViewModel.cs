@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Maui.Views;
-using Syrovio.T4TFieldBackend.InterfaceLayer;
 using Syrovio.T4TField.Maui.Controls.SliderWheel;
 using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.TFTBackend.DataModel.Feature.Contracts;

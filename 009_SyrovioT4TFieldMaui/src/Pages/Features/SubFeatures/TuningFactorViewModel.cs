@@ -9,7 +9,6 @@ using Syrovio.TFTBackend.ConfigurationService.DataModel;
 using Syrovio.TFTBackend.DataModel;
 using Syrovio.TFTBackend.DataModel.Feature.Contracts;
 using Syrovio.TFTBackend.KeyService.Contracts;
-using Syrovio.TFTBackend.KeyService.DataModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
