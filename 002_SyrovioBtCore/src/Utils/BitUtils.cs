@@ -13,7 +13,7 @@ namespace Syrovio.Bt.Core.Utils
         /// <param name="data">Data that should be changed.</param>
         /// <param name="bitIndex">The bit index  of data to change.</param>
         /// <returns></returns>
-        public static byte SetBit(byte data, byte bitIndex)
+        public static byte SetBit(this byte data, byte bitIndex)
         {
             if (bitIndex < 8)
             {
@@ -28,7 +28,7 @@ namespace Syrovio.Bt.Core.Utils
         /// <param name="data">Data that should be changed.</param>
         /// <param name="bitIndex">The bit index  of data to change.</param>
         /// <returns></returns>
-        public static uint SetBit(uint data, byte bitIndex)
+        public static uint SetBit(this uint data, byte bitIndex)
         {
             if (bitIndex < 32)
             {
@@ -43,7 +43,7 @@ namespace Syrovio.Bt.Core.Utils
         /// <param name="data">Data that should be changed.</param>
         /// <param name="bitIndex">The bit index of data to change.</param>
         /// <returns></returns>
-        public static byte ResetBit(byte data, byte bitIndex)
+        public static byte ResetBit(this byte data, byte bitIndex)
         {
             if (bitIndex < 8)
             {
@@ -58,7 +58,7 @@ namespace Syrovio.Bt.Core.Utils
         /// <param name="data">Data that should be changed.</param>
         /// <param name="bitIndex">The bit index of data to change.</param>
         /// <returns></returns>
-        public static uint ResetBit(uint data, byte bitIndex)
+        public static uint ResetBit(this uint data, byte bitIndex)
         {
             if (bitIndex < 32)
             {

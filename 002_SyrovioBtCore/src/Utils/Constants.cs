@@ -154,6 +154,11 @@ namespace Syrovio.Bt.Core.Utils
             public const int WaitTimeBetweenEndUpload       = 1000;     
         }
 
+        public static class Cryptography
+        {
+            public const int Sha1ResultByteSize             = 20;
+        }
+
         public enum AppRegions
         {
             European,
