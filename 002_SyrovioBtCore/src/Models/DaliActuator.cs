@@ -2,8 +2,8 @@ namespace Syrovio.Bt.Core.Models
 {
     using Newtonsoft.Json;
 
-    using Syrovio.Bt.Core.Contracts;
-    using Syrovio.Bt.Core.Models.Enums;
+    using global::Syrovio.Bt.Core.Contracts;
+    using global::Syrovio.Bt.Core.Models.Enums;
 
     public class DaliActuator : IFieldActuator
     {

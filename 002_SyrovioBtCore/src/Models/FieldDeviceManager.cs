@@ -9,7 +9,7 @@ using Syrovio.Bt.Core.Contracts;
 namespace Syrovio.Bt.Core.Models
 {
     using System.Threading.Tasks;
-    using Syrovio.Bt.Core.Utils;
+    using global::Syrovio.Bt.Core.Utils;
 
     public class FieldDeviceManager
     {

@@ -3,7 +3,7 @@ namespace Syrovio.Bt.Core.Models
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Syrovio.Bt.Core.Utils;
+    using global::Syrovio.Bt.Core.Utils;
 
     public class FirmwareDataToUpload
     {

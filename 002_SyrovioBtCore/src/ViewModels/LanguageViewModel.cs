@@ -4,7 +4,7 @@ namespace Syrovio.Bt.Core.ViewModels
 	using System.Linq;
 	using Prism.Commands;
 	using Common;
-	using Syrovio.Bt.Core.Utils;
+	using global::Syrovio.Bt.Core.Utils;
 
 	[Permission(Contracts.AppType.Control)]
 	public class LanguageViewModel : ConnectionBaseViewModel

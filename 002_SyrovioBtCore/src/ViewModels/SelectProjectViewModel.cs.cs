@@ -82,10 +82,10 @@ namespace Syrovio.Bt.Core.ViewModels
             switch (_sortby)
             {
                 case SortBy.Name:
-                    Syrovio.Bt.Core.Utils.Utils.Sort(Projects, p => p.Name, false);
+                    global::Syrovio.Bt.Core.Utils.Utils.Sort(Projects, p => p.Name, false);
                     break;
                 case SortBy.Time:
-                    Syrovio.Bt.Core.Utils.Utils.Sort(Projects, p => p.Project.CreationDate, false);
+                    global::Syrovio.Bt.Core.Utils.Utils.Sort(Projects, p => p.Project.CreationDate, false);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -1,8 +1,8 @@
 namespace Syrovio.Bt.Core.Views
 {
-    using Syrovio.Bt.Core.Resources;
-    using Syrovio.Bt.Core.Views.Common;
-    using Syrovio.Bt.Core.Views.Common.Controls;
+    using global::Syrovio.Bt.Core.Resources;
+    using global::Syrovio.Bt.Core.Views.Common;
+    using global::Syrovio.Bt.Core.Views.Common.Controls;
 
     using Xamarin.Forms;
 

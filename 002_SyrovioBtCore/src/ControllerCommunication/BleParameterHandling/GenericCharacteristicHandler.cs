@@ -3,9 +3,9 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
     using System;
     using System.Threading.Tasks;
     using Plugin.BLE.Abstractions.Contracts;
-    using Syrovio.Bt.Core.Utils;
-    using Syrovio.Bt.Core.Contracts;
-    using Syrovio.Bt.Core.Helpers;
+    using global::Syrovio.Bt.Core.Utils;
+    using global::Syrovio.Bt.Core.Contracts;
+    using global::Syrovio.Bt.Core.Helpers;
     using System.Threading;
     using Plugin.BLE.Abstractions.Exceptions;
     using Plugin.BLE.Abstractions.Extensions;

@@ -3,8 +3,8 @@ using Plugin.BLE.Abstractions.Contracts;
 namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
 {
     using System;
-    using Syrovio.Bt.Core.Models;
-    using Syrovio.Bt.Core.Models.Enums;
+    using global::Syrovio.Bt.Core.Models;
+    using global::Syrovio.Bt.Core.Models.Enums;
     using System.Threading.Tasks;
 
     public class IdentifyV2CharacteristicHandler : GenericCharacteristicHandler<IdentifyV2data>

@@ -1,7 +1,7 @@
 namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
 {
-    using Syrovio.Bt.Core.Contracts;
-    using Syrovio.Bt.Core.Models.Enums;
+    using global::Syrovio.Bt.Core.Contracts;
+    using global::Syrovio.Bt.Core.Models.Enums;
     using Plugin.BLE.Abstractions.Contracts;
     using System;
 

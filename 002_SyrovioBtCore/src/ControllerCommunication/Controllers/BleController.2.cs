@@ -431,7 +431,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             }
         }
         #endregion Notification from Controller
-        public async Task<bool> ApplyConfigurationAsync(Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration.Configuration configuration)
+        public async Task<bool> ApplyConfigurationAsync(global::Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration.Configuration configuration)
         {
             try
             {
@@ -511,7 +511,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
         }
 
 
-        private async Task CommonApplyAsync(Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration.Configuration configuration)
+        private async Task CommonApplyAsync(global::Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration.Configuration configuration)
         {
             this.Configuration.Apply(configuration);
 

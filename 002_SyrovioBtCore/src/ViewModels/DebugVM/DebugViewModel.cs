@@ -5,17 +5,17 @@ namespace Syrovio.Bt.Core.ViewModels.DebugVM
     using System.Threading.Tasks;
     using System.Windows.Input;
     using Acr.UserDialogs;
-    using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
-    using Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL;
-    using Syrovio.Bt.Core.ControllerCommunication.Controller;
-    using Syrovio.Bt.Core.Models;
-    using Syrovio.Bt.Core.Models.Enums;
-    using Syrovio.Bt.Core.Models.HCL;
-    using Syrovio.Bt.Core.ViewModels.Common;
-    using Syrovio.Bt.Core.ViewModels.Testing;
+    using global::Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
+    using global::Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL;
+    using global::Syrovio.Bt.Core.ControllerCommunication.Controller;
+    using global::Syrovio.Bt.Core.Models;
+    using global::Syrovio.Bt.Core.Models.Enums;
+    using global::Syrovio.Bt.Core.Models.HCL;
+    using global::Syrovio.Bt.Core.ViewModels.Common;
+    using global::Syrovio.Bt.Core.ViewModels.Testing;
     using Xamarin.Forms;
-    using static Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL.CurveConfigurator;
-    using static Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL.TimerConfigurator;
+    using static global::Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL.CurveConfigurator;
+    using static global::Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL.TimerConfigurator;
 
     public class DebugViewModel : ConnectionBaseViewModel
     {

@@ -3,9 +3,9 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage
 	using System.CodeDom.Compiler;
 	using System.Runtime.CompilerServices;
 
-	using Syrovio.Bt.Core.Resources;
-	using Syrovio.Bt.Core.Views.Common.Controls;
-	using Syrovio.Bt.Core.Views.Common.Controls.Cells;
+	using global::Syrovio.Bt.Core.Resources;
+	using global::Syrovio.Bt.Core.Views.Common.Controls;
+	using global::Syrovio.Bt.Core.Views.Common.Controls.Cells;
 
 	using Xamarin.Forms;
 	using Xamarin.Forms.Internals;

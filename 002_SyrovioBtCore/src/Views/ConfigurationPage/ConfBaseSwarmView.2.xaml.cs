@@ -282,9 +282,9 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             standByTimeParameter.SetBinding(GroupContentCellView.DescriptionProperty, "StandByTimeDescription");
             var stackLayout16 = new StackLayout { Orientation = StackOrientation.Horizontal };
             var TimePickerEntry = new TimePickerEntry();
-            TimePickerEntry.SetValue(Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.MinValueInSecondsProperty, 0);
-            TimePickerEntry.SetBinding(Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.WithInfinityProperty, "IsInfiniteAllowedInStandByTime");
-            TimePickerEntry.SetBinding(Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.ValueProperty, new Binding("StandByTime.Value", converter: pirToTimeSpanConverter));
+            TimePickerEntry.SetValue(global::Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.MinValueInSecondsProperty, 0);
+            TimePickerEntry.SetBinding(global::Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.WithInfinityProperty, "IsInfiniteAllowedInStandByTime");
+            TimePickerEntry.SetBinding(global::Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.ValueProperty, new Binding("StandByTime.Value", converter: pirToTimeSpanConverter));
             TimePickerEntry.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReadOnly", converter: boolInvertConverter));
             TimePickerEntry.SetValue(Entry.TextColorProperty, Styles.SecondaryDarkTextColor);
             stackLayout16.Children.Add(TimePickerEntry);

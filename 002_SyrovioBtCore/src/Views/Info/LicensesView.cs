@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Syrovio.Bt.Core.Views.Info
 {
-    public partial class LicensesView : Syrovio.Bt.Core.Views.Common.BaseView
+    public partial class LicensesView : global::Syrovio.Bt.Core.Views.Common.BaseView
     {
         public LicensesView() => InitializeComponent();
 

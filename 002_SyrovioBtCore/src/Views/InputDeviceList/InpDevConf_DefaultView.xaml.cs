@@ -5,7 +5,7 @@ using Xamarin.Forms.Xaml;
 namespace Syrovio.Bt.Core.Views.InputDeviceList
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [Permission(new Syrovio.Bt.Core.Contracts.AppType[] { Syrovio.Bt.Core.Contracts.AppType.Config })]
+    [Permission(new global::Syrovio.Bt.Core.Contracts.AppType[] { global::Syrovio.Bt.Core.Contracts.AppType.Config })]
     public partial class InpDevConf_DefaultView : Common.Controls.ExpandableViewCell
     {
         public InpDevConf_DefaultView() : base()

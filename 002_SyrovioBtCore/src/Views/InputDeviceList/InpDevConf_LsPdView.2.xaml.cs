@@ -1,8 +1,8 @@
 namespace Syrovio.Bt.Core.Views.InputDeviceList
 {
-    using Syrovio.Bt.Core.Converters;
-    using Syrovio.Bt.Core.Views.Common.Controls;
-    using Syrovio.Bt.Core.Views.Common.Controls.Cells;
+    using global::Syrovio.Bt.Core.Converters;
+    using global::Syrovio.Bt.Core.Views.Common.Controls;
+    using global::Syrovio.Bt.Core.Views.Common.Controls.Cells;
     using Xamarin.Forms;
 
     public partial class InpDevConf_LsPdView : Views.Common.Controls.ExpandableViewCell
@@ -107,7 +107,7 @@ namespace Syrovio.Bt.Core.Views.InputDeviceList
             {
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.Center,
-                Text = Syrovio.Bt.Core.Resources.AppResources.PbTarget,
+                Text = global::Syrovio.Bt.Core.Resources.AppResources.PbTarget,
                 TextColor = Styles.SecondaryDarkTextColor,
                 FontSize = 15,
                 HorizontalTextAlignment = TextAlignment.Start,

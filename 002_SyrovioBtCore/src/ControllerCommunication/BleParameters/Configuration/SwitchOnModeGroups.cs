@@ -1,6 +1,6 @@
 namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration
 {
-    using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
+    using global::Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 
     public class SwitchOnModeGroups : GroupsPcsParameter<byte>
     {

@@ -1,6 +1,6 @@
 namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Errors
 {
-	using Syrovio.Bt.Core.Resources;
+	using global::Syrovio.Bt.Core.Resources;
 	using System;
 
 	public static class ErrorToErrorDescriptionConverter

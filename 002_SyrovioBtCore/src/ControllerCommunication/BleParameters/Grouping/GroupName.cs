@@ -1,6 +1,6 @@
 namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Grouping
 {
-	using Syrovio.Bt.Core.Models.Enums;
+	using global::Syrovio.Bt.Core.Models.Enums;
 	using System.Collections.Generic;
 	using System.Text;
 	using System.Threading.Tasks;

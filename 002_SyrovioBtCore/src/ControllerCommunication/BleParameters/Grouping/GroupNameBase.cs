@@ -1,6 +1,6 @@
 namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Grouping
 {
-	using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
+	using global::Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 	using System.Linq;
 	using System.Text;
 	using System.Threading.Tasks;

@@ -1,12 +1,12 @@
 namespace Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration
 {
     using System;
-    using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
-    using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
-    using Syrovio.Bt.Core.Models;
-    using Syrovio.Bt.Core.Models.Enums;
-    using Syrovio.Bt.Core.Models.HCL;
-    using Syrovio.Bt.Core.Models.InputDevice;
+    using global::Syrovio.Bt.Core.ControllerCommunication.BleParameters;
+    using global::Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
+    using global::Syrovio.Bt.Core.Models;
+    using global::Syrovio.Bt.Core.Models.Enums;
+    using global::Syrovio.Bt.Core.Models.HCL;
+    using global::Syrovio.Bt.Core.Models.InputDevice;
     using SQLite;
     using SQLiteNetExtensions.Attributes;
     using Newtonsoft.Json;

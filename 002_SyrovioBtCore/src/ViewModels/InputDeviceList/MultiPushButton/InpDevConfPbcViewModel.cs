@@ -37,7 +37,7 @@ namespace Syrovio.Bt.Core.ViewModels.InputDeviceList.MultiPushButton
 
         #region C'tor
 
-        public InpDevConfPbcViewModel(InputDeviceListViewModel vm, System.Collections.Generic.IList<Syrovio.Bt.Core.ViewModels.InputDeviceList.InpDevChannelViewModel> channels, byte deviceId, string name)
+        public InpDevConfPbcViewModel(InputDeviceListViewModel vm, System.Collections.Generic.IList<global::Syrovio.Bt.Core.ViewModels.InputDeviceList.InpDevChannelViewModel> channels, byte deviceId, string name)
               : base(channels, deviceId, name)
         {
             _pbcConfiguration = new InpDevPbcConfiguration(deviceId);
