@@ -1,4 +1,6 @@
 // Stand-in for MvvmCross.Plugin.File (IMvxFileStore, IMvxFileStoreAsync): file access by path.
+using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -9,6 +11,12 @@ namespace MvvmCross.Plugin.File
         bool Exists(string path);
         void DeleteFile(string path);
         void EnsureFolderExists(string folderPath);
+        string PathCombine(string items0, string items1);
+        Stream OpenRead(string path);
+        Stream OpenWrite(string path);
+        bool TryReadTextFile(string path, out string contents);
+        bool TryReadBinaryFile(string path, out byte[] contents);
+        IEnumerable<string> GetFilesIn(string folderPath);
     }
 
     public interface IMvxFileStoreAsync

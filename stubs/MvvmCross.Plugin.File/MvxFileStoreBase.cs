@@ -22,6 +22,35 @@ namespace MvvmCross.Plugin.File
             Directory.CreateDirectory(FullPath(folderPath));
         }
 
+        public string PathCombine(string items0, string items1) => Path.Combine(items0, items1);
+
+        public Stream OpenRead(string path) => System.IO.File.OpenRead(FullPath(path));
+
+        public Stream OpenWrite(string path) => new FileStream(FullPath(path), FileMode.Create, FileAccess.Write);
+
+        public bool TryReadTextFile(string path, out string contents)
+        {
+            var ok = TryReadBinaryFile(path, out var bytes);
+            contents = ok ? System.Text.Encoding.UTF8.GetString(bytes) : null;
+            return ok;
+        }
+
+        public bool TryReadBinaryFile(string path, out byte[] contents)
+        {
+            try
+            {
+                contents = System.IO.File.ReadAllBytes(FullPath(path));
+                return true;
+            }
+            catch (IOException)
+            {
+                contents = null;
+                return false;
+            }
+        }
+
+        public System.Collections.Generic.IEnumerable<string> GetFilesIn(string folderPath) => Directory.EnumerateFiles(FullPath(folderPath));
+
         public async Task<TryResult<byte[]>> TryReadBinaryFileAsync(string path, CancellationToken cancellationToken = default)
         {
             var fullPath = FullPath(path);

@@ -14,6 +14,7 @@ namespace MvvmCross.IoC
         T IoCConstruct<T>() where T : class;
         object IoCConstruct(Type type);
         void RegisterSingleton<TInterface>(TInterface theObject) where TInterface : class;
+        void RegisterSingleton(Type tInterface, object theObject);
         void RegisterSingleton<TInterface>(Func<TInterface> theConstructor) where TInterface : class;
         void RegisterType<TFrom, TTo>() where TFrom : class where TTo : class, TFrom;
         void LazyConstructAndRegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class;

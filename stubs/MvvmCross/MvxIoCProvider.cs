@@ -89,6 +89,11 @@ namespace MvvmCross.IoC
             Register(typeof(TInterface), () => theObject);
         }
 
+        public void RegisterSingleton(Type tInterface, object theObject)
+        {
+            Register(tInterface, () => theObject);
+        }
+
         public void RegisterSingleton<TInterface>(Func<TInterface> theConstructor) where TInterface : class
         {
             LazyConstructAndRegisterSingleton(theConstructor);

@@ -6,6 +6,9 @@ using System.Linq;
 using System.Xml.Linq;
 using Syrovio.TFTBackend.BaseTypes;
 using Syrovio.TFTBackend.ConfigurationService.DataModel;
+using Syrovio.TFTBackend.Nfc1.Tag;
+using Syrovio.TFTBackend.Nfc2.Tag;
+using Syrovio.TFTBackend.Nfc3.Tag;
 
 namespace Syrovio.TFTBackend.ConfigurationService;
 
@@ -36,6 +39,69 @@ public class DeviceDescriptionFileLoader
         }
 
         return result;
+    }
+
+    /// <summary>
+    /// Writes the raw content of a tag that was read (the one tag given) as an osrtur file: an XML document naming the
+    /// tag layout and identity and holding the tag's areas as hex bytes with their addresses (NFC1: the property values
+    /// by name). An NFC1 tag keeps the stream as its OsrturStream.
+    /// </summary>
+    public MemoryStream GenerateOsrturFromTag(Nfc1Tag nfc1Tag, Nfc2Tag nfc2Tag, Nfc3Tag nfc3Tag)
+    {
+        var root = new XElement("Osrtur");
+
+        if (nfc1Tag != null)
+        {
+            var ids = nfc1Tag.DeviceIdentificationRegistersNfc1;
+            root.Add(new XElement("TagType", "NFC1"), OsrturIdentity(nfc1Tag.NfcTagSerial, nfc1Tag.SerialNumber, ids?.Gtin ?? 0, ids?.FwMajorVersion ?? 0, ids?.HwMajorVersion ?? 0));
+            root.Add((nfc1Tag.ContentPropertiesValues ?? new Dictionary<string, long>()).Select(p => new XElement("Property", new XAttribute("Name", p.Key), new XAttribute("Value", p.Value))));
+        }
+        else if (nfc2Tag != null)
+        {
+            var ids = nfc2Tag.DeviceIdentificationRegisters;
+            root.Add(new XElement("TagType", "NFC2"), OsrturIdentity(nfc2Tag.NfcTagSerial, nfc2Tag.SerialNumber, ids.Gtin, ids.FwMajorVersion, ids.HwMajorVersion));
+            root.Add(OsrturMemory("StatusRegister", ids.StatusRegisterStartAddress, nfc2Tag.StatusRegister.CrcIsCorrect ? "valid" : "invalid", null));
+            root.Add(OsrturMemory("ControlRegister", ids.ControlRegisterStartAddress, null, nfc2Tag.ControlRegister.GetMemoryArea()));
+            for (int i = 0; i < (nfc2Tag.MemoryBanks?.Count ?? 0) && i < nfc2Tag.TableOfContent.ContentTable.Count; ++i)
+            {
+                var tocEntry = nfc2Tag.TableOfContent.ContentTable[i];
+                var bank = OsrturMemory("MemoryBank", tocEntry.MbBaseAddress, null, nfc2Tag.MemoryBanks[i]?.GetMemoryArea());
+                bank.Add(new XAttribute("Id", tocEntry.MpcId), new XAttribute("Version", tocEntry.MpcVersion));
+                root.Add(bank);
+            }
+        }
+        else if (nfc3Tag != null)
+        {
+            var content = nfc3Tag.TagContent;
+            root.Add(new XElement("TagType", "NFC3"), OsrturIdentity(nfc3Tag.NfcTagSerial, nfc3Tag.SerialNumber, (long)content.Gtin.Value, (byte)content.FW.Value, (byte)content.HW.Value));
+            root.Add(OsrturMemory("Content", 0, null, content.StoredTagData));
+        }
+
+        var stream = new MemoryStream();
+        new XDocument(root).Save(stream);
+        stream.Position = 0;
+        if (nfc1Tag != null)
+            nfc1Tag.OsrturStream = stream;
+        return stream;
+    }
+
+    private static IEnumerable<XElement> OsrturIdentity(string nfcTagSerial, string serialNumber, long gtin, byte fwMajor, byte hwMajor)
+    {
+        yield return new XElement("NfcTagSerial", nfcTagSerial ?? "");
+        yield return new XElement("SerialNumber", serialNumber ?? "");
+        yield return new XElement("GTIN", gtin);
+        yield return new XElement("FW_Major", fwMajor);
+        yield return new XElement("HW_Major", hwMajor);
+    }
+
+    private static XElement OsrturMemory(string name, int address, string state, IEnumerable<byte> data)
+    {
+        var element = new XElement(name, new XAttribute("Address", "0x" + address.ToString("X4")));
+        if (state != null)
+            element.Add(new XAttribute("State", state));
+        if (data != null)
+            element.Add(Convert.ToHexString(data.ToArray()));
+        return element;
     }
 
     private void ReadProductionPasswords(Configuration configuration, XElement rootElement)
@@ -287,7 +353,7 @@ public class DeviceDescriptionFileLoader
     {
         var allocation = new Allocation()
         {
-            NetworkByteOrder = GetAttributeOrDefault(nfcAllocation, "NetworkByteOrder", "true") == "false" ? Allocation.ByteOrder.Little : Allocation.ByteOrder.Network,
+            NetworkByteOrder = GetAttributeOrDefault(nfcAllocation, "NetworkByteOrder", "true") == "false" ? Allocation.ByteOrder.Lsb : Allocation.ByteOrder.Network,
             MemoryBank = GetSubValue(nfcAllocation, "MemAddress", "Bank"),
             ByteOffset = GetSubValue(nfcAllocation, "MemAddress", "Byte"),
             BitOffset = GetSubValue(nfcAllocation, "MemAddress", "Bit"),

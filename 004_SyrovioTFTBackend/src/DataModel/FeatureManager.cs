@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Syrovio.TFTBackend.DataModel.Feature.Contracts;
-using MvvmCross.Platform;
-using MvvmCross.Platform.IoC;
+using MvvmCross;
+using MvvmCross.IoC;
 using Syrovio.TFTBackend.KeyService.Contracts;
 using Syrovio.TFTBackend.DataModel.Feature;
 using Syrovio.TFTBackend.DataModel.Feature.Helper;
@@ -40,6 +40,13 @@ namespace Syrovio.TFTBackend.DataModel
             dict.Add(typeof(StepDimFeature), FeatureType.StepDIM);
             dict.Add(typeof(ThermalProtectionFeature), FeatureType.ThermalProtection);
             dict.Add(typeof(TuningFactorFeature), FeatureType.TuningFactor);
+            dict.Add(typeof(CorridorFeature), FeatureType.Corridor);
+            dict.Add(typeof(DexalPSUFeature), FeatureType.DexalPSU);
+            dict.Add(typeof(DimToDarkFeature), FeatureType.DimToDark);
+            dict.Add(typeof(LuminaireInfoFeature), FeatureType.LuminaireInfo);
+            dict.Add(typeof(MonitoringDataFeature), FeatureType.MonitoringData);
+            dict.Add(typeof(SoftSwitchOffFeature), FeatureType.SoftSwitchOff);
+            dict.Add(typeof(TouchDimFeature), FeatureType.TouchDim);
             
             featureDictionary = dict;
 
@@ -59,12 +66,12 @@ namespace Syrovio.TFTBackend.DataModel
 
             foreach (var type in types)
             {
-                var feat = (IFeature)Mvx.IocConstruct(type.ImplementationType);
+                var feat = (IFeature)Mvx.IoCProvider.IoCConstruct(type.ImplementationType);
                 InitFeatureInfo(feat);
 
                 // register as all the optional types
                 foreach (var service in type.ServiceTypes)
-                    Mvx.RegisterSingleton(service, feat);
+                    Mvx.IoCProvider.RegisterSingleton(service, feat);
 
                 features.Add(feat);
 
@@ -83,6 +90,14 @@ namespace Syrovio.TFTBackend.DataModel
             return featureDictionary[feature];
         }
 
+
+        /// <summary>
+        /// Returns all features registered in iOC
+        /// </summary>
+        public List<IFeature> GetFeatureList()
+        {
+            return features;
+        }
 
         /// <summary>
         /// Returns all features info items registered in iOC
@@ -114,7 +129,7 @@ namespace Syrovio.TFTBackend.DataModel
         {
             Logger.TaggedTrace("FeatureManager", "UpdateFeatureList starting ...");
 
-            IKeyService keyService = Mvx.Resolve<IKeyService>();
+            IKeyService keyService = Mvx.IoCProvider.Resolve<IKeyService>();
             foreach(IFeature feature in features)
             {
                 feature.Info.IsEnabled = feature.Enabled;

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Syrovio.TFTBackend.FileService.Contracts;
-using MvvmCross.Plugins.File;
-using MvvmCross.Platform.Platform;
+using MvvmCross.Plugin.File;
+using MvvmCross.Base;
 using System.IO;
 
 namespace Syrovio.TFTBackend.FileService

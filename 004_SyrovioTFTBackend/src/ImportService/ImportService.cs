@@ -1,5 +1,6 @@
 using Syrovio.TFTBackend.BaseTypes.Exceptions;
 using Syrovio.TFTBackend.CompressionService.Contracts;
+using Syrovio.TFTBackend.ConfigurationService.DataModel;
 using Syrovio.TFTBackend.CryptographyService.Contracts;
 using Syrovio.TFTBackend.ImportService.Contracts;
 using Syrovio.TFTBackend.Messaging.Events;
@@ -7,7 +8,7 @@ using Syrovio.TFTBackend.PersistenceService.Contracts;
 using System;
 using System.Threading.Tasks;
 using System.IO;
-using MvvmCross.Plugins.Messenger;
+using MvvmCross.Plugin.Messenger;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 
@@ -19,6 +20,11 @@ namespace Syrovio.TFTBackend.ImportService
         private readonly ICompressionService _compressionService;
         private readonly IPersistenceService _persistenceService;
         private readonly IMvxMessenger _messenger;
+
+        /// <summary>
+        /// The folder where imported configuration files are kept.
+        /// </summary>
+        public static string InternalStoragePath => DatabaseService.ConnectionProvider.DefaultDirectory;
 
         public ImportService(ICompressionService compressionService, ICryptographyService cryptographyService, IPersistenceService persistenceService, IMvxMessenger messenger)
         {
@@ -81,12 +87,50 @@ namespace Syrovio.TFTBackend.ImportService
         }
         
         /// <summary>
-        /// Reads the content of the stream from its beginning. 
+        /// Imports a family variant: unpacks and, if it is not plain XML, decrypts it, and reads it without storing it.
+        /// </summary>
+        public EcgTuple ImportFamilyConfiguration(Stream configurationStream)
+        {
+            if (!_compressionService.Decompress(configurationStream))
+            {
+                Logger.Error("ImportService.ImportFamilyConfiguration Error in decompress");
+                return null;
+            }
+
+            var deflatedStreamInMemory = new MemoryStream();
+            _compressionService.DecompressedXmlStream.CopyTo(deflatedStreamInMemory);
+            String xmlData = PeekAtContentOfStream(deflatedStreamInMemory);
+
+            return _persistenceService.ImportFamilyConfiguration(!IsValidXml(xmlData) ? _cryptographyService.Decrypt(deflatedStreamInMemory, "") : deflatedStreamInMemory, _compressionService.DecompressedPictureStream);
+        }
+
+        /// <summary>
+        /// Stores a configuration that the download store gave as XML and picture.
+        /// </summary>
+        public async Task<bool> ImportFromDDStore(string fileName, Stream xmlStream, Stream pictureStream)
+        {
+            try
+            {
+                await _persistenceService.ImportConfiguration(fileName, xmlStream, pictureStream);
+                _messenger.Publish(new OsrtupImportFinished(this));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger.Exception("Exception in ImportService.ImportFromDDStore", ex);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Reads the content of the stream from its beginning, and leaves the stream at its beginning.
         /// </summary>
         private String PeekAtContentOfStream(MemoryStream memoryStream)
         {
             memoryStream.Position = 0;
-            return new StreamReader(memoryStream).ReadToEnd();
+            var content = new StreamReader(memoryStream).ReadToEnd();
+            memoryStream.Position = 0;
+            return content;
         }
 
 

@@ -10,8 +10,8 @@ namespace Syrovio.TFTBackend.NfcService
     using Syrovio.TFTBackend.NfcService.ISOStandard;
     using Syrovio.TFTBackend.NfcService.NfcDataTypes;
 
-    using MvvmCross.Plugins.Messenger;
-    using MvvmCross.Platform;
+    using MvvmCross.Plugin.Messenger;
+    using MvvmCross;
 
     /// <summary>
     /// MobileNfcReader class - This class has NFC tag reading/writing functionality. Note: every action (DetectTag,Read,Write) turns on the rfid field on tag, so the tag gets awakened!
@@ -75,7 +75,7 @@ namespace Syrovio.TFTBackend.NfcService
         {
             INfcCommunication resolvedService;
 
-            if (Mvx.TryResolve(out resolvedService))
+            if (Mvx.IoCProvider.TryResolve(out resolvedService))
             {
                 // Detach current NFC communication events before updating with new one
                 if (_nfcCommunication != null)
@@ -242,7 +242,9 @@ namespace Syrovio.TFTBackend.NfcService
         {
             if (_connected = _nfcCommunication.Connect())
             {
-                DetectAddressingMode(this.SendGetSystemInfoCommand());
+                var systemInfo = _nfcCommunication.SendCommand(ISO15693_Utils.CreateGetSystemInfoCommand(false));
+                DetectAddressingMode(systemInfo[systemInfo.Count - 1]);
+                NfcTagType = GetTagTypeFromMemorySize(systemInfo);
             }
 
             return _connected;
@@ -266,6 +268,42 @@ namespace Syrovio.TFTBackend.NfcService
             }
         }
         
+        /// <summary>
+        /// Gets the layout of the tag on the reader, told by its memory size (found on Connect).
+        /// </summary>
+        public NfcTagType NfcTagType { get; private set; } = NfcTagType.NONE;
+
+        /// <summary>
+        /// Gets the tag id as bytes, most significant first.
+        /// </summary>
+        public ByteArray GetSerialNumber()
+        {
+            return string.IsNullOrEmpty(_tagId) ? new ByteArray() : new ByteArray(ByteArray.StringToByteArray(_tagId));
+        }
+
+        public void CancelReaderToken()
+        {
+            this._nfcCommunication?.CancelReaderToken();
+        }
+
+        /// <summary>
+        /// Reads the memory size from a Get System Info answer (flags, info flags, UID, then DSFID, AFI and memory size
+        /// as the info flags announce them): up to 64 bytes is the NFC3 layout, up to 512 bytes NFC1, more NFC2.
+        /// </summary>
+        private NfcTagType GetTagTypeFromMemorySize(ByteArray systemInfo)
+        {
+            const int infoFlagsIndex = 1, uidLength = 8;
+            byte infoFlags = systemInfo[infoFlagsIndex];
+            int index = infoFlagsIndex + 1 + uidLength + ((infoFlags & 0x01) != 0 ? 1 : 0) + ((infoFlags & 0x02) != 0 ? 1 : 0);
+            if ((infoFlags & 0x04) == 0)
+                return NfcTagType.NONE;
+
+            int blocks = ISO15693_Utils.UseProtocolExtension ? (systemInfo[index] | systemInfo[index + 1] << 8) + 1 : systemInfo[index] + 1;
+            int blockSize = (systemInfo[index + (ISO15693_Utils.UseProtocolExtension ? 2 : 1)] & 0x1F) + 1;
+            int memorySize = blocks * blockSize;
+            return memorySize <= 64 ? NfcTagType.NFC3 : memorySize <= 512 ? NfcTagType.NFC1 : NfcTagType.NFC2;
+        }
+
         public Task DetectTag()
         {
             return this._nfcCommunication.DetectTag();

@@ -4,7 +4,7 @@ using MvvmCross.Plugin.Messenger;
 
 namespace Syrovio.TFTBackend.Messaging
 {
-    public class Events
+    namespace Events
     {
         public class OnNfcReaderChangedEvent : MvxMessage
         {

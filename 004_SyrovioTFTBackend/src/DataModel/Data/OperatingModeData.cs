@@ -1,4 +1,4 @@
-using MvvmCross.Plugins.Messenger;
+using MvvmCross.Plugin.Messenger;
 using Syrovio.TFTBackend.ConfigurationService.Contracts;
 using Syrovio.TFTBackend.ConfigurationService.DataModel;
 using Syrovio.TFTBackend.DataModel.Data.Contracts;
@@ -126,7 +126,7 @@ namespace Syrovio.TFTBackend.DataModel.Data
                 EcgProperty ecgProperty;
                 if (_propertyDictonary.TryGetValue(propertyName, out ecgProperty))
                 {
-                    ecgProperty.Value.IntValue = int.Parse(operatingMode.ReferencePropertyDictonary[propertyName]);
+                    ecgProperty.Value.IntValue = ulong.Parse(operatingMode.ReferencePropertyDictonary[propertyName]);
                 }
             }
         }

@@ -2,7 +2,6 @@ using MvvmCross.Plugin.Messenger;
 using Syrovio.TFTBackend.ConfigurationService.Contracts;
 using Syrovio.TFTBackend.ConfigurationService.DataModel;
 using Syrovio.TFTBackend.DataModel.Feature.Helper;
-using Syrovio.TFTBackend.DataModel.FileIO.Contracts;
 using Syrovio.TFTBackend.DataModel.Helper;
 using System;
 using System.Linq;

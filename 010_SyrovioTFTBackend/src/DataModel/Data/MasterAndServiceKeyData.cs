@@ -4,7 +4,6 @@ using Syrovio.TFTBackend.ConfigurationService.DataModel;
 using Syrovio.TFTBackend.DataModel.Data.Contracts;
 using Syrovio.TFTBackend.DataModel.Feature.Contracts;
 using Syrovio.TFTBackend.DataModel.Feature.Helper;
-using Syrovio.TFTBackend.Device.Implementation.Device;
 
 namespace Syrovio.TFTBackend.DataModel.Data
 {

@@ -7,7 +7,6 @@ using Syrovio.TFTBackend.Nfc1.Tag;
 using Syrovio.TFTBackend.Nfc2.Tag;
 using Syrovio.TFTBackend.Nfc3.Tag;
 using Syrovio.TFTBackend.PersistenceService;
-using Syrovio.TFTBackend.RestService.Contracts.UserData;
 using System.IO;
 using System.Net.Http;
 

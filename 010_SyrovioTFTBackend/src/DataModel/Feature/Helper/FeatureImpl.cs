@@ -14,11 +14,15 @@ namespace Syrovio.TFTBackend.DataModel.Feature.Helper
     [AttributeUsage(AttributeTargets.Field)]
     public class EcgMappingAttribute : Attribute
     {
-        public EcgMappingAttribute(string name, bool isPermissionRelevant = false)
+        public EcgMappingAttribute(string name, bool isPermissionRelevant = false, bool isRequired = false, bool useMinMax = true,
+            bool readAndWriteOnlyForNFC = false, string altPropertyName1 = null, string[] alternativePropertyMapNames = null)
         {
             Name = name;
-            AlternativeNames = null;
+            AlternativeNames = altPropertyName1 != null ? new[] { altPropertyName1 } : alternativePropertyMapNames;
             IsPermissionRelevant = isPermissionRelevant;
+            IsRequired = isRequired;
+            UseMinMax = useMinMax;
+            ReadAndWriteOnlyForNFC = readAndWriteOnlyForNFC;
         }
 
         public EcgMappingAttribute(string name, bool isPermissionRelevant = false, params string[] alternativeNames)
@@ -31,6 +35,9 @@ namespace Syrovio.TFTBackend.DataModel.Feature.Helper
         public string Name { get; }
         public string[] AlternativeNames { get; }
         public bool IsPermissionRelevant { get; }
+        public bool IsRequired { get; }
+        public bool UseMinMax { get; }
+        public bool ReadAndWriteOnlyForNFC { get; }
     }
 
     public class FeatureImpl

@@ -1,0 +1,9 @@
+namespace Syrovio.TFTBackend.DataModel.Data.Contracts
+{
+    public interface IOperatingCurrentData
+    {
+        long OperatingCurrent { get; set; }
+        long PhysicalMinLevel { get; }
+        long PhysicalMaxLevel { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Syrovio.TFTBackend.DataModel.Feature.Contracts
+{
+    public interface IDexalPSUFeature : IFeature
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Syrovio.TFTBackend.InAppPurchaseService.Data
+{
+    public enum InAppSubscriptionUnitEnum
+    {
+        UNDEFINED,
+        DAYS,
+        WEEKS,
+        MONTHS,
+        YEARS
+    }
+}
