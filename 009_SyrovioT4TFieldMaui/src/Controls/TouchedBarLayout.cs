@@ -1,5 +1,6 @@
 using System.Windows.Input;
-using Xamarin.Forms;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
 
 namespace Syrovio.T4TField.Maui.Controls
 {
@@ -7,7 +8,7 @@ namespace Syrovio.T4TField.Maui.Controls
     {
         public TouchedBarLayout()
         {
-            this.BackgroundColor = Color.FromHex("#eeeeee");
+            this.BackgroundColor = Color.FromArgb("#eeeeee");
         }
         public static readonly BindableProperty CurrentProperty =
            BindableProperty.Create("Current",

@@ -9,6 +9,7 @@ using Syrovio.T4TFieldBackend;
 using Syrovio.TFTBackend.BluetoothService;
 using Syrovio.TFTBackend.BluetoothService.Contracts;
 using Syrovio.TFTBackend.NfcService;
+using NfcDataTypes = Syrovio.TFTBackend.NfcService.NfcDataTypes;
 using Syrovio.TFTBackend.NfcService.Contracts;
 using Plugin.BLE.Abstractions.Contracts;
 using LocalizationResourceManager.Maui;

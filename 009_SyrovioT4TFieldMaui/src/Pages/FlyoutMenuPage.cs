@@ -10,6 +10,7 @@ using Syrovio.T4TField.Maui.Resources;
 using Syrovio.T4TFieldBackend;
 using Syrovio.TFTBackend;
 using Syrovio.TFTBackend.Messaging.Events;
+using Syrovio.T4TField.Messaging.Events;
 using System.Collections.ObjectModel;
 using System.Text;
 

@@ -102,15 +102,15 @@ namespace Syrovio.T4TField.Maui.Controls.ListCell
         }
 
         /// <summary>
-        /// Time-based text gives SunTimeBased and astro-based text gives FixedTurnOnTimes. Any
-        /// other text, null included, throws.
+        /// Time-based text gives TimeBased and astro-based text gives AstroBased, the modes the
+        /// carousel and AstroDimViewModel compare with. Any other text, null included, throws.
         /// </summary>
         private AstroDimMode GetAstroDimModeEnum(string text)
         {
             if (text == Resources.AppResources.F_AstroModeTimeBased)
-                return AstroDimMode.SunTimeBased;
+                return AstroDimMode.TimeBased;
             else if (text == Resources.AppResources.F_AstroModeAstroBased)
-                return AstroDimMode.FixedTurnOnTimes;
+                return AstroDimMode.AstroBased;
             else
                 throw new Exception("AstroMode enum not found!");
         }

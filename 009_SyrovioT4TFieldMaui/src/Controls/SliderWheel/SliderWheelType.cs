@@ -1,4 +1,4 @@
-namespace Syrovio.T4TField.Controls.SliderWheel
+namespace Syrovio.T4TField.Maui.Controls.SliderWheel
 {
     /// <summary>
     /// Specifies the type of the SliderWheel control.

@@ -6,6 +6,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TField.Maui.Models;
 using Syrovio.TFTBackend.Messaging.Events;
+using Syrovio.T4TField.Messaging.Events;
 using LocalizationResourceManager.Maui;
 using Microsoft.Maui.Storage;
 using System;

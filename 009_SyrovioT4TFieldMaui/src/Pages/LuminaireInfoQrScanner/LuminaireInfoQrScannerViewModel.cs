@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Input;
-using Syrovio.T4TField.Maui.Controls.BaseController;
 using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TField.Maui.Resources;
 using Microsoft.Maui.Storage;

@@ -7,7 +7,6 @@ using CommunityToolkit.Maui.Views;
 using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TFieldBackend;
 using Syrovio.TFTBackend;
-using Syrovio.T4TField.Maui.Controls.BaseController;
 using Microsoft.Maui.Controls;
 namespace Syrovio.T4TField.Maui.Pages.OnlineService;
 

@@ -5,7 +5,6 @@ using Syrovio.TFTBackend.RestService.Contracts;
 using Syrovio.T4TFieldBackend;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Storage;
-using Syrovio.T4TField.Maui.Controls.BaseController;
 using Syrovio.TFTBackend;
 using LocalizationResourceManager.Maui;
 

@@ -7,7 +7,6 @@ using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TField.Maui.Pages.AddNewService;
 using Syrovio.T4TField.Maui.Resources;
 using Syrovio.TFTBackend;
-using Syrovio.TFTBackend.Password;
 using Syrovio.TFTBackend.PasswordService.Contracts;
 
 namespace Syrovio.T4TField.Maui.Pages.Protection;

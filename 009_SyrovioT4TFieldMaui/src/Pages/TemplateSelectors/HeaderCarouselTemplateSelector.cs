@@ -25,7 +25,7 @@ public class HeaderCarouselTemplateSelector : DataTemplateSelector
             var sObject = (HeaderCarouselObject)item;
             return sObject.type switch
             {
-                HeaderCarousel.Mode => AstroModeTemplate,
+                HeaderCarousel.AstroMode => AstroModeTemplate,
                 _ => throw new Exception("HeaderCarousel not found!"),
             };
         }

@@ -7,7 +7,7 @@ using Syrovio.TFTBackend.DataModel.Feature.Contracts;
 using Syrovio.TFTBackend.DataModel.Helper;
 using Syrovio.TFTBackend.KeyService.Contracts;
 using Syrovio.TFTBackend.LocationService.Contracts;
-using Syrovio.TFTBackend.LocationService.EcgLocation;
+using static Syrovio.TFTBackend.LocationService.EcgLocation;
 using Plugin.BLE.Abstractions;
 using System;
 using System.Collections.Generic;

@@ -6,10 +6,6 @@ using Microsoft.Maui.Graphics;
 
 namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures;
 
-/// <summary>
-/// Specifies the XAML file path for the <see cref="DimmingTimeView"/> class.
-/// </summary>
-[XamlFilePath("Pages/Features/SubFeatures/DimmingTimeView.xaml")]
 public partial class DimmingTimeView : Popup
 {
     public DimmingTimeView(DimmingTimeViewModel dimmingTimeViewModel)

@@ -1,6 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Syrovio.T4TFieldBackend.DataModel.Feature.Contracts;
+using Syrovio.TFTBackend.DataModel.Feature.Contracts;
 using System.Collections.Generic;
 using System;
 using Acr.UserDialogs;

@@ -6,7 +6,6 @@ using LocalizationResourceManager.Maui;
 
 using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TField.Maui.Resources;
-using Syrovio.T4TFieldBackend.DataModel.Feature.Contracts;
 using Syrovio.TFTBackend.DataModel.Feature.Contracts;
 using Syrovio.TFTBackend.KeyService.Contracts;
 
