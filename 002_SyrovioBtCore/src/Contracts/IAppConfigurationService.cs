@@ -1,5 +1,4 @@
 using Syrovio.Bt.Core.ControllerCommunication;
-using Syrovio.Bt.Core.ControllerCommunication.Contracts;
 using Syrovio.Bt.Core.Models.App;
 using Syrovio.Bt.Core.Models.Enums;
 using System;

@@ -3,7 +3,6 @@ using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Grouping;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Scenes;
-using Syrovio.Bt.Core.ControllerCommunication.Contracts;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
 using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration;
 using Syrovio.Bt.Core.Models;

@@ -9,7 +9,6 @@ using Syrovio.Bt.Core.ControllerCommunication.BleParameters.SecureAuthentication
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
 using Syrovio.Bt.Core.ControllerCommunication.Controllers;
 using Syrovio.Bt.Core.Helpers;
-using Syrovio.Bt.Core.Messages.BLE;
 using Syrovio.Bt.Core.Messages.CurrentController;
 using Syrovio.Bt.Core.Models.Enums;
 using Syrovio.Bt.Core.Resources;
@@ -352,13 +351,13 @@ namespace Syrovio.Bt.Core.ControllerCommunication
 
         private async Task<bool> TrySecureConnectionWithPassword(IBleController connectedController, UserType userType, ulong scNonce, string password)
         {
+            var cNonce = AuthenticationUtils.GetRandomBytes();
+
             var hash = AuthenticationUtils.GetHash(
                 userType, 
-                AuthenticationUtils.GetRandomBytes(), 
+                cNonce, 
                 scNonce, 
                 password);
-
-            var cNonce = AuthenticationUtils.GetRandomBytes();
 
             var sendChallengeResponsePackage = connectedController.ParameterFactory.CreateSendChallengeResponsePackage(userType, cNonce, hash);
 
@@ -376,13 +375,13 @@ namespace Syrovio.Bt.Core.ControllerCommunication
 
         private async Task<bool> TrySecureConnectionWithPassword(IBleController connectedController, UserType userType, ulong scNonce, byte[] password)
         {
+            var cNonce = AuthenticationUtils.GetRandomBytes();
+
             var hash = AuthenticationUtils.GetHash(
                 userType, 
-                AuthenticationUtils.GetRandomBytes(), 
+                cNonce, 
                 scNonce, 
                 password);
-
-            var cNonce = AuthenticationUtils.GetRandomBytes();
 
             var sendChallengeResponsePackage = connectedController.ParameterFactory.CreateSendChallengeResponsePackage(userType, cNonce, hash);
 

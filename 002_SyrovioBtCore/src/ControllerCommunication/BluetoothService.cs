@@ -424,8 +424,8 @@ namespace Syrovio.Bt.Core.ControllerCommunication
 
         private async Task<bool> TrySecureConnectionWithPassword(IPcsParameterHandler parameterHandler, UserType userType, ulong scNonce, byte[] password)
         {
-            byte[] hash = AuthenticationUtils.GetHash(userType, AuthenticationUtils.GetRandomBytes(), scNonce, password);
             ulong crNonce = AuthenticationUtils.GetRandomBytes();
+            byte[] hash = AuthenticationUtils.GetHash(userType, crNonce, scNonce, password);
 
             var packageChallengeResponseSend = new SendChallengeResponsePackage(parameterHandler)
             {

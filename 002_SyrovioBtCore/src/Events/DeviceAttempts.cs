@@ -1,4 +1,3 @@
-using Syrovio.Bt.Core.Models.Ble;
 using Plugin.BLE.Abstractions.Contracts;
 
 namespace Syrovio.Bt.Core.Events

@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Grouping;
 using Syrovio.Bt.Core.Contracts;
-using Syrovio.Bt.Core.Contracts.Containers;
 using Syrovio.Bt.Core.Helpers;
 using Syrovio.Bt.Core.Models.Enums;
 using Syrovio.Bt.Core.Resources;

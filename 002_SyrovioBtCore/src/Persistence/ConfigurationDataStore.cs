@@ -12,8 +12,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Syrovio.Bt.Core.Contracts.Persistence;
 using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration.Feedback;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration.Settings;
 using ControllerTypes = Syrovio.Bt.Core.ControllerCommunication.ControllerTypes;
 using SQLiteNetExtensions.Attributes;
 using SQLiteNetExtensionsAsync.Extensions;

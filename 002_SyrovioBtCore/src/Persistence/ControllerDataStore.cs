@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Syrovio.Bt.Core.Contracts.Persistence;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
 using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Status;
 using SQLiteNetExtensionsAsync.Extensions;
 using ControllerTypes = Syrovio.Bt.Core.ControllerCommunication.ControllerTypes;
 

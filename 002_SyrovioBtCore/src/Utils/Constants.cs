@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Syrovio.Bt.Core.Utils.Types;
 using System;
 using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL;

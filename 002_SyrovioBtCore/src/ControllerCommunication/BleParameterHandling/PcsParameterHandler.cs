@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.Helpers;
-using Syrovio.Bt.Core.Platforms;
 using Syrovio.Bt.Core.Utils;
 using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;

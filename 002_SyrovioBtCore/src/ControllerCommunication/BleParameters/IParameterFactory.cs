@@ -12,7 +12,6 @@ using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Scenes;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.SecureAuthentication;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Swarm;
 using Syrovio.Bt.Core.Models;
-using Syrovio.Bt.Core.Models.Services;
 using System;
 using Newtonsoft.Json;
 using Plugin.BLE.Abstractions.Contracts;

@@ -3,8 +3,6 @@ using Syrovio.Bt.Core.Contracts;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.ControllerInfo;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Czones;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.DIM;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Errors;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.FirmwareUpdate;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Grouping;

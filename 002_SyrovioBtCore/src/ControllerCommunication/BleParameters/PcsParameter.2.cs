@@ -254,6 +254,14 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
             return ParameterHandler.GetAsync(this, false);
         }
 
+        /// <summary>
+        /// Reads the parameter from the controller; <paramref name="forceUpdate"/> reads it again when it has been read already.
+        /// </summary>
+        public Task<bool> LoadAsync(bool forceUpdate)
+        {
+            return ParameterHandler.GetAsync(this, forceUpdate);
+        }
+
         public virtual Task<bool> SetAsync(CancellationToken cancellationToken = default)
         {
             return ((ICharacteristicHandler<PcsParameter>)ParameterHandler).SetAsync(this, cancellationToken);

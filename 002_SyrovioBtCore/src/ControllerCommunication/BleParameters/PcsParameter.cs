@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 
 namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
 {

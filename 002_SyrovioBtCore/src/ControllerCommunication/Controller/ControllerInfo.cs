@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Scenes;
-using Syrovio.Bt.Core.ControllerCommunication.Topics.MediumPriority;
 using Syrovio.Bt.Core.Events;
 using Syrovio.Bt.Core.Helpers;
 using Syrovio.Bt.Core.Models.App;

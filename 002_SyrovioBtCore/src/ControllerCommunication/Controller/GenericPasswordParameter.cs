@@ -3,8 +3,6 @@ using System.Linq;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.FirmwareUpdate;
-using Syrovio.Bt.Core.ControllerCommunication.Topics.MediumPriority;
-using Syrovio.Bt.Core.Expressions;
 using Syrovio.Bt.Core.Utils;
 
 namespace Syrovio.Bt.Core.ControllerCommunication.Controller

@@ -1,13 +1,9 @@
 using System.Runtime.CompilerServices;
-using Syrovio.Bt.Core.ControllerCommunication.BleDevice;
-using Syrovio.Bt.Core.MessageAggregations.MessageSubscriptions;
 using Plugin.BLE.Abstractions.Extensions;
 using Plugin.BLE.Abstractions.Contracts;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
 using Syrovio.Bt.Core.Contracts;
 using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration;
-using Syrovio.Bt.Core.Database.Utils;
-using Syrovio.Bt.Core.ControllerCommunication.BleProcessManager;
 using Syrovio.Bt.Core.Models.App;
 using Syrovio.Bt.Core.Utils;
 using System;
@@ -19,10 +15,8 @@ using Syrovio.Bt.Core.Models.Enums;
 using System.Threading.Tasks;
 using Prism.Events;
 using System.Collections.Generic;
-using Syrovio.Bt.Core.ControllerCommunication.BackgroundController;
 using Syrovio.Bt.Core.Converters;
 using Syrovio.Bt.Core.Extensions;
-using Syrovio.Bt.Core.Models.DataStores.Interfaces;
 using System.Threading;
 
 namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
@@ -45,21 +39,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
 
         #region Read Scenes
 
-        public async Task ReadControllerScenesAsync(bool forceRead = false)
-        {
-            if (forceRead || ControllerInfo.ControllerScenes == null)
-            {
-                ControllerInfo.ControllerScenes = ControllerScenes.ReadAllScenes();
-                await UpdateControllerInfoInDataStoreAsync();
-            }
-
-            if (forceRead || ControllerInfo.ControllerScenesGroupcast == null)
-            {
-                ControllerInfo.ControllerScenesGroupcast = ControllerScenesGroupcast.ReadAllScenes();
-                // no need to store in DB, because not 
-            }
-        }
-
         public void ValidateControllerScenes()
         {
             this.ControllerInfo.ControllerScenes.ValidateScenePages();
@@ -77,23 +56,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             await UpdateControllerInfoInDataStoreAsync();
         }
         #endregion
-
-        public async Task LoadControllerParametersAtStartUpAsync()
-        {
-            await this.LoadAndUpdateControllerInfoAtStartUpAsync();
-            await ReadControllerScenesAsync();
-            if (Syrovio.IsAdminApp)
-                await ReadConfigurationParametersAtStartUpFullReadAsync();
-            await LoadLiveDataAtStartUpAsync();
-            LoadFirmwareUpdateMetaData();
-            LoadLiveDataInBackground();
-            // Load fast playtime 
-            if (IsSupportedByApp(AppFeaturesType.TopicCurvesTimers) && IsSupportedByController(ControllerFeaturesType.HclFastPlay))
-            {
-                await HclManager.ReadHclFastPlayTimeFromccAsync();
-                await TimsManager.ReadHclFastPlayTimeFromccAsync();
-            }
-        }
 
         public async void LoadControllerParametersInBackgroundAsync()
         {
@@ -135,13 +97,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             await UpdateControllerInfoInDataStoreAsync();
         }
 
-        public async Task ReadControllerInfoAsync()
-        {
-            // Order is critical!
-            ControllerInfo = new ControllerInfo(Id);
-            await ControllerInfo.ReadControllerParametersAsync();
-        }
-
         public async Task SaveAndUpdateControllerNameAndDescriptionAsync()
         {
             await ControllerInfo.WriteParameterAsync(x => x.Name);
@@ -155,33 +110,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             {
                 await _knownControllersDataStore.SaveOrUpdateAsync(ControllerInfo);
             }
-        }
-
-        public async Task LoadAndUpdateControllerInfoAtStartUpAsync(bool forceRead = false)
-        {
-            if (forceRead || ControllerInfo == null)
-            {
-                await ReadControllerInfoAsync();
-                //revert default languageId in case of unknown controllers
-                if (!_knownControllersManager.IsKnownController(GtinValue))
-                {
-                    ControllerInfo.ResetParameters();
-                    ControllerInfo.LanguageId = AppConfigurationService.GetAppTextLanguageId();
-                }
-                else
-                {
-                    // in case of a known controller we add the controller info from the app configuration
-                    _appConfigurationService.AddControllerFeaturesFromAppConfiguration(this);
-                }
-            }
-
-            if (forceRead || !ControllerInfo.IsUpdated)
-            {
-                await ControllerInfo.LoadControllerParametersAsync();
-                await UpdateControllerInfoInDataStoreAsync();
-            }
-
-            LoadControllerFeaturesSupported();
         }
 
         public void LoadControllerFeaturesSupported()
@@ -199,30 +127,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             ControllerInfo.GetParameter<bool>(x => x.UserPasswordLocked).IsUpdated = true;
             ControllerInfo.GetParameter<string>(x => x.UserPassword).IsUpdated = true;
             ControllerInfo.GetParameter<string>(x => x.AdminPassword).IsUpdated = true;
-        }
-
-        public async Task LoadAndUpdateControllerInfoAtStartUpUserAppAsync(bool forceRead = false)
-        {
-            if (forceRead || ControllerInfo == null)
-            {
-                await ReadControllerInfoAsync();
-                if (!_knownControllersManager.IsKnownController(GtinValue))
-                {
-                    if (ControllerInfo.FwVersion.PartCode == 0)
-                    {
-                        ControllerInfo.SetDemoModeInfo(new Version("1.0.0"), false);
-                    }
-                    ControllerInfo.ResetAllLanguageIds(AppConfigurationService.GetAppTextLanguageId());
-                }
-            }
-
-            if (forceRead || !ControllerInfo.IsUpdated)
-            {
-                await ControllerInfo.LoadControllerParametersAsync();
-                await UpdateControllerInfoInDataStoreAsync();
-            }
-            await ControllerInfo.ReadOpdInfoAsync();
-            LoadControllerFeaturesSupported();
         }
 
         public void ValidateControllerInfoAtStartUpUserApp()

@@ -1,20 +1,15 @@
 using Acr.UserDialogs;
-using Syrovio.Bt.Core.Constants;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Sensors;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
-using Syrovio.Bt.Core.ControllerCommunication.Factories;
 using Syrovio.Bt.Core.Contracts;
 using Syrovio.Bt.Core.Events;
-using Syrovio.Bt.Core.Events.DaliGroupsState;
 using Syrovio.Bt.Core.Extensions;
 using Syrovio.Bt.Core.Helpers;
 using Syrovio.Bt.Core.Messages.CurrentController;
 using Syrovio.Bt.Core.Models;
 using Syrovio.Bt.Core.Models.InputDevice;
-using Syrovio.Bt.Core.Models.JsonSettings;
 using Syrovio.Bt.Core.Utils.MultiPushButton;
 using Prism.Events;
 using System;
@@ -41,81 +36,13 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
 
         public bool AreConfigurationParametersLoaded { get; private set; }
 
-        public async Task LoadConfigurationParametersFastAsync(bool forceLoad = false)
-        {
-            if (!ConfigParameters2.EnableScenesAndGrouping.IsUpdated || forceLoad)
-            {
-                await ExecuteTaskSafely(async () =>
-                    {
-                        await ConfigParameters2.EnableScenesAndGrouping.GetAsync(forceLoad);
-                    }
-                );
-            }
-        }
-
         #region Startup
-
-        public async Task LoadConfigurationParametersAtStartUpAsync(bool forceLoad = false)
-        {
-            var methodTimerStopwatch = Stopwatch.StartNew();
-
-            try
-            {
-                await ExecuteTaskSafely(async () => await LoadOneByteParametersPageAsync(forceLoad));
-                await ExecuteTaskSafely(async () => await LoadTwoByteParametersPageAsync(forceLoad));
-                await ExecuteTaskSafely(async () => await LoadExtendedParametersPageAsync(forceLoad));
-
-                if ((IsFunctionBlockSupported(Function.ScenesAndGrouping) || Type == ControllerTypes.CoreEco) && ConfigurationExtendedParametersPage.SensorDistribution == false)
-                {
-                    await ExecuteTaskSafely(async () => await LoadDaliParametersAsync(forceLoad));
-                }
-            }
-            finally
-            {
-                methodTimerStopwatch.Stop();
-                MethodTimeLogger.Log(MethodInfo.GetCurrentMethod(), methodTimerStopwatch.ElapsedMilliseconds);
-            }
-        }
 
         public void ValidateConfigurationParametersAtStartUp()
         {
             ValidateOneByteParametersPage();
             ValidateTwoByteParametersPage();
             ValidateExtendedParametersPage();
-        }
-
-        private async Task LoadOneByteParametersPageAsync(bool forceLoad = false)
-        {
-            var methodTimerStopwatch = Stopwatch.StartNew();
-
-            try
-            {
-                await ConfigParameters.LsAutomaticSwitchOff.GetAsync(forceLoad);
-                await ConfigParameters.LsAutomaticSwitchOn.GetAsync(forceLoad);
-                await ConfigParameters.MdAutomaticSwitchOn.GetAsync(forceLoad);
-                await ConfigParameters.StandByLevel.GetAsync(forceLoad);
-                await ConfigParameters.StandByLevelState.GetAsync(forceLoad);
-                await ConfigParameters.MaxLightLevel.GetAsync(forceLoad);
-                await ConfigParameters.MinLightLevel.GetAsync(forceLoad);
-                await ConfigParameters.StateAfterPowerFailure.GetAsync(forceLoad);
-                await ConfigParameters.SwitchOnMode.GetAsync(forceLoad);
-                await ConfigParameters.SwitchOnLevel.GetAsync(forceLoad);
-                await ConfigParameters.ErrorFilter.GetAsync(forceLoad);
-                await ConfigParameters.Tolerance.GetAsync(forceLoad);
-                await ConfigParameters.TwDetectionMode.GetAsync(forceLoad);
-                await PresentationMode.GetAsync(forceLoad);
-                await ErrorMuteFlags.GetAsync(forceLoad);
-            }
-            catch (Exception e)
-            {
-                Logger.Current.Exception("LoadOneByteParametersPageAsync", e);
-                throw;
-            }
-            finally
-            {
-                methodTimerStopwatch.Stop();
-                MethodTimeLogger.Log(MethodInfo.GetCurrentMethod(), methodTimerStopwatch.ElapsedMilliseconds);
-            }
         }
 
         private void ValidateOneByteParametersPage()
@@ -139,31 +66,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             ErrorMuteFlags.IsUpdated = true;
         }
 
-        private async Task LoadGroupParametersPageAsync(bool forceLoad = false)
-        {
-            var methodTimerStopwatch = Stopwatch.StartNew();
-
-            try
-            {
-                await ConfigParameters.SwitchOnModeGroups.GetAsync(forceLoad);
-                await ConfigParameters.SwitchOnLevelGroups.GetAsync(forceLoad);
-                await ConfigParameters.StandByLevelGroups.GetAsync(forceLoad);
-                await ConfigParameters.DayLightRegulationOffsetGroups.GetAsync(forceLoad);
-                await ConfigParameters.MaxLightLevelGroups.GetAsync(forceLoad);
-                await ConfigParameters.MinLightLevelGroups.GetAsync(forceLoad);
-            }
-            catch (Exception e)
-            {
-                Logger.Current.Exception("LoadGroupParametersPageAsync", e);
-                throw;
-            }
-            finally
-            {
-                methodTimerStopwatch.Stop();
-                MethodTimeLogger.Log(MethodInfo.GetCurrentMethod(), methodTimerStopwatch.ElapsedMilliseconds);
-            }
-        }
-
         private void ValidateGroupParametersPage()
         {
             var configParameters = Configuration.ConfigParameters;
@@ -174,35 +76,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             configParameters.DayLightRegulationOffsetGroups.IsUpdated = true;
             configParameters.MaxLightLevelGroups.IsUpdated = true;
             configParameters.MinLightLevelGroups.IsUpdated = true;
-        }
-
-        private async Task LoadTwoByteParametersPageAsync(bool forceLoad = false)
-        {
-            var methodTimerStopwatch = Stopwatch.StartNew();
-
-            try
-            {
-                await ConfigParameters.StandByTime.GetAsync(forceLoad);
-                await ConfigParameters.SwitchOnColorTemp.GetAsync(forceLoad);
-                await ConfigParameters.MaxTwLevel.GetAsync(forceLoad);
-                await ConfigParameters.MinTwLevel.GetAsync(forceLoad);
-                await ConfigParameters.PhysMaxCtLevel.GetAsync(forceLoad);
-                await ConfigParameters.PhysMinCtLevel.GetAsync(forceLoad);
-                if (SyrovioDeviceConstants.IsMdInhibitTimeFunctionSupported(ControllerInfoParameters))
-                {
-                    await ConfigParameters.MdInhibitTime.GetAsync(forceLoad);
-                }
-            }
-            catch (Exception e)
-            {
-                Logger.Current.Exception("LoadTwoByteParametersPageAsync", e);
-                throw;
-            }
-            finally
-            {
-                methodTimerStopwatch.Stop();
-                MethodTimeLogger.Log(MethodInfo.GetCurrentMethod(), methodTimerStopwatch.ElapsedMilliseconds);
-            }
         }
 
         private void ValidateTwoByteParametersPage()
@@ -218,29 +91,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             configParameters.MdInhibitTime.IsUpdated = true;
         }
 
-        private async Task LoadExtendedParametersPageAsync(bool forceLoad = false)
-        {
-            var methodTimerStopwatch = Stopwatch.StartNew();
-
-            try
-            {
-                await ConfigParameters.SwitchOffDelayTime.GetAsync(forceLoad);
-                await ConfigParameters.MotionDetection.GetAsync(forceLoad);
-                await ConfigParameters.RegulationValue.GetAsync(forceLoad);
-                await ConfigParameters.DayLightRegulation.GetAsync(forceLoad);
-            }
-            catch (Exception e)
-            {
-                Logger.Current.Exception("LoadExtendedParametersPageAsync", e);
-                throw;
-            }
-            finally
-            {
-                methodTimerStopwatch.Stop();
-                MethodTimeLogger.Log(MethodInfo.GetCurrentMethod(), methodTimerStopwatch.ElapsedMilliseconds);
-            }
-        }
-
         private void ValidateExtendedParametersPage()
         {
             var configParameters = Configuration.ConfigParameters;
@@ -249,63 +99,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             configParameters.MotionDetection.IsUpdated = true;
             configParameters.RegulationValue.IsUpdated = true;
             configParameters.DayLightRegulation.IsUpdated = true;
-        }
-
-        public async Task LoadLiveDataAtStartupAsync(bool forceLoad = false)
-        {
-            try
-            {
-                List<Task> tasks = new List<Task>()
-                {
-                    ConfigurationExtendedParametersPage.LoadAsync(false),
-                    LiveData.ControllerHclState.LoadAsync(false)
-                };
-
-                await ExecuteTaskSafely(async () => await Task.WhenAll(tasks));
-            }
-            catch (Exception e)
-            {
-                Logger.Current.Exception("LoadLiveDataAtStartupAsync", e);
-                throw;
-            }
-        }
-
-        public async Task LoadSceneConfigurationParametersAsync(bool forceUpdate = false)
-        {
-            await ExecuteTaskSafely(async () =>
-            {
-                if ((!ConfigParameters.SceneMap.IsUpdated || forceUpdate))
-                {
-                    await ConfigParameters.SceneMap.GetAsync(forceUpdate);
-
-                    ScenesManager?.UpdateAllParameters(forceUpdate);
-                }
-
-                await ConfigParameters.IntegratedPushButtonBehaviour.GetAsync(forceUpdate);
-                ScenesManager?.UpdateLocalScenes();
-            });
-        }
-
-        private async Task LoadSwarmConfigurationParametersBulkAsync(bool forceLoad = false)
-        {
-            try
-            {
-                await ConfigParameters.SwarmEnable.GetAsync(forceLoad);
-                await ConfigParameters.SwarmArea.GetAsync(forceLoad);
-                await ConfigParameters.SwarmRoom.GetAsync(forceLoad);
-                await ConfigParameters.SwarmZone.GetAsync(forceLoad);
-                await ConfigParameters.SwarmTriggerZones.GetAsync(forceLoad);
-                await ConfigParameters.SwarmMdCmd.GetAsync(forceLoad);
-                await ConfigParameters.SwarmCentralOnCmd.GetAsync(forceLoad);
-                await ConfigParameters.SwarmCentralOffCmd.GetAsync(forceLoad);
-                await ConfigParameters.SwarmRepeatMessage.GetAsync(forceLoad);
-                await ConfigParameters.SwarmRtcSync.GetAsync(forceLoad);
-            }
-            catch (Exception e)
-            {
-                Logger.Current.Exception("LoadSwarmConfigurationParametersBulkAsync", e);
-                throw;
-            }
         }
 
         private void ValidateSwarmConfigurationParameters()
@@ -353,27 +146,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             }
         }
 
-        public async Task LoadLiveDataSlowAsync(bool forceLoad = false)
-        {
-            try
-            {
-                await ExecuteTaskSafely(async () => await LoadGroupsConfigurationPropertiesAsync(forceLoad));
-            }
-            catch (Exception e)
-            {
-                Logger.Current.Exception("LoadLiveDataSlowAsync", e);
-            }
-        }
-
-        public async Task LoadLiveDataPageFastAsync(bool forceLoad = false)
-        {
-            var liveData0 = (LiveData0)LiveData;
-            var parts = ByteArrayUtils.Split(liveData0.LiveDataParameterSetString, 2);
-            var regulationAndErrors = parts[0].ToBytes();
-
-            var methodTimerStopwatch = Stopwatch.StartNew();
-        }
-
         public void ValidateLiveDataPage()
         {
             LiveData.GetParameter(x => x.ActualLightSensorValue).IsUpdated = true;
@@ -388,20 +160,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             LiveData.GetParameter(x => x.GroupingState).IsUpdated = true;
             LiveData.GetParameter(x => x.AddressingState).IsUpdated = true;
             LiveData.GetComplexParameter(x => x.ControllerHclState).IsUpdated = true;
-        }
-
-        private async Task LoadGroupsConfigurationPropertiesAsync(bool forceLoad = false)
-        {
-            await ExecuteTaskSafely(async () =>
-            {
-                await LoadGroupsPcsParameterAsync(ConfigParameters.SwitchOnLevelGroups, forceLoad);
-                await LoadGroupsPcsParameterAsync(ConfigParameters.SwitchOnModeGroups, forceLoad);
-                await LoadGroupsPcsParameterAsync(ConfigParameters.MaxLightLevelGroups, forceLoad);
-                await LoadGroupsPcsParameterAsync(ConfigParameters.MinLightLevelGroups, forceLoad);
-                await LoadGroupsPcsParameterAsync(ConfigParameters.StandByLevelGroups, forceLoad);
-                await LoadGroupsPcsParameterAsync(ConfigParameters.DayLightRegulationOffsetGroups, forceLoad);
-            });
-
         }
 
         private async Task LoadGroupsPcsParameterAsync<T>(GroupsPcsParameter<T> parameter, bool forceLoad = false)
@@ -448,46 +206,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
                     Logger.Current.Exception("LoadDaliParametersAsync", e);
                     throw;
                 }
-            }
-        }
-
-        public async Task LoadSwarmConfigurationParametersAtStartUpAsync(bool forceLoad = false)
-        {
-            var methodTimerStopwatch = Stopwatch.StartNew();
-
-            try
-            {
-                await LoadSwarmConfigurationParametersBulkAsync(forceLoad);
-
-                if (!ConfigParameters.SwarmLastError.IsUpdated || forceLoad)
-                {
-                    await ConfigParameters.SwarmLastError.GetAsync(forceLoad);
-                }
-
-                if (!ConfigParameters.SwarmErrorCounter.IsUpdated || forceLoad)
-                {
-                    await ConfigParameters.SwarmErrorCounter.GetAsync(forceLoad);
-                }
-
-                if (!ConfigParameters.SwarmMdCounter.IsUpdated || forceLoad)
-                {
-                    await ConfigParameters.SwarmMdCounter.GetAsync(forceLoad);
-                }
-
-                if (!ConfigParameters.SwarmSensorCounter.IsUpdated || forceLoad)
-                {
-                    await ConfigParameters.SwarmSensorCounter.GetAsync(forceLoad);
-                }
-
-                if (!ConfigParameters.SwarmMdSlope.IsUpdated || forceLoad)
-                {
-                    await ConfigParameters.SwarmMdSlope.GetAsync(forceLoad);
-                }
-            }
-            finally
-            {
-                methodTimerStopwatch.Stop();
-                MethodTimeLogger.Log(MethodBase.GetCurrentMethod(), methodTimerStopwatch.ElapsedMilliseconds);
             }
         }
 

@@ -78,7 +78,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
         /// <returns>
         /// The <see cref="Task"/>.
         /// </returns>
-        public async Task ReadControllerScenesAsync(bool forceRead)
+        public async Task ReadControllerScenesAsync(bool forceRead = false)
         {
             try
             {
@@ -110,7 +110,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
         /// <returns>
         /// The <see cref="Task"/>.
         /// </returns>
-        private async Task LoadAndUpdateControllerInfoAtStartUpAsync(bool forceRead)
+        public async Task LoadAndUpdateControllerInfoAtStartUpAsync(bool forceRead = false)
         {
             await ControllerInfo.GetVersionParameter(x => x.FwVersion).GetAsync(forceRead).ConfigureAwait(false);
             await ControllerInfo.GetVersionParameter(x => x.HwVersion).GetAsync(forceRead).ConfigureAwait(false);

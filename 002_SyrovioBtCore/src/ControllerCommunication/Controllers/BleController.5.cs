@@ -6,35 +6,9 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Newtonsoft.Json;
-using Syrovio.Bt.Core.ControllerCommunication.Bluetooth;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
 using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration.PowerEvaluation;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration.PowerEvaluation.RgbLedPowerEval;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.ControllerModule.Information;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.ControllerModule.Information.AddonModule.Information;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.ControllerModule.Information.ControllerModuleType.Information;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Diagnostic;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Failures;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Failures.ConfirmedFailures;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Failures.Types;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Grouping;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Grouping.Information;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Grouping.Properties;
-using Syrovio.Bt.Core.ControllerCommunication.Parameter;
-using Syrovio.Bt.Core.ControllerCommunication.Parameter.Container;
-using Syrovio.Bt.Core.ControllerCommunication.Parameter.Container.ConfigurationParameterContainer;
-using Syrovio.Bt.Core.ControllerCommunication.Parameter.Container.ConfigurationParameterContainer.Messages.GroupingParameterContainer;
-using Syrovio.Bt.Core.ControllerCommunication.Parameter.Container.ConfigurationParameterContainer.Messages.GroupingParameterContainer.Message;
-using Syrovio.Bt.Core.ControllerCommunication.Parameter.Container.ConfigurationParameterContainer.Messages.OneByteParameterContainer;
-using Syrovio.Bt.Core.ControllerCommunication.Parameter.Container.ConfigurationParameterContainer.Messages.OneByteParameterContainer.Message;
-using Syrovio.Bt.Core.ControllerCommunication.Parameter.Container.Message;
-using Syrovio.Bt.Core.ControllerCommunication.Parameter.Messages;
-using Syrovio.Bt.Core.ControllerCommunication.Parameter.Messages.ConfigurationParameters;
-using Syrovio.Bt.Core.ControllerCommunication.Parameter.Value;
 using Syrovio.Bt.Core.Contracts;
-using Syrovio.Bt.Core.Contracts.DataStore;
-using Syrovio.Bt.Core.Delegation;
 using Syrovio.Bt.Core.Events;
 using Syrovio.Bt.Core.Helpers;
 using Syrovio.Bt.Core.Models.Enums;
@@ -45,7 +19,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
 {
     public partial class BleController : IBleController
     {
-        private async Task LoadConfigurationParametersFastAsync(bool forceLoad = false)
+        public async Task LoadConfigurationParametersFastAsync(bool forceLoad = false)
         {
             if (!AreConfigurationParametersLoaded || forceLoad)
             {
@@ -83,7 +57,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             }
         }
 
-        private async Task LoadAndUpdateControllerInfoAtStartUpUserAppAsync(bool forceRead = false)
+        public async Task LoadAndUpdateControllerInfoAtStartUpUserAppAsync(bool forceRead = false)
         {
             await ControllerInfo.GetVersionParameter(set => set.FwVersion).GetAsync(forceRead);
             await ControllerInfo.GetVersionParameter(set => set.HwVersion).GetAsync(forceRead);
@@ -97,7 +71,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             await UpdateControllerInfoInDataStoreAsync();
         }
 
-        private async Task LoadConfigurationParametersAtStartUpAsync(bool forceLoad = false)
+        public async Task LoadConfigurationParametersAtStartUpAsync(bool forceLoad = false)
         {
             try
             {

@@ -8,10 +8,8 @@ using Plugin.BLE.Abstractions.EventArgs;
 using Syrovio.Bt.Core.Models.App;
 using System.Linq;
 using System.Collections.Immutable;
-using Syrovio.Bt.Core.Constants;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
 using Syrovio.Bt.Core.Contracts;
-using Syrovio.Bt.Core.ControllerCommunication.Protocol;
 
 namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
 {
@@ -19,7 +17,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
     {
         #region Load parameters
 
-        public async Task LoadLiveDataAtStartupAsync(bool forceLoad)
+        public async Task LoadLiveDataAtStartupAsync(bool forceLoad = false)
         {
             var methodTimerStopwatch = Stopwatch.StartNew();
 
@@ -41,7 +39,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             }
         }
 
-        private async Task LoadExtendedParametersPageAsync(bool forceLoad)
+        private async Task LoadExtendedParametersPageAsync(bool forceLoad = false)
         {
             var methodTimerStopwatch = Stopwatch.StartNew();
 
@@ -78,7 +76,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             }
         }
 
-        private async Task LoadTwoByteParametersPageAsync(bool forceLoad)
+        private async Task LoadTwoByteParametersPageAsync(bool forceLoad = false)
         {
             var methodTimerStopwatch = Stopwatch.StartNew();
 
@@ -118,7 +116,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             }
         }
 
-        private async Task LoadSwarmConfigurationParametersBulkAsync(bool forceLoad)
+        private async Task LoadSwarmConfigurationParametersBulkAsync(bool forceLoad = false)
         {
             var methodTimerStopwatch = Stopwatch.StartNew();
 
@@ -162,7 +160,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             }
         }
 
-        public async Task LoadSceneConfigurationParametersAsync(bool forceUpdate)
+        public async Task LoadSceneConfigurationParametersAsync(bool forceUpdate = false)
         {
             var methodTimerStopwatch = Stopwatch.StartNew();
             try
@@ -183,7 +181,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             }
         }
 
-        public async Task LoadLiveDataSlowAsync(bool forceLoad)
+        public async Task LoadLiveDataSlowAsync(bool forceLoad = false)
         {
             var methodTimerStopwatch = Stopwatch.StartNew();
 

@@ -1,24 +1,6 @@
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.LightSensor;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.ServiceMode;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.ServiceMode.Configuration;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.ServiceMode.Control;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.ServiceMode.LightSensor;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Swarm;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Swarm.Configuration;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Swarm.Control;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Swarm.Runtime;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Zigbee;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Zigbee.Configuration;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Zigbee.Control;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Zigbee.Runtime;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Zigbee.System;
-using Syrovio.Bt.Core.ControllerCommunication.Controller.Zigbee.Translation;
-using Syrovio.Bt.Core.ControllerCommunication.Exceptions;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Swarm.Configuration;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Zigbee.Configuration;
 using Syrovio.Bt.Core.Contracts;
 using Syrovio.Bt.Core.Models;
 using Syrovio.Bt.Core.Models.Enums;
@@ -28,13 +10,7 @@ using Plugin.BLE.Abstractions.Utils;
 using System;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Swarm.ControlAndDiagnostics;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Swarm.Runtime;
 using Syrovio.Bt.Core.Extensions;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Zigbee.System;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Zigbee.Control;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Zigbee.Runtime;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Zigbee.Runtime.Statistics;
 using Syrovio.Bt.Core.Helpers;
 using MethodTimer;
 
@@ -89,7 +65,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
         /// </summary>
         /// <param name="forceLoad"></param>
         [Time]
-        private async Task LoadGroupsConfigurationPropertiesAsync(bool forceLoad)
+        private async Task LoadGroupsConfigurationPropertiesAsync(bool forceLoad = false)
         {
             await LoadGroupsPcsParameterAsync<byte>(Configuration.ConfigParameters.SwitchOnModeGroups, forceLoad);
             await LoadGroupsPcsParameterAsync<byte>(Configuration.ConfigParameters.SwitchOnLevelGroups, forceLoad);
@@ -101,7 +77,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
         }
 
         [Time]
-        public async Task LoadSwarmConfigurationParametersAtStartUpAsync(bool forceLoad)
+        public async Task LoadSwarmConfigurationParametersAtStartUpAsync(bool forceLoad = false)
         {
             try
             {

@@ -13,19 +13,17 @@ using Syrovio.Bt.Core.Contracts.Persistence;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.CurrentConfiguration;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Grouping;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.LiveData;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Scenes;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Swarm;
 using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers;
-using Syrovio.Bt.Core.ControllerCommunication.Exceptions;
+using Syrovio.Bt.Core.Exceptions;
 using Syrovio.Bt.Core.Messages.CurrentController;
 using Syrovio.Bt.Core.Models;
 using Syrovio.Bt.Core.Models.Enums;
 using Syrovio.Bt.Core.Models.HCL;
 using Syrovio.Bt.Core.Services;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Interface;
 using Syrovio.Bt.Core.Utils;
 using Syrovio.Bt.Core.Workaround;
 using Plugin.BLE.Abstractions.Contracts;
@@ -399,22 +397,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             _eventAggregator.GetEvent<InputDeviceIdentifyV2Event>().Publish(data);
         }
 
-        public async Task StartNotificationsAsync()
-        {
-            if (IsTunableWhiteCmdSupported)
-            {
-                await Levels.ListenForValueChangeAsync();
-            }
-            else
-            {
-                await LightLevel.ListenForValueChangeAsync();
-            }
-
-            await IdentifyV2.ListenForValueChangeAsync();
-
-            await ChangeNotification.ListenForValueChangeAsync();
-        }
-
         public void StopNotifications(bool lightLevelOnly = false)
         {
             if (IsTunableWhiteCmdSupported)
@@ -556,10 +538,10 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
                     case EcgDisconnectedException _:
                     case BleCharNotSupportException _:
                     case EcgException _:
-                        Logger.Current.Warning(exception);
+                        Logger.Current.Warning(exception.Message);
                         break;
                     default:
-                        Logger.Current.Exception(exception);
+                        Logger.Current.Exception(nameof(LoadGroupingConfigurationParametersAsync), exception);
                         break;
                 }
             }

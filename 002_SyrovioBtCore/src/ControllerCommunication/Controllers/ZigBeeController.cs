@@ -8,7 +8,6 @@ using Syrovio.Bt.Core.Extensions;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Zigbee.Runtime;
 using Syrovio.Bt.Core.ControllerCommunication.Controllers;
 
 namespace Syrovio.Bt.Core.ControllerCommunication.Controllers

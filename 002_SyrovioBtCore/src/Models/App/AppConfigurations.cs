@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Syrovio.Bt.Core.Contracts.Logging;
-using Syrovio.Bt.Core.Services.Utils;
 
 namespace Syrovio.Bt.Core.Models.App
 {

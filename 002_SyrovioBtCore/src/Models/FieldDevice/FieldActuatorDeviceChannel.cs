@@ -1,6 +1,5 @@
 using Syrovio.Bt.Core.Contracts.Devices;
 using Syrovio.Bt.Core.Models.Enums;
-using Syrovio.Bt.Core.Services.Devices;
 using Syrovio.Bt.Core.Utils;
 
 namespace Syrovio.Bt.Core.Models.FieldDevice

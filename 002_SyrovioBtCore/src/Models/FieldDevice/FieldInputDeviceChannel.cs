@@ -1,7 +1,6 @@
 using Syrovio.Bt.Core.Contracts.Devices;
 using System.Collections.Generic;
 using Syrovio.Bt.Core.Models.Enums;
-using Syrovio.Bt.Core.Services.Devices;
 
 namespace Syrovio.Bt.Core.Models.FieldDevice
 {

@@ -1,6 +1,5 @@
 using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 using Syrovio.Bt.Core.Utils;
-using Syrovio.Bt.Core.Models.Exceptions;
 using System.Threading.Tasks;
 
 namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Grouping

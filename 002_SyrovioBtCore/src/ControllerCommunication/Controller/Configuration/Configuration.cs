@@ -7,9 +7,7 @@ using Syrovio.Bt.Core.Models.InputDevice;
 using SQLite;
 using System.Runtime.Serialization;
 using SQLiteNetExtensions.Attributes;
-using Syrovio.Bt.Core.Repositories;
 using Syrovio.Bt.Core.Models.HCL;
-using Syrovio.Bt.Core.ControllerCommunication.ModuleParameters.Plc;
 using Syrovio.Bt.Core.Models;
 
 namespace Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration

@@ -1,0 +1,14 @@
+using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
+namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration
+{
+    public class DayLightRegulationGroups : GroupsPcsParameter<bool>
+    {
+        public DayLightRegulationGroups(IPcsParameterHandler parameterHandler, bool[] initValue)
+            : base(new ParameterMetaData(TopicIds.ConfigurationParameterInternal, (byte)ConfigurationParameterInternalPropertyIds.DaylightRegulationGroupcast, PropertyType.Medium, "DayLightRegulationGroups", StopConditions.None, 8), parameterHandler,
+                  initValue, PackageSize)
+        {
+        }
+
+        public const int PackageSize = 4;
+    }
+}
