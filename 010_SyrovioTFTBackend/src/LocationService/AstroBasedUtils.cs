@@ -114,7 +114,7 @@ namespace Syrovio.TFTBackend.LocationService
                 lower += sr_max;
                 searching = SunPosition(year, month, day, Convert.ToInt32(Math.Truncate(lower/3600)),
                                  Convert.ToInt32(Math.Truncate((lower%3600)/60)),
-                                 Convert.ToInt32(Math.Truncate(lower))%60, lat, lon, timezone) > 0 && lower > upper;
+                                 Convert.ToInt32(Math.Truncate(lower))%60, lat, lon, timezone) > 0 && lower < upper;
             } while (searching);
 
             var high = lower - sr_max;

@@ -78,7 +78,12 @@ namespace Syrovio.TFTBackend.LocationService
                 Logger.Trace("Unable to get location, may need to increase timeout. Exception: " + ex.Message);
                 tcs.SetException(ex);
             }
-            return tcs.Task.Result;
+            if (await Task.WhenAny(tcs.Task, Task.Delay(timeoutInMilliSeconds)) != tcs.Task)
+            {
+                _locator.PositionChanged -= handler;
+                return null;
+            }
+            return await tcs.Task;
         }
 
         public List<EcgLocation.Location> GetLocations()

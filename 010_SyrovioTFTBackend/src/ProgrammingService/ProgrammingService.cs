@@ -343,14 +343,14 @@ namespace Syrovio.TFTBackend.ProgrammingService
         }
 
         /// <summary>
-        /// An NFC3 tag counts as valid when every content field has a non-null value. An empty
+        /// An NFC3 tag counts as valid when the tag data read holds every content field. An empty
         /// content collection is therefore valid.
         /// </summary>
         private bool IsTagValid(Nfc3Tag tag)
         {
             foreach (var content in tag.TagContent.Content)
             {
-                if (content.Value == null)
+                if (content.Value == null || content.Value.OffsetInBytes + (content.Value.LengthInBits + 7) / 8 > tag.TagContent.StoredTagData.Count)
                     return false;
             }
 
@@ -1747,7 +1747,7 @@ namespace Syrovio.TFTBackend.ProgrammingService
             properties.Remove(properties.Find(x => x.PropertyName == "ValData204-0:MonitoringDataContent"));
             properties.Remove(properties.Find(x => x.PropertyName == "ValData205-0:MonitoringDataContent"));
             properties.Remove(properties.Find(x => x.PropertyName == "ValData206-0:MonitoringDataContent"));
-            properties.Remove(properties.Find(x => x.PropertyName == " ValData202-0")); //Startup Current
+            properties.Remove(properties.Find(x => x.PropertyName == "ValData202-0")); //Startup Current
         }
 
         /// <summary>
@@ -2219,7 +2219,7 @@ namespace Syrovio.TFTBackend.ProgrammingService
                 if (pageIdx != 2)
                 {
                     var servicePasswordUint = BitConverter.ToUInt32(new byte[] { servicePassword[3], servicePassword[2], servicePassword[1], servicePassword[0] }, 0);
-                    destTag.MemoryBanks[0].Data[16] = (byte)GetConfirmationByteOf(servicePasswordUint);
+                    destTag.MemoryBanks[pageIdx].Data[16] = (byte)GetConfirmationByteOf(servicePasswordUint);
                 }
             }
 

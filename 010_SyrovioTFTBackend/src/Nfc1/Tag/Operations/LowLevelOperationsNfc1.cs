@@ -72,7 +72,7 @@ namespace Syrovio.TFTBackend.Nfc1.Tag.Operations
                     }
                     else
                     {
-                        properties = _reader.Read(property.Allocation.ByteOffset, property.Allocation.BitCount).ToList();
+                        properties = _reader.Read(property.Allocation.ByteOffset, 1).ToList();
                         value = properties.Count > 0  ? ReadBitValue(0, property.Allocation.BitOffset, property.Allocation.BitCount, properties) : 0;
                     }
 
@@ -199,12 +199,12 @@ namespace Syrovio.TFTBackend.Nfc1.Tag.Operations
             {
                 var existingByte = _reader.Read(property.Allocation.ByteOffset, 1).ToArray();
                 var mask = MaskFromPositionSize(property.Allocation.BitOffset, property.Allocation.BitCount);
-                writeMem.Add(CalculateBitValue(existingByte[0], mask, value[property.Allocation.BitOffset]));
+                writeMem.Add(CalculateBitValue(existingByte[0], mask, (byte)((value[0] << property.Allocation.BitOffset) & mask)));
             }
 
-            if (BitConverter.IsLittleEndian)
+            if (BitConverter.IsLittleEndian && property.Allocation.NetworkByteOrder != Allocation.ByteOrder.Lsb)
             {
-                writeMem.ToList().Reverse();
+                writeMem.Reverse();
             }
 
             _reader.Write(property.Allocation.ByteOffset, writeMem);
