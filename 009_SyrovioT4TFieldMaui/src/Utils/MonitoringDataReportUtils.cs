@@ -179,7 +179,7 @@ internal class MonitoringDataReportUtils
                     // From Android API level 33 the media permission is checked; below that,
                     // storage read and write must both be granted. Each check may show a system
                     // prompt.
-                    if ((Int32)Android.OS.Build.VERSION.SdkInt >= 33)
+                    if (OperatingSystem.IsAndroidVersionAtLeast(33))
                     {
                         currentPermissionStatus = await PermissionUtils.Instance.CheckPermissionStatus<Permissions.Media>();
                     }

@@ -7,7 +7,6 @@
  * so they depend on an earlier report call on the one shared instance. Saving first checks storage
  * permissions and returns null when they are missing.
  */
-using Android.OS;
 using CsvHelper;
 using CsvHelper.Configuration;
 using Microsoft.Maui.ApplicationModel;
@@ -179,7 +178,7 @@ namespace Syrovio.T4TField.Maui.Utils
                         // From API level 33 the Media permission alone decides. On older versions
                         // both storage read and write must be granted, otherwise the status stays
                         // Denied.
-                        if ((int)Build.VERSION.SdkInt >= 33)
+                        if (OperatingSystem.IsAndroidVersionAtLeast(33))
                         {
                             storagePermission = await PermissionUtils.Instance.CheckPermissionStatus<Media>();
                         }
@@ -231,7 +230,7 @@ namespace Syrovio.T4TField.Maui.Utils
         public async Task<string> CreateRaw()
         {
             PermissionStatus storagePermission = PermissionStatus.Denied;
-            if ((int)Build.VERSION.SdkInt >= 33)
+            if (OperatingSystem.IsAndroidVersionAtLeast(33))
             {
                 storagePermission = await PermissionUtils.Instance.CheckPermissionStatus<Media>();
             }

@@ -197,7 +197,7 @@ internal class ReportUtils
         // From Tiramisu upward only the Media permission status decides. Older levels need both
         // StorageRead and StorageWrite granted. Any other combination, for example read granted
         // but write denied, counts as Denied.
-        if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.Tiramisu)
+        if (OperatingSystem.IsAndroidVersionAtLeast(33))
         {
             status = await PermissionUtils.Instance.CheckPermissionStatus<Microsoft.Maui.ApplicationModel.Permissions.Media>();
         }
