@@ -25,7 +25,7 @@ namespace MvvmCross.ViewModels
             return RaisePropertyChanged(name);
         }
 
-        public Task RaiseAllPropertiesChanged()
+        public virtual Task RaiseAllPropertiesChanged()
         {
             return RaisePropertyChanged(new PropertyChangedEventArgs(string.Empty));
         }

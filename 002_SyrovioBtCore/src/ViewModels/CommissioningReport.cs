@@ -1,4 +1,3 @@
-using Syrovio.Bt.Core.Contracts.ReportGenerator;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
 using Syrovio.Bt.Core.Models.App;
 using Syrovio.Bt.Core.Resources;
@@ -41,7 +40,7 @@ namespace Syrovio.Bt.Core.ViewModels
 
         public List<int> ListOfCommissioningIds { get; set; } = new List<int>();
 
-        public List<Commissioning> ListOfCommissionings { get; set; } = new List<Commissioning>();
+        public List<Models.App.Commissioning> ListOfCommissionings { get; set; } = new List<Models.App.Commissioning>();
 
         public List<ControllerInfo> ListOfControllers { get; set; }
     }

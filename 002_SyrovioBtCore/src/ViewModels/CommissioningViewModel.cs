@@ -8,7 +8,7 @@ namespace Syrovio.Bt.Core.ViewModels
 {
     public class CommissioningViewModel : ListItemViewModel
     {
-        public CommissioningViewModel(Commissioning commissioning, Action<ListItemViewModel> selectItemAction, Action<ListItemViewModel> clickItemAction)
+        public CommissioningViewModel(Models.App.Commissioning commissioning, Action<ListItemViewModel> selectItemAction, Action<ListItemViewModel> clickItemAction)
             : base(selectItemAction, clickItemAction)
         {
             ItemIconSource = (string)(new ControllerTypeToCommissioningImageValueConverter().Convert(commissioning.Type, null, null, null));
@@ -17,7 +17,7 @@ namespace Syrovio.Bt.Core.ViewModels
             Date = commissioning.LastModified;
         }
 
-        public Commissioning Commissioning { get; }
+        public Models.App.Commissioning Commissioning { get; }
 
         public DateTime Date { get; private set; }
 

@@ -32,7 +32,7 @@ namespace Syrovio.Bt.Core.ViewModels
         private const int MaxDescriptionSize = 256;
 
         private List<ControllerInfo> _Controllers;
-        private List<Commissioning> _commissionings;
+        private List<Models.App.Commissioning> _commissionings;
         private List<Project> _projects;
 
         private SelectControllerViewModel.Parameter _selectDeviceViewModelParameter;
@@ -452,7 +452,7 @@ namespace Syrovio.Bt.Core.ViewModels
             await this.RaisePropertyChanged(nameof(CanSend));
         }
 
-        private async Task<List<Commissioning>> LoadDeviceCommissioningsAsync(Filter filter)
+        private async Task<List<Models.App.Commissioning>> LoadDeviceCommissioningsAsync(Filter filter)
         {
             try
             {
@@ -461,7 +461,7 @@ namespace Syrovio.Bt.Core.ViewModels
             catch (Exception ex)
             {
                 Track.TrackWarning(ex, GetType().Name, nameof(LoadDeviceCommissioningsAsync));
-                return new List<Commissioning>();
+                return new List<Models.App.Commissioning>();
             }
         }
 

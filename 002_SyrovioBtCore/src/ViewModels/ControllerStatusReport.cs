@@ -30,6 +30,6 @@ namespace Syrovio.Bt.Core.ViewModels
 
         public List<ControllerInfo> ListOfControllers{ get; set; }
         public List<int> ListOfCommissioningIds { get; set; } = new List<int>();
-        public List<Commissioning> ListOfCommissionings { get; set; } = new List<Commissioning>();
+        public List<Models.App.Commissioning> ListOfCommissionings { get; set; } = new List<Models.App.Commissioning>();
     }
 }

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Syrovio.Bt.Core.Business.LightLevelFilter;
-using Syrovio.Bt.Core.Business.LightLevelProcessor;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 using Syrovio.Bt.Core.Helpers;
 using Syrovio.Bt.Core.Models.Enums;

@@ -12,7 +12,6 @@ using System;
 using System.Threading.Tasks;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
 using Syrovio.Bt.Core.ControllerCommunication.Controllers;
-using Syrovio.Bt.Core.Messages.BluetoothDiscovery;
 using Xamarin.Forms;
 using NetworkDeviceViewModel = Syrovio.Bt.Core.ViewModels.Items.NetworkDeviceViewModel;
 

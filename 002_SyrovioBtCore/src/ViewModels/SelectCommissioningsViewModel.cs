@@ -17,12 +17,12 @@ namespace Syrovio.Bt.Core.ViewModels
         {
             public Parameter(bool isModal) : base(isModal)
             {
-                Commissionings = new List<Commissioning>();
+                Commissionings = new List<Models.App.Commissioning>();
                 SelectedCommissionings = new List<int>();
                 AllowMultipleSelection = true;
             }
 
-            public List<Commissioning> Commissionings { get; set; }
+            public List<Models.App.Commissioning> Commissionings { get; set; }
             public List<int> SelectedCommissionings { get; set; }
             public Action OnOk { get; set; }
             public bool AllowMultipleSelection { get; }
@@ -54,7 +54,7 @@ namespace Syrovio.Bt.Core.ViewModels
         protected override Task<List<CommissioningViewModel>> LoadAllFromDataStoreAsync()
         {
             List<CommissioningViewModel> items = new List<CommissioningViewModel>();
-            foreach (Commissioning commissioning in _parameter.Commissionings)
+            foreach (Models.App.Commissioning commissioning in _parameter.Commissionings)
             {
                 CommissioningViewModel item = new CommissioningViewModel(commissioning, SelectItemAction);
                 items.Add(item);

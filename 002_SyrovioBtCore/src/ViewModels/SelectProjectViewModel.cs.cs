@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Acr.UserDialogs;
 using Syrovio.Bt.Core.Extensions;
 using Syrovio.Bt.Core.Helpers;
-using Syrovio.Bt.Core.Messages.CurrentConnection;
 using Syrovio.Bt.Core.Messages.CurrentController;
 using Syrovio.Bt.Core.Models.App;
 using Syrovio.Bt.Core.ViewModels.Common;

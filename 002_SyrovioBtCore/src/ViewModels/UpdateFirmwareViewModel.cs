@@ -19,8 +19,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Plugin.Settings;
-using Prism.Ioc;
-using Syrovio.Bt.Core.ViewModels.Control;
 
 namespace Syrovio.Bt.Core.ViewModels
 {

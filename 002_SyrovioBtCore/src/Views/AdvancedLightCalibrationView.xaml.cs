@@ -8,7 +8,6 @@ using Syrovio.Bt.Core.Views.Common;
 
 namespace Syrovio.Bt.Core.Views
 {
-    [XamlFilePath("Views/AdvancedLightCalibrationView.xaml")]
     public partial class AdvancedLightCalibrationView : BaseView
     {
         public AdvancedLightCalibrationView()

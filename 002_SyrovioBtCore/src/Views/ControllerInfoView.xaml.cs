@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Syrovio.Bt.Core.Views
 {
-    [XamlFilePath("Views/ControllerInfoView.xaml")]
     public partial class ControllerInfoView : BaseView
     {
         public ControllerInfoView()

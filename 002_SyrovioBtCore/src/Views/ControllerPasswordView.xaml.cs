@@ -1,5 +1,4 @@
 using Syrovio.Bt.Core.Resources;
-using Syrovio.Bt.Core.Utilities;
 using Syrovio.Bt.Core.Views.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

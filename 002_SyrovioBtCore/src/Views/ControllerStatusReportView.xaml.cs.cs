@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Syrovio.Bt.Core.Views
 {
-    [XamlFilePath("Views/ControllerStatusReportView.xaml")]
     public partial class ControllerStatusReportView : BaseView
     {
         public ControllerStatusReportView()

@@ -8,7 +8,6 @@ using Syrovio.Bt.Core.Utils;
 
 namespace Syrovio.Bt.Core.Views
 {
-    [XamlFilePath("Views/MasterDetailView.xaml")]
     [MvxMasterDetailPagePresentation(masterDetailPosition: MasterDetailPosition.Root, WrapInNavigationPage = false, NoHistory = true)]
     public partial class MasterDetailView : MvxMasterDetailPage
     {

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 namespace Syrovio.Bt.Core.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/MasterDetailViewDetail.xaml")]
     public partial class MasterDetailViewDetail : MvxContentPage
     {
         public MasterDetailViewDetail()

@@ -11,7 +11,6 @@ namespace Syrovio.Bt.Core.ViewModels.ConfigurationPage
     using Messages.CurrentController;
     using Models.Enums;
     using Models.HCL;
-    using Prism.Ioc;
     using Resources;
     using Services;
     using System;

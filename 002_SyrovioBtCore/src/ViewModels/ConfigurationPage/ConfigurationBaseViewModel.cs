@@ -26,7 +26,6 @@ using Syrovio.Bt.Core.Models.InputDevice;
 using Syrovio.Bt.Core.Resources;
 using Syrovio.Bt.Core.Utils;
 using Syrovio.Bt.Core.ViewModels.Common;
-using Syrovio.Bt.Core.ViewModels.Daylight;
 using Syrovio.Bt.Core.ViewModels.DiscoveryControllers;
 using Syrovio.Bt.Core.ViewModels.Hcl;
 using Syrovio.Bt.Core.ViewModels.InputDeviceList;

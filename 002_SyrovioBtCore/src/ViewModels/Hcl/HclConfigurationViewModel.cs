@@ -6,7 +6,6 @@ using Syrovio.Bt.Core.Contracts;
 using Syrovio.Bt.Core.Events;
 using Syrovio.Bt.Core.Helpers;
 using Syrovio.Bt.Core.Models.HCL;
-using Syrovio.Bt.Core.Models.HCL.Dynamic;
 using Syrovio.Bt.Core.Resources;
 using Syrovio.Bt.Core.Utils;
 using Syrovio.Bt.Core.ViewModels.Common;

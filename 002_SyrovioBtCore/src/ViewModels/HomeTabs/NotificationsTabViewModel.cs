@@ -17,7 +17,6 @@ using Syrovio.Bt.Core.Resources;
 using Syrovio.Bt.Core.Services;
 using Syrovio.Bt.Core.Utils;
 using Syrovio.Bt.Core.ViewModels.Common;
-using Syrovio.Bt.Core.ViewModels.Modals;
 using Syrovio.Bt.Core.ViewModels.Troubleshooting.DaliShortcut;
 using Syrovio.Bt.Core.ViewModels.Troubleshooting.NoDALIDetected;
 using Xamarin.Forms;

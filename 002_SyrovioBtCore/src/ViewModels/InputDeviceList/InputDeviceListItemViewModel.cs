@@ -1,13 +1,9 @@
 using Acr.UserDialogs;
 using Syrovio.Bt.Core.ControllerCommunication;
-using Syrovio.Bt.Core.Models.Databases.SQLiteTables;
 using Syrovio.Bt.Core.Models.Enums;
 using Syrovio.Bt.Core.Utils;
 using Syrovio.Bt.Core.ViewModels.Common;
-using Syrovio.Bt.Core.ViewModels.Interfaces;
 using Syrovio.Bt.Core.ViewModels.InputDeviceList.MultiPushButton;
-using Syrovio.Bt.Core.ViewModels.InputDeviceList.MultiPushButton.Integrated;
-using Syrovio.Bt.Core.ViewModels.InputDeviceList.MultiPushButton.MultiPbTemplates;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,13 +10,10 @@ using Syrovio.Bt.Core.Helpers;
 using Syrovio.Bt.Core.Messages.Bluetooth;
 using Syrovio.Bt.Core.Resources;
 using Syrovio.Bt.Core.Utils;
-using Syrovio.Bt.Core.Utils.Consts;
 using Syrovio.Bt.Core.ViewModels.Common;
 using Xamarin.Forms;
 using Acr.UserDialogs;
-using Syrovio.Bt.Core.InternetCommunication.Models.Controller;
 using Syrovio.Bt.Core.ControllerCommunication;
-using Syrovio.Bt.Core.Utils.Extension;
 using Syrovio.Bt.Core.Extensions;
 
 namespace Syrovio.Bt.Core.ViewModels.Items

@@ -8,8 +8,6 @@ using Syrovio.Bt.Core.ControllerCommunication.BleParameters.LiveData;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.SecureAuthentication;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
 using Syrovio.Bt.Core.Models.Enums;
-using Syrovio.Bt.Core.Models.Interfaces;
-using Syrovio.Bt.Core.PermissionService;
 using Syrovio.Bt.Core.Resources;
 using Syrovio.Bt.Core.Utils;
 using Syrovio.Bt.Core.ViewModels.Items;

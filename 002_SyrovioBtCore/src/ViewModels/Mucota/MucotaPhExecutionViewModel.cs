@@ -533,7 +533,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
         }
 
 
-        protected async Task<bool> TryToConnectAndAuthenticateAsync(MucotaControllerViewModel controller, System.Threading.CancellationTokenSource cancellationToken, SecureAuthentication.UserType userType = SecureAuthentication.UserType.Admin)
+        protected async Task<bool> TryToConnectAndAuthenticateAsync(MucotaControllerViewModel controller, System.Threading.CancellationTokenSource cancellationToken, ControllerCommunication.BleParameters.SecureAuthentication.UserType userType = ControllerCommunication.BleParameters.SecureAuthentication.UserType.Admin)
         {
             var pwd = controller.KnownAdminPassword ?? "";
 

@@ -15,8 +15,6 @@ using Syrovio.Bt.Core.Contracts.Persistence;
 using Syrovio.Bt.Core.Events;
 using Syrovio.Bt.Core.Extensions;
 using Syrovio.Bt.Core.ViewModels.Items;
-using Syrovio.Bt.Core.Utils.Consts;
-using Syrovio.Bt.Core.JsonModels.Mucota;
 
 namespace Syrovio.Bt.Core.ViewModels.Mucota
 {

@@ -1,14 +1,11 @@
 using Acr.UserDialogs;
 using Syrovio.Bt.Core.Contracts;
-using Syrovio.Bt.Core.Contracts.Services;
 using Syrovio.Bt.Core.ControllerCommunication;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 using Syrovio.Bt.Core.Exceptions;
 using Syrovio.Bt.Core.Models;
 using Syrovio.Bt.Core.Resources;
-using Syrovio.Bt.Core.Strings;
 using Syrovio.Bt.Core.Utils;
-using Syrovio.Bt.Core.ViewModels.Control;
 using Syrovio.Bt.Core.ViewModels.Common;
 using System.Reactive.Linq;
 using System.Windows.Input;

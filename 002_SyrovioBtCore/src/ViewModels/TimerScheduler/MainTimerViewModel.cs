@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using Syrovio.Bt.Core.Contracts;
-using Syrovio.Bt.Core.Contracts.Services;
 using Syrovio.Bt.Core.Exceptions;
 using Syrovio.Bt.Core.Models;
 using Syrovio.Bt.Core.Resources;

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Syrovio.Bt.Core.Views.ConfigurationPage
 {
-  [XamlFilePath("Views/ConfigurationPage/ActiveControllerConfigurationView.xaml")]
   public partial class ActiveControllerConfigurationView
   {
     public ActiveControllerConfigurationView()

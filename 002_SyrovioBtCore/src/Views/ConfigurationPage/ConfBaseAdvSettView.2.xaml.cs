@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Syrovio.Bt.Core.Views.ConfigurationPage
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConfBaseAdvSettView : ContentView
     {
         private void InitializeComponent()

@@ -1,5 +1,4 @@
 using Syrovio.Bt.Core.Resources;
-using Syrovio.Bt.Core.Services.Localization;
 using Syrovio.Bt.Core.Views.Common.Controls.Cells;
 using Syrovio.Bt.Core.ViewModels.ConfigurationPage;
 using Xamarin.Forms;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Syrovio.Bt.Core.Views.HomeTabs
 {
-    [XamlFilePath("Views/HomeTabs/ScenesTabView.xaml")]
     public partial class ScenesTabView : BaseView
     {
         public ScenesTabView()

@@ -102,7 +102,7 @@ namespace Syrovio.Bt.Core.Views.InputDeviceList
 
     #region InputDeviceTemplateSelector
 
-    public class InputDeviceTemplateSelector : DataTemplateSelector
+    public class InputDeviceTemplateSelector : Xamarin.Forms.DataTemplateSelector
     {
         bool _advancedViewMode;
 

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Syrovio.Bt.Core.Views.Mucota
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MucotaPhActionsView : ContentView
     {
         private void InitializeComponent()

@@ -11,5 +11,9 @@ namespace Syrovio.Bt.Core.ViewModels.Troubleshooting.DaliNoise
         {
 
         }
+
+        public override void OnStepComplete(BaseStepViewModel completedStep)
+        {
+        }
     }
 }

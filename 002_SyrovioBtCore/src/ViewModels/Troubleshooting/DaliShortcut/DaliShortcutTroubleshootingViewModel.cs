@@ -5,7 +5,6 @@ using Syrovio.Bt.Core.Exceptions;
 using Syrovio.Bt.Core.Utils;
 using System;
 using Syrovio.Bt.Core.Resources;
-using Syrovio.Bt.Core.Strings;
 using Syrovio.Bt.Core.ViewModels.Troubleshooting.NoDALIDetected;
 
 namespace Syrovio.Bt.Core.ViewModels.Troubleshooting.DaliShortcut

@@ -10,7 +10,6 @@ using System.Collections;
 using System.Collections.Specialized;
 using Syrovio.Bt.Core.Utils;
 using Syrovio.Bt.Core.ViewModels.Common;
-using Syrovio.Bt.Core.Xml;
 using Xamarin.Forms;
 
 namespace Syrovio.Bt.Core.Views.Common.Controls

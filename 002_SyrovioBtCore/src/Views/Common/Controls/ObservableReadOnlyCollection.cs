@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
-using Syrovio.Bt.Core.Model;
 using Syrovio.Bt.Core.ViewModels;
 
 

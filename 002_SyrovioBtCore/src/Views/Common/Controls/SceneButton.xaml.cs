@@ -15,7 +15,7 @@ using Xamarin.Forms;
 
 namespace Syrovio.Bt.Core.Views.Common.Controls
 {
-	public partial class SceneButton : Grid
+	public partial class SceneButton : Xamarin.Forms.Grid
     {
 
         /// <summary>

@@ -1,6 +1,4 @@
 using MvvmCross.Forms.Views;
-using Syrovio.Bt.Core.Common.Constants;
-using Syrovio.Bt.Core.ViewModel.Troubleshooting.DaliShortCut;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

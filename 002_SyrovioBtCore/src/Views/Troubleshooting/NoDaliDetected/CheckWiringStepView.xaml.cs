@@ -1,4 +1,3 @@
-using Syrovio.Bt.Core.Services.Translation;
 using Syrovio.Bt.Core.Views.Common.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,3 @@
-using Syrovio.Bt.Core.Services.Navigation;
-using Syrovio.Bt.Core.Services.Settings;
-using Syrovio.Bt.Core.Services.Telemetry;
-using Syrovio.Bt.Core.Services.Translation;
 using Syrovio.Bt.Core.ViewModels.Common;
 using Syrovio.Bt.Core.Views.Common;
 using Prism.Events;

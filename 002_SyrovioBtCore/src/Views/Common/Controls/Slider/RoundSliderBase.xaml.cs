@@ -8,8 +8,7 @@ using Point = Xamarin.Forms.Point;
 
 namespace Syrovio.Bt.Core.Views.Common.Controls.Slider
 {
-    [XamlFilePath("Views/Common/Controls/Slider/RoundSliderBase.xaml")]
-    public abstract partial class RoundSliderBase : ContentView
+    public abstract partial class RoundSliderBase : Xamarin.Forms.ContentView
     {
         public static readonly BindableProperty ValueProperty = BindableProperty.Create("Value", typeof(int), typeof(RoundSliderBase), 0, BindingMode.TwoWay, null, PropertyValueChanged, null, null, null);
 

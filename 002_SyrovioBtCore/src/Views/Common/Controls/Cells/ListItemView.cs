@@ -1,0 +1,159 @@
+/*
+ * A row of a settings-like list: an optional icon, a title with an optional description below it,
+ * a parameter view on the right (a switch, an entry, a value), an optional arrow, and extended
+ * content under the row. When the row is selectable a tap runs ClickItemCommand. Like
+ * ButtonListItemView it draws a separator line under itself unless HasSeparator is false.
+ */
+using System.Windows.Input;
+using Xamarin.Forms;
+
+namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
+{
+    public class ListItemView : Grid
+    {
+        private readonly Image _iconImage;
+        private readonly Label _titleLabel;
+        private readonly Label _descriptionLabel;
+        private readonly ContentView _parameterContent;
+        private readonly Label _arrowLabel;
+        private readonly ContentView _extendedContent;
+        private readonly BoxView _separatorLine;
+
+        public ListItemView()
+        {
+            RowSpacing = 0;
+            ColumnSpacing = 5;
+            Padding = new Thickness(10, 5, 5, 0);
+            RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+
+            _iconImage = new Image { HeightRequest = 30, WidthRequest = 30, VerticalOptions = LayoutOptions.Center, IsVisible = false };
+            _titleLabel = new Label { VerticalOptions = LayoutOptions.Center };
+            _descriptionLabel = new Label { FontSize = 12, TextColor = Styles.SecondaryDarkTextColor, IsVisible = false };
+            _parameterContent = new ContentView { VerticalOptions = LayoutOptions.Center };
+            _arrowLabel = new Label { Text = ">", VerticalOptions = LayoutOptions.Center, TextColor = Styles.SecondaryDarkTextColor, IsVisible = false };
+            _extendedContent = new ContentView { IsVisible = false };
+            _separatorLine = new BoxView { BackgroundColor = Color.FromRgb(240, 240, 240), HeightRequest = 1 };
+
+            Children.Add(_iconImage, 0, 0);
+            SetRowSpan(_iconImage, 2);
+            Children.Add(_titleLabel, 1, 0);
+            Children.Add(_descriptionLabel, 1, 1);
+            Children.Add(_parameterContent, 2, 0);
+            SetRowSpan(_parameterContent, 2);
+            Children.Add(_arrowLabel, 3, 0);
+            SetRowSpan(_arrowLabel, 2);
+            Children.Add(_extendedContent, 0, 2);
+            SetColumnSpan(_extendedContent, 4);
+            Children.Add(_separatorLine, 0, 3);
+            SetColumnSpan(_separatorLine, 4);
+
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += (sender, e) =>
+            {
+                if (IsSelectable && ClickItemCommand?.CanExecute(null) == true)
+                {
+                    ClickItemCommand.Execute(null);
+                }
+            };
+            GestureRecognizers.Add(tap);
+        }
+
+        public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(ListItemView), string.Empty,
+            propertyChanged: (bindable, oldValue, newValue) => ((ListItemView)bindable)._titleLabel.Text = (string)newValue);
+
+        public static readonly BindableProperty DescriptionProperty = BindableProperty.Create(nameof(Description), typeof(string), typeof(ListItemView), string.Empty,
+            propertyChanged: (bindable, oldValue, newValue) =>
+            {
+                var control = (ListItemView)bindable;
+                control._descriptionLabel.Text = (string)newValue;
+                control._descriptionLabel.IsVisible = !string.IsNullOrEmpty((string)newValue);
+            });
+
+        public static readonly BindableProperty IconImageProperty = BindableProperty.Create(nameof(IconImage), typeof(ImageSource), typeof(ListItemView), null,
+            propertyChanged: (bindable, oldValue, newValue) =>
+            {
+                var control = (ListItemView)bindable;
+                control._iconImage.Source = (ImageSource)newValue;
+                control._iconImage.IsVisible = newValue != null;
+            });
+
+        public static readonly BindableProperty ClickItemCommandProperty = BindableProperty.Create(nameof(ClickItemCommand), typeof(ICommand), typeof(ListItemView));
+
+        public static readonly BindableProperty IsSelectableProperty = BindableProperty.Create(nameof(IsSelectable), typeof(bool), typeof(ListItemView), true);
+
+        public static readonly BindableProperty HasArrowProperty = BindableProperty.Create(nameof(HasArrow), typeof(bool), typeof(ListItemView), false,
+            propertyChanged: (bindable, oldValue, newValue) => ((ListItemView)bindable)._arrowLabel.IsVisible = (bool)newValue);
+
+        public static readonly BindableProperty ParameterViewProperty = BindableProperty.Create(nameof(ParameterView), typeof(View), typeof(ListItemView), null,
+            propertyChanged: (bindable, oldValue, newValue) => ((ListItemView)bindable)._parameterContent.Content = (View)newValue);
+
+        public static readonly BindableProperty ExtendedContentProperty = BindableProperty.Create(nameof(ExtendedContent), typeof(View), typeof(ListItemView), null,
+            propertyChanged: (bindable, oldValue, newValue) =>
+            {
+                var control = (ListItemView)bindable;
+                control._extendedContent.Content = (View)newValue;
+                control._extendedContent.IsVisible = newValue != null;
+            });
+
+        public string Title
+        {
+            get => (string)GetValue(TitleProperty);
+            set => SetValue(TitleProperty, value);
+        }
+
+        public string Description
+        {
+            get => (string)GetValue(DescriptionProperty);
+            set => SetValue(DescriptionProperty, value);
+        }
+
+        public ImageSource IconImage
+        {
+            get => (ImageSource)GetValue(IconImageProperty);
+            set => SetValue(IconImageProperty, value);
+        }
+
+        public ICommand ClickItemCommand
+        {
+            get => (ICommand)GetValue(ClickItemCommandProperty);
+            set => SetValue(ClickItemCommandProperty, value);
+        }
+
+        public bool IsSelectable
+        {
+            get => (bool)GetValue(IsSelectableProperty);
+            set => SetValue(IsSelectableProperty, value);
+        }
+
+        public bool HasArrow
+        {
+            get => (bool)GetValue(HasArrowProperty);
+            set => SetValue(HasArrowProperty, value);
+        }
+
+        public bool HasSeparator
+        {
+            get => _separatorLine.IsVisible;
+            set => _separatorLine.IsVisible = value;
+        }
+
+        public View ParameterView
+        {
+            get => (View)GetValue(ParameterViewProperty);
+            set => SetValue(ParameterViewProperty, value);
+        }
+
+        public View ExtendedContent
+        {
+            get => (View)GetValue(ExtendedContentProperty);
+            set => SetValue(ExtendedContentProperty, value);
+        }
+    }
+}
