@@ -25,6 +25,12 @@ namespace Acr.UserDialogs
         public string Message { get; set; }
         public string OkText { get; set; } = "Ok";
         public string CancelText { get; set; } = "Cancel";
+
+        public ConfirmConfig SetCancelText(string text)
+        {
+            this.CancelText = text;
+            return this;
+        }
     }
 
     public class PromptConfig

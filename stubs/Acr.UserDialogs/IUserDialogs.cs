@@ -22,6 +22,8 @@ namespace Acr.UserDialogs
         IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null);
         IProgressDialog Progress(ProgressDialogConfig config);
         IDisposable Toast(string title, TimeSpan? dismissTimer = null);
+        IDisposable Alert(AlertConfig config) => this.Alert(config.Message, config.Title, config.OkText);
+        Task AlertAsync(AlertConfig config, CancellationToken? cancelToken = null) => this.AlertAsync(config.Message, config.Title, config.OkText, cancelToken);
     }
 
     public static class UserDialogs
