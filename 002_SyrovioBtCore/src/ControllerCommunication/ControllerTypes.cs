@@ -25,6 +25,13 @@ namespace Syrovio.Bt.Core.ControllerCommunication
         DaliEcoBt = 4,
 
         [EnumMember(Value = "DALI Eco RTC BT")]
-        DaliEcoRtcBt = 5
+        DaliEcoRtcBt = 5,
+
+        // Controllers with integrated push-button inputs (the demo's virtual devices simulate their inputs)
+        PbCh1m2 = 6,
+        PbCh1m2s = 7,
+        PbCh1m4 = 8,
+        PbCh3m8 = 9,
+        PBCCh3m1 = 10
     }
 }

@@ -35,6 +35,10 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
         MinLightLevelGroups,
         GearDaliFailureLevel,
         GearDaliPowerOnLevel,
+        MacAddress,
+        ParameterMode,
+        HwVersion,
+        FirmwareVersion,
 
         PushButtonCouplerBehaviour = 41,
         PushButtonCouplerAdvBehaviour,
@@ -52,6 +56,14 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
         PhysicalMaxTwLevel,
         PhysicalMinTwLevel,
         MotionDetectionInhibitTime,        
+
+        // Names of the 2-byte page ids as the demo controller's store knows them
+        TwDetectionModePL1 = 129,
+        WarmTemperature = 130,
+        CoolTemperature = 131,
+        TwRegulationStep = 132,
+        MinimalTwTemperatureStep = 133,
+        LowTwDimmingSpeed = 134,
     }
 
     public enum ConfigurationIndexes : byte
