@@ -1,8 +1,8 @@
 using System.Linq;
-using Syrovio.Xamarin.Core.Common.Utils;
-using Syrovio.Xamarin.Core.ControllerCommunication.BleParameterHandling;
+using Syrovio.Bt.Core.Utils;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 
-namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network
+namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
 {
     public class ControllerName : PcsParameter<byte[]>
     {

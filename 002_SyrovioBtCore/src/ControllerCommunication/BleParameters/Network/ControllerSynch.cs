@@ -1,7 +1,8 @@
 using System;
-using Syrovio.Xamarin.Core.ControllerCommunication.BleParameterHandling;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
+using Syrovio.Bt.Core.Utils;
 
-namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network
+namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
 {
     public class ControllerSynch : PcsParameter<byte[]>
     {
@@ -14,7 +15,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network
         #region Constructors
 
         public ControllerSynch(IPcsParameterHandler parameterHandler, byte zIndex = 0x00)
-            : base(new ParameterMetaData(TopicIds.Network, 8, PropertyType.Medium, typeof(ControllersList).Name, StopCondition.None, 8), parameterHandler, new byte[PackageSize])
+            : base(new ParameterMetaData(TopicIds.Network, 8, PropertyType.Medium, typeof(ControllersList).Name, StopConditions.None, 8), parameterHandler, new byte[PackageSize])
         {
             ZIndex = zIndex;
         }

@@ -1,13 +1,13 @@
-using Syrovio.Xamarin.Core.ControllerCommunication.BleParameterHandling;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 
-namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network
+namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
 {
     public class ControllersList : PcsParameter<byte[]>
     {
         public const int PackageSize = 17;
 
         public ControllersList(IPcsParameterHandler parameterHandler, byte blockIndex = 0)
-            : base(new ParameterMetaData(TopicIds.Network, (byte)NetworkPropertyIds.ControllersList, PropertyType.Medium, nameof(ControllersList)),
+            : base(new ParameterMetaData(TopicIds.Network, (byte)NetworkPropertyIds.ControllersDataBlock, PropertyType.Medium, nameof(ControllersList)),
                 parameterHandler, new byte[PackageSize])
         {
             BlockIndex = blockIndex;
@@ -39,29 +39,29 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network
             return 0;
         }
 
-        public ControllerType GetControllerType(int index)
+        public ControllerTypes GetControllerType(int index)
         {
             if (Data[index] == 1)
             {
-                return ControllerType.Dali;
+                return ControllerTypes.LuxEyeDali;
             }
 
             if (Data[index] == 2)
             {
-                return ControllerType.Switch;
+                return ControllerTypes.LuxEyeSwitch;
             }
 
             if (Data[index] == 3)
             {
-                return ControllerType.DaliEcoBt;
+                return ControllerTypes.DaliEcoBt;
             }
 
             if (Data[index] == 4)
             {
-                return ControllerType.DaliBt;
+                return ControllerTypes.DaliAcuBt;
             }
 
-            return ControllerType.Unknown;
+            return ControllerTypes.Unknown;
         }
     }
 }
