@@ -1,7 +1,8 @@
 // Stand-in for MvvmCross.Forms (Presenters/MvxFormsPagePresenter): shows the page of a view model. The view
 // model comes from the request or is built by the IoC container (then started); the page type is the view
 // model's name without "Model" (FooViewModel -> FooView). A [MvxMasterDetailPagePresentation] page of Root
-// becomes the main page, of Master the root's master; every other page is pushed on the detail's navigation.
+// becomes the main page, of Master the root's master; every other page is pushed on the open modal navigation
+// page, else on the detail's navigation.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -50,25 +51,31 @@ namespace MvvmCross.Forms.Presenters
             {
                 return false;
             }
-            var modal = navigation.ModalStack.LastOrDefault(p => IsPageOf(p, viewModel));
-            if (modal != null)
+            // A modal page, or a page pushed inside a modal navigation page.
+            foreach (var modal in navigation.ModalStack.Reverse())
             {
-                await navigation.PopModalAsync();
+                var stack = modal is NavigationPage modalNavigation ? modalNavigation.Navigation.NavigationStack : new[] { modal };
+                var page = stack.LastOrDefault(p => IsPageOf(p, viewModel));
+                if (page == null)
+                {
+                    continue;
+                }
+                if (stack.Count <= 1)
+                {
+                    await navigation.PopModalAsync();
+                }
+                else
+                {
+                    await PopOrRemoveAsync(modal.Navigation, page);
+                }
                 return true;
             }
-            var page = navigation.NavigationStack.LastOrDefault(p => IsPageOf(p, viewModel));
-            if (page == null)
+            var detailPage = navigation.NavigationStack.LastOrDefault(p => IsPageOf(p, viewModel));
+            if (detailPage == null)
             {
                 return false;
             }
-            if (navigation.NavigationStack.LastOrDefault() == page)
-            {
-                await navigation.PopAsync();
-            }
-            else
-            {
-                navigation.RemovePage(page);
-            }
+            await PopOrRemoveAsync(navigation, detailPage);
             return true;
         }
 
@@ -115,6 +122,11 @@ namespace MvvmCross.Forms.Presenters
 
         protected virtual async Task PushAsync(Page page, bool wrapInNavigationPage)
         {
+            if (CurrentNavigation()?.ModalStack.LastOrDefault() is NavigationPage modalNavigation)
+            {
+                await modalNavigation.PushAsync(page);
+                return;
+            }
             var application = FormsApplication;
             if (application.MainPage is MasterDetailPage masterDetail)
             {
@@ -141,6 +153,18 @@ namespace MvvmCross.Forms.Presenters
         {
             var content = page is NavigationPage navigationPage ? navigationPage.CurrentPage : page;
             return ReferenceEquals(content?.BindingContext, viewModel);
+        }
+
+        private static async Task PopOrRemoveAsync(INavigation navigation, Page page)
+        {
+            if (navigation.NavigationStack.LastOrDefault() == page)
+            {
+                await navigation.PopAsync();
+            }
+            else
+            {
+                navigation.RemovePage(page);
+            }
         }
 
         private static Type[] SafeTypes(Assembly assembly)
