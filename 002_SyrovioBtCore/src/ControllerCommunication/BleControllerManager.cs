@@ -206,7 +206,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
 					await _bluetoothService.DisconnectControllerAsync(device);
 				}
 
-                if (DeviceUtils.GetControllerType(device) == ControllerTypes.NoController)
+                if (DeviceUtils.GetControllerType(device) == ControllerTypes.Unknown)
                 {
                     _eventAggregator.GetEvent<ConnectionFailledNoName>().Publish(device);
                 }
@@ -266,7 +266,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
             {
                 var favoriteId = GetFavoriteControllerId();
 
-                if (IsDisconnectedForSuspend && favoriteId != null && ActiveController.State == ControllerState.Disconnected)
+                if (IsDisconnectedForSuspend && favoriteId != null && ActiveController.State == ControllerState.Offline)
                 {
                     await Task.Delay(500);
 
@@ -416,7 +416,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
                         return AuthenticationResult.AlreadyAuthenticated;
                     case AnswerType.WaitingDefaultPassword:
 
-                        if (Syrovio.AppType == AppType.Admin)
+                        if (Syrovio.AppType == AppType.Config)
                         {
                             connectedController.ControllerInfo.AdminPassword = string.Empty;
                         }
@@ -436,7 +436,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
 
                     case AnswerType.WaitingCustomPassword:
 
-                        var knownPassword = Syrovio.AppType == AppType.Admin
+                        var knownPassword = Syrovio.AppType == AppType.Config
                             ? connectedController.ControllerInfo.AdminPassword
                             : connectedController.ControllerInfo.UserPassword;
 
@@ -460,12 +460,12 @@ namespace Syrovio.Bt.Core.ControllerCommunication
 
                             var result = await _userDialogs.PromptAsync(
                                     message,
-                                    Syrovio.AppType == AppType.Admin
+                                    Syrovio.AppType == AppType.Config
                                         ? AppResources.DeviceAdminPassword
                                         : AppResources.DeviceUserPassword,
                                     AppResources.Ok,
                                     AppResources.Cancel,
-                                    Syrovio.AppType == AppType.Admin
+                                    Syrovio.AppType == AppType.Config
                                         ? AppResources.DeviceAdminPasswordPlaceHolder
                                         : AppResources.DeviceUserPasswordPlaceHolder,
                                     inputType: InputType.Password);

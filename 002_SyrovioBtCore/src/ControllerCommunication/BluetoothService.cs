@@ -80,7 +80,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
         public ICollection<IDevice> GetKnownControllers()
         {
             var returnValue = _adapter.DiscoveredDevices
-                .Where(d => DeviceUtils.GetControllerType(d) != ControllerTypes.Undefined)
+                .Where(d => DeviceUtils.GetControllerType(d) != ControllerTypes.Unknown)
                 .ToList();
 
             if (Syrovio.IsAdminApp && !_userService.IsGod)
@@ -118,7 +118,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
         {
             var controllerType = DeviceUtils.GetControllerType(device);
 
-            if (controllerType != ControllerTypes.Undefined && _appConfigurationService.IsControllerTypeSupported(controllerType))
+            if (controllerType != ControllerTypes.Unknown && _appConfigurationService.IsControllerTypeSupported(controllerType))
             {
                 var message = new ControllerDiscoveredMessage(device, controllerType);
                 _eventAggregator.GetEvent<ControllerDiscoveredEvent>().Publish(message);
@@ -130,7 +130,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
             bool isDeviceAlreadyDiscovered = _adapter.DiscoveredDevices.Any(x => x.Id == device.Id);
             var controllerType = DeviceUtils.GetControllerType(device);
 
-            if (controllerType != ControllerTypes.Undefined && _appConfigurationService.IsControllerTypeSupported(controllerType))
+            if (controllerType != ControllerTypes.Unknown && _appConfigurationService.IsControllerTypeSupported(controllerType))
             {
                 foreach (var AdvRecord in device.AdvertisementRecords)
                 {

@@ -32,6 +32,15 @@ namespace Syrovio.Bt.Core.ControllerCommunication
         PbCh1m2s = 7,
         PbCh1m4 = 8,
         PbCh3m8 = 9,
-        PBCCh3m1 = 10
+        PBCCh3m1 = 10,
+
+        // Controllers of the earlier product line that stored configurations (profiles) still name
+        LuxEye = 11,
+        LuxEyeMasterSlave = 12,
+        ProEyeKnx = 13,
+        PurEyeSlave = 14,
+
+        // Not a controller: parameters that every controller type has
+        UserType = 15
     }
 }

@@ -352,7 +352,7 @@ namespace Syrovio.Bt.Core.Models
         public async Task UpdateAllNames(bool forceLoad = false)
         {
             GroupIdType gp = GroupIdType.GroupId1;
-            while (gp < GroupIdType.Max)
+            while (gp < GroupIdType.Invalid)
             {
                 await UpdateName(gp, forceLoad);
                 gp++;

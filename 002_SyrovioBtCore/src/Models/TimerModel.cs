@@ -44,8 +44,8 @@ namespace Syrovio.Bt.Core.Models
                          Utils.Utils.IsBetween<ushort>(StopTimeInMinutes, 0, 1440) &&
                          Utils.Utils.IsBetween<ushort>(LifetimeStartInDays, 1, 365) &&
                          Utils.Utils.IsBetween<ushort>(LifetimeStopInDays, 1, 365) &&
-                         (StartActionWeekly != WeekDaysFlags.NoDays) &&
-                         (StopActionWeekly != WeekDaysFlags.NoDays)
+                         (StartActionWeekly != WeekDaysFlags.None) &&
+                         (StopActionWeekly != WeekDaysFlags.None)
                        );
             }
         }

@@ -74,7 +74,7 @@ namespace Syrovio.Bt.Core.Services
         {
             var features = GetControllerFeatures(x => x.ControllerType == controllerType);
 
-            if (features.ControllerType == ControllerTypes.Undefined)
+            if (features.ControllerType == ControllerTypes.Unknown)
             {
                 return false;
             }

@@ -38,8 +38,7 @@ namespace Syrovio.Bt.Core.Services
         {
             switch (controllerConnectionStateMessage.ControllerState)
             {
-                case ControllerState.Error:
-                case ControllerState.Disconnected:
+                case ControllerState.Offline:
                     foreach (var error in Errors.ToArray())
                     {
                         RemoveError(error);   

@@ -153,7 +153,7 @@ namespace Syrovio.Bt.Core.Services
         {
             var state = controllerConnectionStateMessage.ControllerState;
 
-            if (state == ControllerState.Unconnected || state == ControllerState.Offline)
+            if (state == ControllerState.Offline || state == ControllerState.Offline)
             {
                 TryCancelCurrentUpload();
             }
@@ -303,7 +303,7 @@ namespace Syrovio.Bt.Core.Services
                 {
                     try
                     {
-                        if (FwDataToUpload.Pages[FwDataToUpload.PageIndex].State == PageData.PageStates.NotStarted || FwDataToUpload.Pages[FwDataToUpload.PageIndex].State == PageData.PageStates.Error)
+                        if (FwDataToUpload.Pages[FwDataToUpload.PageIndex].State == PageData.PageStates.NotUploaded || FwDataToUpload.Pages[FwDataToUpload.PageIndex].State == PageData.PageStates.Error)
                         {
                             FwDataToUpload.Pages[FwDataToUpload.PageIndex].Start();
                         }
@@ -373,7 +373,7 @@ namespace Syrovio.Bt.Core.Services
                 {
                     try
                     {
-                        if (FwDataToUpload.Pages[FwDataToUpload.PageIndex].State == PageData.PageStates.NotStarted || FwDataToUpload.Pages[FwDataToUpload.PageIndex].State == PageData.PageStates.Error)
+                        if (FwDataToUpload.Pages[FwDataToUpload.PageIndex].State == PageData.PageStates.NotUploaded || FwDataToUpload.Pages[FwDataToUpload.PageIndex].State == PageData.PageStates.Error)
                         {
                             FwDataToUpload.Pages[FwDataToUpload.PageIndex].Start();
                         }
@@ -399,7 +399,7 @@ namespace Syrovio.Bt.Core.Services
                                 {
                                     case PageData.PageStates.Error:
                                         break;
-                                    case PageData.PageStates.NotStarted:
+                                    case PageData.PageStates.NotUploaded:
                                         break;
                                     case PageData.PageStates.Uploaded:
 
@@ -463,7 +463,7 @@ namespace Syrovio.Bt.Core.Services
                 {
                     try
                     {
-                        if (FwDataToUpload.Pages[FwDataToUpload.PageIndex].State == PageData.PageStates.NotStarted || FwDataToUpload.Pages[FwDataToUpload.PageIndex].State == PageData.PageStates.Error)
+                        if (FwDataToUpload.Pages[FwDataToUpload.PageIndex].State == PageData.PageStates.NotUploaded || FwDataToUpload.Pages[FwDataToUpload.PageIndex].State == PageData.PageStates.Error)
                         {
                             FwDataToUpload.Pages[FwDataToUpload.PageIndex].Start();
                         }
@@ -489,7 +489,7 @@ namespace Syrovio.Bt.Core.Services
                                 {
                                     case PageData.PageStates.Error:
                                         break;
-                                    case PageData.PageStates.NotStarted:
+                                    case PageData.PageStates.NotUploaded:
                                         break;
                                     case PageData.PageStates.Uploaded:
 
@@ -725,7 +725,7 @@ namespace Syrovio.Bt.Core.Services
         {
             try
             {
-                if (ActiveController.State == ControllerState.Unconnected)
+                if (ActiveController.State == ControllerState.Offline)
                 {
                     return 0;
                 }

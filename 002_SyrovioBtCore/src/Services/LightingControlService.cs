@@ -40,7 +40,7 @@ namespace Syrovio.Bt.Core.Services
         /// </summary>
         public async void SendLevels(LevelsData levelsData)
         {
-            if (_bleControllerManager.ActiveController.State == Contracts.ControllerState.Unknown)
+            if (_bleControllerManager.ActiveController.State == Contracts.ControllerState.Offline)
             {
                 return;
             }
@@ -65,7 +65,7 @@ namespace Syrovio.Bt.Core.Services
 
         public async void SendLightCommand(LightCommandExtended lightCommandExtended)
         {
-            if (_bleControllerManager.ActiveController.State == Contracts.ControllerState.Unknown)
+            if (_bleControllerManager.ActiveController.State == Contracts.ControllerState.Offline)
             {
                 return;
             }

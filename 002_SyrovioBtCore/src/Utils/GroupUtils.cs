@@ -15,7 +15,7 @@ namespace Syrovio.Bt.Core.Utils
 
         public static byte ToBitmask(this GroupIdType groupId)
         {
-            if (groupId == GroupIdType.Invalid || groupId == GroupIdType.GroupIdNone)
+            if (groupId == GroupIdType.Invalid || groupId == GroupIdType.NoGroup)
             {
                 return 0;
             }

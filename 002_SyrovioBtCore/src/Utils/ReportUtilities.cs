@@ -45,7 +45,7 @@ namespace Syrovio.Bt.Core.Utils
                 return GetHtmlPage("","","");
             }
             var listOfHtmlTables =new List<string>();
-            var listOfControllers = passwordReport.ReportSourceType == ReportSourceType.ProjectOnly
+            var listOfControllers = passwordReport.ReportSourceType == ReportSourceType.FromProject
                                   ? passwordReport.Project.Controllers
                                   : passwordReport.ListOfControllers;
 
@@ -107,7 +107,7 @@ namespace Syrovio.Bt.Core.Utils
         public static string GetHtmlPage(this ControllerStatusReport controllerStatusReport)
         {
             var listOfCommissionings =
-                            controllerStatusReport.ControllerStatusReportSourceType == ControllerStatusReportSourceType.ProjectOnly
+                            controllerStatusReport.ControllerStatusReportSourceType == ControllerStatusReportSourceType.FromProject
                             ? controllerStatusReport.Project.Controllers
                             : controllerStatusReport.ListOfControllers;
 

@@ -19,7 +19,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
 
         public async Task<bool> StartFieldDeviceAsync(FieldDeviceType devType, byte fieldDeviceAddress, byte identifyTimeSec)
         {
-            if ((devType >= FieldDeviceType.Invalid) || (fieldDeviceAddress >= 64))
+            if ((devType >= FieldDeviceType.Unknown) || (fieldDeviceAddress >= 64))
                 throw new ArgumentOutOfRangeException();
 
             return await SetAsync(new IdentifyV2data()
@@ -27,7 +27,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
                 CmdType = FieldDeviceCmdType.Unicast,
                 Address = fieldDeviceAddress,
                 IdentificationTime = identifyTimeSec,
-                IdentificationField = (devType == FieldDeviceType.InputDevice) ? IdentifyFields.InputDevice : IdentifyFields.OutputDevice
+                IdentificationField = (devType == FieldDeviceType.InputDevice) ? IdentifyFields.InputDevice : IdentifyFields.Luminaire
             });
         }
 

@@ -342,7 +342,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
             bool isStringValue = (typeof(T) == typeof(string));
             bool isByteArrayValue = (typeof(T) == typeof(byte[]));
             bool isLongStringValue = isStringValue && propertyId.ToString().EndsWith("Description");
-            var stopCondition = (isStringValue ? StopConditions.StringTerminator : StopConditions.DataSizeDefined);
+            var stopCondition = (isStringValue ? StopConditions.ZeroDetected : StopConditions.None);
             var propertyType = (isStringValue ? (isLongStringValue ? PropertyType.Long : PropertyType.Medium) :
                                     (isByteArrayValue ? PropertyType.Medium : PropertyType.Short));
             int packageSize = (isLongStringValue ? 12 : 8);

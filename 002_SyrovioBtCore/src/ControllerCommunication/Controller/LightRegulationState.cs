@@ -30,6 +30,20 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controller
         Error = 6,
 
         //Light Regulation in test mode
-        PirTestMode = 7
+        PirTestMode = 7,
+
+        DayLightRegulationActive = 8,
+
+        DayLightRegulationActiveLevelLimited = 9,
+
+        DayLightRegulationActiveOffTargetLowerRange = 10,
+
+        DayLightRegulationActiveOffTargetUpperRange = 11,
+
+        DayLightRegulationActiveOffNoLightSensor = 12,
+
+        DayLightRegulationActiveOffSystemBusy = 13,
+
+        DayLightRegulationActiveOffSettling = 14
     }
 }

@@ -159,7 +159,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controller
                 {
                     ControllerTypes type = controllersListParam.GetControllerType(j);
 
-                    if (type == ControllerTypes.None)
+                    if (type == ControllerTypes.Unknown)
                     {
                         break;
                     }

@@ -212,7 +212,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
                     return HclStates.Disabled;
                 }
 
-                return foregroundState == HclForegroundState.Run ? HclStates.Enabled : HclStates.Paused;
+                return foregroundState == HclForegroundState.Run ? HclStates.EnabledAndRunning : HclStates.EnabledAndSuspended;
             }
             catch (Exception e)
             {
@@ -420,7 +420,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
                 ControllerInfo.Id = controllerInfo.Id;
             }
 
-            if (ControllerInfo.Type == ControllerTypes.None)
+            if (ControllerInfo.Type == ControllerTypes.Unknown)
             {
                 ControllerInfo.Type = controllerInfo.Type;
             }

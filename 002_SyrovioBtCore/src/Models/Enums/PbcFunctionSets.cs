@@ -18,6 +18,8 @@ namespace Syrovio.Bt.Core.Models.Enums
         //tunable white (1 ch) with HCL resume
         TunableWhite1chHcl = 0x06,
         //Customized - the command is given as parameter
-        Customized = 0x07
+        Customized = 0x07,
+        //not a known function set
+        Unknown = 0xFF
     };
 }

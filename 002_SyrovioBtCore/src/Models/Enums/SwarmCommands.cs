@@ -6,6 +6,8 @@ namespace Syrovio.Bt.Core.Models.Enums
         Tx,
         Rx,
         TxRx,
-        Unknown
+        Unknown,
+        MotionDetectionGroupCommand,
+        AbsoluteValueWithoutStateChange
     }
 }

@@ -24,6 +24,14 @@ namespace Syrovio.Bt.Core.Models.Enums
         Group13 = 0x1000,
         Group14 = 0x2000,
         Group15 = 0x4000,
-        GroupAll = 0xffff
+        GroupAll = 0xffff,
+
+        // names the push-button function sets use
+        Unknown = GroupNone,
+        Group1 = Group01,
+        Group2 = Group02,
+        Group3 = Group03,
+        Group4 = Group04,
+        AllGroups = GroupAll
     }
 }

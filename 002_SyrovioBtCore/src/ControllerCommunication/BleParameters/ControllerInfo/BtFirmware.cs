@@ -8,7 +8,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.ControllerInfo
     {
         public const int PackageSize = 4;
 
-        public BtFirmware(IPcsParameterHandler parameterHandler) : base(new ParameterMetaData(TopicIds.ControllerInfo, (byte)ControllerInfoPropertyIds.BtFirmware, PropertyType.Short, typeof(BtFirmware).Name, StopConditions.None, 8), parameterHandler, new byte[PackageSize])
+        public BtFirmware(IPcsParameterHandler parameterHandler) : base(new ParameterMetaData(TopicIds.ControllerInfo, (byte)ControllerInfoPropertyIds.BtModule, PropertyType.Short, typeof(BtFirmware).Name, StopConditions.None, 8), parameterHandler, new byte[PackageSize])
         {
         }
 

@@ -7,7 +7,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.ControllerInfo
     {
         public const int PackageSize = 17;
 
-        public BulkData(IPcsParameterHandler parameterHandler) : base(new ParameterMetaData(TopicIds.ControllerInfo, (byte)ControllerInfoPropertyIds.BulkData, PropertyType.Medium, "bulkData", StopConditions.None, 8), parameterHandler, new byte[PackageSize])
+        public BulkData(IPcsParameterHandler parameterHandler) : base(new ParameterMetaData(TopicIds.ControllerInfo, (byte)ControllerInfoPropertyIds.Bulk, PropertyType.Medium, "bulkData", StopConditions.None, 8), parameterHandler, new byte[PackageSize])
         {
         }
 

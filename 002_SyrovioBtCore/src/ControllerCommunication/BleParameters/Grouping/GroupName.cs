@@ -36,7 +36,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Grouping
 
 		public async Task GetGroupNameFromController(GroupIdType gpIdType, bool forceLoad = false)
 		{
-			if ((GroupIdType.Group1 <= gpIdType) && (GroupIdType.Group4 >= gpIdType))
+			if ((GroupIdType.GroupId1 <= gpIdType) && (GroupIdType.GroupId4 >= gpIdType))
 			{
 				foreach (var groupName in GroupNames)
 				{
@@ -48,7 +48,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Grouping
 		public async Task<bool> SetGroupName(GroupIdType gpIdType, string name)
 		{
 			bool isSuccess = false;
-			if ((GroupIdType.Group1 <= gpIdType) && (GroupIdType.Group4 >= gpIdType) && Syrovio.IsAdminApp)
+			if ((GroupIdType.GroupId1 <= gpIdType) && (GroupIdType.GroupId4 >= gpIdType) && Syrovio.IsAdminApp)
 			{
 				byte[] nameByteArray = new byte[PackageSize * 2];
 				byte[] nameToByteArray = Encoding.Unicode.GetBytes(name);

@@ -43,7 +43,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
                 _twLevelByte1 = levelCtCharacteristic.Value[2];
                 _twLevelByte2 = levelCtCharacteristic.Value[3];
 
-                var _ = Logger.Current.Debug($"LightLevel written {lightLevel}");
+                Logger.Current.Debug($"LightLevel written {lightLevel}");
             };
 
             lightStateCharacteristic.ValueUpdated += (_, args) =>

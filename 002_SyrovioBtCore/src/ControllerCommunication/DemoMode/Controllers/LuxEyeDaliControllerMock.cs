@@ -51,7 +51,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
                 var lightLevel = lightLevelCharacteristic.Value[0];
                 _lightState = lightLevel != 0;
 
-                var _ = Logger.Current.Debug($"LightLevel written {lightLevel}");
+                Logger.Current.Debug($"LightLevel written {lightLevel}");
             };
         }
     }

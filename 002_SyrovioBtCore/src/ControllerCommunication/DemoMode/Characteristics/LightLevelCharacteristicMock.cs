@@ -1,0 +1,19 @@
+namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Characteristics
+{
+    /// <summary>
+    /// Light Level (1 byte, DALI arc power 0..254); the light starts on at full level.
+    /// </summary>
+    public class LightLevelCharacteristicMock : CharacteristicMock
+    {
+        public const byte MaxLevel = 0xFE;
+
+        public LightLevelCharacteristicMock() :
+            base(UuidRegistry.Gatt.Characteristic.LightLevel, "LightLevelCharacteristic",
+                isReadable: true,
+                isWritable: true,
+                isIndicateable: true,
+                value: new[] { MaxLevel })
+        {
+        }
+    }
+}
