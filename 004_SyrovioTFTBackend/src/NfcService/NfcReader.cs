@@ -288,7 +288,7 @@ namespace Syrovio.TFTBackend.NfcService
 
         /// <summary>
         /// Reads the memory size from a Get System Info answer (flags, info flags, UID, then DSFID, AFI and memory size
-        /// as the info flags announce them): up to 64 bytes is the NFC3 layout, up to 512 bytes NFC1, more NFC2.
+        /// as the info flags announce them): up to 128 bytes is the NFC3 layout, up to 512 bytes NFC1, more NFC2.
         /// </summary>
         private NfcTagType GetTagTypeFromMemorySize(ByteArray systemInfo)
         {
@@ -301,7 +301,7 @@ namespace Syrovio.TFTBackend.NfcService
             int blocks = ISO15693_Utils.UseProtocolExtension ? (systemInfo[index] | systemInfo[index + 1] << 8) + 1 : systemInfo[index] + 1;
             int blockSize = (systemInfo[index + (ISO15693_Utils.UseProtocolExtension ? 2 : 1)] & 0x1F) + 1;
             int memorySize = blocks * blockSize;
-            return memorySize <= 64 ? NfcTagType.NFC3 : memorySize <= 512 ? NfcTagType.NFC1 : NfcTagType.NFC2;
+            return memorySize <= 128 ? NfcTagType.NFC3 : memorySize <= 512 ? NfcTagType.NFC1 : NfcTagType.NFC2;
         }
 
         public Task DetectTag()

@@ -1,0 +1,58 @@
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using Syrovio.TFTBackend.Messaging.Events;
+using Xunit;
+
+namespace Syrovio.TFTBackend.Tests
+{
+    public class ImportTests
+    {
+        [Fact]
+        public void AConfigurationFileIsUnpackedAndStored()
+        {
+            using var backend = new Backend();
+            var published = 0;
+            var token = backend.Messenger.Subscribe<OsrtupImportFinished>(m => published++);
+            var import = new ImportService.ImportService(new CompressionService.CompressionService(), new CryptographyService.CryptographyService(), backend.Persistence, backend.Messenger);
+            var xml = DeviceDescriptions.Xml(2, 1, DeviceDescriptions.Value("SD-1:SDLevel", 0, 1, 1, dflt: 40));
+            var picture = new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
+
+            Assert.True(import.Import("driver.osrtup", Zip(("driver.xml", Encoding.UTF8.GetBytes(xml)), ("driver.png", picture))).Result);
+
+            var stored = backend.Persistence.SelectGetAvailableOstrupConfigurations().Result.Single();
+            Assert.Equal("driver.osrtup", stored.FileName);
+            Assert.Equal("TD 35/220-240/700", stored.BasicCode);
+            var tuple = backend.Persistence.GetDeviceConfiguration(stored);
+            Assert.Equal(xml, tuple.Xml);
+            Assert.Equal(picture, tuple.ThePicture);
+            Assert.Equal(1, published);
+        }
+
+        [Fact]
+        public void AFileThatIsNoArchiveIsNotImported()
+        {
+            using var backend = new Backend();
+            var import = new ImportService.ImportService(new CompressionService.CompressionService(), new CryptographyService.CryptographyService(), backend.Persistence, backend.Messenger);
+
+            Assert.False(import.Import("driver.osrtup", new MemoryStream(Encoding.UTF8.GetBytes("<ECGDescription/>"))).Result);
+            Assert.Empty(backend.Persistence.SelectGetAvailableOstrupConfigurations().Result);
+        }
+
+        private static MemoryStream Zip(params (string Name, byte[] Content)[] entries)
+        {
+            var stream = new MemoryStream();
+            using (var archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
+            {
+                foreach (var entry in entries)
+                {
+                    using var entryStream = archive.CreateEntry(entry.Name).Open();
+                    entryStream.Write(entry.Content);
+                }
+            }
+            stream.Position = 0;
+            return stream;
+        }
+    }
+}
