@@ -86,14 +86,14 @@ public partial class FeatureHomeButton : ContentView
 
         switch ((ProtectionLock)newValue)
         {
-            case ProtectionLock.NotLocked:
+            case ProtectionLock.None:
                 lockImage.IsVisible = false;
                 break;
-            case ProtectionLock.FeatureMasterLocked:
+            case ProtectionLock.Master:
                 lockImage.Source = core.FeatureData.LockMasterIconLink;
                 lockImage.IsVisible = true;
                 break;
-            case ProtectionLock.FeatureServiceLocked:
+            case ProtectionLock.Service:
                 lockImage.Source = core.FeatureData.LockServiceIconLink;
                 lockImage.IsVisible = true;
                 break;
@@ -231,14 +231,14 @@ public partial class FeatureHomeButton : ContentView
         // Same mapping as the LockType handler, except that the lock comes from FeatureInfo.Lock.
         switch (newValue.FeatureInfo.Lock)
         {
-            case ProtectionLock.NotLocked:
+            case ProtectionLock.None:
                 lockImage.IsVisible = false;
                 break;
-            case ProtectionLock.FeatureMasterLocked:
+            case ProtectionLock.Master:
                 lockImage.Source = customView.FeatureData.LockMasterIconLink;
                 lockImage.IsVisible = true;
                 break;
-            case ProtectionLock.FeatureServiceLocked:
+            case ProtectionLock.Service:
                 lockImage.Source = customView.FeatureData.LockServiceIconLink;
                 lockImage.IsVisible = true;
                 break;

@@ -199,7 +199,7 @@ namespace Syrovio.T4TField.Maui.Pages
             if (sender is NfcReader reader) {
                 switch(reader.ReaderType)
                 {
-                    case NfcDataTypes.NfcReaderType.Internal:
+                    case NfcDataTypes.NfcReaderType.Mobile:
                         CurrentNfcState = CurrentAdapterState.Disabled;
                         break;
                     case NfcDataTypes.NfcReaderType.Bluetooth:
@@ -214,7 +214,7 @@ namespace Syrovio.T4TField.Maui.Pages
             if (sender is NfcReader reader) {
                 switch(reader.ReaderType)
                 {
-                    case NfcDataTypes.NfcReaderType.Internal:
+                    case NfcDataTypes.NfcReaderType.Mobile:
                         CurrentNfcState = CurrentAdapterState.Enabled;
                         break;
                     case NfcDataTypes.NfcReaderType.Bluetooth:
@@ -283,7 +283,7 @@ namespace Syrovio.T4TField.Maui.Pages
 
         public NfcDataTypes.NfcReaderType GetCurrentNFCInterfaceType()
         {
-            uq.Get("NFCSelectedInterface", (int)NfcDataTypes.NfcReaderType.Internal);
+            uq.Get("NFCSelectedInterface", (int)NfcDataTypes.NfcReaderType.Mobile);
             return (NfcDataTypes.NfcReaderType)uq.Get("NFCSelectedInterface", (int)_infoUtils.GetDefaultNfcReaderType());
         }
 
@@ -291,7 +291,7 @@ namespace Syrovio.T4TField.Maui.Pages
         {
             if(NfcReader.IsAvailable)
             {
-                if (GetCurrentNFCInterfaceType().Equals(NfcDataTypes.NfcReaderType.Internal))
+                if (GetCurrentNFCInterfaceType().Equals(NfcDataTypes.NfcReaderType.Mobile))
                 {
                     IsNFcBtNotificationVisible = false;
                     IsNFcMobileNotificationVisible = true;

@@ -5,6 +5,7 @@ using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TField.Maui.Resources;
 using LocalizationResourceManager.Maui;
 using Syrovio.TFTBackend.NfcService;
+using NfcDataTypes = Syrovio.TFTBackend.NfcService.NfcDataTypes;
 
 namespace Syrovio.T4TField.Maui.Pages
 {
@@ -29,7 +30,7 @@ namespace Syrovio.T4TField.Maui.Pages
 
                 switch(currentInterface)
                 {
-                    case NfcDataTypes.NfcReaderType.Internal:
+                    case NfcDataTypes.NfcReaderType.Mobile:
                         isSwitchSelected = true;
                         break;
                     case NfcDataTypes.NfcReaderType.Bluetooth:
@@ -61,7 +62,7 @@ namespace Syrovio.T4TField.Maui.Pages
         {
             var selectedInterface = GetCurrentNFCInterfaceType();
 
-            if (selectedInterface == NfcDataTypes.NfcReaderType.Internal)
+            if (selectedInterface == NfcDataTypes.NfcReaderType.Mobile)
             {
                 return false;
             }

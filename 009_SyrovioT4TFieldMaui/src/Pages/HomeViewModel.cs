@@ -354,7 +354,7 @@ namespace Syrovio.T4TField.Maui.Pages
 			Logger.Trace("ReadEcg started");
 			cancellationToken.ThrowIfCancellationRequested();
 			EcgSelector selector = programmingService.ReadDevice(cancellationToken, true);
-			if (DeviceInfo.Platform == DevicePlatform.iOS && GetCurrentNFCInterfaceType() == NfcReaderType.Android)
+			if (DeviceInfo.Platform == DevicePlatform.iOS && GetCurrentNFCInterfaceType() == NfcReaderType.Mobile)
 			{
 				if (selector.IsValid && programmingService.IsSameDevice())
 				{
@@ -629,13 +629,13 @@ namespace Syrovio.T4TField.Maui.Pages
 			if (DeviceInfo.Platform == DevicePlatform.Android)
 			{
 				NfcReaderType currentNFCInterface = GetCurrentNFCInterfaceType();
-				NfcReaderType newNFCInterface = (currentNFCInterface == NfcReaderType.Bluetooth) ? NfcReaderType.Android :
+				NfcReaderType newNFCInterface = (currentNFCInterface == NfcReaderType.Bluetooth) ? NfcReaderType.Mobile :
 					NfcReaderType.Bluetooth;
 
-				if (newNFCInterface == NfcReaderType.Android)
+				if (newNFCInterface == NfcReaderType.Mobile)
 				{
 					IMobileNfcReader? mobileNfc = null;
-					if (!IoCProvider.TryResolve(ref mobileNfc) || mobileNfc == null)
+					if (!IoCProvider.TryResolve(out mobileNfc) || mobileNfc == null)
 					{
 						Logger.TaggedTrace("HomeViewModel.OnNFCReaderSwithCommand", "Trying to set mobile NFC but it is not available.");
 						return;
@@ -644,14 +644,14 @@ namespace Syrovio.T4TField.Maui.Pages
 				else if (newNFCInterface == NfcReaderType.Bluetooth)
 				{
 					IBluetoothReader? blReader = null;
-					if (!IoCProvider.TryResolve(ref blReader) || blReader == null)
+					if (!IoCProvider.TryResolve(out blReader) || blReader == null)
 					{
 						Logger.TaggedTrace("HomeViewModel.OnNFCReaderSwithCommand", "Trying to set bluetooth NFC but it is not available.");
 						return;
 					}
 				}
 
-				WeakReferenceMessenger.Default.Send(new OnNfcReaderChangedEvent(newNFCInterface));
+				WeakReferenceMessenger.Default.Send(new OnNfcReaderChangedEvent(this, newNFCInterface));
 
 				uq.Set("NFCSelectedInterface", (int)newNFCInterface);
 				RefreshNotificationArea();
@@ -659,16 +659,16 @@ namespace Syrovio.T4TField.Maui.Pages
 			else if (DeviceInfo.Platform == DevicePlatform.iOS)
 			{
 				NfcReaderType currentNFCInterface = GetCurrentNFCInterfaceType();
-				NfcReaderType newNFCInterface = (currentNFCInterface == NfcReaderType.Bluetooth) ? NfcReaderType.Android :
+				NfcReaderType newNFCInterface = (currentNFCInterface == NfcReaderType.Bluetooth) ? NfcReaderType.Mobile :
 					NfcReaderType.Bluetooth;
 
 				bool enableNFC = uq.Get("IsEnableNFCActive", false);
 				if (true == enableNFC)
 				{
-					if (newNFCInterface == NfcReaderType.Android)
+					if (newNFCInterface == NfcReaderType.Mobile)
 					{
 						IMobileNfcReader? mobileNfc = null;
-						if (!IoCProvider.TryResolve(ref mobileNfc) || mobileNfc == null)
+						if (!IoCProvider.TryResolve(out mobileNfc) || mobileNfc == null)
 						{
 							Logger.TaggedTrace("HomeViewModel.OnNFCReaderSwithCommand", "Trying to set mobile NFC but it is not available.");
 							return;
@@ -677,14 +677,14 @@ namespace Syrovio.T4TField.Maui.Pages
 					else if (newNFCInterface == NfcReaderType.Bluetooth)
 					{
 						IBluetoothReader? blReader = null;
-						if (!IoCProvider.TryResolve(ref blReader) || blReader == null)
+						if (!IoCProvider.TryResolve(out blReader) || blReader == null)
 						{
 							Logger.TaggedTrace("HomeViewModel.OnNFCReaderSwithCommand", "Trying to set bluetooth NFC but it is not available.");
 							return;
 						}
 					}
 
-					WeakReferenceMessenger.Default.Send(new OnNfcReaderChangedEvent(newNFCInterface));
+					WeakReferenceMessenger.Default.Send(new OnNfcReaderChangedEvent(this, newNFCInterface));
 
 					uq.Set("NFCSelectedInterface", (int)newNFCInterface);
 					RefreshNotificationArea();

@@ -101,7 +101,7 @@ namespace Syrovio.T4TField.Maui.Pages
         private void SetCurrentNFCReader()
         {
             var nfcReaderType = GetCurrentNFCInterfaceType();
-            WeakReferenceMessenger.Default.Send(new OnNfcReaderChangedEvent(nfcReaderType));
+            WeakReferenceMessenger.Default.Send(new OnNfcReaderChangedEvent(this, nfcReaderType));
         }
 
         public NfcReaderType GetCurrentNFCInterfaceType()
@@ -137,7 +137,7 @@ namespace Syrovio.T4TField.Maui.Pages
             NFCInterfaceName = "NFC Reader";
             switch (nfcReaderType)
             {
-                case NfcReaderType.BuildInNfc:
+                case NfcReaderType.Mobile:
                     NFCInterfaceIcon = "nfcIcon.png";
                     break;
                 case NfcReaderType.Bluetooth:

@@ -5147,7 +5147,7 @@ namespace Syrovio.T4TField.Maui.Resources {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to The operating current mode will be changed to fixed current..
+        ///   Looks up a localized string similar to The operating current mode of the driver will be changed. Continue?.
         /// </summary>
         public static string F_LSChangeToFixedCurrent {
             get {

@@ -22,7 +22,7 @@ namespace Syrovio.T4TField.Maui.Services
         public async Task<IConfiguration?> SelectConfiguration(BaseViewModel vm, Syrovio.TFTBackend.BaseTypes.EcgSelector selector, bool areOnlineServicesOn)
         {
             // select the device
-            var selectedDevice = await _persistenceService.SelectDevice(selector, areOnlineServicesOn);
+            var selectedDevice = await _persistenceService.SelectDevice(selector);
 
             if (selectedDevice != null)
             {

@@ -350,15 +350,15 @@ namespace Syrovio.T4TField.Maui.Utils
             // non-null. An unmatched type leaves all three null for the loader.
             switch (_programmingService.GetNfcTagType())
             {
-                case NfcTagType.Nfc1:
+                case NfcTagType.NFC1:
                     nfc1Tag = _programmingService.CopyNFC1Device();
                     break;
 
-                case NfcTagType.Nfc2:
+                case NfcTagType.NFC2:
                     nfc2Tag = _programmingService.CopyDevice();
                     break;
 
-                case NfcTagType.Nfc3:
+                case NfcTagType.NFC3:
                     nfc3Tag = _programmingService.CopyNFC3Device();
                     break;
             }

@@ -296,7 +296,7 @@ internal class ReportUtils
             // chooses which permission is read.
             return _keyService.GetProtectionLock(permission.Value);
         }
-        return ProtectionLock.Unspecified;
+        return ProtectionLock.None;
     }
 
     /// <summary>

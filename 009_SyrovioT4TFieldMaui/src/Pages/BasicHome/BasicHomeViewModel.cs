@@ -192,11 +192,11 @@ public partial class BasicHomeViewModel : HomeViewModel
         LuminaireInfoBtn.FeatureInfo.IsAvailable = false;
         PowerOnDelayBtn.FeatureInfo.IsAvailable = false;
 
-        TuningBtn.FeatureInfo.Lock = ProtectionLock.NotPresent;
-        PowerOnDelayBtn.FeatureInfo.Lock = ProtectionLock.NotPresent;
-        ConstantLumenBtn.FeatureInfo.Lock = ProtectionLock.NotPresent;
-        DimmingBtn.FeatureInfo.Lock = ProtectionLock.NotPresent;
-        LuminaireInfoBtn.FeatureInfo.Lock = ProtectionLock.NotPresent;
+        TuningBtn.FeatureInfo.Lock = ProtectionLock.None;
+        PowerOnDelayBtn.FeatureInfo.Lock = ProtectionLock.None;
+        ConstantLumenBtn.FeatureInfo.Lock = ProtectionLock.None;
+        DimmingBtn.FeatureInfo.Lock = ProtectionLock.None;
+        LuminaireInfoBtn.FeatureInfo.Lock = ProtectionLock.None;
 
         UpdateFeaturesButtonStatus();
     }

@@ -267,18 +267,18 @@ public class CopyPasteConfigurationViewModel : ConnectionBaseViewModel
             // copy based on tag type
             switch (programmingService.GetNfcTagType())
             {
-                case NfcTagType.NtagVariants:
+                case NfcTagType.NFC1:
                     _sourceNFC1Tag = programmingService.CopyNFC1Device();
                     DeviceDescriptionFileLoader deviceDescriptionFileLoader =
                         new DeviceDescriptionFileLoader();
                     _sourceNFC1Tag.OsrturStream = deviceDescriptionFileLoader.GenerateOsrturFromTag(_sourceNFC1Tag, null, null);
                     result = _sourceNFC1Tag != null;
                     break;
-                case NfcTagType.ICimagingTag:
+                case NfcTagType.NFC2:
                     _sourceTag = programmingService.CopyDevice();
                     result = _sourceTag != null;
                     break;
-                case NfcTagType.CompanionTag:
+                case NfcTagType.NFC3:
                     _sourceNFC3Tag = programmingService.CopyNFC3Device();
                     result = _sourceNFC3Tag != null;
                     break;
@@ -298,7 +298,7 @@ public class CopyPasteConfigurationViewModel : ConnectionBaseViewModel
                 ShowConfigurationData(configuration);
                 await Task.Factory.StartNew(() => _restService.UploadProgrammingData(configuration, null, "copy&paste"));
                 
-                WeakReferenceMessenger.Default.Send(new ConfigurationResetEvent(true));
+                WeakReferenceMessenger.Default.Send(new ConfigurationResetEvent(this, true));
                 Logger.Trace("CopyDevice success.");
                 
                 return true;
@@ -333,7 +333,7 @@ public class CopyPasteConfigurationViewModel : ConnectionBaseViewModel
         {
             switch (programmingService.GetNfcTagType())
             {
-                case NfcTagType.NtagVariants:
+                case NfcTagType.NFC1:
                     if (_sourceNFC1Tag == null)
                     {
                         Logger.Error("PasteDevice no source tag");
@@ -342,7 +342,7 @@ public class CopyPasteConfigurationViewModel : ConnectionBaseViewModel
                     }
 
                     break;
-                case NfcTagType.ICimagingTag:
+                case NfcTagType.NFC2:
                     if (_sourceTag == null)
                     {
                         Logger.Error("PasteDevice no source tag");
@@ -351,7 +351,7 @@ public class CopyPasteConfigurationViewModel : ConnectionBaseViewModel
                     }
 
                     break;
-                case NfcTagType.CompanionTag:
+                case NfcTagType.NFC3:
                     if (_sourceNFC3Tag == null)
                     {
                         Logger.Error("PasteDevice no source tag");

@@ -24,7 +24,7 @@ namespace Syrovio.T4TField.Maui.Pages.EnableNfc
             {
                 // on ios need to check if NFC is available (not available on iPads)
 
-                if (GetCurrentNFCInterfaceType() == Syrovio.TFTBackend.NfcService.NfcDataTypes.NfcReaderType.None)
+                if (GetCurrentNFCInterfaceType() == Syrovio.TFTBackend.NfcService.NfcDataTypes.NfcReaderType.Bluetooth)
                 {
                     // no NFC available -> switch stays selected on startup
                     isSwitchSelected = true;
@@ -67,7 +67,7 @@ namespace Syrovio.T4TField.Maui.Pages.EnableNfc
         {
             // we cannot activate NFC if the interface does not exist.
 
-            if (GetCurrentNFCInterfaceType() == Syrovio.TFTBackend.NfcService.NfcDataTypes.NfcReaderType.None)
+            if (GetCurrentNFCInterfaceType() == Syrovio.TFTBackend.NfcService.NfcDataTypes.NfcReaderType.Bluetooth)
             {
                 // no NFC available - can not activate
                 return false;

@@ -49,7 +49,7 @@ public class BaseFeatureViewModel : BaseViewModel
     {
         get
         {
-            if (IsEnabled && Lock != ProtectionLock.FieldMasterPasswordLock)
+            if (IsEnabled && Lock != ProtectionLock.Master)
             {
                 return true;
             }

@@ -318,7 +318,7 @@ public class FeaturesCarouselViewModel : ConnectionBaseViewModel, IPageNavigatio
 
     public bool ServicePasswordRequired()
     {
-        return FeaturesList.Where(x => x.FeatureInfo.Lock == ProtectionLock.SERVICE_PASSWORD).Count() > 0;
+        return FeaturesList.Where(x => x.FeatureInfo.Lock == ProtectionLock.Service).Count() > 0;
     }
 
     public override Task Cleanup()

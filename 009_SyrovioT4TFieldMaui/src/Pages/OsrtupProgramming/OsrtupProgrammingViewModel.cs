@@ -571,7 +571,7 @@ namespace Syrovio.T4TField.Maui.Pages.OsrtupProgramming
 
         public bool IsCrcCorrupted(EcgSelector selector, IProgrammingService programmingService)
         {
-            var currentDevice = _persistenceService.SelectDevice(selector, true).Result;
+            var currentDevice = _persistenceService.SelectDevice(selector).Result;
             if (currentDevice != null)
             {
                 var ecgFromDB = this._persistenceService.GetDeviceConfiguration(currentDevice);

@@ -41,11 +41,11 @@ public class PositioningGuideViewModel : ConnectionBaseViewModel, IPageNavigatio
     {
         if (IsSwitchSelected)
         {
-            Settings.Set<bool>(IsPositioningGuidePopupShown, true);
+            uq.Set<bool>(IsPositioningGuidePopupShown, true);
         }
         else
         {
-            Settings.Set<bool>(IsPositioningGuidePopupShown, false);
+            uq.Set<bool>(IsPositioningGuidePopupShown, false);
         }
         _navigationService.ClosePageAsync();
         _action.Invoke();

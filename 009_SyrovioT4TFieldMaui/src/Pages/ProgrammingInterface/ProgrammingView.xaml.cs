@@ -33,7 +33,7 @@ public partial class ProgrammingView : Popup
 
         if (Microsoft.Maui.Devices.DeviceInfo.Platform == Microsoft.Maui.Devices.DevicePlatform.iOS)
         {
-            if (_programmingViewModel.GetCurrentNFCInterfaceType() == Syrovio.TFTBackend.NfcService.NfcDataTypes.NfcReaderType.CoreNfc)
+            if (_programmingViewModel.GetCurrentNFCInterfaceType() == Syrovio.TFTBackend.NfcService.NfcDataTypes.NfcReaderType.Mobile)
             {
                 ProgrammingPopup.Content.IsVisible = false;
                 this.CanBeDismissedByTappingOutsideOfPopup = true;

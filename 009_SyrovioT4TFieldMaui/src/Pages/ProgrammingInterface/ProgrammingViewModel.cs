@@ -78,7 +78,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
         /// </summary>
         private void InitializeVisibility()
         {
-            if (DeviceInfo.Platform == DevicePlatform.iOS && this._nfcReader.ReaderType == NfcReaderType.NFC)
+            if (DeviceInfo.Platform == DevicePlatform.iOS && this._nfcReader.ReaderType == NfcReaderType.Mobile)
             {
                 this.isVisibleForPlatform = false;
             }
@@ -301,9 +301,9 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
         /// <param name="e">Event arguments.</param>
         private void ProgrammeEnabled(object sender, EventArgs e)
         {
-            if (IoCProvider.Resolve<INfcCommunication>().ReaderType == NfcReaderType.BLE)
+            if (IoCProvider.Resolve<INfcCommunication>().ReaderType == NfcReaderType.Bluetooth)
             {
-                this.ShowProgrammerStatusToUser(true, ProgrammerTypeEnum.BLE);
+                this.ShowProgrammerStatusToUser(true, ProgrammerTypeEnum.BL);
             }
             else
             {
@@ -318,9 +318,9 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
         /// <param name="e">Event arguments.</param>
         private void ProgrammerDisabled(object sender, EventArgs e)
         {
-            if (IoCProvider.Resolve<INfcCommunication>().ReaderType == NfcReaderType.BLE)
+            if (IoCProvider.Resolve<INfcCommunication>().ReaderType == NfcReaderType.Bluetooth)
             {
-                this.ShowProgrammerStatusToUser(false, ProgrammerTypeEnum.BLE);
+                this.ShowProgrammerStatusToUser(false, ProgrammerTypeEnum.BL);
             }
             else
             {
@@ -348,7 +348,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
                         this._dialog.Alert(AppResources.F_NfcDisabledUserMessage);
                     }
                 }
-                else if (programmerType == ProgrammerTypeEnum.BLE)
+                else if (programmerType == ProgrammerTypeEnum.BL)
                 {
                     if (enabled)
                     {
@@ -373,14 +373,14 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
             if (e?.GetType() == typeof(NfcEventArgs))
             {
                 var args = (NfcEventArgs)e;
-                if (args.EventType == NfcEventType.WrongTagType)
+                if (args.EventType == NfcEventType.EcgNotFound)
                 {
                     this._dialog.Alert(
                         AppResources.F_DialogEcgNotFound,
                         AppResources.F_DialogProgrammingErrorTitle,
                         null);
                 }
-                else if (args.EventType == NfcEventType.TagLost)
+                else if (args.EventType == NfcEventType.DeviceNotFound)
                 {
                     this._dialog.Alert(
                         AppResources.F_DialogDeviceNotFound,
@@ -424,7 +424,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
 
                     if (writeDataIsSuccessful)
                     {
-                        if (DeviceInfo.Platform == DevicePlatform.iOS && this.GetCurrentNFCInterfaceType() == NfcReaderType.NFC && this._programmingType == ProgrammingType.Read)
+                        if (DeviceInfo.Platform == DevicePlatform.iOS && this.GetCurrentNFCInterfaceType() == NfcReaderType.Mobile && this._programmingType == ProgrammingType.Read)
                         {
                             await this._dialog.AlertAsync("Successful", AppResources.F_DialogProgrammingSuccessfulTitle);
                             await this._navigationService.ClosePopupAsync();
@@ -449,7 +449,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
                     }
                     else
                     {
-                        if (DeviceInfo.Platform == DevicePlatform.iOS && this.GetCurrentNFCInterfaceType() == NfcReaderType.NFC)
+                        if (DeviceInfo.Platform == DevicePlatform.iOS && this.GetCurrentNFCInterfaceType() == NfcReaderType.Mobile)
                         {
                             // Show NFC system UI and hide progress UI.
                             await this._dialog.AlertAsync(new Acr.UserDialogs.AlertConfig().Message = AppResources.F_TagOperationFailed);
@@ -464,7 +464,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
                             this.StatusTextNFC = AppResources.F_TagOperationFailed;
                         }
 
-                        if (this._nfcReader.ReaderType == NfcReaderType.BLE)
+                        if (this._nfcReader.ReaderType == NfcReaderType.Bluetooth)
                         {
                             this.StatusTextNFC = AppResources.F_TagOperationFailed + ". " + AppResources.F_DialogBLOperationFailed;
                         }
@@ -480,7 +480,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
             {
                 Logger.Trace("RFPasswordFailedException, {0}", ex.Message);
 
-                if (DeviceInfo.Platform == DevicePlatform.iOS && this.GetCurrentNFCInterfaceType() == NfcReaderType.NFC)
+                if (DeviceInfo.Platform == DevicePlatform.iOS && this.GetCurrentNFCInterfaceType() == NfcReaderType.Mobile)
                 {
                     this._nfcReader.Disconnect();
 
@@ -500,7 +500,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
             {
                 Logger.Trace("OperationFailedException, {0}", ex.Message);
 
-                if (DeviceInfo.Platform == DevicePlatform.iOS && this.GetCurrentNFCInterfaceType() == NfcReaderType.NFC)
+                if (DeviceInfo.Platform == DevicePlatform.iOS && this.GetCurrentNFCInterfaceType() == NfcReaderType.Mobile)
                 {
                     this._nfcReader.Disconnect();
 
@@ -520,7 +520,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
             {
                 Logger.Trace("DeviceNotSupportedException, {0}", ex.Message);
 
-                if (DeviceInfo.Platform == DevicePlatform.iOS && this.GetCurrentNFCInterfaceType() == NfcReaderType.NFC)
+                if (DeviceInfo.Platform == DevicePlatform.iOS && this.GetCurrentNFCInterfaceType() == NfcReaderType.Mobile)
                 {
                     this._nfcReader.Disconnect();
 
@@ -556,7 +556,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
             {
                 Logger.Trace("Exception, {0}", ex.Message);
 
-                if (DeviceInfo.Platform == DevicePlatform.iOS && this.GetCurrentNFCInterfaceType() == NfcReaderType.NFC)
+                if (DeviceInfo.Platform == DevicePlatform.iOS && this.GetCurrentNFCInterfaceType() == NfcReaderType.Mobile)
                 {
                     if (!this._nfcReader.IsDeviceSupportedOnIos())
                     {
@@ -578,7 +578,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
                     this.StatusTextNFC = AppResources.F_TagOperationFailed;
                 }
 
-                if (this._nfcReader.ReaderType == NfcReaderType.BLE)
+                if (this._nfcReader.ReaderType == NfcReaderType.Bluetooth)
                 {
                     this.StatusTextNFC = AppResources.F_TagOperationFailed + ". " + AppResources.F_DialogBLOperationFailed;
                 }

@@ -232,7 +232,7 @@ namespace Syrovio.T4TField.Maui.Pages.ReportPage
         {
             if (CheckIfAdapterIsReady())
             {
-                if (Settings.Get("IsPositioningGuidePopupShown",
+                if (uq.Get("IsPositioningGuidePopupShown",
                         default(bool)))
                 {
                     await ReadEcgPopup();
@@ -273,8 +273,8 @@ namespace Syrovio.T4TField.Maui.Pages.ReportPage
         {
             try
             {
-                bool areOnlineServicesAvailable = Settings.Get("IsOnlineServicesActive", default(bool));
-                string lastUpdateOnlineService = Settings.Get("LastUpdateOnlineServices", "");
+                bool areOnlineServicesAvailable = uq.Get("IsOnlineServicesActive", default(bool));
+                string lastUpdateOnlineService = uq.Get("LastUpdateOnlineServices", "");
                 Logger.Trace("ReadEcg started");
                 cancellationToken.ThrowIfCancellationRequested();
                 var selector = programmingService.ReadDevice(cancellationToken, true);

@@ -447,7 +447,7 @@ namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures
                     AstroBasedUtils.CalculateScheduleValues(tempAstroBasedDate, true, scheduleTime.Element1,
                         scheduleTime.Element6, sunSetDuration, sunRiseDuration, fadeOnSwitchCurveTime, fadeOffSwitchCurveTime,midDateTime,
                         product1and3, product3and4, product4and5, dimStartTime,
-                        ref time2, ref time3, ref time4, ref time5);
+                        out time2, out time3, out time4, out time5);
 
                     
                     ScheduleTime.Changed -= new EventHandler<int>(UpdateTime);
@@ -484,7 +484,7 @@ namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures
 
                         AstroBasedUtils.CalculateScheduleValues(day, true, sunRiseDateTime, sunSetDateTime, sunSetDuration,
                             sunRiseDuration, fadeOnSwitchCurveTime, fadeOffSwitchCurveTime, midDateTimeValue, product1and3, product3and4, product4and5,
-                            dimStartTime, ref time2, ref time3, ref time4, ref time5);
+                            dimStartTime, out time2, out time3, out time4, out time5);
 
                         if (IsDaylightSavingEnabled)
                         {

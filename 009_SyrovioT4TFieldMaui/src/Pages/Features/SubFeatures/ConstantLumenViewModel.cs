@@ -92,7 +92,7 @@ public partial class ConstantLumenViewModel : BaseFeatureViewModel
             IsEnabled = constantLumenFeature.Enable == 1;
         }
         
-        EnableFeature = feature.Info.Lock != TFTBackend.DataModel.Feature.Contracts.ProtectionLock.FullProtected;
+        EnableFeature = feature.Info.Lock != TFTBackend.DataModel.Feature.Contracts.ProtectionLock.Master;
 
         if(!EnableFeature)
         {

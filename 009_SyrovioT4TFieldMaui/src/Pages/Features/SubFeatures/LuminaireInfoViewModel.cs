@@ -49,7 +49,7 @@ public class LuminaireInfoViewModel : BaseFeatureViewModel
         this.Lock = feature.Info.Lock;
         IsEnabled = feature.Info.IsEnabled;
 
-        EnableFeature = this.Lock != ProtectionLock.WriteLocked && this.IsEnabled;
+        EnableFeature = this.Lock != ProtectionLock.Master && this.IsEnabled;
 
         this.LuminaireInfoFeature = luminaireInfoFeature;
 
@@ -106,7 +106,7 @@ public class LuminaireInfoViewModel : BaseFeatureViewModel
         catch (Exception ex)
         {
             Task.Run(async () => await this._userDialogs.AlertAsync(Syrovio.T4TField.Maui.Resources.AppResources.F_NoGPSLocation)).GetAwaiter();
-            Logger.TaggedTrace("Exception LuminaireInfoViewModel.OnSetLocationCommand: " + ex.Message);
+            Logger.TaggedTrace("LuminaireInfoViewModel.OnSetLocationCommand", "Exception: " + ex.Message);
         }
     }
 

@@ -78,7 +78,7 @@ public partial class PowerOnDelayViewModel : BaseFeatureViewModel
         _userDialogs = userDialogs;
         IFeature feature = powerOnDelayFeature;
         IsEnabled = feature.Info.IsEnabled;
-        EnableFeature = feature.Info.Lock != ProtectionLock.Unavailable;
+        EnableFeature = feature.Info.Lock != ProtectionLock.Master;
 
         if (!EnableFeature)
         {

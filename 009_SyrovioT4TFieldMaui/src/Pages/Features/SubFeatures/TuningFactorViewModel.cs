@@ -93,7 +93,7 @@ namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures
             }
             Lock = _currentFeature.Info.Lock;
 
-            if (!IsEnabled && Lock == ProtectionLock.NoLock && !IsMasterPasswordProtected)
+            if (!IsEnabled && Lock == ProtectionLock.None && !IsMasterPasswordProtected)
             {
                 _ = Task.Run(async () =>
                 {
@@ -101,7 +101,7 @@ namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures
                 });
             }
 
-            if (IsEnabled && Lock != ProtectionLock.ReadProtectedOnly)
+            if (IsEnabled && Lock != ProtectionLock.Master)
             {
                 SetDirectValue = new Command(OnSetDirectValue);
                 UpdateCurrentValue = new Command<int>(OnUpdateCurrentValue);
