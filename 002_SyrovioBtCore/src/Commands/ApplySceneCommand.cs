@@ -59,7 +59,7 @@ namespace Syrovio.Bt.Core.Commands
             }
             else
             {
-                await controller.LightLevel.SetAsync((ushort) scene.LightLevel);
+                await controller.LightLevel.SetAsync((byte) scene.LightLevel);
             }
         }
     }

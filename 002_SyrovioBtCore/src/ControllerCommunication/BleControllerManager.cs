@@ -290,7 +290,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
 			if (bleDevice == null)
 				throw new ArgumentNullException(nameof(bleDevice));
             tStartConnection = DateTime.Now;
-            return _bluetoothService.ConnectControllerAsync(bleDevice, includeOperationTimer: 2);
+            return _bluetoothService.ConnectControllerAsync(bleDevice, attemptsNumber: 2);
 		}
 
         public async Task ConnectActiveControllerAsync(Guid deviceId, CancellationToken token)

@@ -1,3 +1,4 @@
+using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Prism.Events;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;

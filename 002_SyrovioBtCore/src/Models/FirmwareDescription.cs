@@ -2,7 +2,7 @@ namespace Syrovio.Bt.Core.Models
 {
     using System;
     using ControllerCommunication;
-    using global::Syrovio.Bt.Core.Services.FirmwareUpdateService;
+    using static global::Syrovio.Bt.Core.Services.FirmwareUpdateService;
 
     public class FirmwareDescription
     {

@@ -1,6 +1,5 @@
 namespace Syrovio.Bt.Core.Models
 {
-    using ControllerCommunication.BleParameters.Values;
     using Enums;
     using Exceptions;
     using System;

@@ -133,7 +133,7 @@ namespace Syrovio.Bt.Core.Persistence
             // LastModified instead, and for the AllTime period. From is cut to midnight and a
             // missing To becomes DateTime.MaxValue, so a From at 14:30 alone keeps rows from 00:00
             // of that day onward.
-            if (queryType != QueryType.CountAndDate && filter.PeriodType != TimePeriod.AllTime)
+            if (queryType != QueryType.CountAndDate && filter.PeriodType != PeriodType.All)
             {
                 if (filter.From != null)
                 {

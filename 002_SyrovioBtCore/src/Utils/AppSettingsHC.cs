@@ -1,3 +1,4 @@
+using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 
 namespace Syrovio.Bt.Core.Utils

@@ -561,7 +561,7 @@ namespace Syrovio.Bt.Core.Utils
                     GetTableRowCell(AppResources.TwDetectionMode, halfWidth: true),
                     GetTableRowCell(Utils.ConvertTwDetectionModeValueToString(configuration.TwDetectionMode), halfWidth: true)
                 }));
-                if (configuration.TwDetectionMode != TwDetectionMode.None)
+                if (configuration.TwDetectionMode != TwDetectionModes.NotPresent)
                 {
                     configTable.Add(GetTableRow(new List<string>()
                     {

@@ -37,7 +37,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
             _characteristicProviderTask = new Lazy<Task<ICharacteristic>>(() => GetCharacteristicAsync(gattCharacteristicUuid));
         }
 
-        public virtual async Task<(bool isOk, T payload)> GetAsync()
+        public virtual async Task<(bool success, T)> GetAsync()
         {
             (bool isOk, T payload) = await BleCommandQueue.EnqueueCommand(ReadCharacteristicAsync, "Read Value", 5000);
             return (isOk, payload);

@@ -57,9 +57,9 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
             handler?.Invoke(this, e);
         }
 
-        public async Task<(bool, T)> GetAsync<T>(PcsParameter<T> parameter, bool forceUpdate = false)
+        public async Task<(bool success, T)> GetAsync<T>(PcsParameter<T> parameter, bool forceUpdate = false)
         {
-            return (await GetAsync(parameter, forceUpdate), parameter.Value);
+            return (await GetAsync((PcsParameter)parameter, forceUpdate), parameter.Value);
         }
 
         public async Task<bool> GetAsync(PcsParameter parameter, bool forceUpdate = false)
@@ -127,7 +127,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
             readSucceeded = await WriteThenReadAsync(characteristic, writePropertyPackageData);
 
             var readPackageData = new MediumPropertyPackageData(characteristic.Value);
-            if (parameter.ParameterMetaData.StopCondition == StopCondition.Zero)
+            if (parameter.ParameterMetaData.StopCondition == StopConditions.ZeroDetected)
             {
                 var zeroIndex = readPackageData.GetZeroIndex();
                 if (zeroIndex != -1)
@@ -162,7 +162,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
                     break;
                 }
 
-                if (parameter.ParameterMetaData.StopCondition == StopCondition.Zero)
+                if (parameter.ParameterMetaData.StopCondition == StopConditions.ZeroDetected)
                 {
                     var zeroIndex = readPackageData.GetZeroIndex();
                     if (zeroIndex != -1)
@@ -225,7 +225,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
             var writeSucceeded = await WriteCharacteristic(characteristic, writePropertyPackageData, 1000);
             if (!writeSucceeded)
             {
-                Logger.Current.Debug("WriteCharacteristic failed. Giving up...");
+                Helpers.Logger.Current.Debug("WriteCharacteristic failed. Giving up...");
                 return false;
             }
 
@@ -311,7 +311,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
 
             var writePackageData = CreateWritePackageData<MediumPropertyPackageData>(parameter);
 
-            if (parameter.ParameterMetaData.StopCondition == StopCondition.Zero)
+            if (parameter.ParameterMetaData.StopCondition == StopConditions.ZeroDetected)
             {
                 writePackageData.Data = parameter.Data.Concat(new byte[] {0x00}).ToArray();
             }
@@ -327,7 +327,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
             var propertyPackageData = CreateWritePackageData<LongPropertyPackageData>(parameter);
 
             //add additional \0 char to the end if stop condition is zero
-            var totalDataToSend = parameter.ParameterMetaData.StopCondition == StopCondition.Zero
+            var totalDataToSend = parameter.ParameterMetaData.StopCondition == StopConditions.ZeroDetected
                 ? parameter.Data.Concat(new byte[] {0x00}).ToArray()
                 : parameter.Data;
 
@@ -401,7 +401,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
 
             if (!characteristic.CanWrite)
             {
-                Logger.Current.Debug("Characteristic is NOT writable");
+                Helpers.Logger.Current.Debug("Characteristic is NOT writable");
                 return false;
             }
             var writeTime = DateTime.Now;
@@ -411,7 +411,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
                 isStatusSuccess = await WriteCharacteristic(characteristic, writePropertyPackageData);
                 if (!isStatusSuccess)
                 {
-                    Logger.Current.Debug($"WriteCharacteristic failed. Next attempt in {70} Ms");
+                    Helpers.Logger.Current.Debug($"WriteCharacteristic failed. Next attempt in {70} Ms");
                     await Task.Delay(70);
                 }
             }

@@ -39,6 +39,16 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
             PackageSize = packageSize;
         }
 
+        /// <summary>
+        /// The same from the raw topic and property type bytes of the protocol.
+        /// </summary>
+        public ParameterMetaData(byte topicId, byte propertyId, byte propertyType, string parameterName,
+            StopConditions stopCondition = StopConditions.None,
+            byte packageSize = 8)
+            : this((TopicIds)topicId, propertyId, (PropertyType)propertyType, parameterName, stopCondition, packageSize)
+        {
+        }
+
         public override string ToString()
         {
             return string.Format("[{0}.{1}] {2}.{3}   (Type {4})", (int)TopicId, PropertyId, TopicId, ParameterName,

@@ -71,7 +71,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
                     {
                         await SyncRtcTimeAndZoneUtc();
                         await Task.Delay(30);
-                        await LocalTime.GetAsync(ForceUpdate: true);
+                        await LocalTime.GetAsync(forceUpdate: true);
                         _isSynchronized = LocalTime.IsControllerSynchronizedWithApp;
                     }
                 }

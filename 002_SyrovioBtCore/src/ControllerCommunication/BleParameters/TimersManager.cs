@@ -125,7 +125,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
                     {
                         if (BitUtils.IsBitSet((byte)bitMask, cnt))
                         {
-                            maskCounter += this._hclCurveTimerSummary.IsTimerValid(idTimer: cnt) ? 0 : 1;
+                            maskCounter += this._hclCurveTimerSummary.IsTimerValid(id: cnt) ? 0 : 1;
                         }
                     }
                     result = ((BitUtils.BitCounter((uint)(byte)bitMask) == maskCounter));

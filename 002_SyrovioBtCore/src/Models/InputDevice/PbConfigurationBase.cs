@@ -7,15 +7,15 @@ namespace Syrovio.Bt.Core.Models.InputDevice
     public class PbConfigurationBase : IPbConfiguration
     {
         [DataMember]
-        public (PbCommandsSp command, byte groupParameter) CommandExtendedSp { get; set; }
+        public (PbCommandsSp PbSpCommands, byte PbSpParameter) CommandExtendedSp { get; set; }
 
 
         [DataMember]
-        public (PbCommandsLp command, byte groupParameter) CommandExtendedLp { get; set; }
+        public (PbCommandsLp PbLpCommands, byte PbLpParameter) CommandExtendedLp { get; set; }
 
 
         [DataMember]
-        public (PbCommandsDp command, byte groupParameter) CommandExtendedDp { get; set; }
+        public (PbCommandsDp PbDpCommands, byte PbDpParameter) CommandExtendedDp { get; set; }
 
 
         [DataMember]
@@ -35,12 +35,12 @@ namespace Syrovio.Bt.Core.Models.InputDevice
             (PbCommandsSp command, byte groupParameter) commandExtendedSp,
             (PbCommandsLp command, byte groupParameter) commandExtendedLp,
             (PbCommandsDp command, byte groupParameter) commandExtendedDp,
-            TargetGroups16Flags targetGroups16Flags)
+            TargetGroups16Flags targetGroupBitMask)
         {
             CommandExtendedSp = commandExtendedSp;
             CommandExtendedLp = commandExtendedLp;
             CommandExtendedDp = commandExtendedDp;
-            this.TargetGroupBitMask = (ushort)targetGroups16Flags;
+            this.TargetGroupBitMask = (ushort)targetGroupBitMask;
         }
 
         public PbConfigurationBase Clone()

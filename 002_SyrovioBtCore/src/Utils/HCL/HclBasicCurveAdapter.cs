@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL.CurveConfigurator;
+using static Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL.CurveConfigurator;
 using Syrovio.Bt.Core.Models.Enums;
 using Syrovio.Bt.Core.Models.HCL;
 

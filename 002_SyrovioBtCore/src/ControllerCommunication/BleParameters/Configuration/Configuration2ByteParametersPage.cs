@@ -8,7 +8,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration
     {
         public const int PackageSize = 16;
 
-        public Configuration2ByteParametersPage(IPcsParameterHandler parameterHandler) : base(new ParameterMetaData(TopicIds.ConfigurationParameter, (byte)ConfigurationPropertyIds.Configuration2ByteParametersPage, PropertyType.Medium, typeof(Configuration2ByteParametersPage).Name, StopConditions.None, 8), parameterHandler, new byte[PackageSize])
+        public Configuration2ByteParametersPage(IPcsParameterHandler parameterHandler) : base(new ParameterMetaData(TopicIds.ConfigurationParameter, (byte)ConfigurationParameterPropertyIds.Bulk2, PropertyType.Medium, typeof(Configuration2ByteParametersPage).Name, StopConditions.None, 8), parameterHandler, new byte[PackageSize])
         {  }
 
         public ushort StandByTime { get { return BitConverter.ToUInt16(Data, 0); } set { var bytes = BitConverter.GetBytes(value); Data[0] = bytes[0]; Data[1] = bytes[1]; } }

@@ -6,7 +6,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration
     {
         public const int PackageSize = 17;
 
-        public ConfigurationByteParametersPage(IPcsParameterHandler parameterHandler) : base(new ParameterMetaData(TopicIds.ConfigurationParameter, (byte)ConfigurationPropertyIds.SystemConfiguration, PropertyType.Medium, typeof(ConfigurationByteParametersPage).Name, StopConditions.None, 8), parameterHandler, new byte[PackageSize])
+        public ConfigurationByteParametersPage(IPcsParameterHandler parameterHandler) : base(new ParameterMetaData(TopicIds.ConfigurationParameter, (byte)ConfigurationParameterPropertyIds.Bulk1, PropertyType.Medium, typeof(ConfigurationByteParametersPage).Name, StopConditions.None, 8), parameterHandler, new byte[PackageSize])
         {   }
 
         public bool LsAutomaticSwitchOff { get { return Data[0] > 0; } set { Data[0] = (byte)(value ? 0x01 : 0x00); } }

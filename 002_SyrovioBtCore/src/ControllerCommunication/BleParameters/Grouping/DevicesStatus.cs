@@ -38,7 +38,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Grouping
         }
         public byte AddressingProgress
         {
-            get => (byte)System.Math.Min(Data[(int)MetaDataIndexes.AddressingProgress], 100);
+            get => (byte)System.Math.Min(Data[(int)MetaDataIndexes.AddressingProgress], (byte)100);
            
         }
         public byte EcgDevicesCount

@@ -139,7 +139,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL
         /// Gets the parameters asynchronous.
         /// </summary>
         /// <returns>Task&lt;(System.Boolean, System.Byte[])&gt;.</returns>
-        public async Task<(bool, byte[])> GetDataAsync(byte curveId)
+        public async Task<(bool sucess, byte[] data)> GetDataAsync(byte curveId)
         {
             bool isOperationSuccess = false;
             byte[] DataRaw = new byte[PackageSize];

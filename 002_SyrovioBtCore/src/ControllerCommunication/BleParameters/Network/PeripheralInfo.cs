@@ -23,12 +23,12 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
         {
             get => StringUtils.BytesToString(NameData);
         }
-        public bool IsWired => BitUtils.IsBitSet(Data[0], bitNr: 1);
+        public bool IsWired => BitUtils.IsBitSet(Data[0], 1);
         public bool IsWireless => !IsWired;
 
-        public bool IsInput => BitUtils.IsBitSet(Data[0], bitNr: 2);
+        public bool IsInput => BitUtils.IsBitSet(Data[0], 2);
         public bool IsOutput => !IsInput;
-        public bool IsSleepy => BitUtils.IsBitSet(Data[0], bitNr: 4);
+        public bool IsSleepy => BitUtils.IsBitSet(Data[0], 4);
         public PeripheralConnectionType PeripheralConnectionType => IsWired ? PeripheralConnectionType.Wired : PeripheralConnectionType.Wireless;
     }
 }

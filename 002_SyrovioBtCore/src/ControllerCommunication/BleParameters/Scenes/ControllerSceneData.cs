@@ -33,7 +33,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Scenes
         /// <param name="lightLevel">The level of light</param>
         /// <param name="colorTemperature">The color temperature</param>
         /// <param name="fadeTime">The fade time</param>
-        public ControllerSceneData(int lightLevel, int colorTemperature, int fadeTime)
+        public ControllerSceneData(int lightLevel, int colorTemperature, int fadeTime = 0)
         {
             this.LightLevel = (byte)lightLevel;
             this.ColorTemperature = colorTemperature;

@@ -29,7 +29,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Scenes
 
             for (var i = 0; i < TotalScenes; i++)
             {
-                var newSceneName = ParameterFactory.CreateParameter<string>((ScenesPropertyIds) (byte) (ControllerScenesNameBaseOffset + i), defaultValue: string.Empty);
+                var newSceneName = ParameterFactory.CreateParameter<string>((ScenesPropertyIds) (byte) (ControllerScenesNameBaseOffset + i), value: string.Empty);
                SceneNames.Add(newSceneName);
             }
 

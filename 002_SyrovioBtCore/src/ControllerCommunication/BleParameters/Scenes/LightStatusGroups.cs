@@ -18,7 +18,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Scenes
         {
             var lightLevels = new byte[4];
             var twLevels = new ushort[4];
-            var isOffline = (await GetAsync(true)).isOffline;
+            var isOffline = (await GetAsync(true)).success;
 
             for (var i = 0; i < 4; i++)
             {

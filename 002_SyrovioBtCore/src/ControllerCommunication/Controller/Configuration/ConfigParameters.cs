@@ -8,7 +8,7 @@ using Syrovio.Bt.Core.Models;
 using Syrovio.Bt.Core.Models.Enums;
 using Syrovio.Bt.Core.Models.HCL;
 using Syrovio.Bt.Core.Models.InputDevice;
-using Syrovio.Bt.Core.Utils.Constants;
+using static Syrovio.Bt.Core.Utils.Constants;
 
 namespace Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration
 {

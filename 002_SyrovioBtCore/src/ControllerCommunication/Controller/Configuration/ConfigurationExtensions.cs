@@ -5,7 +5,7 @@ using Syrovio.Bt.Core.Contracts;
 using Syrovio.Bt.Core.Models.Enums;
 using Syrovio.Bt.Core.Models.HCL;
 using Syrovio.Bt.Core.Utils;
-using Syrovio.Bt.Core.Utils.Constants;
+using static Syrovio.Bt.Core.Utils.Constants;
 using Syrovio.Bt.Core.Utils.MultiPushButton;
 using ControllerFeaturesType = Syrovio.Bt.Core.Models.Enums.ControllerFeaturesType;
 
