@@ -266,14 +266,6 @@ namespace Syrovio.T4TField.Maui.Pages.SearchingBTDevice
             _bluetoothNfcReader.DeviceScanTimeoutElapsed -= DeviceScanTimeoutElapsed;
             _bluetoothNfcReader.DeviceConnectionTimeoutElapsed -= DeviceConnectionTimeoutElapsed;
 
-            _bluetoothNfcReader.DeviceDiscovered += DeviceDiscovered;
-            _bluetoothNfcReader.DeviceConnected += DeviceConnected;
-            _bluetoothNfcReader.DeviceDisconnected += DeviceDisconnected;
-            _bluetoothNfcReader.DeviceLost += DeviceLost;
-            _bluetoothNfcReader.DeviceScanTimeoutElapsed += DeviceScanTimeoutElapsed;
-            _bluetoothNfcReader.DeviceConnectionTimeoutElapsed += DeviceConnectionTimeoutElapsed;
-
-            RestoreBleEvent();
             blePopupShown = false;
             return base.Cleanup();
         }
