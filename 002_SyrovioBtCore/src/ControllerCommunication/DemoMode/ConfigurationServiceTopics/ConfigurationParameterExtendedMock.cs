@@ -4,7 +4,6 @@ using System.Linq;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Characteristics;
 using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers;
-using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Interfaces;
 using Syrovio.Bt.Core.Helpers;
 using Syrovio.Bt.Core.Utils;
 

@@ -1,7 +1,6 @@
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Characteristics;
 using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers;
-using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Interfaces;
 using Syrovio.Bt.Core.Utils;
 
 namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.ConfigurationServiceTopics

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using Syrovio.Bt.Core.Models.Json;
 using Syrovio.Bt.Core.Models.Enums;
 using Syrovio.Bt.Core.Models.FieldDevice;
 using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration;
@@ -52,7 +51,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.ConfigurationServiceT
             ctrlData.SetDataForTopicIdAndPropertyId(_topicId, (byte)ConfigurationParameterPropertyIds.MinLightLevelGroups, config.MinLightLevel.ToBytes(4));
             ctrlData.SetDataForTopicIdAndPropertyId(_topicId, (byte)ConfigurationParameterPropertyIds.GearDaliFailureLevel, config.DaliParamSystemFailureLevel.ToBytes(4));
             ctrlData.SetDataForTopicIdAndPropertyId(_topicId, (byte)ConfigurationParameterPropertyIds.GearDaliPowerOnLevel, config.DaliParamPowerOnLevel.ToBytes(4));
-            ctrlData.SetDataForTopicIdAndPropertyId(_topicId, (byte)ConfigurationParameterPropertyIds.GearDaliPowerOnLevel, config.StandByTime.ToBytes(4));
+            ctrlData.SetDataForTopicIdAndPropertyId(_topicId, (byte)ConfigurationParameterPropertyIds.StandByTime, config.StandByTime.ToBytes(4));
 
             ctrlData.SetDataForTopicIdAndPropertyId(_topicId, (byte)ConfigurationParameterPropertyIds.TwDetectionModePL1, ((int)config.TwDetectionMode).ToBytes(4));
             ctrlData.SetDataForTopicIdAndPropertyId(_topicId, (byte)ConfigurationParameterPropertyIds.WarmTemperature, config.MaxTwLevel.ToBytes(4));
@@ -129,7 +128,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.ConfigurationServiceT
             switch (id)
             {
                 case ConfigurationParameterPropertyIds.Bulk1:
-                    if (charMock.PropertyType == PropertyType.Small)
+                    if (charMock.PropertyType == PropertyType.Short)
                     {
                         dataValue = charMock.GetDataForTopicIdAndPropertyId(_topicId, (byte)propertyId);
                         result = true;
@@ -233,7 +232,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.ConfigurationServiceT
                     }
                     break;
                 case ConfigurationParameterPropertyIds.Bulk2:
-                    if (charMock.PropertyType == PropertyType.Small)
+                    if (charMock.PropertyType == PropertyType.Short)
                     {
                         dataValue = charMock.GetDataForTopicIdAndPropertyId(_topicId, (byte)propertyId);
                         result = true;
@@ -274,7 +273,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.ConfigurationServiceT
             switch (id)
             {
                 case ConfigurationParameterPropertyIds.Bulk1:
-                    if (charMock.PropertyType == PropertyType.Small)
+                    if (charMock.PropertyType == PropertyType.Short)
                     {
                         charMock.SetDataForTopicIdAndPropertyId(_topicId, (byte)propertyId, dataValue);
                         result = true;
@@ -334,7 +333,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.ConfigurationServiceT
                     return charMock.ControllerData.VirtualDevices.SetConfigurationPdLs(0, InputChannelType.LightSensor, ConfigurationParameters.Action, dataValue[2])
                         && charMock.ControllerData.VirtualDevices.SetConfigurationPdLs(0, InputChannelType.LightSensor, ConfigurationParameters.TargetGroups, dataValue[1]);
                 case ConfigurationParameterPropertyIds.Bulk2:
-                    if (charMock.PropertyType == PropertyType.Small)
+                    if (charMock.PropertyType == PropertyType.Short)
                     {
                         charMock.SetDataForTopicIdAndPropertyId(_topicId, (byte)propertyId, dataValue);
                         result = true;
@@ -407,7 +406,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.ConfigurationServiceT
         private static byte[] BulkWriteByte(ConfigurationCharacteristicMock charMock, byte[] data)
         {
             foreach (var id in GetConfigurationParameterPropertyIds())
-                charMock.SetDataForTopicIdAndPropertyId(_topicId, id, data);
+                charMock.SetDataForTopicIdAndPropertyId(_topicId, id, data.SubArray(id, 1).Concat(new byte[3]).ToArray());
 
             return data;
         }

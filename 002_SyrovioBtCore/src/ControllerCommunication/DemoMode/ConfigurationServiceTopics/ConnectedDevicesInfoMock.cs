@@ -51,7 +51,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.ConfigurationServiceTopics
             Set(ctrlData, ConnectedDevicesInfoPropertyIds.EcgsStatus, BitConverter.GetBytes(addresses).Concat(new byte[8]).ToArray());
             for (var i = 0; i < 4; i++)
             {
-                Set(ctrlData, ConnectedDevicesInfoPropertyIds.DeviceCapabilities1 + i, capabilities.Skip(i * PackageSize).Take(PackageSize).ToArray());
+                Set(ctrlData, (ConnectedDevicesInfoPropertyIds)((byte)ConnectedDevicesInfoPropertyIds.DeviceCapabilities1 + i), capabilities.Skip(i * PackageSize).Take(PackageSize).ToArray());
             }
 
             Set(ctrlData, ConnectedDevicesInfoPropertyIds.GroupMembership1, groupMembership.Take(PackageSize).ToArray());
@@ -65,7 +65,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.ConfigurationServiceTopics
 
             for (var i = 0; i < 4; i++)
             {
-                Set(ctrlData, ConnectedDevicesInfoPropertyIds.InputDeviceCapabilities1 + i, inputCapabilities.Skip(i * PackageSize).Take(PackageSize).ToArray());
+                Set(ctrlData, (ConnectedDevicesInfoPropertyIds)((byte)ConnectedDevicesInfoPropertyIds.InputDeviceCapabilities1 + i), inputCapabilities.Skip(i * PackageSize).Take(PackageSize).ToArray());
             }
 
             var integratedCapabilities = new byte[PackageSize];

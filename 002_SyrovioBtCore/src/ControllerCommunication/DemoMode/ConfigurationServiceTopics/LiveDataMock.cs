@@ -1,6 +1,5 @@
 using System;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling.ReadParameter;
 using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Characteristics;
 using Syrovio.Bt.Core.Utils;
 

@@ -2,8 +2,6 @@ using System;
 using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Characteristics;
 using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling.ReadParameter;
-using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling.WriteParameter;
 
 namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.ConfigurationServiceTopics
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Characteristics;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
-using PLocationType = Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling.WriteParameter.ProgramLocationType;
 using Syrovio.Bt.Core.Events;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 using Prism.Events;
@@ -121,7 +120,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.ConfigurationServiceT
                     var data = new byte[0];
                     if (GetSceneData(charMock, dataValue[0], ref data))
                     {
-                        if (charMock.ControllerData.GroupingState == Models.Enums.GroupingState.Ungrouped)
+                        if (charMock.ControllerData.GroupingState == Controller.GroupingState.Disabled)
                         {
                             var levelsData = new LevelsData
                             {
@@ -171,14 +170,14 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.ConfigurationServiceT
 
         private static void SceneAvailableMapAddOrRemoveScene(ConfigurationCharacteristicMock charMock, TopicIds topicId, byte sceneId, bool isSceneAdded)
         {
-            var sceneMap = charMock.GetDataForTopicIdAndPropertyId(topicId, (byte)ScenesPropertyIds.SceneAvailableMap);
+            var sceneMap = charMock.GetDataForTopicIdAndPropertyId(topicId, (byte)ScenesPropertyIds.ScenesMetadata);
             var sceneMapShort = Utils.Utils.ToUInt32(sceneMap.SubArray(0, 4));
-            sceneMapShort = isSceneAdded ? sceneMapShort.SetBit2(sceneId) : sceneMapShort.ResetBit(sceneId);
+            sceneMapShort = isSceneAdded ? sceneMapShort.SetBit(sceneId) : sceneMapShort.ResetBit(sceneId);
 
             sceneMap = BitConverter.GetBytes(sceneMapShort)
                 .Concat(sceneMap.SubArray(4, 2))
                 .ToArray();
-            charMock.SetDataForTopicIdAndPropertyId(topicId, (byte)ScenesPropertyIds.SceneAvailableMap, sceneMap);
+            charMock.SetDataForTopicIdAndPropertyId(topicId, (byte)ScenesPropertyIds.ScenesMetadata, sceneMap);
         }
 
         private static bool GetSceneData(ConfigurationCharacteristicMock charMock, byte sceneId, ref byte[] data)

@@ -52,6 +52,11 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
 
         public ScenesDataMock ScenesDataMock { get; }
 
+        /// <summary>
+        /// Curve packages, timers and curve groups of the curves/timers topic, by the key that topic mock gives them.
+        /// </summary>
+        public Dictionary<int, byte[]> CurvesTimersData { get; } = new Dictionary<int, byte[]>();
+
         public GroupingState GroupingState { get; set; }
 
         public AddressingState AddressingState { get; set; }
