@@ -104,7 +104,7 @@ namespace Syrovio.Bt.Core.Extensions
         /// Both dialog helpers use AlertAsync with a localised title and finish when the user
         /// closes the alert.
         /// </summary>
-        public static async Task ShowSuccessDialogAsync(this IUserDialogs userDialogs, string message)
+        public static async Task ShowSuccessDialogAsync(this IUserDialogs userDialogs, string message = "")
         {
             await userDialogs.AlertAsync(message, AppResources.Success);
         }
@@ -112,6 +112,14 @@ namespace Syrovio.Bt.Core.Extensions
         public static async Task ShowErrorDialogAsync(this IUserDialogs userDialogs, string message)
         {
             await userDialogs.AlertAsync(message, AppResources.Error);
+        }
+
+        /// <summary>
+        /// An angle in degrees in radians.
+        /// </summary>
+        public static double ConvertToRadians(this double angleInDegrees)
+        {
+            return Math.PI * angleInDegrees / 180.0;
         }
     }
 }

@@ -41,9 +41,9 @@ namespace Syrovio.Bt.Core.Utils
         /// <summary>
         /// The point of the colour disk of a colour: (angle in degrees, distance from the centre 0..1).
         /// </summary>
-        public static Tuple<double, double> GetDiskCordinatesFromColor(Color color)
+        public static Tuple<int, double> GetDiskCordinatesFromColor(Color color)
         {
-            return Tuple.Create(color.Hue * 360d, color.Saturation);
+            return Tuple.Create((int)Math.Round(color.Hue * 360d) % 360, color.Saturation);
         }
 
         /// <summary>

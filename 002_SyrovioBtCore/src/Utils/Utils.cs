@@ -12,7 +12,9 @@ using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
 using Syrovio.Bt.Core.Models.Enums;
+using Syrovio.Bt.Core.Models.InputDevice;
 using Syrovio.Bt.Core.Resources;
+using Syrovio.Bt.Core.Utils.MultiPushButton;
 
 namespace Syrovio.Bt.Core.Utils
 {
@@ -343,6 +345,38 @@ namespace Syrovio.Bt.Core.Utils
         }
 
         public static string ConvertLsPdActionsToString(LsPdActionsFlags actions) => EnumToText(actions);
+
+        /// <summary>
+        /// The commands of an integrated single push button with this function set.
+        /// </summary>
+        public static string ConvertIpb1ButFunctionSetToDescription(IpbFunctionSets functionSet)
+        {
+            var set = IpbUtils.LoadIpbFunctionSet(functionSet);
+            return set == null ? ConvertIpbFunctionSetToString(functionSet) : DescribePushButton(set.ChannelA);
+        }
+
+        /// <summary>
+        /// The commands of the two integrated push buttons with this function set.
+        /// </summary>
+        public static string ConvertIpb2ButFunctionSetToDescription(IpbFunctionSets functionSet)
+        {
+            var set = IpbUtils.LoadIpbFunctionSet(functionSet);
+            return set == null
+                ? ConvertIpbFunctionSetToString(functionSet)
+                : "A: " + DescribePushButton(set.ChannelA) + "\nB: " + DescribePushButton(set.ChannelB);
+        }
+
+        private static string DescribePushButton(PbConfigurationBase channel)
+        {
+            if (channel == null)
+            {
+                return string.Empty;
+            }
+
+            return PbcUtils.PbCommandDescription(PbActions.ShortPress, (PbCommands)channel.CommandExtendedSp.Item1, channel.CommandExtendedSp.Item2)
+                + PbcUtils.PbCommandDescription(PbActions.LongPress, (PbCommands)channel.CommandExtendedLp.Item1, channel.CommandExtendedLp.Item2)
+                + PbcUtils.PbCommandDescription(PbActions.DoublePress, (PbCommands)channel.CommandExtendedDp.Item1, channel.CommandExtendedDp.Item2);
+        }
 
         public static string ConvertPbActionToString(PbActions action, bool shortVersion = false)
         {

@@ -20,7 +20,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Mucota
             set => Value = (byte)value;
         }
 
-        public MucotaState(IPcsParameterHandler parameterHandler, byte initValue) : base(
+        public MucotaState(IPcsParameterHandler parameterHandler, byte initValue = 0) : base(
             new ParameterMetaData((byte)TopicIds.Mucota, 0, (byte)PropertyType.Short,
                 nameof(MucotaState),
                 StopConditions.None,
