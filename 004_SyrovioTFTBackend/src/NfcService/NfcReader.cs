@@ -287,6 +287,14 @@ namespace Syrovio.TFTBackend.NfcService
         }
 
         /// <summary>
+        /// Tells whether the reader in use reported no iOS NFC error (which a device without NFC tag reading gives).
+        /// </summary>
+        public bool IsDeviceSupportedOnIos()
+        {
+            return !(this._nfcCommunication?.CheckIfiOSError() ?? false);
+        }
+
+        /// <summary>
         /// Reads the memory size from a Get System Info answer (flags, info flags, UID, then DSFID, AFI and memory size
         /// as the info flags announce them): up to 128 bytes is the NFC3 layout, up to 512 bytes NFC1, more NFC2.
         /// </summary>

@@ -535,6 +535,14 @@ namespace Syrovio.TFTBackend.BluetoothService
 
         }
 
+        /// <summary>
+        /// A Bluetooth reader does not use the phone's NFC, so it never meets the iOS NFC error.
+        /// </summary>
+        public bool CheckIfiOSError()
+        {
+            return false;
+        }
+
         #endregion
 
         #region INfcCommunication interface

@@ -38,11 +38,12 @@ namespace Syrovio.TFTBackend.ConfigurationService
             return _currentConfiguration.PropertyDictonary.ToDictionary(entry => entry.Key, entry => new EcgNFC3Constant(entry.Key, entry.Value.Value));
         }
 
-        public void SelectConfiguration(EcgTuple ecgTuple)
+        public IConfiguration SelectConfiguration(EcgTuple ecgTuple)
         {
             _currentConfiguration = Load(ecgTuple);
             Logger.Trace("ConfigurationService selected " + _currentConfiguration.FileName);
             _messenger.Publish(new ConfigurationChangedEvent(this, _currentConfiguration));
+            return _currentConfiguration;
         }
 
         public IConfiguration SelectConfigurationForSerialNumber(EcgTuple ecgTuple) => Load(ecgTuple);

@@ -277,6 +277,15 @@ namespace Syrovio.TFTBackend.ProgrammingService
         }
 
         /// <summary>
+        /// The memory banks of the NFC2 tag read last, each with its content id, for the monitoring-data report. Other
+        /// tag types have none.
+        /// </summary>
+        public List<MemoryBank> GetReportMonitoringBankData()
+        {
+            return _reader.NfcTagType == NfcTagType.NFC2 && _nfc2Tag.MemoryBanks != null ? _nfc2Tag.MemoryBanks : new List<MemoryBank>();
+        }
+
+        /// <summary>
         /// NFC1 validity rests on the single CRC flag of the tag. This overload is used only by
         /// CopyNFC1Device.
         /// </summary>

@@ -15,6 +15,11 @@ namespace Syrovio.TFTBackend.Nfc2.TagStructures
         public bool IsModified { get; set; }
 
         /// <summary>
+        /// Gets or sets the content id of the memory bank, as its table of content entry gives it.
+        /// </summary>
+        public byte MpcId { get; set; }
+
+        /// <summary>
         /// Gets or sets the memory bank data.
         /// </summary>
         public ByteArray Data

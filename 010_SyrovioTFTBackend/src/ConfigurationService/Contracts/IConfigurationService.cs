@@ -20,7 +20,7 @@ namespace Syrovio.TFTBackend.ConfigurationService.Contracts
 
         Dictionary<string, EcgNFC3Constant> GetConfigurationNFC3ConstantDictionary();
 
-        void SelectConfiguration(EcgTuple ecgTuple);
+        IConfiguration SelectConfiguration(EcgTuple ecgTuple);
 
         IConfiguration SelectConfigurationForSerialNumber(EcgTuple ecgTuple);
 

@@ -37,6 +37,8 @@ namespace Syrovio.TFTBackend.ConfigurationService.DataModel
 
         public static explicit operator uint(ProgrammingValue value) => (uint)value.NumberValue;
 
+        public static explicit operator byte[](ProgrammingValue value) => value.IsArray ? value._arrayProgrammingValue : Enumerable.Range(0, value.Length).Select(i => value[i]).ToArray();
+
         public override bool Equals(object obj)
         {
             return obj is ProgrammingValue other && IsArray == other.IsArray

@@ -1,4 +1,6 @@
 using MvvmCross.Plugin.Messenger;
+using System;
+using System.Text;
 using Syrovio.TFTBackend.ConfigurationService.Contracts;
 using Syrovio.TFTBackend.ConfigurationService.DataModel;
 using Syrovio.TFTBackend.DataModel.Feature.Contracts;
@@ -41,6 +43,38 @@ namespace Syrovio.TFTBackend.DataModel.Feature
             get => _vendorSpecificContent.ProgrammingValue;
             set => _vendorSpecificContent.ProgrammingValue = value;
         }
+
+        /// <summary>
+        /// Content format 3 keeps the additional luminaire information as text in the vendor specific content, ended
+        /// by a 0x00 or 0xFF byte or by the end of the content. Other formats carry none.
+        /// </summary>
+        public static string ExtractAdditionalLumInfoFromContentProperty(ulong contentFormatVersion, byte[] vendorSpecificContent)
+        {
+            if (contentFormatVersion != AdditionalInformationContentFormat || vendorSpecificContent == null)
+                return string.Empty;
+            int length = Array.FindIndex(vendorSpecificContent, b => b == 0x00 || b == 0xFF);
+            return Encoding.UTF8.GetString(vendorSpecificContent, 0, length < 0 ? vendorSpecificContent.Length : length);
+        }
+
+        public string ExtractAdditionalLumInfoFromContentProperty()
+        {
+            return ExtractAdditionalLumInfoFromContentProperty(ContentFormatVersion, VendorSpecificContent.IsArray ? VendorSpecificContent._arrayProgrammingValue : null);
+        }
+
+        /// <summary>
+        /// Writes the text into the vendor specific content, cut to the content's length and filled up with 0x00.
+        /// </summary>
+        public void UpdateVendorSpecificContent(string additionalLuminaireInformation)
+        {
+            if (!VendorSpecificContent.IsArray)
+                return;
+            var content = new byte[VendorSpecificContent.Length];
+            var text = Encoding.UTF8.GetBytes(additionalLuminaireInformation ?? string.Empty);
+            Array.Copy(text, content, Math.Min(text.Length, content.Length));
+            VendorSpecificContent = new ProgrammingValue(content);
+        }
+
+        private const ulong AdditionalInformationContentFormat = 3;
 
         protected override string EnabledPropertyMappingName => "";
 

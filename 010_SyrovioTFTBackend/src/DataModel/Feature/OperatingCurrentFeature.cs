@@ -20,6 +20,8 @@ namespace Syrovio.TFTBackend.DataModel.Feature
             get => (uint)_operatingCurrentProperty.IntValue;
             set => _operatingCurrentProperty.IntValue = Convert.ToUInt64(value);
         }
+        public long PhysicalMinLevel => (uint)_operatingCurrentProperty.IntMinValue;
+        public long PhysicalMaxLevel => (uint)_operatingCurrentProperty.IntMaxValue;
         public OperatingCurrentMode OperatingCurrentMode
         {
             get => (OperatingCurrentMode)_operatingCurrentMode.IntValue;

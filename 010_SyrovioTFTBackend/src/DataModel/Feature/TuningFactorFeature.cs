@@ -72,6 +72,24 @@ namespace Syrovio.TFTBackend.DataModel.Feature
             set { _operatingCurrentMode.IntValue = Convert.ToUInt64(value); }
         }
 
+        /// <summary>
+        /// Sets the PWM output for an operating current: a pulse width in the ECG's scale (5000 is the maximum
+        /// current at 100 % tuning factor, never below the minimum current, marked valid with bit 15) when a pulse
+        /// width is used, and the PWM cycle as the current's share of the maximum current of the nominal cycle.
+        /// </summary>
+        public void CalcPwmValue(long operatingCurrent, long minimumOperatingCurrent, long maximumOperatingCurrent, ulong nominalPwmCycle)
+        {
+            if (maximumOperatingCurrent <= 0)
+                return;
+            if (PwmPulsWidth != 0)
+            {
+                long pwmWidth = (long)Math.Round(5000 * (operatingCurrent / (double)maximumOperatingCurrent) * (TuningFactor / 100.0));
+                long minPwmWidth = (long)Math.Round(5000 * (minimumOperatingCurrent / (double)maximumOperatingCurrent));
+                PwmPulsWidth = Math.Max(pwmWidth, minPwmWidth) + 32768;
+            }
+            PwmCycle = (long)(operatingCurrent / (double)maximumOperatingCurrent * nominalPwmCycle);
+        }
+
         protected override string EnabledPropertyMappingName => "TF-0:Enable";
 
         protected override bool IsEnabledAdvanced()

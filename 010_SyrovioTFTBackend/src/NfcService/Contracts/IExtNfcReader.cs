@@ -27,5 +27,7 @@ namespace Syrovio.TFTBackend.NfcService.Contracts
         event EventHandler<EventArgs> TagUndetected;
 
         void CancelReaderToken();
+
+        bool IsDeviceSupportedOnIos();
     }
 }

@@ -31,6 +31,8 @@ namespace Syrovio.TFTBackend.NfcService.Contracts
 
         void CancelReaderToken();
 
+        bool CheckIfiOSError();
+
         #endregion methods
 
         #region events

@@ -4,6 +4,7 @@ using Syrovio.TFTBackend.ConfigurationService.DataModel;
 using Syrovio.TFTBackend.Nfc1.Tag;
 using Syrovio.TFTBackend.Nfc2.Tag;
 using Syrovio.TFTBackend.Nfc3.Tag;
+using Syrovio.TFTBackend.Nfc2.TagStructures;
 using Syrovio.TFTBackend.NfcService.NfcDataTypes;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -48,6 +49,8 @@ namespace Syrovio.TFTBackend.ProgrammingService.Contracts
         bool IsNFC3();
 
         List<string> RetrieveGtinFwHw();
+
+        List<MemoryBank> GetReportMonitoringBankData();
 
         event EventHandler<int> ProgressChange;
 

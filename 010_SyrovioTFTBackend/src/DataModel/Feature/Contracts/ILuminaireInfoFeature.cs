@@ -6,5 +6,7 @@ namespace Syrovio.TFTBackend.DataModel.Feature.Contracts
         Syrovio.TFTBackend.ConfigurationService.DataModel.ProgrammingValue OEMGTIN { get; set; }
         Syrovio.TFTBackend.ConfigurationService.DataModel.ProgrammingValue OEMIdentification { get; set; }
         Syrovio.TFTBackend.ConfigurationService.DataModel.ProgrammingValue VendorSpecificContent { get; set; }
+        string ExtractAdditionalLumInfoFromContentProperty();
+        void UpdateVendorSpecificContent(string additionalLuminaireInformation);
     }
 }

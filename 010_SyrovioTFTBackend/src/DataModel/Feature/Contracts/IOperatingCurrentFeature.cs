@@ -4,9 +4,12 @@ namespace Syrovio.TFTBackend.DataModel.Feature.Contracts
     {
         OperatingCurrentMode OperatingCurrentMode { get; set; }
         long OperatingCurrent { get; set; }
+        long PhysicalMinLevel { get; }
+        long PhysicalMaxLevel { get; }
     }
     public enum OperatingCurrentMode {
         FixedCurrent,
-        LEDSet2
+        LEDSet2,
+        PWMCurrent
     }
 }

@@ -9,5 +9,6 @@ namespace Syrovio.TFTBackend.DataModel.Feature.Contracts
         long PwmPulsWidth { get; set; }
         long PwmCycle { get; set; }
         OperatingCurrentMode OperatingCurrentMode { get; }
+        void CalcPwmValue(long operatingCurrent, long minimumOperatingCurrent, long maximumOperatingCurrent, ulong nominalPwmCycle);
     }
 }

@@ -54,7 +54,9 @@ namespace Syrovio.TFTBackend.Nfc2.Tag.Operations
         public MemoryBank ReadMemoryBank(TableOfContent.TocEntry tocEntry)
         {
             var data = Read(tocEntry.MbBaseAddress, tocEntry.MbLength + MemoryConstants.CrcSize);
-            return data == null ? new MemoryBank() : new MemoryBank(data);
+            var memoryBank = data == null ? new MemoryBank() : new MemoryBank(data);
+            memoryBank.MpcId = tocEntry.MpcId;
+            return memoryBank;
         }
 
         public void ReadMemoryBank(Nfc2Tag tag, int memoryBankIndex)
