@@ -35,7 +35,7 @@ namespace FormsHost
             });
             MessagingCenter.Subscribe<Page, PromptArguments>(Subscriber, Page.PromptSignalName, (page, args) =>
             {
-                var message = args.Message + (args.InitialValue != null ? $" [{args.InitialValue}]" : string.Empty);
+                var message = args.Message + (!string.IsNullOrEmpty(args.InitialValue) ? $" [{args.InitialValue}]" : string.Empty);
                 Screen.Show(new Dialog(args.Title, message, new[] { args.Accept ?? "OK", args.Cancel ?? "Cancel" }, 1, true,
                     (index, text) => args.SetResult(index == 0 ? text ?? args.InitialValue ?? string.Empty : null)));
             });

@@ -1,0 +1,453 @@
+// Stand-in for the Android handlers: instead of drawing the current page, it writes it as text (title, labels, entries,
+// switches, pickers) and numbers every tappable thing (buttons, toolbar items, list items, tap gestures, tabs, menu),
+// with a popup shown over the page in place of the page
+// keeping for each number what a tap on the phone would do.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Windows.Input;
+using Microsoft.Maui.Controls;
+
+namespace MauiHost
+{
+    internal sealed class PageText
+    {
+        private static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> ItemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+
+        private readonly StringBuilder _text = new StringBuilder();
+        private readonly List<(string Text, Action<string> Tap)> _bar = new List<(string, Action<string>)>();
+
+        /// <summary>What tapping item N does (index N - 1); the argument is the text typed after N, or null.</summary>
+        public List<Action<string>> Taps { get; } = new List<Action<string>>();
+
+        /// <summary>The pages shown, from the top page (the main page or the top modal page) to the innermost current page.</summary>
+        public List<Page> Shown { get; } = new List<Page>();
+
+        public override string ToString() => this._text.ToString();
+
+        /// <param name="overlays">Views shown over the page (popups); the last one is on top.</param>
+        public static PageText Of(Window window, IReadOnlyList<View> overlays)
+        {
+            var text = new PageText();
+            var page = window.Navigation.ModalStack.LastOrDefault() ?? window.Page;
+            if (overlays.Count > 0)
+            {
+                text.Behind(page);
+                text.Line("=== (popup) ===");
+                text.Walk(overlays[overlays.Count - 1], false);
+            }
+            else if (page == null)
+                text.Line("(no page)");
+            else
+                text.Page(page, new List<ToolbarItem>());
+            return text;
+        }
+
+        private void Line(string text) => this._text.Append(text).Append('\n');
+
+        private void Tap(string text, Action<string> tap)
+        {
+            this.Taps.Add(tap);
+            this.Line($"[{this.Taps.Count}] {text}");
+        }
+
+        private void Page(Page page, List<ToolbarItem> toolbar)
+        {
+            this.Shown.Add(page);
+            toolbar.AddRange(page.ToolbarItems);
+            switch (page)
+            {
+                case FlyoutPage flyout when flyout.IsPresented && flyout.Flyout != null:
+                    this.Behind(flyout.Detail);
+                    this._bar.Add(("close menu", _ => flyout.IsPresented = false));
+                    this.Page(flyout.Flyout, toolbar);
+                    return;
+                case FlyoutPage flyout when flyout.Detail != null:
+                    this.Behind(flyout.Flyout);
+                    if (flyout.Flyout != null)
+                        this._bar.Add(("menu", _ => flyout.IsPresented = true));
+                    this.Page(flyout.Detail, toolbar);
+                    return;
+                case NavigationPage navigation when navigation.CurrentPage != null:
+                    this.Page(navigation.CurrentPage, toolbar);
+                    return;
+                case MultiPage<Page> tabs when tabs.CurrentPage != null:
+                    foreach (var child in tabs.Children.Where(c => c != tabs.CurrentPage))
+                        this._bar.Add(("tab: " + TitleOf(child), _ => tabs.CurrentPage = child));
+                    this.Page(tabs.CurrentPage, toolbar);
+                    return;
+            }
+            this.Line($"=== {TitleOf(page)} ===");
+            foreach (var (text, tap) in this._bar)
+                this.Tap(text, tap);
+            foreach (var item in toolbar)
+                this.Tap("toolbar: " + (item.Text ?? item.IconImageSource?.ToString()) + Off(item.IsEnabled), _ =>
+                {
+                    if (item.IsEnabled)
+                        ((IMenuItemController)item).Activate();
+                });
+            if (page.IsBusy)
+                this.Line("(busy)");
+            this.Children(page, false);
+        }
+
+        /// <summary>The side of a flyout page not on the screen is shown too, as on the phone: it counts among the pages shown.</summary>
+        private void Behind(Page page)
+        {
+            if (page == null)
+                return;
+            var behind = new PageText();
+            behind.Page(page, new List<ToolbarItem>());
+            this.Shown.AddRange(behind.Shown);
+        }
+
+        private static string TitleOf(Page page) => string.IsNullOrEmpty(page.Title) ? "(" + page.GetType().Name + ")" : page.Title;
+
+        private static string Off(bool enabled) => enabled ? string.Empty : " (disabled)";
+
+        private void Children(Element element, bool quiet)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                this.Walk(child, quiet);
+        }
+
+        /// <param name="quiet">Inside a tappable item whose text already shows the labels.</param>
+        private void Walk(Element element, bool quiet)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+                return;
+            if (element is View view && !quiet && TapOf(view) is Action tapped)
+            {
+                this.Tap("tap: " + TextOf(view), _ => tapped());
+                quiet = true;
+            }
+            switch (element)
+            {
+                case Label label:
+                    var text = LabelText(label);
+                    if (!quiet && !string.IsNullOrEmpty(text))
+                        this.Line(text);
+                    return;
+                case Button button:
+                    this.Tap("button: " + (button.Text ?? button.ImageSource?.ToString()) + Off(button.IsEnabled), _ =>
+                    {
+                        if (!button.IsEnabled)
+                            return;
+                        var controller = (IButtonController)button;
+                        controller.SendPressed();
+                        controller.SendReleased();
+                        controller.SendClicked();
+                    });
+                    return;
+                case Entry entry:
+                    this.Typed($"entry \"{entry.Placeholder}\": {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}", entry.IsEnabled, entry.Placeholder, value =>
+                    {
+                        entry.Text = value;
+                        ((IEntryController)entry).SendCompleted();
+                    });
+                    return;
+                case Editor editor:
+                    this.Typed($"editor \"{editor.Placeholder}\": {editor.Text}", editor.IsEnabled, editor.Placeholder, value => editor.Text = value);
+                    return;
+                case SearchBar search:
+                    this.Typed($"search \"{search.Placeholder}\": {search.Text}", search.IsEnabled, search.Placeholder, value =>
+                    {
+                        search.Text = value;
+                        ((ISearchBarController)search).OnSearchButtonPressed();
+                    });
+                    return;
+                case Switch toggle:
+                    this.Tap($"switch: {(toggle.IsToggled ? "on" : "off")}{Off(toggle.IsEnabled)}", _ =>
+                    {
+                        if (toggle.IsEnabled)
+                            toggle.IsToggled = !toggle.IsToggled;
+                    });
+                    return;
+                case CheckBox check:
+                    this.Tap($"checkbox: {(check.IsChecked ? "on" : "off")}{Off(check.IsEnabled)}", _ =>
+                    {
+                        if (check.IsEnabled)
+                            check.IsChecked = !check.IsChecked;
+                    });
+                    return;
+                case Picker picker:
+                    this.Picker(picker);
+                    return;
+                case DatePicker date:
+                    this.Typed($"date \"{date.Format}\": {date.Date:yyyy-MM-dd}", date.IsEnabled, "a date, yyyy-MM-dd",
+                        value => date.Date = DateTime.Parse(value, CultureInfo.InvariantCulture));
+                    return;
+                case TimePicker time:
+                    this.Typed($"time: {time.Time:hh\\:mm}", time.IsEnabled, "a time, hh:mm", value => time.Time = TimeSpan.Parse(value, CultureInfo.InvariantCulture));
+                    return;
+                case Slider slider:
+                    this.Typed($"slider: {slider.Value} ({slider.Minimum} to {slider.Maximum})", slider.IsEnabled, "a number",
+                        value => slider.Value = double.Parse(value, CultureInfo.InvariantCulture));
+                    return;
+                case Stepper stepper:
+                    this.Typed($"stepper: {stepper.Value} ({stepper.Minimum} to {stepper.Maximum})", stepper.IsEnabled, "a number",
+                        value => stepper.Value = double.Parse(value, CultureInfo.InvariantCulture));
+                    return;
+                case ActivityIndicator busy:
+                    if (busy.IsRunning)
+                        this.Line("(busy)");
+                    return;
+                case ListView list:
+                    this.List(list);
+                    return;
+                case TableView table:
+                    this.Table(table);
+                    return;
+                case ItemsView items:
+                    this.Items(items);
+                    return;
+            }
+            this.Children(element, quiet);
+        }
+
+        /// <summary>A field that takes a text: `N text` sets it; `N` alone asks for the text.</summary>
+        private void Typed(string text, bool enabled, string hint, Action<string> set)
+        {
+            this.Tap(text + Off(enabled), value =>
+            {
+                if (!enabled)
+                    return;
+                if (value != null)
+                    set(value);
+                else
+                    Screen.Show(new Dialog(text, "Type " + hint, new[] { "OK", "Cancel" }, 1, true, (index, typed) =>
+                    {
+                        if (index == 0)
+                            set(typed ?? string.Empty);
+                    }));
+            });
+        }
+
+        private void Picker(Picker picker)
+        {
+            var items = picker.Items.ToList();
+            this.Tap($"picker \"{picker.Title}\": {(picker.SelectedIndex >= 0 && picker.SelectedIndex < items.Count ? items[picker.SelectedIndex] : string.Empty)} ({string.Join(" | ", items)}){Off(picker.IsEnabled)}", value =>
+            {
+                if (!picker.IsEnabled)
+                    return;
+                if (value != null)
+                    picker.SelectedIndex = Pick(items, value);
+                else
+                    Screen.Show(new Dialog(picker.Title, null, items.Append("Cancel").ToList(), items.Count, false, (index, _) =>
+                    {
+                        if (index >= 0 && index < items.Count)
+                            picker.SelectedIndex = index;
+                    }));
+            });
+        }
+
+        /// <summary>The index of the item named <paramref name="value"/>, or numbered so (from 1); else -1.</summary>
+        internal static int Pick(IList<string> items, string value)
+        {
+            var index = items.IndexOf(items.FirstOrDefault(i => string.Equals(i, value, StringComparison.OrdinalIgnoreCase)));
+            if (index < 0 && int.TryParse(value, out var number) && number >= 1 && number <= items.Count)
+                index = number - 1;
+            return index;
+        }
+
+        private void List(ListView list)
+        {
+            if (list.HeaderElement != null)
+                this.Walk(list.HeaderElement, false);
+            var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            if (list.IsGroupingEnabled)
+            {
+                for (var g = 0; g < cells.Count; g++)
+                {
+                    var group = cells.GetGroup(g);
+                    this.Line("-- " + group.Name + " --");
+                    for (var i = 0; i < group.Count; i++)
+                    {
+                        var (groupIndex, index, cell) = (g, i, group[i]);
+                        this.Cell(cell, () => list.NotifyRowTapped(groupIndex, index, cell));
+                    }
+                }
+            }
+            else
+            {
+                for (var i = 0; i < cells.Count; i++)
+                {
+                    var (index, cell) = (i, cells[i]);
+                    this.Cell(cell, () => list.NotifyRowTapped(index, cell));
+                }
+            }
+            if (list.FooterElement != null)
+                this.Walk(list.FooterElement, false);
+        }
+
+        private void Table(TableView table)
+        {
+            var model = ((ITableViewController)table).Model;
+            for (var s = 0; s < model.GetSectionCount(); s++)
+            {
+                if (!string.IsNullOrEmpty(model.GetSectionTitle(s)))
+                    this.Line("-- " + model.GetSectionTitle(s) + " --");
+                for (var r = 0; r < model.GetRowCount(s); r++)
+                {
+                    var (section, row) = (s, r);
+                    this.Cell(model.GetCell(s, r), () => model.RowSelected(section, row));
+                }
+            }
+        }
+
+        /// <summary>A list or table row: tapping it does what <paramref name="tapped"/> does; switch and entry cells toggle and take a text.</summary>
+        private void Cell(Cell cell, Action tapped)
+        {
+            switch (cell)
+            {
+                case SwitchCell toggle:
+                    this.Tap($"{toggle.Text}: {(toggle.On ? "on" : "off")}{Off(cell.IsEnabled)}", _ =>
+                    {
+                        if (cell.IsEnabled)
+                            toggle.On = !toggle.On;
+                    });
+                    return;
+                case EntryCell entry:
+                    this.Typed($"{entry.Label}: {entry.Text}", cell.IsEnabled, entry.Placeholder, value =>
+                    {
+                        entry.Text = value;
+                        entry.SendCompleted();
+                    });
+                    return;
+                case TextCell text:
+                    this.Tap("item: " + Join(text.Text, text.Detail) + Off(cell.IsEnabled), _ =>
+                    {
+                        if (cell.IsEnabled)
+                            tapped();
+                    });
+                    return;
+                case ViewCell view when view.View != null:
+                    if (!view.View.IsVisible)
+                        return;
+                    this.Tap("item: " + TextOf(view.View) + Off(cell.IsEnabled), _ =>
+                    {
+                        if (cell.IsEnabled)
+                            tapped();
+                    });
+                    this.Walk(view.View, true);
+                    return;
+            }
+        }
+
+        /// <summary>A CollectionView or CarouselView: each item made from its template, tappable where the view selects.</summary>
+        private void Items(ItemsView items)
+        {
+            var structured = items as StructuredItemsView;
+            if (structured?.Header is View header)
+                this.Walk(header, false);
+            var list = Flatten(items).ToList();
+            if (list.Count == 0)
+            {
+                if (items.EmptyView is View empty)
+                    this.Walk(empty, false);
+                else if (items.EmptyView != null)
+                    this.Line(items.EmptyView.ToString());
+            }
+            var views = ItemViews.GetOrCreateValue(items);
+            foreach (var key in views.Keys.Where(k => !list.Contains(k)).ToList())
+                views.Remove(key);
+            var selectable = items as SelectableItemsView;
+            foreach (var item in list)
+            {
+                if (item == null)
+                    continue;
+                if (!views.TryGetValue(item, out var view))
+                {
+                    var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
+                    view = template?.CreateContent() as View ?? new Label { Text = item.ToString() };
+                    view.BindingContext = item;
+                    items.AddLogicalChild(view);
+                    views[item] = view;
+                }
+                if (selectable == null || selectable.SelectionMode == SelectionMode.None)
+                {
+                    this.Walk(view, false);
+                    continue;
+                }
+                var selected = selectable.SelectionMode == SelectionMode.Single ? Equals(selectable.SelectedItem, item) : selectable.SelectedItems.Contains(item);
+                this.Tap("item: " + TextOf(view) + (selected ? " (selected)" : string.Empty), _ =>
+                {
+                    if (selectable.SelectionMode == SelectionMode.Single)
+                        selectable.SelectedItem = item;
+                    else if (!selectable.SelectedItems.Remove(item))
+                        selectable.SelectedItems.Add(item);
+                });
+                this.Walk(view, true);
+            }
+            if (structured?.Footer is View footer)
+                this.Walk(footer, false);
+        }
+
+        private static IEnumerable<object> Flatten(ItemsView items)
+        {
+            var grouped = (items as GroupableItemsView)?.IsGrouped == true;
+            foreach (var item in items.ItemsSource ?? Array.Empty<object>())
+            {
+                if (grouped && item is IEnumerable group && !(item is string))
+                {
+                    foreach (var inner in group)
+                        yield return inner;
+                }
+                else
+                    yield return item;
+            }
+        }
+
+        /// <summary>What tapping the view does: its tap gestures, or the tapping command of a gesture view (MR.Gestures); else null.</summary>
+        private static Action TapOf(View view)
+        {
+            var gestures = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+            if (gestures.Count > 0)
+                return () =>
+                {
+                    if (view.IsEnabled)
+                        gestures.ForEach(g => Internals.Call(g, "SendTapped", view, null));
+                };
+            var property = view.GetType().GetProperty("TappingCommand") ?? view.GetType().GetProperty("TappedCommand");
+            if (property?.GetValue(view) is ICommand command)
+            {
+                var parameter = view.GetType().GetProperty(property.Name + "Parameter")?.GetValue(view);
+                return () =>
+                {
+                    if (view.IsEnabled && command.CanExecute(parameter))
+                        command.Execute(parameter);
+                };
+            }
+            return null;
+        }
+
+        private static string LabelText(Label label) =>
+            label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
+
+        /// <summary>The texts of the visible labels in a view, joined.</summary>
+        private static string TextOf(Element element)
+        {
+            var texts = new List<string>();
+            void Collect(Element e)
+            {
+                if (e is VisualElement visual && !visual.IsVisible)
+                    return;
+                if (e is Label label)
+                    texts.Add(LabelText(label));
+                else if (e is Button button)
+                    texts.Add(button.Text);
+                foreach (var child in ((IElementController)e).LogicalChildren)
+                    Collect(child);
+            }
+            Collect(element);
+            var text = Join(texts.ToArray());
+            return text.Length > 0 ? text : "(" + element.GetType().Name + ")";
+        }
+
+        private static string Join(params string[] texts) => string.Join(" | ", texts.Where(t => !string.IsNullOrWhiteSpace(t)).Select(t => t.Trim()));
+    }
+}
