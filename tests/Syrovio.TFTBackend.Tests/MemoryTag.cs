@@ -41,6 +41,7 @@ namespace Syrovio.TFTBackend.Tests
         public void Disconnect() { }
         public Task DetectTag() => Task.CompletedTask;
         public void CancelReaderToken() { }
+        public bool IsDeviceSupportedOnIos() => true;
         public event EventHandler<EventArgs> AdapterConnected { add { } remove { } }
         public event EventHandler<EventArgs> AdapterDisconnected { add { } remove { } }
         public event EventHandler<EventArgs> TagDetected { add { } remove { } }
