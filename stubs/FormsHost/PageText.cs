@@ -394,7 +394,7 @@ namespace FormsHost
             }
         }
 
-        /// <summary>What tapping the view does: its tap gestures, or the tapping command of a gesture view (MR.Gestures); else null.</summary>
+        /// <summary>What tapping the view does: its tap gestures, or the command of a custom control that its renderer makes tappable (MR.Gestures' TappingCommand, a Command); else null.</summary>
         private static Action TapOf(View view)
         {
             var gestures = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
@@ -404,7 +404,9 @@ namespace FormsHost
                     if (view.IsEnabled)
                         gestures.ForEach(g => g.SendTapped(view));
                 };
-            var property = view.GetType().GetProperty("TappingCommand") ?? view.GetType().GetProperty("TappedCommand");
+            if (view is Button || view.GetType().Assembly == typeof(View).Assembly)
+                return null;
+            var property = view.GetType().GetProperty("TappingCommand") ?? view.GetType().GetProperty("TappedCommand") ?? view.GetType().GetProperty("Command");
             if (property?.GetValue(view) is ICommand command)
             {
                 var parameter = view.GetType().GetProperty(property.Name + "Parameter")?.GetValue(view);
@@ -432,6 +434,8 @@ namespace FormsHost
                     texts.Add(LabelText(label));
                 else if (e is Button button)
                     texts.Add(button.Text);
+                else if (e is Image image)
+                    texts.Add(image.Source?.ToString());
                 foreach (var child in ((IElementController)e).LogicalChildren)
                     Collect(child);
             }

@@ -7,6 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Input;
@@ -143,6 +144,17 @@ namespace MauiHost
                         controller.SendClicked();
                     });
                     return;
+                case ImageButton image:
+                    this.Tap("button: " + image.Source + Off(image.IsEnabled), _ =>
+                    {
+                        if (!image.IsEnabled)
+                            return;
+                        var controller = (IButtonController)image;
+                        controller.SendPressed();
+                        controller.SendReleased();
+                        controller.SendClicked();
+                    });
+                    return;
                 case Entry entry:
                     this.Typed($"entry \"{entry.Placeholder}\": {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}", entry.IsEnabled, entry.Placeholder, value =>
                     {
@@ -205,6 +217,14 @@ namespace MauiHost
                 case ItemsView items:
                     this.Items(items);
                     return;
+            }
+            if (element is View custom && custom.GetType().Assembly != typeof(View).Assembly && custom.GetType().GetProperty("Current") is PropertyInfo current && current.CanWrite)
+            {
+                // A number control that its handler draws (a wheel, a bar): `N value` sets its value.
+                var type = Nullable.GetUnderlyingType(current.PropertyType) ?? current.PropertyType;
+                this.Typed($"value: {current.GetValue(custom)} ({custom.GetType().GetProperty("Min")?.GetValue(custom)} to {custom.GetType().GetProperty("Max")?.GetValue(custom)})",
+                    custom.IsEnabled, "a number", value => current.SetValue(custom, Convert.ChangeType(value, type, CultureInfo.InvariantCulture)));
+                return;
             }
             this.Children(element, quiet);
         }
@@ -402,7 +422,7 @@ namespace MauiHost
             }
         }
 
-        /// <summary>What tapping the view does: its tap gestures, or the tapping command of a gesture view (MR.Gestures); else null.</summary>
+        /// <summary>What tapping the view does: its tap gestures, or the command of a custom control that its renderer makes tappable (MR.Gestures' TappingCommand, a Command); else null.</summary>
         private static Action TapOf(View view)
         {
             var gestures = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
@@ -412,7 +432,9 @@ namespace MauiHost
                     if (view.IsEnabled)
                         gestures.ForEach(g => Internals.Call(g, "SendTapped", view, null));
                 };
-            var property = view.GetType().GetProperty("TappingCommand") ?? view.GetType().GetProperty("TappedCommand");
+            if (view is Button || view.GetType().Assembly == typeof(View).Assembly)
+                return null;
+            var property = view.GetType().GetProperty("TappingCommand") ?? view.GetType().GetProperty("TappedCommand") ?? view.GetType().GetProperty("Command");
             if (property?.GetValue(view) is ICommand command)
             {
                 var parameter = view.GetType().GetProperty(property.Name + "Parameter")?.GetValue(view);
@@ -440,6 +462,8 @@ namespace MauiHost
                     texts.Add(LabelText(label));
                 else if (e is Button button)
                     texts.Add(button.Text);
+                else if (e is Image image)
+                    texts.Add(image.Source?.ToString());
                 foreach (var child in ((IElementController)e).LogicalChildren)
                     Collect(child);
             }
