@@ -109,6 +109,17 @@ namespace Syrovio.TFTBackend.Tests
             Assert.True(backend.Programming(tag).ReadDevice(CancellationToken.None, false).IsValid);
         }
 
+        [Fact]
+        public void Nfc2TagOfADeviceOutsideTheCatalogueIsStillIdentified()
+        {
+            using var backend = new Backend();
+
+            var selector = backend.Programming(Nfc2Image()).ReadDevice(CancellationToken.None);
+
+            Assert.Equal(new EcgSelector(DeviceDescriptions.Gtin, 2, 1), selector);
+            Assert.Null(backend.Persistence.SelectDevice(selector).Result);
+        }
+
         /// <summary>
         /// Reads the device on the tag with a (new) programming service, selects its configuration as the app does, and
         /// returns the named properties with the values read.

@@ -56,8 +56,13 @@ namespace Syrovio.TFTBackend.ConfigurationService
             _messenger.Publish(new ConfigurationResetEvent(this, true));
         }
 
+        /// <summary>
+        /// Reads a stored description; no description (a device not in the catalogue) gives an empty configuration.
+        /// </summary>
         private static IConfiguration Load(EcgTuple ecgTuple)
         {
+            if (ecgTuple == null)
+                return new Configuration();
             var configuration = new DeviceDescriptionFileLoader().Deserialize(ecgTuple.Xml);
             configuration.FileName = ecgTuple.FileName;
             configuration.ThePicture = ecgTuple.ThePicture;

@@ -37,8 +37,13 @@ namespace Syrovio.TFTBackend.PersistenceService
             return _configurationDataStore.LoadAllOstrupConfigurations();
         }
 
+        /// <summary>
+        /// The stored description of a catalogue record; null for no record (a device not in the catalogue).
+        /// </summary>
         public EcgTuple GetDeviceConfiguration(EcgDeviceInfo ecgDeviceInfo)
         {
+            if (ecgDeviceInfo == null)
+                return null;
             var picturePath = _configurationDataStore.GetFileName(ecgDeviceInfo.Id, "png");
             return new EcgTuple
             {
