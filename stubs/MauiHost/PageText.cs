@@ -30,16 +30,16 @@ namespace MauiHost
 
         public override string ToString() => this._text.ToString();
 
-        /// <param name="overlays">Views shown over the page (popups); the last one is on top.</param>
-        public static PageText Of(Window window, IReadOnlyList<View> overlays)
+        /// <param name="popups">Views shown over the page; the last one is on top.</param>
+        public static PageText Of(Window window, IReadOnlyList<View> popups)
         {
             var text = new PageText();
             var page = window.Navigation.ModalStack.LastOrDefault() ?? window.Page;
-            if (overlays.Count > 0)
+            if (popups.Count > 0)
             {
                 text.Behind(page);
                 text.Line("=== (popup) ===");
-                text.Walk(overlays[overlays.Count - 1], false);
+                text.Walk(popups[popups.Count - 1], false);
             }
             else if (page == null)
                 text.Line("(no page)");

@@ -22,7 +22,6 @@ namespace MauiHost
         private const int MaxWaitMs = 3000;
 
         private static readonly List<Dialog> Pending = new List<Dialog>();
-        private static readonly List<(View Content, Action Back)> Overlays = new List<(View, Action)>();
         private static List<Action<string>> _taps = new List<Action<string>>();
         private static string _last;
         private static volatile bool _quit;
@@ -88,13 +87,13 @@ namespace MauiHost
         public static void Hide(Dialog dialog) => Host.Loop.Post(() => Pending.Remove(dialog));
 
         /// <summary>
-        /// Shows <paramref name="content"/> over the page, as a popup, until <see cref="CloseOverlay"/>: the screen prints
-        /// it in place of the page, and `back` calls <paramref name="back"/> (null: back does nothing). Callable from any thread.
+        /// The popups shown over the page (a popup package's open popups, the top one last): the screen prints the top one
+        /// in place of the page. Set by the start, e.g. <c>() => Popup.OpenPopups</c>.
         /// </summary>
-        public static void ShowOverlay(View content, Action back = null) => Host.Loop.Post(() => Overlays.Add((content, back)));
+        public static Func<IReadOnlyList<View>> Popups { get; set; }
 
-        /// <summary>Takes a view shown by <see cref="ShowOverlay"/> off the screen. Callable from any thread.</summary>
-        public static void CloseOverlay(View content) => Host.Loop.Post(() => Overlays.RemoveAll(o => o.Content == content));
+        /// <summary>What `back` does to the top popup (e.g. close it where it may be dismissed); null: back leaves it.</summary>
+        public static Action<View> PopupBack { get; set; }
 
         /// <summary>Prints a one-line message (a toast, a note from a stand-in).</summary>
         public static void Note(string text) => Console.WriteLine("(" + text + ")");
@@ -109,13 +108,13 @@ namespace MauiHost
         /// <summary>Sends appearing to a page that came up, prints the screen if it changed; false if that started new work.</summary>
         private static bool Update(Window window)
         {
-            var overlays = Overlays.Select(o => o.Content).ToList();
-            var text = PageText.Of(window, overlays);
+            var popups = Popups?.Invoke() ?? Array.Empty<View>();
+            var text = PageText.Of(window, popups);
             if (Appear(text.Shown))
             {
                 if (Host.Loop.Queue.Count > 0)
                     return false;
-                text = PageText.Of(window, overlays);
+                text = PageText.Of(window, popups);
             }
             _taps = text.Taps;
             var output = Pending.FirstOrDefault()?.ToString() ?? text.ToString();
@@ -183,12 +182,13 @@ namespace MauiHost
         private static void Back(Window window)
         {
             var menu = _shown.OfType<FlyoutPage>().LastOrDefault(f => f.IsPresented);
-            if (Overlays.Count > 0)
+            var popups = Popups?.Invoke() ?? Array.Empty<View>();
+            if (popups.Count > 0)
             {
-                if (Overlays[Overlays.Count - 1].Back != null)
-                    Overlays[Overlays.Count - 1].Back();
+                if (PopupBack != null)
+                    PopupBack(popups[popups.Count - 1]);
                 else
-                    Note("this popup does not close with back");
+                    Note("the popup stays");
             }
             else if (menu != null)
                 menu.IsPresented = false;
