@@ -1,3 +1,4 @@
+using MvvmCross;
 using MvvmCross.Plugin.Messenger;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions.Contracts;
@@ -39,12 +40,15 @@ using Syrovio.TFTBackend.ProgrammingService;
 using Syrovio.TFTBackend.ProgrammingService.Contracts;
 using Syrovio.TFTBackend.RestService;
 using Syrovio.TFTBackend.RestService.Contracts;
+using Syrovio.T4TFieldBackend;
 
 namespace Syrovio.T4TField.Maui
 {
     /// <summary>
-    /// Registers the backend's services, data and features in the app's container, one instance
-    /// of each, so that every view model shares the device that was read last.
+    /// Registers the backend's services, data and features. The backend resolves its own services
+    /// through MvvmCross' container (FeatureManager creates and registers the features there), so
+    /// each service is registered there once and the app's container hands out that same instance;
+    /// the NFC communication the app registers is handed to the backend the other way round.
     /// </summary>
     public static class BackendSetup
     {
@@ -53,62 +57,89 @@ namespace Syrovio.T4TField.Maui
             var services = builder.Services;
 
             // platform and plug-in services the backend builds on
-            services.AddSingleton<IMvxMessenger, MvxMessengerHub>();
-            services.AddSingleton<ISettings>(_ => CrossSettings.Current);
-            services.AddSingleton<IBluetoothLE>(_ => CrossBluetoothLE.Current);
-            services.AddSingleton<IResponseQueue, ResponseQueue>();
+            Add<IMvxMessenger, MvxMessengerHub>(services);
+            Add<ISettings>(services, () => CrossSettings.Current);
+            Add<IBluetoothLE>(services, () => CrossBluetoothLE.Current);
+            Add<IResponseQueue, ResponseQueue>(services);
+            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<INfcCommunication>(() => IoCProvider.Resolve<INfcCommunication>());
 
             // storage
-            services.AddSingleton<IConnectionProvider, ConnectionProvider>();
-            services.AddSingleton<IDatabaseVersionDataStore, DatabaseVersionDataStore>();
-            services.AddSingleton<IInitalizeDatabaseService, InitalizeDatabaseService>();
-            services.AddSingleton<IConfigurationDataStore, ConfigurationDataStore>();
-            services.AddSingleton<IPasswordService, PasswordService>();
-            services.AddSingleton<IPersistenceService, PersistenceService>();
-            services.AddSingleton<IFileService, FileService>();
+            Add<IConnectionProvider, ConnectionProvider>(services);
+            Add<IDatabaseVersionDataStore, DatabaseVersionDataStore>(services);
+            Add<IInitalizeDatabaseService, InitalizeDatabaseService>(services);
+            Add<IConfigurationDataStore, ConfigurationDataStore>(services);
+            Add<IPasswordService, PasswordService>(services);
+            Add<IPersistenceService, PersistenceService>(services);
+            Add<IFileService, FileService>(services);
 
             // services
-            services.AddSingleton<IConfigurationService, ConfigurationService>();
-            services.AddSingleton<IMasterAndServiceKeyData, MasterAndServiceKeyData>();
-            services.AddSingleton<IKeyService, KeyService>();
-            services.AddSingleton<ICompressionService, CompressionService>();
-            services.AddSingleton<ICryptographyService, CryptographyService>();
-            services.AddSingleton<IImportService, TFTBackend.ImportService.ImportService>();
-            services.AddSingleton(sp => new Lazy<IImportService>(() => sp.GetRequiredService<IImportService>()));
-            services.AddSingleton<IRestService, RestService>();
-            services.AddSingleton<ILocationService, GeoLocationService>();
-            services.AddSingleton<IProgrammingService, ProgrammingService>();
-            services.AddSingleton<ICurrentTimeService, CurrentTimeService>();
-            services.AddSingleton<IGetRandomByteService, GetRandomByteService>();
-            services.AddSingleton<IExtNfcReader, NfcReader>();
-            services.AddSingleton<IFeatureManager, FeatureManager>();
+            Add<IConfigurationService, ConfigurationService>(services);
+            Add<IMasterAndServiceKeyData, MasterAndServiceKeyData>(services);
+            Add<IKeyService, KeyService>(services);
+            Add<ICompressionService, CompressionService>(services);
+            Add<ICryptographyService, CryptographyService>(services);
+            Add<IImportService, TFTBackend.ImportService.ImportService>(services);
+            Add(services, () => new Lazy<IImportService>(() => Mvx.IoCProvider.Resolve<IImportService>()));
+            Add<IRestService, RestService>(services);
+            Add<ILocationService, GeoLocationService>(services);
+            Add<IProgrammingService, ProgrammingService>(services);
+            Add<ICurrentTimeService, CurrentTimeService>(services);
+            Add<IGetRandomByteService, GetRandomByteService>(services);
+            Add<IExtNfcReader, NfcReader>(services);
+            Add<IFeatureManager, FeatureManager>(services);
 
             // data of the configuration that was read
-            services.AddSingleton<IDimmingModeData, DimmingModeData>();
-            services.AddSingleton<IOperatingCurrentData, OperatingCurrentData>();
-            services.AddSingleton<IOperatingModeData, OperatingModeData>();
-            services.AddSingleton<IDaliPropertyData, DaliPropertyData>();
+            Add<IDimmingModeData, DimmingModeData>(services);
+            Add<IOperatingCurrentData, OperatingCurrentData>(services);
+            Add<IOperatingModeData, OperatingModeData>(services);
+            Add<IDaliPropertyData, DaliPropertyData>(services);
 
-            // features of the configuration that was read
-            services.AddSingleton<IAstroDimFeature, AstroDimFeature>();
-            services.AddSingleton<IConstantLumenFeature, ConstantLumenFeature>();
-            services.AddSingleton<ICorridorFeature, CorridorFeature>();
-            services.AddSingleton<IDexalPSUFeature, DexalPSUFeature>();
-            services.AddSingleton<IDimToDarkFeature, DimToDarkFeature>();
-            services.AddSingleton<IDriverGuardFeature, DriverGuardFeature>();
-            services.AddSingleton<IEmergencyModeFeature, EmergencyModeFeature>();
-            services.AddSingleton<IEndOfLifeFeature, EndOfLifeFeature>();
-            services.AddSingleton<ILampOperatingTimeFeature, LampOperatingTimeFeature>();
-            services.AddSingleton<ILuminaireInfoFeature, LuminaireInfoFeature>();
-            services.AddSingleton<IMainsDimFeature, MainsDimFeature>();
-            services.AddSingleton<IMonitoringDataFeature, MonitoringDataFeature>();
-            services.AddSingleton<IOperatingCurrentFeature, OperatingCurrentFeature>();
-            services.AddSingleton<IPresenceDetectionFeature, PresenceDetectionFeature>();
-            services.AddSingleton<ISoftSwitchOffFeature, SoftSwitchOffFeature>();
-            services.AddSingleton<IStepDimFeature, StepDimFeature>();
-            services.AddSingleton<IThermalProtectionFeature, ThermalProtectionFeature>();
-            services.AddSingleton<ITouchDimFeature, TouchDimFeature>();
-            services.AddSingleton<ITuningFactorFeature, TuningFactorFeature>();
+            // features of the configuration that was read, created by the FeatureManager
+            AddFeature<IAstroDimFeature>(services);
+            AddFeature<IConstantLumenFeature>(services);
+            AddFeature<ICorridorFeature>(services);
+            AddFeature<IDexalPSUFeature>(services);
+            AddFeature<IDimToDarkFeature>(services);
+            AddFeature<IDriverGuardFeature>(services);
+            AddFeature<IEmergencyModeFeature>(services);
+            AddFeature<IEndOfLifeFeature>(services);
+            AddFeature<ILampOperatingTimeFeature>(services);
+            AddFeature<ILuminaireInfoFeature>(services);
+            AddFeature<IMainsDimFeature>(services);
+            AddFeature<IMonitoringDataFeature>(services);
+            AddFeature<IOperatingCurrentFeature>(services);
+            AddFeature<IPowerOnDelayFeature>(services);
+            AddFeature<IPresenceDetectionFeature>(services);
+            AddFeature<ISoftSwitchOffFeature>(services);
+            AddFeature<IStepDimFeature>(services);
+            AddFeature<IThermalProtectionFeature>(services);
+            AddFeature<ITouchDimFeature>(services);
+            AddFeature<ITuningFactorFeature>(services);
+        }
+
+        private static void Add<TInterface, TImplementation>(IServiceCollection services)
+            where TInterface : class
+            where TImplementation : class, TInterface
+        {
+            Mvx.IoCProvider.LazyConstructAndRegisterSingleton<TInterface, TImplementation>();
+            services.AddSingleton(_ => Mvx.IoCProvider.Resolve<TInterface>());
+        }
+
+        private static void Add<TInterface>(IServiceCollection services, Func<TInterface> create)
+            where TInterface : class
+        {
+            Mvx.IoCProvider.LazyConstructAndRegisterSingleton(create);
+            services.AddSingleton(_ => Mvx.IoCProvider.Resolve<TInterface>());
+        }
+
+        private static void AddFeature<TFeature>(IServiceCollection services)
+            where TFeature : class
+        {
+            services.AddSingleton(sp =>
+            {
+                sp.GetRequiredService<IFeatureManager>();
+                return Mvx.IoCProvider.Resolve<TFeature>();
+            });
         }
     }
 }

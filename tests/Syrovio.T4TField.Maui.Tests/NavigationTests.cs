@@ -22,8 +22,6 @@ public class NavigationTests
         var root = TestApp.Start(services =>
         {
             services.AddSingleton<INavigationService>(sp => new NavigationService(sp, null, sp.GetRequiredService<IPreferences>(), null, null));
-            services.AddSingleton<IInfoUtils, TestInfoUtils>();
-            services.AddSingleton<LocalizationResourceManager.Maui.ILocalizationResourceManager>(LocalizationResourceManager.Maui.LocalizationResourceManager.Current);
             services.AddTransient<PositioningGuideViewModel>();
         });
         var navigation = Syrovio.T4TFieldBackend.IoCProvider.Resolve<INavigationService>();
@@ -47,7 +45,6 @@ public class NavigationTests
         TestApp.Start(services =>
         {
             services.AddSingleton<INavigationService>(sp => new NavigationService(sp, null, null, null, null));
-            services.AddSingleton<ITuningFactorFeature>(sp => null);
             services.AddTransient<TuningFactorPopupViewModel>();
         });
         var navigation = Syrovio.T4TFieldBackend.IoCProvider.Resolve<INavigationService>();
@@ -55,6 +52,7 @@ public class NavigationTests
 
         var shown = navigation.ShowPopupAsync(typeof(TuningFactorPopupView), new TuningFactorViewModel.SetTuningFactorPopupParameter(true) { Value = 40, MinValue = 10, MaxValue = 100, SetValue = v => handedBack = v });
 
+        Assert.False(shown.IsFaulted, shown.Exception?.ToString());
         var popup = Assert.IsType<TuningFactorPopupView>(Popup.OpenPopups.Last());
         var viewModel = Assert.IsType<TuningFactorPopupViewModel>(popup.BindingContext);
         Assert.Equal(40, viewModel.CurrentValue);

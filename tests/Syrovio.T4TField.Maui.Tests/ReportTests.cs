@@ -1,11 +1,4 @@
-using Microsoft.Extensions.DependencyInjection;
-using MvvmCross.Plugin.Messenger;
-using Syrovio.T4TField.Maui.Contracts;
 using Syrovio.T4TField.Maui.Utils;
-using Syrovio.TFTBackend.ConfigurationService;
-using Syrovio.TFTBackend.ConfigurationService.Contracts;
-using Syrovio.TFTBackend.DataModel.Feature;
-using Syrovio.TFTBackend.DataModel.Feature.Contracts;
 using Syrovio.TFTBackend.FileService.Contracts;
 using Syrovio.TFTBackend.Nfc2.TagStructures;
 using Syrovio.TFTBackend.NfcService.NfcDataTypes;
@@ -22,14 +15,7 @@ public class ReportTests
     [Fact]
     public void ReadBanksGiveOneTitledSectionPerBankWithDecodedValues()
     {
-        TestApp.Start(services =>
-        {
-            services.AddSingleton<IMvxMessenger, MvxMessengerHub>();
-            services.AddSingleton<IConfigurationService, ConfigurationService>();
-            services.AddSingleton<IMonitoringDataFeature, MonitoringDataFeature>();
-            services.AddSingleton<IFileService, TestFileService>();
-            services.AddSingleton<IInfoUtils, TestInfoUtils>();
-        });
+        TestApp.Start(services => { });
 
         // bank 201: operating time 3600 s, start counter "not available" (FF FF FE), temperature 85 - 60
         var bank = new MemoryBank { MpcId = 201, Data = new ByteArray(new byte[] { 0x00, 0x00, 0x0E, 0x10, 0xFF, 0xFF, 0xFE, 85 }) };

@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Hosting;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Storage;
 using Syrovio.T4TFieldBackend;
@@ -22,10 +23,23 @@ internal static class TestApp
             DispatcherProvider.SetCurrent(new ImmediateDispatcherProvider());
         }
 
-        var services = new ServiceCollection();
-        services.AddSingleton<IPreferences, MemoryPreferences>();
-        register(services);
-        IoCProvider.Initialize(services.BuildServiceProvider(), services);
+        // the backend as the program joins it, then the platform services the phone gives
+        var builder = MauiApp.CreateBuilder();
+        BackendSetup.ConfigureBackendServices(builder);
+        builder.Services.AddSingleton<IPreferences, MemoryPreferences>();
+        builder.Services.AddSingleton<Syrovio.T4TField.Maui.Contracts.IInfoUtils, TestInfoUtils>();
+        builder.Services.AddSingleton<LocalizationResourceManager.Maui.ILocalizationResourceManager>(LocalizationResourceManager.Maui.LocalizationResourceManager.Current);
+        builder.Services.AddSingleton<Syrovio.TFTBackend.FileService.Contracts.IFileService, TestFileService>();
+        builder.Services.AddSingleton<Syrovio.TFTBackend.BluetoothService.Contracts.IBluetoothReader, Syrovio.TFTBackend.BluetoothService.BluetoothNfcReader>();
+        builder.Services.AddSingleton<Syrovio.TFTBackend.NfcService.Contracts.INfcCommunication>(sp =>
+        {
+            var proxy = new Syrovio.T4TField.Maui.Services.ComunicationProxy();
+            proxy.SetImplementation(sp.GetRequiredService<Syrovio.TFTBackend.BluetoothService.Contracts.IBluetoothReader>() as Syrovio.TFTBackend.BluetoothService.BluetoothNfcReader);
+            return proxy;
+        });
+        register(builder.Services);
+        var app = builder.Build();
+        IoCProvider.Initialize(app.Services, builder.Services);
 
         var root = new NavigationPage(new ContentPage());
 #pragma warning disable CS0618
