@@ -330,7 +330,7 @@ namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures
         {
             if (IsGPSLocation)
             {
-                Microsoft.Maui.Devices.Sensors.Location location = await _locationService.GetCurrentLocation();
+                var location = await _locationService.GetCurrentLocationAsync();
                 if (location != null)
                 {
                     TimeSpan utcOffset = TimeZoneInfo.Local.GetUtcOffset(location.Timestamp.LocalDateTime);
