@@ -103,7 +103,7 @@ namespace FormsHost
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
             new SizeRequest(new Size(40, 20));
 
-        /// <summary>The animation clock: a 16 ms timer whose ticks run on the main loop.</summary>
+        /// <summary>The animation clock: a 16 ms timer whose ticks run on the main loop (a running animation holds back input, see Screen).</summary>
         private sealed class LoopTicker : Ticker
         {
             private readonly MainLoop _loop;

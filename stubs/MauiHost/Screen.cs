@@ -18,8 +18,8 @@ namespace MauiHost
         /// <summary>How long the main loop must be idle before the screen is printed and the next line is read.</summary>
         private const int SettleMs = 200;
 
-        /// <summary>The longest that busy work (animations, continuations) holds back the next input line.</summary>
-        private const int MaxWaitMs = 3000;
+        /// <summary>The longest that busy work (animations, continuations) holds back the next input line; an endless animation (a blinking icon) costs this much a line.</summary>
+        private const int MaxWaitMs = 1000;
 
         private static readonly List<Dialog> Pending = new List<Dialog>();
         private static List<Action<string>> _taps = new List<Action<string>>();
