@@ -116,7 +116,7 @@ namespace FormsHost
 
             protected override void EnableTimer()
             {
-                this._timer = new Timer(_ => this._loop.Post(() => this.SendSignals()), null, 16, 16);
+                this._timer = new Timer(_ => this._loop.Post(() => this.SendSignals(), work: false), null, 16, 16);
             }
 
             protected override void DisableTimer()

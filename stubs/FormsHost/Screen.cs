@@ -15,8 +15,11 @@ namespace FormsHost
         /// <summary>How long the main loop must be idle before the screen is printed and the next line is read.</summary>
         private const int SettleMs = 200;
 
-        /// <summary>The longest that busy work (animations, continuations) holds back the next input line; an endless animation (a blinking icon) costs this much a line.</summary>
-        private const int MaxWaitMs = 1000;
+        /// <summary>The longest that running animations hold back the next input line: an endless one (a blinking icon) costs this much a line.</summary>
+        private const int MaxAnimationWaitMs = 1000;
+
+        /// <summary>The longest that busy work (continuations, posted actions: the app's start) holds back the next input line.</summary>
+        private const int MaxWorkWaitMs = 10000;
 
         private static readonly List<Dialog> Pending = new List<Dialog>();
         private static List<Action<string>> _taps = new List<Action<string>>();
@@ -50,10 +53,10 @@ namespace FormsHost
             var lastInput = Environment.TickCount64;
             while (!_quit)
             {
-                var idle = Environment.TickCount64 - loop.LastActivity;
-                if (idle < SettleMs && Environment.TickCount64 - lastInput < MaxWaitMs)
+                var now = Environment.TickCount64;
+                if ((now - loop.LastWork < SettleMs && now - lastInput < MaxWorkWaitMs) || (now - loop.LastActivity < SettleMs && now - lastInput < MaxAnimationWaitMs))
                 {
-                    loop.RunOne((int)(SettleMs - idle));
+                    loop.RunOne(SettleMs / 4);
                     continue;
                 }
                 if (!Update(app))
@@ -61,7 +64,10 @@ namespace FormsHost
                 var fromInput = BlockingCollection<Action>.TakeFromAny(queues, out var action) == 1;
                 MainLoop.Run(action);
                 if (fromInput)
-                    lastInput = loop.LastActivity = Environment.TickCount64;
+                {
+                    loop.Touch();
+                    lastInput = loop.LastWork;
+                }
             }
         }
 

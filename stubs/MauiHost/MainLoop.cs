@@ -21,13 +21,25 @@ namespace MauiHost
         /// <summary>When the last action that was not a timer tick was posted or run, or an input line handled (Environment.TickCount64).</summary>
         public long LastActivity { get; set; }
 
+        /// <summary>As <see cref="LastActivity"/>, animation ticks left out.</summary>
+        public long LastWork { get; set; }
+
         public bool IsMainThread => Thread.CurrentThread == this._thread;
 
-        public void Post(Action action, bool activity = true)
+        /// <param name="activity">False for a timer tick: it does not hold back input.</param>
+        /// <param name="work">False for an animation tick: it holds back input for a short while only.</param>
+        public void Post(Action action, bool activity = true, bool work = true)
         {
             if (activity)
-                this.LastActivity = Environment.TickCount64;
-            this.Queue.Add(activity ? () => { this.LastActivity = Environment.TickCount64; action(); } : action);
+                this.Touch(work);
+            this.Queue.Add(activity ? () => { this.Touch(work); action(); } : action);
+        }
+
+        public void Touch(bool work = true)
+        {
+            this.LastActivity = Environment.TickCount64;
+            if (work)
+                this.LastWork = this.LastActivity;
         }
 
         public override void Post(SendOrPostCallback d, object state) => this.Post(() => d(state));

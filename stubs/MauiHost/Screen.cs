@@ -18,8 +18,11 @@ namespace MauiHost
         /// <summary>How long the main loop must be idle before the screen is printed and the next line is read.</summary>
         private const int SettleMs = 200;
 
-        /// <summary>The longest that busy work (animations, continuations) holds back the next input line; an endless animation (a blinking icon) costs this much a line.</summary>
-        private const int MaxWaitMs = 1000;
+        /// <summary>The longest that running animations hold back the next input line: an endless one (a blinking icon) costs this much a line.</summary>
+        private const int MaxAnimationWaitMs = 1000;
+
+        /// <summary>The longest that busy work (continuations, posted actions: the app's start) holds back the next input line.</summary>
+        private const int MaxWorkWaitMs = 10000;
 
         private static readonly List<Dialog> Pending = new List<Dialog>();
         private static List<Action<string>> _taps = new List<Action<string>>();
@@ -65,10 +68,10 @@ namespace MauiHost
             var lastInput = Environment.TickCount64;
             while (!_quit)
             {
-                var idle = Environment.TickCount64 - loop.LastActivity;
-                if (idle < SettleMs && Environment.TickCount64 - lastInput < MaxWaitMs)
+                var now = Environment.TickCount64;
+                if ((now - loop.LastWork < SettleMs && now - lastInput < MaxWorkWaitMs) || (now - loop.LastActivity < SettleMs && now - lastInput < MaxAnimationWaitMs))
                 {
-                    loop.RunOne((int)(SettleMs - idle));
+                    loop.RunOne(SettleMs / 4);
                     continue;
                 }
                 if (!Update(window))
@@ -76,7 +79,10 @@ namespace MauiHost
                 var fromInput = BlockingCollection<Action>.TakeFromAny(queues, out var action) == 1;
                 MainLoop.Run(action);
                 if (fromInput)
-                    lastInput = loop.LastActivity = Environment.TickCount64;
+                {
+                    loop.Touch();
+                    lastInput = loop.LastWork;
+                }
             }
         }
 
