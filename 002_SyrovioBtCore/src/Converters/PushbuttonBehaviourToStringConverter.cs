@@ -1,21 +1,21 @@
 /*
- * Formats a PushButtonBehaviours value as text through Utils.ConvertPushbuttonBehaviourToString.
+ * Formats a PushButtonBehaviours value as text through Utils.ConvertPushButtonBehaviourToString.
  * Because it implements IValueConverter directly, a null or other-typed value throws from the cast
  * to the binding, and converting back throws NotSupportedException.
  */
 using System;
 using System.Globalization;
-using Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Configuration;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
 using Xamarin.Forms;
 
-namespace Syrovio.Xamarin.Core.Converters
+namespace Syrovio.Bt.Core.Converters
 {
     public class PushbuttonBehaviourToStringConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var pushbuttonBehaviour = (PushButtonBehaviours)value;
-            return Utils.Utils.ConvertPushbuttonBehaviourToString(pushbuttonBehaviour);
+            return Utils.Utils.ConvertPushButtonBehaviourToString(pushbuttonBehaviour);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
-using Syrovio.Xamarin.Core.Utils;
-using Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Configuration;
+using Syrovio.Bt.Core.Utils;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
 using Xamarin.Forms;
 
-namespace Syrovio.Xamarin.Core.Converters
+namespace Syrovio.Bt.Core.Converters
 {
     public class SwitchOnModeStateToStringConverter: IValueConverter
     {

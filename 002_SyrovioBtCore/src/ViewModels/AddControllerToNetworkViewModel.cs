@@ -20,6 +20,7 @@ using Syrovio.Bt.Core.Utils;
 using Syrovio.Bt.Core.ViewModels.Common;
 using Syrovio.Bt.Core.ViewModels.DiscoveryControllers;
 using Syrovio.Bt.Core.ViewModels.Items;
+using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Prism.Events;
 using Xamarin.Forms;
@@ -100,7 +101,7 @@ namespace Syrovio.Bt.Core.ViewModels
                 {
 
                     var isController = DeviceUtils.GetControllerType(device);
-                    if (isController != ControllerTypes.UnknownController &&
+                    if (isController != ControllerTypes.Unknown &&
                         ConnectedItem != null && ConnectedItem.Device.Id != device.Id)
                     {
                         ControllerDiscovered(device, isController);
@@ -194,7 +195,7 @@ namespace Syrovio.Bt.Core.ViewModels
         {
             IsBusy = true;
             DeviceInConnection = _selectedController.Device;
-            await _bluetoothService.ConnectControllerAsync(_selectedController.Device, ConnectionLevel.Security);
+            await _bluetoothService.ConnectControllerAsync(_selectedController.Device);
         }
 
         protected async void OnGenericControllerConnectionStateChanged(ControllerConnectionStateMessage controllerConnectionStateMessage)
@@ -210,7 +211,7 @@ namespace Syrovio.Bt.Core.ViewModels
 
                 for (var i = 0; i < 10; i++)
                 {
-                    await _joinNetwork.GetAsync(fresh: true);
+                    await _joinNetwork.GetAsync(forceUpdate: true);
                     if (_joinNetwork.Result != JoiningNetworkNodeResult.NotJoined)
                     { 
                         //result found exit loop, everyhing else waiting for result is set

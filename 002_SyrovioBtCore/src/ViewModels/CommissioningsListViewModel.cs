@@ -94,7 +94,7 @@ namespace Syrovio.Bt.Core.ViewModels
         {
             try
             {
-                if (controllerConnectionStateMessage.ControllerState == DeviceConnectionState.Disconnected)
+                if (controllerConnectionStateMessage.ControllerState == ControllerState.Offline)
                 {
                     RefreshCommissionings();
                 }

@@ -223,7 +223,7 @@ namespace Syrovio.Bt.Core.ViewModels
             }
         }
 
-        public CommissioningReport CommissioningReport => ClassParameter.CommissioningReport;
+        public CommissioningReport CommissioningReport => ((Parameter)ClassParameter).CommissioningReport;
         public class Parameter : BaseViewModelParameter
         {
             public Parameter(bool isModal)

@@ -35,7 +35,7 @@ namespace Syrovio.Bt.Core.ViewModels
         public override bool IsSaveNeeded => IsConfigurationModified;
 
         //-------------------------- Day Light regulation ------------
-        public override bool AreMinMaxTwShown => IsTunableWhiteSupported && (TwDetectionMode.Value != (int)TwDetectionMode.Modes.None);
+        public override bool AreMinMaxTwShown => IsTunableWhiteSupported && (TwDetectionMode.Value != ControllerCommunication.BleParameters.Configuration.TwDetectionModes.NotPresent);
         public override bool IsSetManuallyButtonShown => false;
         public override bool IsAutoCalibrateShown => false;
 

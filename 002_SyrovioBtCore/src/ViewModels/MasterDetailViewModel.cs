@@ -100,7 +100,7 @@ namespace Syrovio.Bt.Core.ViewModels
 
             UpdateMainMenu();
 
-            if (controllerConnectionStateMessage.ControllerState == ConnectionState.Disconnected && controllerConnectionStateMessage.HasLostConnection)
+            if (controllerConnectionStateMessage.ControllerState == ControllerState.Offline && controllerConnectionStateMessage.HasLostConnection)
             {
                 DataContainer.OnConnectionMessage = AppResources.OnConnectionLost;
 
@@ -265,7 +265,7 @@ namespace Syrovio.Bt.Core.ViewModels
         private void TryToConnectToFavoriteController()
         {
 
-            if (ActiveController != null && ActiveController.State!=ConnectionState.Disconnected)
+            if (ActiveController != null && ActiveController.State!=ControllerState.Offline)
             {
                 return;
             }

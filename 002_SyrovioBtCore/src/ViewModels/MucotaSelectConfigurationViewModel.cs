@@ -115,7 +115,6 @@ namespace Syrovio.Bt.Core.ViewModels
                 switch (CurrentDeviceState)
                 {
                     case ControllerState.Offline:
-                    case ControllerState.Connecting:
                         if (_currentProfile != null)
                         {
                             ProfileList.Remove(_currentProfile);
@@ -194,7 +193,7 @@ namespace Syrovio.Bt.Core.ViewModels
 
         public ConfigurationGroupListViewModel LoadDefaultPresets()
         {
-            Configuration[] presets = _configurationDataStore.GetPresetConfigurations(ConfigurationControllerType);
+            var presets = _configurationDataStore.GetPresetConfigurations(ConfigurationControllerType);
             if (!presets.Any())
             {
                 _configurationDataStore.CreatePresetConfigurations(ConfigurationControllerType,

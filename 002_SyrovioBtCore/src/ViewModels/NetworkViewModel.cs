@@ -186,7 +186,7 @@ namespace Syrovio.Bt.Core.ViewModels
         public ICommand CreateNewNetworkCommand => _createNewNetworkCommand ?? (_createNewNetworkCommand = new Command(CreateNewNetwork));
         private void CreateNewNetwork()
         {
-            CreateNetworkViewModel.Parameter parameter = new CreateNetworkViewModel.Parameter(modal: false)
+            CreateNetworkViewModel.Parameter parameter = new CreateNetworkViewModel.Parameter(isModal: false)
             {
                 OnClose = OnCloseCreateNetworkView,
                

@@ -79,7 +79,7 @@ namespace Syrovio.Bt.Core.ViewModels
                     IsBusy = false;
                 }
 
-                if (removeNodeCommand.Result != ControllerCommunication.BleValueResults.DoneByController)
+                if (removeNodeCommand.Result != ControllerCommunication.BleParameters.Network.RemoveNodeResult.Ok)
                 {
                     await _userDialogs.ShowErrorDialogAsync(AppResources.WasNotAbleToRemovePeripheral);
                 }

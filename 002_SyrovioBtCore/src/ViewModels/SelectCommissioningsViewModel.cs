@@ -56,7 +56,7 @@ namespace Syrovio.Bt.Core.ViewModels
             List<CommissioningViewModel> items = new List<CommissioningViewModel>();
             foreach (Models.App.Commissioning commissioning in _parameter.Commissionings)
             {
-                CommissioningViewModel item = new CommissioningViewModel(commissioning, SelectItemAction);
+                CommissioningViewModel item = new CommissioningViewModel(commissioning, SelectItemAction, null);
                 items.Add(item);
                 if (_parameter.SelectedCommissionings.Contains(commissioning.Id))
                 {

@@ -164,7 +164,6 @@ namespace Syrovio.Bt.Core.ViewModels
                         }
                         break;
                     case ControllerState.Offline:
-                    case ControllerState.Connecting:
                         if (_currentProfile != null)
                         {
                             ProfileList.Remove(_currentProfile);

@@ -120,7 +120,7 @@ namespace Syrovio.Bt.Core.ViewModels
             {
                 foreach (ControllerInfo controllerInfo in ClassParameter.Controllers)
                 {
-                    ControllerItemViewModel item = new ControllerItemViewModel(controllerInfo, SelectItemAction, showDetails: true);
+                    ControllerItemViewModel item = new ControllerItemViewModel(controllerInfo, SelectItemAction, null);
                     _controllers.Add(item);
                     if (ClassParameter.SelectedControllers.Contains(controllerInfo.Id))
                     {

@@ -104,7 +104,7 @@ namespace Syrovio.Bt.Core.ViewModels
             _projects.Clear();
             foreach (var p in ClassParameter.Projects)
             {
-                var pvm = new ProjectItemViewModel(p, SelectItemAction);
+                var pvm = new ProjectItemViewModel(p, SelectItemAction, null);
                 _projects.Add(pvm);
 
                 if (ClassParameter.SelectedProjects.Contains(p.Id))

@@ -261,7 +261,7 @@ namespace Syrovio.Bt.Core.ViewModels
                 UserDialogs.ShowLoading(AppResources.PleaseWait);
                 if (!Syrovio.IsAdminApp)
                 {
-                    var userPasswordLocked = await CurrentControllerInfo.GetParameter(x => x.UserPasswordLocked).GetAsync(fromCache: false);
+                    var userPasswordLocked = await CurrentControllerInfo.GetParameter(x => x.UserPasswordLocked).GetAsync(forceUpdate: true);
                     _isUserPasswordIsLocked = userPasswordLocked.Item2;
                     await RaisePropertyChanged(() => IsOpenControllerPasswordVisible); 
                 }
@@ -283,11 +283,11 @@ namespace Syrovio.Bt.Core.ViewModels
 
             switch (CurrentDeviceState)
             {
-                case Contracts.ControllerState.Disconnected:
+                case Contracts.ControllerState.Offline:
                     await this.RaiseAllPropertiesChanged();
                     break;
-                case Contracts.ControllerState.Ready:
-                case Contracts.ControllerState.Reusable:
+                case Contracts.ControllerState.Online:
+                case Contracts.ControllerState.Demo:
                     await LoadFromControllerAsync();
                     await this.RaiseAllPropertiesChanged();
                     break;

@@ -1,6 +1,7 @@
 using Syrovio.Bt.Core.Contracts;
 using Syrovio.Bt.Core.Events;
 using Syrovio.Bt.Core.Extensions;
+using Syrovio.Bt.Core.Helpers;
 using Syrovio.Bt.Core.Models.App;
 using Syrovio.Bt.Core.Resources;
 using Syrovio.Bt.Core.Utils;

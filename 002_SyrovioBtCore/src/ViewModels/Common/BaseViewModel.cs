@@ -26,7 +26,7 @@ namespace Syrovio.Bt.Core.ViewModels.Common
         /// <summary>
         /// Values kept across screens for the app's lifetime (e.g. the last filter of a list).
         /// </summary>
-        protected static readonly IDictionary<string, object> MemoryCache = new Dictionary<string, object>();
+        public static readonly IDictionary<string, object> MemoryCache = new Dictionary<string, object>();
 
         private IUserDialogs _userDialogs;
         private IEventAggregatorComponent _eventAggregator;
@@ -149,22 +149,22 @@ namespace Syrovio.Bt.Core.ViewModels.Common
 
         #region Navigation
 
-        protected Task<bool> ShowViewModel<T>(BaseViewModelParameter parameter = null) where T : BaseViewModel
+        public Task<bool> ShowViewModel<T>(BaseViewModelParameter parameter = null) where T : BaseViewModel
         {
             return Show<T>(parameter, null);
         }
 
-        protected Task<bool> ShowModalViewModel<T>(BaseViewModelParameter parameter) where T : BaseViewModel
+        public Task<bool> ShowModalViewModel<T>(BaseViewModelParameter parameter = null) where T : BaseViewModel
         {
             return Show<T>(parameter, RequestType.Modal);
         }
 
-        protected Task<bool> ShowAsCleanViewModel<T>(BaseViewModelParameter parameter = null) where T : BaseViewModel
+        public Task<bool> ShowAsCleanViewModel<T>(BaseViewModelParameter parameter = null) where T : BaseViewModel
         {
             return Show<T>(parameter, RequestType.Clean);
         }
 
-        protected Task<bool> ShowAsRootViewModel<T>() where T : BaseViewModel
+        public Task<bool> ShowAsRootViewModel<T>() where T : BaseViewModel
         {
             return Show<T>(null, RequestType.Root);
         }
@@ -172,7 +172,7 @@ namespace Syrovio.Bt.Core.ViewModels.Common
         /// <summary>
         /// Closes every screen above the home screen.
         /// </summary>
-        protected Task GoBackHome()
+        public Task GoBackHome()
         {
             return Presenter.PopToRootAsync();
         }

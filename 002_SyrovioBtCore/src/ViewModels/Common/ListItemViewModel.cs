@@ -4,13 +4,14 @@
  * one for tapping it. Rows of the same list share the owner's actions.
  */
 using System;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using MvvmCross.ViewModels;
 using Xamarin.Forms;
 
 namespace Syrovio.Bt.Core.ViewModels.Common
 {
-    public class ListItemViewModel : MvxNotifyPropertyChanged
+    public class ListItemViewModel : INotifyPropertyChanged
     {
         private string _name;
         private string _description;
@@ -19,15 +20,17 @@ namespace Syrovio.Bt.Core.ViewModels.Common
         private bool _isSelectingAllowed = true;
         private ICommand _clickItemCommand;
 
-        public ListItemViewModel(Action<ListItemViewModel> selectItemAction, Action<ListItemViewModel> clickItemAction = null)
+        public ListItemViewModel(Action<ListItemViewModel> selectItemAction = null, Action<ListItemViewModel> clickItemAction = null)
         {
             SelectItemAction = selectItemAction;
             ClickItemAction = clickItemAction;
         }
 
-        public Action<ListItemViewModel> SelectItemAction { get; }
+        public event PropertyChangedEventHandler PropertyChanged;
 
-        public Action<ListItemViewModel> ClickItemAction { get; }
+        public Action<ListItemViewModel> SelectItemAction { get; set; }
+
+        public Action<ListItemViewModel> ClickItemAction { get; set; }
 
         public virtual string Name
         {
@@ -71,7 +74,7 @@ namespace Syrovio.Bt.Core.ViewModels.Common
             }
         }
 
-        public void SetSelected(bool isSelected)
+        public void SetSelected(bool isSelected = true)
         {
             if (_isSelected == isSelected)
             {
@@ -79,6 +82,30 @@ namespace Syrovio.Bt.Core.ViewModels.Common
             }
             _isSelected = isSelected;
             RaisePropertyChanged(nameof(IsSelected));
+        }
+
+        /// <summary>
+        /// Every binding of the row reads its value anew.
+        /// </summary>
+        public void RaiseAllPropertiesChanged()
+        {
+            RaisePropertyChanged(string.Empty);
+        }
+
+        protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        protected bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (Equals(storage, value))
+            {
+                return false;
+            }
+            storage = value;
+            RaisePropertyChanged(propertyName);
+            return true;
         }
 
         public ICommand ClickItemCommand => _clickItemCommand ?? (_clickItemCommand = new Command(() => ClickItemAction?.Invoke(this)));

@@ -136,7 +136,7 @@ namespace Syrovio.Bt.Core.ViewModels.ConfigurationPage
             RaisePropertyChanged(nameof(this.HasLightSensor));
             RaisePropertyChanged(nameof(this.HasMotionSensor));
             RaisePropertyChanged(nameof(this.IsTestModeSupported));
-            RaisePropertyChanged(nameof(this.Value));
+            RaisePropertyChanged("Value");
             RaisePropertyChanged(nameof(this.IsDayLightRegulationValueShown));
             RaisePropertyChanged(nameof(this.IsAutoCalibrateShown));
             RaisePropertyChanged(nameof(this.IsStartWithConfigurationVisibleBroadcastOrGroup1));
@@ -555,11 +555,11 @@ namespace Syrovio.Bt.Core.ViewModels.ConfigurationPage
             switch (CurrentDeviceState)
             {
                 
-                case ControllerState.Disconnected:
+                case ControllerState.Offline:
                     _configurationNeedUpdate = true;
                     break;
-                case ControllerState.InAction:
-                case ControllerState.Ready:
+                case ControllerState.Demo:
+                case ControllerState.Online:
                     await LoadParametersAsync();
                     break;
                 default:

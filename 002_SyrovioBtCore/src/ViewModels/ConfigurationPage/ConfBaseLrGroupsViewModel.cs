@@ -50,7 +50,7 @@ namespace Syrovio.Bt.Core.ViewModels.ConfigurationPage
         public bool IsDayLightRegulationSwitchVisible => (_group1DayLightRegulationActive?.Value ?? false) && (_hasMotionSensor?.Invoke() ?? false);
         public bool IsDayLightRegulationOffsetVisible => DayLightRegulationActive?.Value ?? false;
 
-        public bool IsVisibleSetManuallySwitchOnLevel => SwitchOnMode.Value == (byte)SwitchOnType.SetManually;
+        public bool IsVisibleSetManuallySwitchOnLevel => SwitchOnMode.Value == (byte)ControllerCommunication.BleParameters.Configuration.SwitchOnModeState.Level;
 
         public string SwitchOnLevelButtonText => $"{SwitchOnLevel.Value}% >";
 

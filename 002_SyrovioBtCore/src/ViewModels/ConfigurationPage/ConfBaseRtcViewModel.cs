@@ -82,8 +82,8 @@ namespace Syrovio.Bt.Core.ViewModels.ConfigurationPage
             }
         }
 
-        public bool IsRtcDstRuleVisible => UserService.GetUserPermissions() <= UserPermissionType.ObserverRole;
-        public bool IsRtcDstRuleEditEnabled => UserService.GetUserPermissions() <= UserPermissionType.NormalRole;
+        public bool IsRtcDstRuleVisible => UserService.GetUserPermissions() <= UserPermissions.None;
+        public bool IsRtcDstRuleEditEnabled => UserService.GetUserPermissions() <= UserPermissions.None;
 
         public bool RtcDstRuleAutomatic
         {
@@ -97,8 +97,8 @@ namespace Syrovio.Bt.Core.ViewModels.ConfigurationPage
                     SetDstRuleAutomaticAsync(value);
             }
         }
-        public bool IsRtcDstRuleAutomaticVisible => UserService.GetUserPermissions() <= UserPermissionType.ObserverRole;
-        public bool IsRtcDstRuleAutomaticEditEnabled => UserService.GetUserPermissions() <= UserPermissionType.NormalRole;
+        public bool IsRtcDstRuleAutomaticVisible => UserService.GetUserPermissions() <= UserPermissions.None;
+        public bool IsRtcDstRuleAutomaticEditEnabled => UserService.GetUserPermissions() <= UserPermissions.None;
 
         public ICommand RtcForceSyncCommand => new Command(RtcForceSync);
         public ICommand RtcReadTimeCommand => new Command(RtcReadTimeAsync);

@@ -504,8 +504,8 @@ namespace Syrovio.Bt.Core.ViewModels.ConfigurationPage
                 var PresenceDetect = ActiveController.LiveData.GetParameter<TwPresent>(x => x.TwPresent);
 
                 PresenceDetect.Value = twDetectionModes == TwDetectionModes.Present
-                    ? TwPresent.Present
-                    : TwPresent.NotPresent;
+                    ? TwPresent.Yes
+                    : TwPresent.Not;
 
                 EventAggregator.Publish<TwPresentStatusChangedEvent, PcsParameter>(PresenceDetect);
             }

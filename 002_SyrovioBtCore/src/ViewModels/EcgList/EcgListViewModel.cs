@@ -339,7 +339,7 @@ namespace Syrovio.Bt.Core.ViewModels.EcgList
             while (TskUpdateEnabled)
             {
                 var oldStateMachine = ActiveController.EcgDevicesManager.GroupingStateMachine;
-                await ActiveController.EcgDevicesManager.UpdateGroupingStatusAsync(forceUpdate: forceUpdate);
+                await ActiveController.EcgDevicesManager.UpdateGroupingStatusAsync(forceLoad: forceUpdate);
                 RefreshUiProperties();
 
                 if (oldStateMachine != ActiveController.EcgDevicesManager.GroupingStateMachine)

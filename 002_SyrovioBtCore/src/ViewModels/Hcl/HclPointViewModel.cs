@@ -29,7 +29,7 @@ namespace Syrovio.Bt.Core.ViewModels.Hcl
         private string Spacing => GetSpace(_spaceSizeChars + (_maxLightLevelLengthChars - LightLevel.Length));
         public string Value => TimeSet + Spacing + LightLevel + Spacing + ColorTemperature;
         public string LightLevel => $"{_hclPoint.LightLevel}%";
-        public string LightLevelToImage => Converters.LightLevelToImageConverter(_hclPoint.LightLevel);
+        public string LightLevelToImage => new Converters.LightLevelToImageConverter().Convert((int)_hclPoint.LightLevel, typeof(string), null, null) as string;
         public string ColorTemperature => $"{_hclPoint.ColorTemperature}K";
         public Color ColorTemperatureToColor => ColorUtil.GetColorForTemperature3(_hclPoint.ColorTemperature, ActiveController.Configuration.MaxTwLevel, ActiveController.Configuration.MinTwLevel);
 

@@ -406,7 +406,7 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
                                                             AppResources.Save,
                                                             AppResources.Cancel,
                                                             this.SelectedGroupName,
-                                                            acrTextInputType: Acr.UserDialogs.InputType.Name);
+                                                            inputType: Acr.UserDialogs.InputType.Name);
 
                     if (result.Ok)
                     {

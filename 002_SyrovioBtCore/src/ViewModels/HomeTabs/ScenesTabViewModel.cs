@@ -32,8 +32,8 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
         private bool _isSceneListRefreshing;
         private System.Threading.Timer _sceneIdTimer;
 
-        public IList<SceneViewModel> SceneList { get; private set; }
-        public IList<SceneGroupcastViewModel> SceneGroupcastList { get; private set; }
+        public ObservableCollection<SceneViewModel> SceneList { get; private set; }
+        public ObservableCollection<SceneGroupcastViewModel> SceneGroupcastList { get; private set; }
 
         public bool IsSceneListRefreshing
         {

@@ -451,7 +451,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
                         BtFwVersion = btFirmwareHandler.BtFwVersion;
 
                         RemainingFreeAccessTime = remainOpTime;
-                        AdminPwdType = hasCustomAdminPassword ? AdminPasswordTypes.Custom : AdminPasswordTypes.FreeAccess;
+                        AdminPwdType = hasCustomAdminPassword ? AdminPasswordTypes.Custom : AdminPasswordTypes.Default;
                         HasReadDatadFromController = true;
                         if (StartUpdateOpTime && !_isUpdateOpTimeRun)
                         {

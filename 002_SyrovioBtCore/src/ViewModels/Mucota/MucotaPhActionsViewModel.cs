@@ -303,7 +303,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
 
         private void SelectConfiguration()
         {
-            _selectConfigurationViewModelParameters = new MucotaSelectConfigurationViewModel.Parameter(isFilterVisible:true) {
+            _selectConfigurationViewModelParameters = new MucotaSelectConfigurationViewModel.Parameter(isModal:true) {
                 IsCurrentConfigurationShown = false,
                 Title = AppResources.Profiles,
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Mucota;
+using SecureAuthentication = Syrovio.Bt.Core.ControllerCommunication.BleParameters.SecureAuthentication;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
 using Syrovio.Bt.Core.Contracts;
@@ -51,7 +52,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
                 if (_cancelExecutionRequest)
                     _cancellationToken?.Cancel();
                 RaisePropertyChanged(() => CancelExecutionRequest);
-                RaisePropertyChanged(() => IsCenterButtonEnabled);
+                ParentVm?.RaisePropertyChanged(nameof(MucotaViewModel.IsCenterButtonEnabled));
             }
         }
 
@@ -533,7 +534,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
         }
 
 
-        protected async Task<bool> TryToConnectAndAuthenticateAsync(MucotaControllerViewModel controller, System.Threading.CancellationTokenSource cancellationToken, ControllerCommunication.BleParameters.SecureAuthentication.UserType userType = ControllerCommunication.BleParameters.SecureAuthentication.UserType.Admin)
+        protected async Task<bool> TryToConnectAndAuthenticateAsync(MucotaControllerViewModel controller, System.Threading.CancellationTokenSource cancellationToken, SecureAuthentication.UserType userType = SecureAuthentication.UserType.Admin)
         {
             var pwd = controller.KnownAdminPassword ?? "";
 

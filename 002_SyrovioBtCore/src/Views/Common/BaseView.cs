@@ -34,6 +34,15 @@ namespace Syrovio.Bt.Core.Views.Common
         public bool IsTab { get; set; }
 
         /// <summary>
+        /// The page's content, under another name some pages use.
+        /// </summary>
+        public View ContentView
+        {
+            get => Content;
+            set => Content = value;
+        }
+
+        /// <summary>
         /// Toolbar items shown on Android (and on every platform other than iOS).
         /// </summary>
         public ObservableCollection<ToolbarItem> AndroidToolbarItems { get; } = new ObservableCollection<ToolbarItem>();
@@ -138,7 +147,7 @@ namespace Syrovio.Bt.Core.Views.Common
         private void AddConnectionStatusIndicator()
         {
             if (!(Content is Grid grid) || grid.RowDefinitions.Count == 0
-                || grid.RowDefinitions[0].Height != Styles.ConnectionStatusIndicatorHeight
+                || !grid.RowDefinitions[0].Height.Equals(Styles.ConnectionStatusIndicatorHeight)
                 || grid.Children.Contains(_connectionStatusIndicator))
             {
                 return;

@@ -193,9 +193,9 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             var stackLayout10 = new StackLayout { Orientation = StackOrientation.Horizontal };
             stackLayout10.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsTestMode", converter: boolInvertConverter));
             var SwitchOffDelayEntry = new TimePickerEntry();
-            SwitchOffDelayEntry.SetValue(TimePickerEntry.MinValueInSecondsProperty, 0);
-            SwitchOffDelayEntry.SetBinding(TimePickerEntry.WithInfinityProperty, "IsInfiniteAllowedInDelayTime");
-            SwitchOffDelayEntry.SetBinding(TimePickerEntry.ValueProperty, new Binding("SwitchOffDelayValue.Value", converter: pirToTimeSpanConverter));
+            SwitchOffDelayEntry.SetValue(global::Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.MinValueInSecondsProperty, 0);
+            SwitchOffDelayEntry.SetBinding(global::Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.WithInfinityProperty, "IsInfiniteAllowedInDelayTime");
+            SwitchOffDelayEntry.SetBinding(global::Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.ValueProperty, new Binding("SwitchOffDelayValue.Value", converter: pirToTimeSpanConverter));
             SwitchOffDelayEntry.SetValue(Entry.TextColorProperty, Styles.SecondaryDarkTextColor);
             SwitchOffDelayEntry.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReadOnly", converter: boolInvertConverter));
             stackLayout10.Children.Add(SwitchOffDelayEntry);

@@ -178,7 +178,7 @@ namespace Syrovio.Bt.Core.ViewModels.InputDeviceList.MultiPushButton
 
         private void MoreInfoButton()
         {
-            ShowViewModel<InpDevConfPbcDetailedViewModel>(new InpDevConfPbcDetailedViewParameters(isConfigurationData: false) { InpDevConfMultiPbViewModel = this });
+            ShowViewModel<InpDevConfPbcDetailedViewModel>(new InpDevConfPbcDetailedViewParameters(isModal: false) { InpDevConfMultiPbViewModel = this });
         }
     }
 }

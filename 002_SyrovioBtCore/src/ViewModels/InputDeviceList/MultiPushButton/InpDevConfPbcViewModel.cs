@@ -145,7 +145,7 @@ namespace Syrovio.Bt.Core.ViewModels.InputDeviceList.MultiPushButton
 
         private async Task MoreInfoButton()
         {
-            await ShowViewModel<InpDevConfPbcDetailedViewModel>(new InpDevConfPbcDetailedViewParameters(isConfigurationData: false) { InpDevConfMultiPbViewModel = this });
+            await ShowViewModel<InpDevConfPbcDetailedViewModel>(new InpDevConfPbcDetailedViewParameters(isModal: false) { InpDevConfMultiPbViewModel = this });
         }
 
         private async Task WritePbcConfiguration(InpDevPbcConfiguration pbcConfig)

@@ -9,6 +9,7 @@ using Syrovio.Bt.Core.Helpers;
 using Syrovio.Bt.Core.Messages.CurrentController;
 using Syrovio.Bt.Core.Resources;
 using Syrovio.Bt.Core.Utils;
+using Syrovio.Bt.Core.ViewModels.HomeTabs;
 using Prism.Events;
 using Xamarin.Forms;
 
@@ -65,7 +66,6 @@ namespace Syrovio.Bt.Core.ViewModels.Troubleshooting.NoDALIDetected
                 case ControllerState.Offline:
                     break;
 
-                case ControllerState.Connected:
                 case ControllerState.Online:
                     await UpdateValuesAsync();
                     break;

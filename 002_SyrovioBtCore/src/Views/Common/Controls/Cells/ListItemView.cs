@@ -1,7 +1,8 @@
 /*
  * A row of a settings-like list: an optional icon, a title with an optional description below it,
  * a parameter view on the right (a switch, an entry, a value), an optional arrow, and extended
- * content under the row. When the row is selectable a tap runs ClickItemCommand. Like
+ * content under the row. When the row is selectable a tap runs ClickItemCommand (rows of a list
+ * without one leave the tap to the list); a selected row shows a bar at its left edge. Like
  * ButtonListItemView it draws a separator line under itself unless HasSeparator is false.
  */
 using System.Windows.Input;
@@ -18,6 +19,8 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
         private readonly Label _arrowLabel;
         private readonly ContentView _extendedContent;
         private readonly BoxView _separatorLine;
+        private readonly BoxView _selectionMarker;
+        private TapGestureRecognizer _tapGesture;
 
         public ListItemView()
         {
@@ -40,6 +43,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
             _arrowLabel = new Label { Text = ">", VerticalOptions = LayoutOptions.Center, TextColor = Styles.SecondaryDarkTextColor, IsVisible = false };
             _extendedContent = new ContentView { IsVisible = false };
             _separatorLine = new BoxView { BackgroundColor = Color.FromRgb(240, 240, 240), HeightRequest = 1 };
+            _selectionMarker = new BoxView { Color = Styles.BrandMainColor, WidthRequest = 4, HorizontalOptions = LayoutOptions.Start, IsVisible = false };
 
             Children.Add(_iconImage, 0, 0);
             SetRowSpan(_iconImage, 2);
@@ -53,16 +57,8 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
             SetColumnSpan(_extendedContent, 4);
             Children.Add(_separatorLine, 0, 3);
             SetColumnSpan(_separatorLine, 4);
-
-            var tap = new TapGestureRecognizer();
-            tap.Tapped += (sender, e) =>
-            {
-                if (IsSelectable && ClickItemCommand?.CanExecute(null) == true)
-                {
-                    ClickItemCommand.Execute(null);
-                }
-            };
-            GestureRecognizers.Add(tap);
+            Children.Add(_selectionMarker, 0, 0);
+            SetRowSpan(_selectionMarker, 2);
         }
 
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(ListItemView), string.Empty,
@@ -84,7 +80,11 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
                 control._iconImage.IsVisible = newValue != null;
             });
 
-        public static readonly BindableProperty ClickItemCommandProperty = BindableProperty.Create(nameof(ClickItemCommand), typeof(ICommand), typeof(ListItemView));
+        public static readonly BindableProperty ClickItemCommandProperty = BindableProperty.Create(nameof(ClickItemCommand), typeof(ICommand), typeof(ListItemView), null,
+            propertyChanged: (bindable, oldValue, newValue) => ((ListItemView)bindable).AddTapGesture());
+
+        public static readonly BindableProperty IsSelectedProperty = BindableProperty.Create(nameof(IsSelected), typeof(bool), typeof(ListItemView), false, BindingMode.TwoWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((ListItemView)bindable)._selectionMarker.IsVisible = (bool)newValue);
 
         public static readonly BindableProperty IsSelectableProperty = BindableProperty.Create(nameof(IsSelectable), typeof(bool), typeof(ListItemView), true);
 
@@ -126,6 +126,12 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
             set => SetValue(ClickItemCommandProperty, value);
         }
 
+        public bool IsSelected
+        {
+            get => (bool)GetValue(IsSelectedProperty);
+            set => SetValue(IsSelectedProperty, value);
+        }
+
         public bool IsSelectable
         {
             get => (bool)GetValue(IsSelectableProperty);
@@ -154,6 +160,23 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
         {
             get => (View)GetValue(ExtendedContentProperty);
             set => SetValue(ExtendedContentProperty, value);
+        }
+
+        private void AddTapGesture()
+        {
+            if (_tapGesture != null)
+            {
+                return;
+            }
+            _tapGesture = new TapGestureRecognizer();
+            _tapGesture.Tapped += (sender, e) =>
+            {
+                if (IsSelectable && ClickItemCommand?.CanExecute(null) == true)
+                {
+                    ClickItemCommand.Execute(null);
+                }
+            };
+            GestureRecognizers.Add(_tapGesture);
         }
     }
 }

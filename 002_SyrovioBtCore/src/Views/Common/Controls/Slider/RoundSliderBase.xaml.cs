@@ -383,7 +383,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Slider
 
         private int NormalizeValue(int value)
         {
-            return (int)SliderUtils.NormalizeValue(value, MinValue, MaxValue, adjust: true);
+            return (int)SliderUtils.NormalizeValue(value, MinValue, MaxValue, acceptOff: true);
         }
 
         private double NormalizeAngle(double value)
