@@ -64,7 +64,7 @@ namespace Syrovio.T4TField.Maui
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<INfcCommunication>(() => IoCProvider.Resolve<INfcCommunication>());
 
             // storage
-            Add<IConnectionProvider, ConnectionProvider>(services);
+            Add<IConnectionProvider>(services, () => new ConnectionProvider());
             Add<IDatabaseVersionDataStore, DatabaseVersionDataStore>(services);
             Add<IInitalizeDatabaseService, InitalizeDatabaseService>(services);
             Add<IConfigurationDataStore, ConfigurationDataStore>(services);
@@ -86,6 +86,7 @@ namespace Syrovio.T4TField.Maui
             Add<ICurrentTimeService, CurrentTimeService>(services);
             Add<IGetRandomByteService, GetRandomByteService>(services);
             Add<IExtNfcReader, NfcReader>(services);
+            Add<INfcReader>(services, () => Mvx.IoCProvider.Resolve<IExtNfcReader>());
             Add<IFeatureManager, FeatureManager>(services);
 
             // data of the configuration that was read

@@ -28,7 +28,7 @@ namespace Camera.MAUI
         /// <summary>The image file the camera's frames come from (the host sets it from its settings); none, no camera.</summary>
         public static string FrameFile { get; set; }
 
-        /// <summary>Raised once the cameras are known (when the view joins a page).</summary>
+        /// <summary>Raised once the cameras are known (after the view has joined a page).</summary>
         public event EventHandler CamerasLoaded;
 
         /// <summary>Raised with the barcodes found in a frame.</summary>
@@ -85,7 +85,15 @@ namespace Camera.MAUI
             }
             else
             {
-                this.CamerasLoaded?.Invoke(this, EventArgs.Empty);
+                // The cameras are told once the view is built, from the UI queue, as the platform does.
+                var dispatcher = this.Dispatcher;
+                _ = Task.Run(() =>
+                {
+                    if (dispatcher == null || !dispatcher.Dispatch(() => this.CamerasLoaded?.Invoke(this, EventArgs.Empty)))
+                    {
+                        this.CamerasLoaded?.Invoke(this, EventArgs.Empty);
+                    }
+                });
             }
         }
 

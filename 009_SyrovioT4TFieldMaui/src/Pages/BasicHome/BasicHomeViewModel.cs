@@ -131,10 +131,10 @@ public partial class BasicHomeViewModel : HomeViewModel
         PowerOnDelayBtn = new FeatureInfoButton(GetFeaturesByType(FeatureType.PowerOnDelay, features));
         SetGraphicalInfo(PowerOnDelayBtn, "icon_clock.png", new LocalizedString(() => _resourceManager["PowerOnDelay"]), PowerOnDelayButtonCommand);
 
-        DimmingBtn = new FeatureInfoButton(GetFeaturesByType(FeatureType.Dimming, features));
+        DimmingBtn = new FeatureInfoButton(GetFeaturesByType(FeatureType.AstroDIM, features));
         SetGraphicalInfo(DimmingBtn, "dimming.png", new LocalizedString(() => _resourceManager["F_BMMenuDimming"]), DimmingButtonCommand);
 
-        ConstantLumenBtn = new FeatureInfoButton(GetFeaturesByType(FeatureType.MaintenanceFactor, features));
+        ConstantLumenBtn = new FeatureInfoButton(GetFeaturesByType(FeatureType.ConstantLumen, features));
         SetGraphicalInfo(ConstantLumenBtn, "constant_lumen.png", new LocalizedString(() => _resourceManager["F_Report_CostantLumen"]), ConstantLumenButtonCommand);
 
         LuminaireInfoBtn = new FeatureInfoButton(GetFeaturesByType(FeatureType.LuminaireInfo, features));
@@ -249,7 +249,7 @@ public partial class BasicHomeViewModel : HomeViewModel
     private async void OnDimmingButtonCommand()
     {
         System.Console.WriteLine("DimmingButton");
-        FeaturesCarouselViewModel.CarouselParameter<AstroDimView> Params = new FeaturesCarouselViewModel.CarouselParameter<AstroDimView>(FeaturesCarouselViewModel.T4TFAppMode.BASIC_MODE, FeatureButtonList, FeatureType.Dimming);
+        FeaturesCarouselViewModel.CarouselParameter<AstroDimView> Params = new FeaturesCarouselViewModel.CarouselParameter<AstroDimView>(FeaturesCarouselViewModel.T4TFAppMode.BASIC_MODE, FeatureButtonList, FeatureType.AstroDIM);
         await _navigationService.NavigateToPageAsync(typeof(FeaturesCarouselView), Params, true);
     }
     private async void OnPowerOnDelayButtonCommand()
@@ -261,7 +261,7 @@ public partial class BasicHomeViewModel : HomeViewModel
     private async void OnConstantLumenButtonCommand()
     {
         System.Console.WriteLine("ConstantLumenButton");
-        FeaturesCarouselViewModel.CarouselParameter<ConstantLumenView> Params = new FeaturesCarouselViewModel.CarouselParameter<ConstantLumenView>(FeaturesCarouselViewModel.T4TFAppMode.BASIC_MODE, FeatureButtonList, FeatureType.MaintenanceFactor);
+        FeaturesCarouselViewModel.CarouselParameter<ConstantLumenView> Params = new FeaturesCarouselViewModel.CarouselParameter<ConstantLumenView>(FeaturesCarouselViewModel.T4TFAppMode.BASIC_MODE, FeatureButtonList, FeatureType.ConstantLumen);
         await _navigationService.NavigateToPageAsync(typeof(FeaturesCarouselView), Params, true);
     }
     private async void OnLuminaireInfoButtonCommand()
