@@ -130,10 +130,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
             levelsCharacteristic.ValueUpdated += (sender, args) =>
             {
                 _lightState = levelsCharacteristic.Value[0] != 0;
-                if (_lightState)
-                {
-                    lightLevel = levelsCharacteristic.Value[0];
-                }
             };
 
             lightStateCharacteristic.ValueUpdated += (sender, args) =>
@@ -144,6 +140,11 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
                 }
 
                 var levels = levelsCharacteristic.Value;
+                if (_lightState)
+                {
+                    lightLevel = levels[0];
+                }
+
                 var __ = levelsCharacteristic.WriteAsync(new[] { _lightState ? (byte)0 : lightLevel, (byte)0, levels[2], levels[3] });
             };
         }
@@ -168,13 +169,15 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
         }
 
         /// <summary>
-        /// The services of the controller type. The light is reached, as the app's light service version
-        /// decides, through the light service (light command, levels and colour temperature) or through the
-        /// older per-type service (light command and level; the switch has only this one).
+        /// The services of the controller type. The app reaches the light, as its light service version and
+        /// colour temperature support decide, through the light service (light command, levels and colour
+        /// temperature) or through the older per-type service (light command and level; the switch always uses
+        /// its own one). Both are one light: the DALI controllers share the light command between the two
+        /// services, and a level written to the level or the levels characteristic shows in the other.
         /// </summary>
         private static IReadOnlyList<IService> CreateServices(ControllerTypes controllerType, ControllerDataMock controllerData)
         {
-            var services = new List<IService>
+            var services = new List<ServiceMock>
             {
                 new ConfigurationServiceMock(controllerData),
                 new DeviceIdentificationServiceMock()
@@ -187,11 +190,27 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
             }
             else
             {
-                services.Add(new LightServiceMock(controllerType, controllerData));
-                services.Add(new DaliLightLevelServiceMock(controllerData));
+                var lightService = new LightServiceMock(controllerType, controllerData);
+                services.Add(lightService);
+                services.Add(new DaliLightLevelServiceMock(
+                    lightService.Characteristics.First(c => c.Id == UuidRegistry.Gatt.Characteristic.LightCommand)));
             }
 
+            var characteristics = services.SelectMany(s => s.Characteristics).Cast<CharacteristicMock>().ToList();
+            var lightLevel = characteristics.First(c => c.Id == UuidRegistry.Gatt.Characteristic.LightLevel);
+            var levels = characteristics.First(c => c.Id == UuidRegistry.Gatt.Characteristic.LightLevelColourTemp);
+            lightLevel.ValueUpdated += (sender, args) => CopyLevel(lightLevel, levels);
+            levels.ValueUpdated += (sender, args) => CopyLevel(levels, lightLevel);
+
             return services;
+        }
+
+        private static void CopyLevel(ICharacteristic from, ICharacteristic to)
+        {
+            if (to.Value[0] != from.Value[0])
+            {
+                var __ = to.WriteAsync(new[] { from.Value[0] });
+            }
         }
 
         /// <summary>
@@ -199,13 +218,13 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
         /// </summary>
         private class DaliLightLevelServiceMock : ServiceMock
         {
-            public DaliLightLevelServiceMock(ControllerDataMock controllerData) :
+            public DaliLightLevelServiceMock(ICharacteristic lightCommand) :
                 base(UuidRegistry.Gatt.Service.LightLevel, "LightLevelService", true)
             {
                 Characteristics = new List<ICharacteristic>
                 {
                     new LightLevelCharacteristicMock(),
-                    new LightStateCharacteristicMock(controllerData)
+                    lightCommand
                 };
             }
         }
