@@ -8,6 +8,7 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
 using Microsoft.Maui.Devices;
+using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
@@ -24,7 +25,7 @@ namespace MauiHost
         /// <summary>
         /// Call it once, first, on the thread that then calls <see cref="Screen.Run"/>: that thread becomes the main
         /// thread, and what is dispatched to it (Dispatcher, MainThread, await continuations) runs in Run. Afterwards
-        /// Preferences, AppInfo, DeviceInfo, FileSystem, Launcher, Browser, Email, Share, Connectivity and MainThread
+        /// Preferences, AppInfo, DeviceInfo, FileSystem, Launcher, Browser, Email, Share, Connectivity, Geolocation and MainThread
         /// work (statics and .Default/.Current alike), and UserDialogs.Instance is a <see cref="ConsoleUserDialogs"/>.
         /// </summary>
         public static void Init()
@@ -52,6 +53,7 @@ namespace MauiHost
             Internals.CallStatic(typeof(Email), "SetDefault", os);
             Internals.CallStatic(typeof(Share), "SetDefault", os);
             Internals.CallStatic(typeof(Connectivity), "SetCurrent", os);
+            Internals.CallStatic(typeof(Geolocation), "SetDefault", os);
             UserDialogs.Instance = new ConsoleUserDialogs();
         }
     }

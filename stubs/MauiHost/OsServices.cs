@@ -1,17 +1,20 @@
-// Stand-in for the Android services MAUI Essentials reaches (ILauncher, IBrowser, IEmail, IShare, IConnectivity):
-// there is no browser, mail program or share sheet here, so what they are given is printed; the network is on.
+// Stand-in for the Android services MAUI Essentials reaches (ILauncher, IBrowser, IEmail, IShare, IConnectivity,
+// IGeolocation): there is no browser, mail program or share sheet here, so what they are given is printed; the network
+// is on; there is no GPS, so no location is found (null, as on a phone without a fix).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
+using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Networking;
 
 namespace MauiHost
 {
-    internal sealed class OsServices : ILauncher, IBrowser, IEmail, IShare, IConnectivity
+    internal sealed class OsServices : ILauncher, IBrowser, IEmail, IShare, IConnectivity, IGeolocation
     {
         public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
 
@@ -63,6 +66,32 @@ namespace MauiHost
         public NetworkAccess NetworkAccess => NetworkAccess.Internet;
 
         public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public bool IsListeningForeground => false;
+
+        public bool IsEnabled => false;
+
+        public Task<Location> GetLastKnownLocationAsync() => Task.FromResult<Location>(null);
+
+        public Task<Location> GetLocationAsync(GeolocationRequest request, CancellationToken cancelToken) => Task.FromResult<Location>(null);
+
+        public Task<bool> StartListeningForegroundAsync(GeolocationListeningRequest request) => Task.FromResult(false);
+
+        public void StopListeningForeground()
+        {
+        }
+
+        public event EventHandler<GeolocationLocationChangedEventArgs> LocationChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public event EventHandler<GeolocationListeningFailedEventArgs> ListeningFailed
         {
             add { }
             remove { }
