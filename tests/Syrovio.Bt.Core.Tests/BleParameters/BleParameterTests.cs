@@ -1,0 +1,78 @@
+using System;
+using System.Threading.Tasks;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Rtc;
+using Xunit;
+
+namespace Syrovio.Bt.Core.Tests.BleParameters
+{
+    /// <summary>
+    /// Parameters encoded into the configuration-service properties and decoded from the answers, through the
+    /// parameter handler and a demo controller.
+    /// </summary>
+    public class BleParameterTests
+    {
+        [Fact]
+        public async Task ExtendedPageIsReadFromTheControllerAndWrittenBack()
+        {
+            var (_, handler) = DemoControllerConnection.Open();
+            var written = new ConfigurationExtendedParametersPage(handler);
+            Assert.True((await written.GetAsync(true)).success);
+            // the demo controller's factory settings
+            Assert.Equal(900, written.SwitchOffDelayTime);
+            Assert.True(written.MotionDetection);
+            Assert.Equal(80, written.RegulationValue);
+            Assert.True(written.DayLightRegulation);
+
+            written.SwitchOffDelayTime = 600;
+            written.MotionDetection = false;
+            written.RegulationValue = 321;
+            written.DayLightRegulation = false;
+            Assert.True(await written.SetAsync());
+
+            var read = new ConfigurationExtendedParametersPage(handler);
+            var (success, _) = await read.GetAsync(true);
+
+            Assert.True(success);
+            Assert.Equal(600, read.SwitchOffDelayTime);
+            Assert.False(read.MotionDetection);
+            Assert.Equal(321, read.RegulationValue);
+            Assert.False(read.DayLightRegulation);
+        }
+
+        [Fact]
+        public async Task ControllerClockIsDecodedWithZoneAndSettings()
+        {
+            var (_, handler) = DemoControllerConnection.Open();
+            var clock = new DateTimeUtc(handler);
+
+            var (success, _) = await clock.GetAsync(true);
+
+            Assert.True(success);
+            Assert.True((clock.UtcDateTime - DateTime.UtcNow).Duration() < TimeSpan.FromMinutes(1));
+            Assert.True(clock.IsUtcControllerSynchronized);
+            Assert.Equal(RtcTime.TimeZoneOffsetTimeInDh(), clock.TimeZoneOffsetTime);
+            Assert.True(clock.ConfBitDstRuleEnabled && clock.ConfBitDateTimeAutomatic && clock.ConfBitTimeZoneAutomatic
+                        && clock.ConfBitDstRuleAutomatic && clock.ConfBitSynchTimeAllowedByAdminApp && clock.ConfBitSynchTimeAllowedByUserApp);
+        }
+
+        [Fact]
+        public async Task ClockSettingsWrittenAreKeptAndTheOthersStay()
+        {
+            var (_, handler) = DemoControllerConnection.Open();
+            var clock = new DateTimeUtc(handler);
+            await clock.GetAsync(true);
+
+            clock.ConfBitSynchTimeAllowedByUserApp = false;
+            clock.UtcDateTime = new DateTime(2030, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+            Assert.True(await clock.SetAsync());
+
+            var read = new DateTimeUtc(handler);
+            Assert.True((await read.GetAsync(true)).success);
+            Assert.False(read.ConfBitSynchTimeAllowedByUserApp);
+            Assert.True(read.ConfBitSynchTimeAllowedByAdminApp);
+            Assert.Equal(RtcTime.TimeZoneOffsetTimeInDh(), read.TimeZoneOffsetTime);
+        }
+    }
+}
