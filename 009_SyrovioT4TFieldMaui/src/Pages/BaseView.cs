@@ -1,7 +1,9 @@
 namespace Syrovio.T4TField.Maui.Pages
 {
     /// <summary>
-    /// Base of the app's pages: passes the page's life on to its BaseViewModel.
+    /// Base of the app's pages: passes the page's life on to its BaseViewModel (Start and Loaded the
+    /// first time it appears, Resumed each time, Suspended when it is hidden, Cleanup when it is
+    /// popped).
     /// </summary>
     public class BaseView : ContentPage
     {
@@ -31,12 +33,19 @@ namespace Syrovio.T4TField.Maui.Pages
             if (BindingContext is BaseViewModel viewModel)
             {
                 viewModel.Suspended();
+            }
+        }
 
-                if (Navigation.NavigationStack.Contains(this) == false && Navigation.ModalStack.Contains(this) == false)
-                {
-                    _started = false;
-                    _ = viewModel.Cleanup();
-                }
+        protected override void OnNavigatedFrom(NavigatedFromEventArgs args)
+        {
+            base.OnNavigatedFrom(args);
+
+            // The page has left the navigation stack: its view model lets go of what it holds.
+            if (args.NavigationType is NavigationType.Pop or NavigationType.PopToRoot or NavigationType.Remove
+                && BindingContext is BaseViewModel viewModel)
+            {
+                _started = false;
+                _ = viewModel.Cleanup();
             }
         }
     }
