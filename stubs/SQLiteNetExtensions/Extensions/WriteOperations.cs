@@ -73,11 +73,12 @@ namespace SQLiteNetExtensions.Extensions
 
             foreach (var relationship in Relationships(type).Where(r => r.Attribute is OneToManyAttribute))
             {
-                var value = relationship.Property.GetValue(element);
-                if (value == null || relationship.Attribute.ReadOnly)
+                if (relationship.Attribute.ReadOnly)
                 {
                     continue;
                 }
+                // No list is an empty list: every row that pointed at this entity loses the link.
+                var value = relationship.Property.GetValue(element);
                 var childType = ReadOperations.ElementType(relationship.Property.PropertyType);
                 var childMapping = conn.GetMapping(childType);
                 var foreignKey = childMapping.FindColumnWithPropertyName(
