@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Rtc;
+using Syrovio.Bt.Core.Models.Enums;
 using Xunit;
 
 namespace Syrovio.Bt.Core.Tests.BleParameters
@@ -39,6 +40,26 @@ namespace Syrovio.Bt.Core.Tests.BleParameters
             Assert.False(read.MotionDetection);
             Assert.Equal(321, read.RegulationValue);
             Assert.False(read.DayLightRegulation);
+        }
+
+        [Fact]
+        public async Task GroupValueIsWrittenForItsGroupOnly()
+        {
+            var (_, handler) = DemoControllerConnection.Open();
+            var groups = new DayLightRegulationGroups(handler, null);
+            Assert.True((await groups.GetAsync(true)).success);
+            Assert.All(new[] { GroupIdType.GroupId1, GroupIdType.GroupId2, GroupIdType.GroupId3, GroupIdType.GroupId4 },
+                group => Assert.True(groups.GetValue(group)));
+
+            groups.SetValue(false, GroupIdType.GroupId2);
+            Assert.True(await groups.SetAsync());
+
+            var read = new DayLightRegulationGroups(handler, null);
+            Assert.True((await read.GetAsync(true)).success);
+            Assert.True(read.GetValue(GroupIdType.GroupId1));
+            Assert.False(read.GetValue(GroupIdType.GroupId2));
+            Assert.True(read.GetValue(GroupIdType.GroupId3));
+            Assert.True(read.GetValue(GroupIdType.GroupId4));
         }
 
         [Fact]

@@ -4,7 +4,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration
     public class DayLightRegulationGroups : GroupsPcsParameter<bool>
     {
         public DayLightRegulationGroups(IPcsParameterHandler parameterHandler, bool[] initValue)
-            : base(new ParameterMetaData(TopicIds.ConfigurationParameterInternal, (byte)ConfigurationParameterInternalPropertyIds.DaylightRegulationGroupcast, PropertyType.Medium, "DayLightRegulationGroups", StopConditions.None, 8), parameterHandler,
+            : base(new ParameterMetaData(TopicIds.ConfigurationParameterExtended, (byte)ConfigurationParameterPropertyIdExtendedPropertyIds.DayLightRegulationGroups, PropertyType.Medium, "DayLightRegulationGroups", StopConditions.None, 8), parameterHandler,
                   initValue, PackageSize)
         {
         }
