@@ -50,9 +50,9 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.LiveData
             set
             {
                 if (value)
-                    Data[3].SetBit(0);
+                    Data[3] = Data[3].SetBit(0);
                 else
-                    Data[3].ResetBit(0);
+                    Data[3] = Data[3].ResetBit(0);
             }
         }
 
@@ -62,9 +62,9 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.LiveData
             set
             {
                 if (value)
-                    Data[3].SetBit(1);
+                    Data[3] = Data[3].SetBit(1);
                 else
-                    Data[3].ResetBit(1);
+                    Data[3] = Data[3].ResetBit(1);
             }
         }
         #endregion
