@@ -148,7 +148,7 @@ namespace Syrovio.Bt.Core.Views.Common
         {
             if (!(Content is Grid grid) || grid.RowDefinitions.Count == 0
                 || !grid.RowDefinitions[0].Height.Equals(Styles.ConnectionStatusIndicatorHeight)
-                || grid.Children.Contains(_connectionStatusIndicator))
+                || (_connectionStatusIndicator != null && grid.Children.Contains(_connectionStatusIndicator)))
             {
                 return;
             }
