@@ -12,7 +12,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.ConfigurationServiceTopics
     /// Connected devices topic of the simulated controller, built from its virtual devices: devices status
     /// (grouping state machine, counts), ECG address bitmask, ECG capabilities (actuator type per address,
     /// 0xFF none), group membership (4 bits per address), group names, input device capabilities
-    /// (function in the high nibble, device id in the low nibble). Enable/disable grouping mode switch the
+    /// (input channel type in the high nibble, device id in the low nibble). Enable/disable grouping mode switch the
     /// state machine; a ballast group write moves an ECG into a group.
     /// </summary>
     public static class ConnectedDevicesInfoMock
@@ -21,9 +21,6 @@ namespace Syrovio.Bt.Core.ControllerCommunication.ConfigurationServiceTopics
 
         private const int PackageSize = 16;
         private const byte NoDevice = 0xFF;
-        private const byte MotionDetectorFunction = 0x01;
-        private const byte LightSensorFunction = 0x02;
-        private const byte PushButtonFunction = 0x03;
 
         public static void Init(ControllerDataMock ctrlData)
         {
@@ -161,21 +158,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.ConfigurationServiceTopics
 
         private static byte InputCapability(InputChannelType channelType, int deviceId)
         {
-            byte function;
-            switch (channelType)
-            {
-                case InputChannelType.MotionDetector:
-                    function = MotionDetectorFunction;
-                    break;
-                case InputChannelType.LightSensor:
-                    function = LightSensorFunction;
-                    break;
-                default:
-                    function = PushButtonFunction;
-                    break;
-            }
-
-            return (byte)((function << 4) | (deviceId & 0x0F));
+            return (byte)(((byte)channelType << 4) | (deviceId & 0x0F));
         }
 
         private static void Set(ControllerDataMock ctrlData, ConnectedDevicesInfoPropertyIds propertyId, byte[] data)
