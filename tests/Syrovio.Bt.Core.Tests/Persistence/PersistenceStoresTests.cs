@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Syrovio.Bt.Core.ControllerCommunication;
 using Syrovio.Bt.Core.ControllerCommunication.Controller;
+using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration;
+using Syrovio.Bt.Core.Models;
 using Syrovio.Bt.Core.Models.App;
 using Syrovio.Bt.Core.Persistence;
 using Xunit;
@@ -73,6 +76,29 @@ namespace Syrovio.Bt.Core.Tests.Persistence
             Assert.Equal("Evening", loaded.Name);
             Assert.Equal(scene.TwLevels, loaded.TwLevels);
             Assert.Equal(scene.LightLevels, loaded.LightLevels);
+        }
+
+        [Fact]
+        public async Task ConfigurationIsFoundByNameWithItsVersionAndScenes()
+        {
+            var configurations = new ConfigurationDataStore(_connectionProvider);
+            var configuration = new Configuration(ProfileType.MeetingRoom, ControllerTypes.LuxEyeDali, new Version(2, 5, 1))
+            {
+                Name = "Meeting"
+            };
+            configuration.Scenes = new Scenes { ControllerSceneList = { new SceneModel { Id = 3, Name = "Talk", LightLevels = new byte[] { 50, 60, 70, 80 } } } };
+            await configurations.InsertAsync(configuration);
+            await configurations.InsertAsync(new Configuration(ControllerTypes.LuxEyeSwitch, new Version(1, 0, 0)) { Name = "Corridor" });
+
+            var loaded = await configurations.LoadAsync("Meeting");
+
+            Assert.Equal(ControllerTypes.LuxEyeDali, loaded.Type);
+            Assert.Equal(new Version(2, 5, 1, 0), loaded.FwVersion);
+            var scene = Assert.Single(loaded.Scenes.ControllerSceneList);
+            Assert.Equal("Talk", scene.Name);
+            Assert.Equal(new byte[] { 50, 60, 70, 80 }, scene.LightLevels);
+            Assert.Null(await configurations.LoadAsync("Unknown"));
+            Assert.Equal(2, (await configurations.LoadAllAsync()).Count);
         }
     }
 }
