@@ -1,7 +1,6 @@
 using System;
 using MvvmCross;
 using Plugin.Settings;
-using Prism.Events;
 using Syrovio.Bt.Core.Contracts;
 using Syrovio.Bt.Core.ControllerCommunication;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
@@ -9,43 +8,39 @@ using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers;
 using Syrovio.Bt.Core.Helpers;
 using Syrovio.Bt.Core.Services;
 
+// The core resolves its services from one container for the whole process, as the app does: tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Syrovio.Bt.Core.Tests.BleParameters
 {
     /// <summary>
-    /// The parameter handler of a demo controller, with the services the BLE stack resolves (event aggregator,
-    /// command queue, logger) registered as the app registers them.
+    /// The parameter handler of a demo controller, with the services the BLE stack resolves (command queue, logger)
+    /// registered as the app registers them where the other tests have not.
     /// </summary>
     internal static class DemoControllerConnection
     {
         private static readonly object Lock = new object();
-        private static bool _registered;
 
         public static (ControllerMock Device, PcsParameterHandler Handler) Open()
         {
+            TestServices.Register();
             lock (Lock)
             {
-                if (!_registered)
+                if (!Mvx.IoCProvider.CanResolve<IBleCommandQueue>())
                 {
-                    RegisterUnlessThere<IEventAggregator>(() => new EventAggregator());
-                    RegisterUnlessThere<IBleCommandQueue>(() => new BleCommandQueue(shouldInvokeOnMainThread: false));
-                    RegisterUnlessThere<IAppConfigurationService>(() => new AppConfigurationService(
-                        new AppConfigurationLoaderService(), new ControllersFeaturesLoaderService(), new UserService(CrossSettings.Current)));
+                    Mvx.IoCProvider.RegisterSingleton<IBleCommandQueue>(new BleCommandQueue(shouldInvokeOnMainThread: false));
                     Logger.Init(() => new SilentLogger(), "tests");
-                    _registered = true;
+                }
+                if (!Mvx.IoCProvider.CanResolve<IAppConfigurationService>())
+                {
+                    Mvx.IoCProvider.RegisterSingleton<IAppConfigurationService>(new AppConfigurationService(
+                        new AppConfigurationLoaderService(), new ControllersFeaturesLoaderService(), new UserService(CrossSettings.Current)));
                 }
             }
 
             var device = new DaliEcoRtcBtControllerMock(ControllerMock.ControllerInfoStates.IsFactoryNew, "Demo");
             device.InitializePropertiesDictionary();
             return (device, new PcsParameterHandler(device));
-        }
-
-        private static void RegisterUnlessThere<TService>(Func<TService> create) where TService : class
-        {
-            if (!Mvx.IoCProvider.CanResolve<TService>())
-            {
-                Mvx.IoCProvider.RegisterSingleton(create());
-            }
         }
 
         private sealed class SilentLogger : ILogger
