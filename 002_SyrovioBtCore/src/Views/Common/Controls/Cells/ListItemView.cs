@@ -2,8 +2,9 @@
  * A row of a settings-like list: an optional icon, a title with an optional description below it,
  * a parameter view on the right (a switch, an entry, a value), an optional arrow, and extended
  * content under the row. When the row is selectable a tap runs ClickItemCommand (rows of a list
- * without one leave the tap to the list); a selected row shows a bar at its left edge. Like
- * ButtonListItemView it draws a separator line under itself unless HasSeparator is false.
+ * without one leave the tap to the list); a selected row, where selecting is allowed, shows a bar
+ * at its left edge. Like ButtonListItemView it draws a separator line under itself unless
+ * HasSeparator is false.
  */
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -84,7 +85,10 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
             propertyChanged: (bindable, oldValue, newValue) => ((ListItemView)bindable).AddTapGesture());
 
         public static readonly BindableProperty IsSelectedProperty = BindableProperty.Create(nameof(IsSelected), typeof(bool), typeof(ListItemView), false, BindingMode.TwoWay,
-            propertyChanged: (bindable, oldValue, newValue) => ((ListItemView)bindable)._selectionMarker.IsVisible = (bool)newValue);
+            propertyChanged: (bindable, oldValue, newValue) => ((ListItemView)bindable).UpdateSelectionMarker());
+
+        public static readonly BindableProperty IsSelectingAllowedProperty = BindableProperty.Create(nameof(IsSelectingAllowed), typeof(bool), typeof(ListItemView), true,
+            propertyChanged: (bindable, oldValue, newValue) => ((ListItemView)bindable).UpdateSelectionMarker());
 
         public static readonly BindableProperty IsSelectableProperty = BindableProperty.Create(nameof(IsSelectable), typeof(bool), typeof(ListItemView), true);
 
@@ -132,6 +136,12 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
             set => SetValue(IsSelectedProperty, value);
         }
 
+        public bool IsSelectingAllowed
+        {
+            get => (bool)GetValue(IsSelectingAllowedProperty);
+            set => SetValue(IsSelectingAllowedProperty, value);
+        }
+
         public bool IsSelectable
         {
             get => (bool)GetValue(IsSelectableProperty);
@@ -160,6 +170,11 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
         {
             get => (View)GetValue(ExtendedContentProperty);
             set => SetValue(ExtendedContentProperty, value);
+        }
+
+        private void UpdateSelectionMarker()
+        {
+            _selectionMarker.IsVisible = IsSelected && IsSelectingAllowed;
         }
 
         private void AddTapGesture()
