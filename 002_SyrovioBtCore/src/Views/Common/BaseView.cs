@@ -29,7 +29,7 @@ namespace Syrovio.Bt.Core.Views.Common
         }
 
         /// <summary>
-        /// The page is shown as a tab of a tabbed page.
+        /// The page is shown as a tab of a tabbed page (BaseTabbedView), which starts and loads its model.
         /// </summary>
         public bool IsTab { get; set; }
 
@@ -95,7 +95,11 @@ namespace Syrovio.Bt.Core.Views.Common
                 viewModel?.Close();
                 return;
             }
-            viewModel?.Loaded();
+            // The tabbed page a tab belongs to starts and loads the tab's model itself.
+            if (!IsTab)
+            {
+                viewModel?.Loaded();
+            }
         }
 
         protected override bool OnBackButtonPressed()
