@@ -4,7 +4,8 @@
  * model, and on disappearing the navigation stack decides whether the model is suspended or
  * cleaned up. It adds the platform's own toolbar items, lays the connection status indicator over
  * the first row that the page's grid keeps free for it, and evaluates the [Permission] attributes
- * of the page and of its view model: a screen the app type may not show is hidden and closed.
+ * of the page, of its view model and of the views and cells it holds: a screen the app type may
+ * not show is hidden and closed, such a view or cell is not shown.
  */
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -26,6 +27,7 @@ namespace Syrovio.Bt.Core.Views.Common
         {
             AndroidToolbarItems.CollectionChanged += (sender, e) => OnPlatformToolbarItemsChanged(e, Device.RuntimePlatform != Device.iOS);
             IosToolbarItems.CollectionChanged += (sender, e) => OnPlatformToolbarItemsChanged(e, Device.RuntimePlatform == Device.iOS);
+            DescendantAdded += (sender, e) => HideIfNotPermitted(e.Element);
         }
 
         /// <summary>
@@ -133,6 +135,25 @@ namespace Syrovio.Bt.Core.Views.Common
             else
             {
                 viewModel.Cleanup();
+            }
+        }
+
+        /// <summary>
+        /// A view or cell of the page whose [Permission] excludes the running app type is not shown.
+        /// </summary>
+        internal static void HideIfNotPermitted(Element element)
+        {
+            if (element.GetType().GetCustomAttributes<PermissionAttribute>(true).All(permission => permission.IsPermissionGranted))
+            {
+                return;
+            }
+            if (element is VisualElement visualElement)
+            {
+                visualElement.IsVisible = false;
+            }
+            else if (element is ViewCell viewCell && viewCell.View != null)
+            {
+                viewCell.View.IsVisible = false;
             }
         }
 

@@ -26,5 +26,15 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
             get => (bool) GetValue(IsExpandedProperty);
             set => SetValue(IsExpandedProperty, value);
         }
+
+        /// <summary>
+        /// A list makes its cells from templates outside the page's tree, so a cell checks its
+        /// [Permission] when the list takes it.
+        /// </summary>
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            BaseView.HideIfNotPermitted(this);
+        }
     }
 }
