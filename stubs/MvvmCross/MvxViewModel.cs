@@ -1,6 +1,4 @@
 // Stand-in for MvvmCross (ViewModels/IMvxViewModel, MvxViewModel): the view-model lifecycle a presenter drives.
-using System.Threading.Tasks;
-
 namespace MvvmCross.ViewModels
 {
     public interface IMvxViewModel
@@ -10,9 +8,7 @@ namespace MvvmCross.ViewModels
         void ViewAppeared();
         void ViewDisappearing();
         void ViewDisappeared();
-        void ViewDestroy(bool viewFinishing = true);
         void Start();
-        Task Initialize();
     }
 
     public abstract class MvxViewModel : MvxNotifyPropertyChanged, IMvxViewModel
@@ -37,17 +33,8 @@ namespace MvvmCross.ViewModels
         {
         }
 
-        public virtual void ViewDestroy(bool viewFinishing = true)
-        {
-        }
-
         public virtual void Start()
         {
-        }
-
-        public virtual Task Initialize()
-        {
-            return Task.CompletedTask;
         }
     }
 }
