@@ -1,5 +1,4 @@
 using Syrovio.Bt.Core.ControllerCommunication;
-using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using System;
 using System.Collections.Generic;

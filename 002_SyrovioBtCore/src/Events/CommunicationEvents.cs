@@ -1,4 +1,3 @@
-using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Prism.Events;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;

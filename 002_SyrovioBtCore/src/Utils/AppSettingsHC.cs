@@ -1,4 +1,3 @@
-using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 
 namespace Syrovio.Bt.Core.Utils

@@ -20,7 +20,6 @@ using Syrovio.Bt.Core.Utils;
 using Syrovio.Bt.Core.ViewModels.Common;
 using Syrovio.Bt.Core.ViewModels.DiscoveryControllers;
 using Syrovio.Bt.Core.ViewModels.Items;
-using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Prism.Events;
 using Xamarin.Forms;

@@ -1,5 +1,5 @@
 // Stand-in for the Plugin.BLE package (Bluetooth LE radio), which no registry serves here: only the members this project's code calls.
-namespace Plugin.BLE.Abstractions
+namespace Plugin.BLE.Abstractions.Contracts
 {
     public enum BluetoothState
     {

@@ -427,7 +427,7 @@ namespace Syrovio.Bt.Core.ViewModels.DiscoveryControllers
             {
                 if (!BtService.IsScanning)
                 {
-                    await BtService.StartScanningForControllersAsync(Plugin.BLE.Abstractions.ScanMode.LowPower, 10000);
+                    await BtService.StartScanningForControllersAsync(Plugin.BLE.Abstractions.Contracts.ScanMode.LowPower, 10000);
                 }
 
                 ShouldScan = true;

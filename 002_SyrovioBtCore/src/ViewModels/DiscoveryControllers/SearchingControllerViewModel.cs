@@ -208,7 +208,7 @@ namespace Syrovio.Bt.Core.ViewModels.DiscoveryControllers
         {
             if (Device.RuntimePlatform != Device.iOS && !_bluetoothService.IsScanning)
             {
-                await _bluetoothService.StartScanningForControllersAsync(Plugin.BLE.Abstractions.ScanMode.LowPower, 10000);
+                await _bluetoothService.StartScanningForControllersAsync(Plugin.BLE.Abstractions.Contracts.ScanMode.LowPower, 10000);
                 await Task.Delay(4000);
                 await _bluetoothService.StopScanningForControllersAsync();
             }
