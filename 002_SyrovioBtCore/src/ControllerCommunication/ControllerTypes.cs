@@ -41,6 +41,11 @@ namespace Syrovio.Bt.Core.ControllerCommunication
         PurEyeSlave = 14,
 
         // Not a controller: parameters that every controller type has
-        UserType = 15
+        UserType = 15,
+
+        // Controller types the Control app's controller table (001 AppControllersConfiguration) names
+        LuxTreeV1 = 16,
+        LuxTree5V1 = 17,
+        OutdoorLed = 18
     }
 }

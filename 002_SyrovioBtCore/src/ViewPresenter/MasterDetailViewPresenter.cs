@@ -20,6 +20,13 @@ namespace Syrovio.Bt.Core.ViewPresenter
     {
         public const string RequestTypeKey = "RequestType";
 
+        /// <summary>
+        /// A root page asked for while the shell is being built (its view model shows the home page when it is
+        /// loaded): it becomes the shell's detail once the shell is the main page.
+        /// </summary>
+        private Page _pendingDetailRoot;
+        private bool _showingShell;
+
         public MasterDetailViewPresenter(IMvxFormsViewPresenter viewPresenter)
             : base(viewPresenter)
         {
@@ -40,7 +47,21 @@ namespace Syrovio.Bt.Core.ViewPresenter
 
             if (requestType == null || requestType == RequestType.MasterDetail || requestType == RequestType.PreAppStart)
             {
-                var shown = await base.Show(request);
+                _showingShell = true;
+                bool shown;
+                try
+                {
+                    shown = await base.Show(request);
+                }
+                finally
+                {
+                    _showingShell = false;
+                }
+                if (_pendingDetailRoot != null && RootMasterDetailPage != null)
+                {
+                    SetDetailRoot(_pendingDetailRoot);
+                    _pendingDetailRoot = null;
+                }
                 var presented = TryGetTopmostView();
                 if (shown && presented != null)
                 {
@@ -129,6 +150,11 @@ namespace Syrovio.Bt.Core.ViewPresenter
         private void SetDetailRoot(Page page)
         {
             var root = RootMasterDetailPage;
+            if (root == null && _showingShell)
+            {
+                _pendingDetailRoot = page;
+                return;
+            }
             if (root == null)
             {
                 FormsApplication.MainPage = new NavigationPage(page);

@@ -85,5 +85,31 @@ namespace Syrovio.Bt.Core.Models.Enums
         [EnumMember(Value = "TopicSwarm")]
         TopicSwarm = 37,
 
+        // Features the Control app's feature table (001 AppConfiguration) names
+        [EnumMember(Value = "EditSingleLuminaire")]
+        EditSingleLuminaire = 38,
+        [EnumMember(Value = "EditGroupOfLuminaires")]
+        EditGroupOfLuminaires = 39,
+        [EnumMember(Value = "EditAllLuminaires")]
+        EditAllLuminaires = 40,
+        [EnumMember(Value = "StoredScenes")]
+        StoredScenes = 41,
+        [EnumMember(Value = "TimeSchedules")]
+        TimeSchedules = 42,
+        [EnumMember(Value = "Favourites")]
+        Favourites = 43,
+        [EnumMember(Value = "ImportSettings")]
+        ImportSettings = 44,
+        [EnumMember(Value = "Settings")]
+        Settings = 45,
+        [EnumMember(Value = "AboutUs")]
+        AboutUs = 46,
+        [EnumMember(Value = "Legals")]
+        Legals = 47,
+        [EnumMember(Value = "PrivacyPolicy")]
+        PrivacyPolicy = 48,
+        [EnumMember(Value = "Logout")]
+        Logout = 49,
+
     }
 }

@@ -142,6 +142,68 @@ namespace Syrovio.Bt.Core.Models.Enums
         [EnumMember(Value = "LightServiceGroupcastCommandWithBitmaskAddress")]
         LightServiceGroupcastCommandWithBitmaskAddress = 33,
 
+        // Features the Control app's controller table (001 AppControllersConfiguration) names
+        [EnumMember(Value = "Brightness")]
+        Brightness = 34,
+        [EnumMember(Value = "ColorTemperature")]
+        ColorTemperature = 35,
+        [EnumMember(Value = "DayNightMode")]
+        DayNightMode = 36,
+        [EnumMember(Value = "Rgb")]
+        Rgb = 37,
+        [EnumMember(Value = "Schedule")]
+        Schedule = 38,
+        [EnumMember(Value = "Sensor")]
+        Sensor = 39,
+        [EnumMember(Value = "Lock")]
+        Lock = 40,
+        [EnumMember(Value = "SinglesuiteRgb")]
+        SinglesuiteRgb = 41,
+        [EnumMember(Value = "Configuration")]
+        Configuration = 42,
+        [EnumMember(Value = "Scan")]
+        Scan = 43,
+        [EnumMember(Value = "AstroDimming")]
+        AstroDimming = 44,
+        [EnumMember(Value = "Remote")]
+        Remote = 45,
+        [EnumMember(Value = "OutdoorMulticastPairing")]
+        OutdoorMulticastPairing = 46,
+        [EnumMember(Value = "DualLight")]
+        DualLight = 47,
+        [EnumMember(Value = "DaylightHarvesting")]
+        DaylightHarvesting = 48,
+        [EnumMember(Value = "AstroTimingAdjustment")]
+        AstroTimingAdjustment = 49,
+        [EnumMember(Value = "CaliforniaTitle24")]
+        CaliforniaTitle24 = 50,
+        [EnumMember(Value = "BraceletEventsBlackoutUpdate")]
+        BraceletEventsBlackoutUpdate = 51,
+        [EnumMember(Value = "DualLightGraph")]
+        DualLightGraph = 52,
+        [EnumMember(Value = "ScheduleNames")]
+        ScheduleNames = 53,
+        [EnumMember(Value = "BypassCounter")]
+        BypassCounter = 54,
+        [EnumMember(Value = "DliShownProperly")]
+        DliShownProperly = 55,
+        [EnumMember(Value = "MaintenanceTime")]
+        MaintenanceTime = 56,
+        [EnumMember(Value = "AdaptiveWhite")]
+        AdaptiveWhite = 57,
+        [EnumMember(Value = "AutomaticDaylightResetTime")]
+        AutomaticDaylightResetTime = 58,
+        [EnumMember(Value = "DisplayPairingExpiration")]
+        DisplayPairingExpiration = 59,
+        [EnumMember(Value = "EnabledEmergencyStatus")]
+        EnabledEmergencyStatus = 60,
+        [EnumMember(Value = "Photocell")]
+        Photocell = 61,
+        [EnumMember(Value = "Presence")]
+        Presence = 62,
+        [EnumMember(Value = "EnergyMetering")]
+        EnergyMetering = 63,
+
 
     }
 }

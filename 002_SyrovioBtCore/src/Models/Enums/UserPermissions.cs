@@ -21,6 +21,10 @@ namespace Syrovio.Bt.Core.Models.Enums
         AdvancedUser = 4,
 
         //No permissions
-        None = 5
+        None = 5,
+
+        //Permissions the Control app's tables (001 AppConfiguration, AppPermission) give
+        Customer = 6,
+        H725 = 7
     }
 }

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Syrovio.Bt.Core.Contracts.App;
 using Syrovio.Bt.Core.Models.App;
 using Syrovio.Bt.Core.Services;
 using Syrovio.Bt.Shared;
