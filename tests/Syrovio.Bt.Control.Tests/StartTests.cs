@@ -9,17 +9,17 @@ namespace Syrovio.Bt.Control.Tests
     {
         /// <summary>
         /// The program starts as `dotnet run` starts it, on a fresh phone: the agreements come first; once they are
-        /// accepted the home page shows its three tabs, and the menu opens.
+        /// accepted the home page shows its three tabs, the menu opens, and a menu item shows its page in place of the menu.
         /// </summary>
         [Fact]
-        public void StartShowsAgreementsThenHomeWithItsTabsAndTheMenu()
+        public void StartShowsAgreementsThenHomeWithItsTabsAndTheMenuWhoseItemsOpenTheirPages()
         {
             var folder = Path.Combine(Path.GetTempPath(), "bt-start-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("SYROVIO_DATA", Path.Combine(folder, "data"));
             Environment.SetEnvironmentVariable("SYROVIO_SETTINGS_DIR", Path.Combine(folder, "settings"));
             Environment.SetEnvironmentVariable("HOME", Path.Combine(folder, "home"));
             var output = new StringWriter();
-            Console.SetIn(new StringReader("3\n1\nquit\n"));
+            Console.SetIn(new StringReader("3\n1\n4\nquit\n"));
             Console.SetOut(output);
 
             var exitCode = -1;
@@ -37,7 +37,9 @@ namespace Syrovio.Bt.Control.Tests
             var homePage = screen.Substring(home, menu - home);
             Assert.Contains("tab: Scenes", homePage);
             Assert.Contains("tab: Notifications", homePage);
-            Assert.Contains("List of controllers", screen.Substring(menu));
+            var about = screen.IndexOf("=== About ===", StringComparison.Ordinal);
+            Assert.True(about > menu, screen);
+            Assert.Contains("List of controllers", screen.Substring(menu, about - menu));
             Assert.True(File.Exists(Path.Combine(folder, "data", "syrovio.db")), screen);
             Directory.Delete(folder, true);
         }

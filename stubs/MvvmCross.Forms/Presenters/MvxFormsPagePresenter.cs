@@ -2,7 +2,7 @@
 // model comes from the request or is built by the IoC container (then started); the page type is the view
 // model's name without "Model" (FooViewModel -> FooView). A [MvxMasterDetailPagePresentation] page of Root
 // becomes the main page, of Master the root's master; every other page is pushed on the open modal navigation
-// page, else on the detail's navigation.
+// page, else on the detail's navigation (closing the master).
 using System;
 using System.Linq;
 using System.Reflection;
@@ -138,6 +138,8 @@ namespace MvvmCross.Forms.Presenters
                 {
                     masterDetail.Detail = wrapInNavigationPage ? new NavigationPage(page) : page;
                 }
+                // On a phone the master (menu) lies over the detail: it closes so that the page is seen.
+                masterDetail.IsPresented = false;
             }
             else if (application.MainPage is NavigationPage navigationPage)
             {
