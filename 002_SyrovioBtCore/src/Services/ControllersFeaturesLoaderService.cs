@@ -9,7 +9,7 @@ namespace Syrovio.Bt.Core.Services
     {
         public virtual Task<List<ControllersFeatures>> LoadControllersFeatures()
         {
-            return new Task<List<ControllersFeatures>>(() =>
+            return Task.Run(() =>
             {
                 return new List<ControllersFeatures>();
             });
