@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Threading;
+using MvvmCross;
+using Syrovio.Bt.Core.Contracts.Persistence;
 using Xunit;
 
 namespace Syrovio.Bt.Control.Tests
@@ -40,7 +42,8 @@ namespace Syrovio.Bt.Control.Tests
             var about = screen.IndexOf("=== About ===", StringComparison.Ordinal);
             Assert.True(about > menu, screen);
             Assert.Contains("List of controllers", screen.Substring(menu, about - menu));
-            Assert.True(File.Exists(Path.Combine(folder, "data", "syrovio.db")), screen);
+            // The start created the database (the obsolete-database check).
+            Assert.True(File.Exists(Mvx.IoCProvider.Resolve<IConnectionProvider>().DbPath), screen);
             Directory.Delete(folder, true);
         }
     }
