@@ -25,7 +25,7 @@ namespace Syrovio.Bt.Control.Tests
             Console.SetOut(output);
 
             var exitCode = -1;
-            var program = new Thread(() => exitCode = Program.Main(Array.Empty<string>()));
+            var program = new Thread(() => exitCode = Program.Main(Array.Empty<string>())) { IsBackground = true };
             program.Start();
             var ended = program.Join(TimeSpan.FromSeconds(90));
 
