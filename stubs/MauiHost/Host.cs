@@ -7,6 +7,7 @@ using Acr.UserDialogs;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
+using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Dispatching;
@@ -55,6 +56,9 @@ namespace MauiHost
             Internals.CallStatic(typeof(Connectivity), "SetCurrent", os);
             Internals.CallStatic(typeof(Geolocation), "SetDefault", os);
             UserDialogs.Instance = new ConsoleUserDialogs();
+            // The phone's app carries MAUI's compatibility layouts (Microsoft.Maui.Controls.Compatibility, not served
+            // here); what its UseMauiCompatibility turns on lets the Controls' own copies of them be built.
+            Internals.CallStatic(typeof(Button).Assembly.GetType("Microsoft.Maui.Controls.Hosting.CompatibilityCheck"), "UseCompatibility");
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Syrovio.TFTBackend.Tests
             backend.Configuration.SelectConfiguration(backend.Persistence.GetDeviceConfiguration(
                 backend.Persistence.SelectDevice(new BaseTypes.EcgSelector(DeviceDescriptions.Gtin, 2, 1)).Result));
 
-            Assert.Equal(19, manager.GetFeatureList().Count);
+            Assert.Equal(20, manager.GetFeatureList().Count);
             var stepDim = Mvx.IoCProvider.Resolve<IStepDimFeature>();
             Assert.True(stepDim.Enabled);
             Assert.Equal(40, stepDim.SdLevel);

@@ -47,6 +47,7 @@ namespace Syrovio.TFTBackend.DataModel
             dict.Add(typeof(MonitoringDataFeature), FeatureType.MonitoringData);
             dict.Add(typeof(SoftSwitchOffFeature), FeatureType.SoftSwitchOff);
             dict.Add(typeof(TouchDimFeature), FeatureType.TouchDim);
+            dict.Add(typeof(PowerOnDelayFeature), FeatureType.PowerOnDelay);
             
             featureDictionary = dict;
 

@@ -142,7 +142,8 @@ namespace MauiHost.Nfc
         {
             var detection = new CancellationTokenSource();
             Interlocked.Exchange(ref _detection, detection)?.Cancel();
-            var context = SynchronizationContext.Current;
+            // As the phone's reader does, the tag is reported on a thread of its own, not on the main thread (the
+            // backend waits for its database there while it reads).
             SendOrPostCallback found = _ =>
             {
                 if (detection.IsCancellationRequested)
@@ -158,10 +159,7 @@ namespace MauiHost.Nfc
                 TagDetected?.Invoke(this, BitConverter.ToString(Uid));
             };
 
-            if (context != null)
-                context.Post(found, null);
-            else
-                Task.Run(() => found(null));
+            Task.Run(() => found(null));
             return Task.CompletedTask;
         }
 

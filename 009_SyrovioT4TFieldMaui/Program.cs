@@ -1,0 +1,84 @@
+/*
+ * The start of T4TField on this machine. On the phone the app starts in MainApplication.OnCreate (Android code, out
+ * of the build). This does what it does: the phone's platform (MauiHost.Host.Init), the version check on the
+ * preferences, then MauiProgram.CreateMauiApp with the platform's registrations (stand-ins in Platforms/Host and the
+ * host's NFC reader where only Android code implements the service); the text screen stands in for the phone's
+ * screen and shows the App's main page until `quit` or the end of the input.
+ */
+using CommunityToolkit.Maui.Views;
+using MauiHost;
+using MauiHost.Nfc;
+using MvvmCross;
+using MvvmCross.Base;
+using MvvmCross.Plugin.File;
+using Syrovio.T4TField.Maui.Platforms;
+using Syrovio.T4TField.Maui.Services;
+using Syrovio.TFTBackend.NfcService.Contracts;
+using Syrovio.T4TFieldBackend;
+
+namespace Syrovio.T4TField.Maui
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            Host.Init();
+            // the phone's log (logcat): the backend's trace goes to logcat.txt in the data folder
+            System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(Path.Combine(Host.DataFolder, "logcat.txt")));
+            System.Diagnostics.Trace.AutoFlush = true;
+            var mauiApp = Start(new MobileNfcReader());
+            Screen.Run(mauiApp);
+            return 0;
+        }
+
+        /// <summary>
+        /// MainApplication's OnCreate and CreateMauiApp; the phone's NFC reader becomes the reader the app talks to.
+        /// </summary>
+        public static MauiApp Start(MobileNfcReader nfc)
+        {
+            var newVersionCode = AppInfo.VersionString;
+            var oldVersionCode = Preferences.Default.Get("app_version_code", "", null);
+            if (!oldVersionCode.Equals(newVersionCode))
+            {
+                Preferences.Default.Clear();
+                Preferences.Default.Set("app_version_code", newVersionCode);
+            }
+
+            // the MvvmCross plug-ins of the phone the backend's FileService is built with
+            var fileStore = new FileStore();
+            Mvx.IoCProvider.RegisterSingleton<IMvxFileStore>(fileStore);
+            Mvx.IoCProvider.RegisterSingleton<IMvxResourceLoader>(fileStore);
+
+            var mauiApp = MauiProgram.CreateMauiApp(builder => RegisterServices(builder, nfc));
+
+            // MauiProgram starts the proxy on the Bluetooth reader; the phone's own reader is the default one here, as
+            // IInfoUtils tells, and the proxy must hold it before the pages hook their handlers on it.
+            IoCProvider.Resolve<ComunicationProxy>().SetImplementation(nfc);
+
+            Screen.Popups = () => Popup.OpenPopups;
+            Screen.PopupBack = view =>
+            {
+                if (view is Popup popup && popup.CanBeDismissedByTappingOutsideOfPopup)
+                {
+                    popup.Close();
+                }
+            };
+            return mauiApp;
+        }
+
+        private static void RegisterServices(MauiAppBuilder builder, MobileNfcReader nfc)
+        {
+            // One instance serves both interfaces, so either one resolves to the same object.
+            var androidUtils = new AndroidUtils();
+
+            builder.Services.AddSingleton<IAndroidUtils>(androidUtils);
+            builder.Services.AddSingleton<ISystemUtils>(androidUtils);
+            builder.Services.AddSingleton<TabGestureService, TabGestureService>();
+
+            // MauiProgram's Android-only registrations
+            builder.Services.AddSingleton<IMobileNfcReader>(nfc);
+            builder.Services.AddSingleton<IInfoUtils>(new InfoUtils());
+            builder.Services.AddSingleton<ILocalizationInfo, LocalizationInfo>();
+        }
+    }
+}
