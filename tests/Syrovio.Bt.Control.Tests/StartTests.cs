@@ -1,14 +1,18 @@
 using System;
 using System.IO;
-using System.Threading;
 using MvvmCross;
 using Syrovio.Bt.Core.Contracts.Persistence;
 using Xunit;
 
 namespace Syrovio.Bt.Control.Tests
 {
+    [Collection(ProgramCollection.Name)]
     public class StartTests
     {
+        private readonly RunningProgram _program;
+
+        public StartTests(RunningProgram program) => _program = program;
+
         /// <summary>
         /// The program starts as `dotnet run` starts it, on a fresh phone: the agreements come first; once they are
         /// accepted the home page shows its three tabs, the menu opens, and a menu item shows its page in place of the menu.
@@ -16,35 +20,24 @@ namespace Syrovio.Bt.Control.Tests
         [Fact]
         public void StartShowsAgreementsThenHomeWithItsTabsAndTheMenuWhoseItemsOpenTheirPages()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "bt-start-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("SYROVIO_DATA", Path.Combine(folder, "data"));
-            Environment.SetEnvironmentVariable("SYROVIO_SETTINGS_DIR", Path.Combine(folder, "settings"));
-            Environment.SetEnvironmentVariable("HOME", Path.Combine(folder, "home"));
-            var output = new StringWriter();
-            Console.SetIn(new StringReader("3\n1\n4\nquit\n"));
-            Console.SetOut(output);
-
-            var exitCode = -1;
-            var program = new Thread(() => exitCode = Program.Main(Array.Empty<string>())) { IsBackground = true };
-            program.Start();
-            var ended = program.Join(TimeSpan.FromSeconds(90));
-
-            var screen = output.ToString();
-            Assert.True(ended, "the program did not end:\n" + screen);
-            Assert.Equal(0, exitCode);
-            var agreements = screen.IndexOf("=== Agreements ===", StringComparison.Ordinal);
+            Assert.StartsWith("\n=== Agreements ===", _program.Screen);
+            if (_program.Page.Contains("=== Agreements ==="))
+            {
+                _program.Type("3");
+            }
+            var screen = _program.Screen;
             var home = screen.IndexOf("=== Control ===", StringComparison.Ordinal);
-            var menu = screen.IndexOf("=== Menu ===", StringComparison.Ordinal);
-            Assert.True(agreements >= 0 && agreements < home && home < menu, screen);
-            var homePage = screen.Substring(home, menu - home);
+            Assert.True(home > 0, screen);
+            var homePage = screen.Substring(home);
             Assert.Contains("tab: Scenes", homePage);
             Assert.Contains("tab: Notifications", homePage);
-            var about = screen.IndexOf("=== About ===", StringComparison.Ordinal);
-            Assert.True(about > menu, screen);
-            Assert.Contains("List of controllers", screen.Substring(menu, about - menu));
+
+            var menu = _program.Type("1");
+            Assert.Contains("=== Menu ===", menu);
+            Assert.Contains("List of controllers", menu);
+            Assert.Contains("=== About ===", _program.Type("4"));
             // The start created the database (the obsolete-database check).
             Assert.True(File.Exists(Mvx.IoCProvider.Resolve<IConnectionProvider>().DbPath), screen);
-            Directory.Delete(folder, true);
         }
     }
 }

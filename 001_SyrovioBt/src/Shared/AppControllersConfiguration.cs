@@ -15,6 +15,11 @@ namespace Syrovio.Bt.Shared
             {
                 List<ControllersFeatures> returnValue = new List<ControllersFeatures>
                 {
+                    new ControllersFeatures { ControllerType = ControllerTypes.LuxEyeDali },
+                    new ControllersFeatures { ControllerType = ControllerTypes.LuxEyeSwitch },
+                    new ControllersFeatures { ControllerType = ControllerTypes.DaliEcoBt },
+                    new ControllersFeatures { ControllerType = ControllerTypes.DaliAcuBt },
+                    new ControllersFeatures { ControllerType = ControllerTypes.DaliEcoRtcBt },
                     new ControllersFeatures
                     {
                         ControllerType =  ControllerTypes.LuxTreeV1,

@@ -102,11 +102,11 @@ namespace Syrovio.Bt.Core.Services
 
             if (connectedController != null)
             {
-                foreach (var feature in connectedController.Features)
+                foreach (ControllerFeaturesType feature in Enum.GetValues(typeof(ControllerFeaturesType)))
                 {
-                    if (firmwareVersion.IsBetweenTo(feature.MinFwVersion, feature.MaxFwVersion))
+                    if (connectedController.IsFeatureSupported(feature, firmwareVersion, isDemoMode))
                     {
-                        _appConnectedControllerFeatures.Add(feature.FeatureName);
+                        _appConnectedControllerFeatures.Add(feature);
                     }
                 }
             }

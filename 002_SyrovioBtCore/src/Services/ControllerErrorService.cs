@@ -45,6 +45,7 @@ namespace Syrovio.Bt.Core.Services
                     }
                     break;
                 case ControllerState.Online:
+                case ControllerState.Demo:
                     await LoadErrors();
                     break;
                 default:

@@ -1,7 +1,8 @@
 /*
  * Presents the app's pages inside the master-detail shell. A request may carry a RequestType:
  * Modal opens the page modally over the current one, Root makes it the new root of the detail,
- * Clean closes every modal and page and starts the detail anew with it, None shows nothing; a
+ * Clean closes every modal and every page above the detail's root (the home page) and pushes it
+ * there, so that closing it leads home again, None shows nothing; a
  * request without one is shown as its view's presentation attribute says (the shell itself, its
  * menu, or a push). Every presented page goes to OnPagePresented, where a platform subclass can
  * hook in. The topmost page and its view model are what the app suspends and resumes.
@@ -77,8 +78,8 @@ namespace Syrovio.Bt.Core.ViewPresenter
                     await CurrentNavigation().PushModalAsync(new NavigationPage(page));
                     break;
                 case RequestType.Clean:
-                    await PopModalsAsync();
-                    SetDetailRoot(page);
+                    await PopToRootAsync();
+                    await PushAsync(page, true);
                     break;
                 case RequestType.Root:
                     SetDetailRoot(page);

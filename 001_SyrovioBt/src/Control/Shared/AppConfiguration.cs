@@ -27,6 +27,21 @@ namespace Syrovio.Bt.Control.Shared
                         new AppFeature { FeatureName = AppFeaturesType.Legals, Permission = UserPermissions.Customer},
                         new AppFeature { FeatureName = AppFeaturesType.PrivacyPolicy, Permission = UserPermissions.Customer},
                         new AppFeature { FeatureName = AppFeaturesType.Logout, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicControllerInfo, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicControllerActionState, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicConfigurationInfo, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicConfigurationParameter, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicConfigurationParameterExtended, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicConfigurationParameterInternal, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicLiveData, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicFirmwareUpdater, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicCurvesTimers, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicProduction, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicRtcTime, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicScenes, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicSecureAuthentication, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicConnectedDevicesInfo, Permission = UserPermissions.Customer },
+                        new AppFeature { FeatureName = AppFeaturesType.TopicSwarm, Permission = UserPermissions.Customer },
                     };
                 }
             }

@@ -1,8 +1,8 @@
 /*
  * A row of a settings-like list: an optional icon, a title with an optional description below it,
  * a parameter view on the right (a switch, an entry, a value), an optional arrow, and extended
- * content under the row. When the row is selectable a tap runs ClickItemCommand (rows of a list
- * without one leave the tap to the list); a selected row, where selecting is allowed, shows a bar
+ * content under the row. A tap runs ClickItemCommand (rows of a list without one leave the tap to
+ * the list); a selected row, where selecting is allowed, shows a bar
  * at its left edge. Like ButtonListItemView it draws a separator line under itself unless
  * HasSeparator is false.
  */
@@ -186,7 +186,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
             _tapGesture = new TapGestureRecognizer();
             _tapGesture.Tapped += (sender, e) =>
             {
-                if (IsSelectable && ClickItemCommand?.CanExecute(null) == true)
+                if (ClickItemCommand?.CanExecute(null) == true)
                 {
                     ClickItemCommand.Execute(null);
                 }

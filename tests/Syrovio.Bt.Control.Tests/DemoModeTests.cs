@@ -1,0 +1,158 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using MvvmCross;
+using Syrovio.Bt.Core.Contracts;
+using Syrovio.Bt.Core.ControllerCommunication;
+using Syrovio.Bt.Core.ViewModels;
+using Syrovio.Bt.Core.ViewModels.ConfigurationPage;
+using Syrovio.Bt.Core.ViewModels.Diagnostic;
+using Syrovio.Bt.Core.ViewModels.HomeTabs;
+using Xunit;
+
+namespace Syrovio.Bt.Control.Tests
+{
+    /// <summary>
+    /// The controller screens of the Control app over its demo mode, from the program's start: the list of
+    /// controllers' "Demo mode" → the controller type picker → the simulated controller, then each screen's job through
+    /// the view model the screen shows, read back from the controller.
+    /// </summary>
+    [Collection(ProgramCollection.Name)]
+    public class DemoModeTests
+    {
+        /// <summary>The types in the order the picker offers them.</summary>
+        private static readonly ControllerTypes[] PickerTypes =
+        {
+            ControllerTypes.LuxEyeDali, ControllerTypes.LuxEyeSwitch, ControllerTypes.DaliEcoBt, ControllerTypes.DaliAcuBt, ControllerTypes.DaliEcoRtcBt
+        };
+
+        private readonly RunningProgram _program;
+
+        public DemoModeTests(RunningProgram program) => _program = program;
+
+        private static IBleController ActiveController => Mvx.IoCProvider.Resolve<IBleControllerManager>().ActiveController;
+
+        /// <summary>Menu → List of controllers → Demo mode → the type's row of the picker; returns the page shown then.</summary>
+        private string Connect(ControllerTypes type)
+        {
+            if (_program.Page.Contains("=== Agreements ==="))
+            {
+                _program.Type("3");
+            }
+            var picker = _program.Type("1", "2", "2");
+            Assert.Contains("=== Select controller type ===", picker);
+            _program.Type((Array.IndexOf(PickerTypes, type) + 1).ToString());
+            return _program.Page;
+        }
+
+        [Fact]
+        public void DemoModeConnectsEachTypeThePickerOffersAndTheControlTabShowsIt()
+        {
+            foreach (var type in PickerTypes)
+            {
+                var page = Connect(type);
+
+                Assert.True(page.StartsWith("\n=== Control ===") && !page.Contains("Connect to a controller"), _program.Screen);
+                Assert.Equal(type, ActiveController.Type);
+                Assert.Equal(ControllerState.Demo, ActiveController.State);
+            }
+        }
+
+        [Fact]
+        public void ControlTabTurnsTheLightOffAndOnAndSetsItsLevel()
+        {
+            foreach (var type in PickerTypes)
+            {
+                Connect(type);
+                var controlTab = _program.ViewModel<ControlTabViewModel>();
+                var level = ReadLightLevel();
+
+                _program.OnMain(() => { controlTab.ToggleLightCommand.Execute(null); return Task.FromResult(0); });
+                Thread.Sleep(500);
+                Assert.Equal(0, ReadLightLevel());
+                _program.OnMain(() => { controlTab.ToggleLightCommand.Execute(null); return Task.FromResult(0); });
+                Thread.Sleep(500);
+                Assert.Equal(level, ReadLightLevel());
+
+                _program.OnMain(() => { controlTab.LightIntensity = 40; return Task.FromResult(0); });
+                Thread.Sleep(500);
+                Assert.Equal(40, ReadLightLevel());
+            }
+        }
+
+        [Fact]
+        public void ScenesTabListsASceneSavedOnTheControlTab()
+        {
+            Connect(ControllerTypes.DaliEcoBt);
+
+            // Scenes tab → Create scene → the Control tab's Save → the scene's name
+            Assert.Contains("button: Create scene", _program.Type("2"));
+            Assert.Contains("Save scene title", _program.Type("4", "4"));
+            _program.Type("1 Evening", "2");
+
+            var scenes = _program.ViewModel<ScenesTabViewModel>();
+            Assert.Contains(scenes.SceneGroupcastList, scene => scene.Name == "Evening");
+        }
+
+        [Fact]
+        public void ConfigurationScreenReadsTheParametersAndWritesAChangedOne()
+        {
+            Connect(ControllerTypes.LuxEyeDali);
+            var shell = _program.ViewModel<MasterDetailViewModel>();
+            // as the menu's "Local parameters" item does (shown where the app's features name it)
+            _program.OnMain(() => shell.ShowViewModel<ActiveControllerConfigurationViewModel>());
+            _program.Type("x");
+            var configuration = _program.ViewModel<ActiveControllerConfigurationViewModel>();
+            Assert.Equal(ActiveController.Configuration.ConfigParameters.StandByLevel.Value, configuration.StandbyLevel.Value);
+
+            var changed = (byte)(configuration.StandbyLevel.Value + 5);
+            _program.OnMain(() => { configuration.StandbyLevel.Value = changed; return Task.FromResult(0); });
+            _program.Type("x");
+
+            var standByLevel = ActiveController.Configuration.ConfigParameters.StandByLevel;
+            Assert.True(_program.OnMain(() => standByLevel.GetAsync(true)).success);
+            Assert.Equal(changed, standByLevel.Value);
+        }
+
+        [Fact]
+        public void DiagnosticScreenShowsTheControllersStates()
+        {
+            Connect(ControllerTypes.DaliEcoRtcBt);
+            var shell = _program.ViewModel<MasterDetailViewModel>();
+            // as the menu's "Diagnostic" item does (shown where the app's features name it)
+            _program.OnMain(() => shell.ShowViewModel<DiagnosticViewModel>());
+            var page = _program.Type("x");
+
+            Assert.Contains("=== Diagnostic ===", page);
+            Assert.Contains("HasLightSensor", page);
+        }
+
+        [Fact]
+        public void SettingsOpenTheControllersInfoAndPasswordScreens()
+        {
+            Connect(ControllerTypes.DaliAcuBt);
+
+            Assert.Contains("=== Settings ===", _program.Type("1", "3"));
+            var info = _program.Type("4");
+            Assert.Contains("=== Controller info ===", info);
+            Assert.Contains("DALI Acu BT", info);
+            Assert.Contains("1.0.0", info);
+            _program.Type("back");
+            Assert.Contains("Device user password", _program.Type("3"));
+        }
+
+        private int ReadLightLevel()
+        {
+            // A controller with tunable white is driven through its levels (light and colour) characteristic.
+            if (ActiveController.Levels != null)
+            {
+                var (read, levels) = _program.OnMain(() => ActiveController.Levels.GetAsync());
+                Assert.True(read);
+                return levels.LightLevel;
+            }
+            var (success, value) = _program.OnMain(() => ActiveController.LightLevel.GetAsync());
+            Assert.True(success);
+            return value;
+        }
+    }
+}

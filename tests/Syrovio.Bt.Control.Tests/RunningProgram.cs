@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using FormsHost;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Syrovio.Bt.Control.Tests
+{
+    /// <summary>
+    /// The program, started once for all tests as `dotnet run` starts it on a fresh phone (Program.Main runs once a
+    /// process): the screen's input is typed line by line and its output read back.
+    /// </summary>
+    public sealed class RunningProgram : IDisposable
+    {
+        private readonly BlockingCollection<string> _input = new BlockingCollection<string>();
+        private readonly Output _output = new Output();
+        private readonly Thread _program;
+        private int _exitCode = -1;
+
+        public RunningProgram()
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "bt-start-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("SYROVIO_DATA", Path.Combine(Folder, "data"));
+            Environment.SetEnvironmentVariable("SYROVIO_SETTINGS_DIR", Path.Combine(Folder, "settings"));
+            Environment.SetEnvironmentVariable("HOME", Path.Combine(Folder, "home"));
+            Console.SetIn(new Input(_input));
+            Console.SetOut(_output);
+            _program = new Thread(() => _exitCode = Program.Main(Array.Empty<string>())) { IsBackground = true };
+            _program.Start();
+            Settle(0);
+        }
+
+        public string Folder { get; }
+
+        /// <summary>All that the screen printed so far.</summary>
+        public string Screen => _output.Text;
+
+        /// <summary>The page (or dialog) printed last.</summary>
+        public string Page
+        {
+            get
+            {
+                var screen = Screen;
+                return screen.Substring(Math.Max(0, screen.LastIndexOf("\n=== ", StringComparison.Ordinal)));
+            }
+        }
+
+        /// <summary>Types the lines one after another, each once the screen has settled; returns what they printed.</summary>
+        public string Type(params string[] lines)
+        {
+            var start = Screen.Length;
+            foreach (var line in lines)
+            {
+                var before = Screen.Length;
+                _input.Add(line);
+                Settle(before);
+            }
+            return Screen.Substring(start);
+        }
+
+        /// <summary>Runs <paramref name="job"/> on the main thread, as a tap does, and waits for its end.</summary>
+        public T OnMain<T>(Func<Task<T>> job)
+        {
+            var done = new TaskCompletionSource<T>();
+            Host.Post(async () =>
+            {
+                try
+                {
+                    done.SetResult(await job());
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            Assert.True(done.Task.Wait(TimeSpan.FromSeconds(30)), "the job did not end");
+            return done.Task.Result;
+        }
+
+        /// <summary>The view model of type <typeparamref name="T"/> of a page shown now (tabs, pushed and modal pages).</summary>
+        public T ViewModel<T>() where T : class => OnMain(() => Task.FromResult(
+            Pages(Application.Current.MainPage).Select(p => p.BindingContext).OfType<T>().FirstOrDefault()));
+
+        /// <summary>Ends the program (`quit`) and returns its exit code.</summary>
+        public int Quit()
+        {
+            _input.Add("quit");
+            _input.CompleteAdding();
+            Assert.True(_program.Join(TimeSpan.FromSeconds(30)), "the program did not end:\n" + Screen);
+            return _exitCode;
+        }
+
+        public void Dispose()
+        {
+            if (!_input.IsAddingCompleted)
+            {
+                Quit();
+            }
+            Directory.Delete(Folder, true);
+        }
+
+        private static System.Collections.Generic.IEnumerable<Page> Pages(Page page)
+        {
+            if (page == null)
+            {
+                yield break;
+            }
+            yield return page;
+            var children = page switch
+            {
+                MasterDetailPage masterDetail => new[] { masterDetail.Master, masterDetail.Detail },
+                NavigationPage navigation => navigation.Navigation.NavigationStack.Concat(navigation.Navigation.ModalStack).ToArray(),
+                TabbedPage tabbed => tabbed.Children.ToArray(),
+                _ => page.Navigation.ModalStack.ToArray()
+            };
+            foreach (var child in children.SelectMany(Pages))
+            {
+                yield return child;
+            }
+        }
+
+        /// <summary>Waits until the screen printed past <paramref name="from"/> and then stayed still for a while.</summary>
+        private void Settle(int from)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(60);
+            var length = -1;
+            var still = DateTime.UtcNow;
+            while (DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(100);
+                var now = Screen.Length;
+                if (now != length)
+                {
+                    length = now;
+                    still = DateTime.UtcNow;
+                }
+                else if (now > from && DateTime.UtcNow - still > TimeSpan.FromSeconds(1.5) && !IsLoading())
+                {
+                    return;
+                }
+            }
+        }
+
+        /// <summary>A loading indicator is up (the screen printed its start and not yet its end).</summary>
+        private bool IsLoading()
+        {
+            var screen = Screen;
+            return screen.LastIndexOf("(loading: ", StringComparison.Ordinal) > screen.LastIndexOf("(loading ends)", StringComparison.Ordinal);
+        }
+
+        private sealed class Input : TextReader
+        {
+            private readonly BlockingCollection<string> _lines;
+
+            public Input(BlockingCollection<string> lines) => _lines = lines;
+
+            public override string ReadLine() => _lines.TryTake(out var line, Timeout.Infinite) ? line : null;
+        }
+
+        private sealed class Output : TextWriter
+        {
+            private readonly StringBuilder _text = new StringBuilder();
+
+            public override Encoding Encoding => Encoding.UTF8;
+
+            public string Text
+            {
+                get { lock (_text) return _text.ToString(); }
+            }
+
+            public override void Write(char value)
+            {
+                lock (_text) _text.Append(value);
+            }
+
+            public override void Write(string value)
+            {
+                lock (_text) _text.Append(value);
+            }
+        }
+    }
+
+    [CollectionDefinition(Name)]
+    public class ProgramCollection : ICollectionFixture<RunningProgram>
+    {
+        public const string Name = "the program";
+    }
+}
