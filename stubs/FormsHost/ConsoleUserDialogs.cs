@@ -82,9 +82,17 @@ namespace FormsHost
             });
         }
 
-        public void ShowLoading(string title = null, MaskType? maskType = null) => Screen.Note("loading: " + title);
+        public void ShowLoading(string title = null, MaskType? maskType = null)
+        {
+            Screen.IsLoading = true;
+            Screen.Note("loading: " + title);
+        }
 
-        public void HideLoading() => Screen.Note("loading ends");
+        public void HideLoading()
+        {
+            Screen.IsLoading = false;
+            Screen.Note("loading ends");
+        }
 
         public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
         {

@@ -21,6 +21,9 @@ namespace FormsHost
         /// <summary>The longest that busy work (continuations, posted actions: the app's start) holds back the next input line.</summary>
         private const int MaxWorkWaitMs = 10000;
 
+        /// <summary>The longest that a loading overlay, which takes no touches on the phone, holds back the next input line.</summary>
+        private const int MaxLoadingWaitMs = 30000;
+
         private static readonly List<Dialog> Pending = new List<Dialog>();
         private static List<Action<string>> _taps = new List<Action<string>>();
         private static string _last;
@@ -54,7 +57,8 @@ namespace FormsHost
             while (!_quit)
             {
                 var now = Environment.TickCount64;
-                if ((now - loop.LastWork < SettleMs && now - lastInput < MaxWorkWaitMs) || (now - loop.LastActivity < SettleMs && now - lastInput < MaxAnimationWaitMs))
+                if ((now - loop.LastWork < SettleMs && now - lastInput < MaxWorkWaitMs) || (now - loop.LastActivity < SettleMs && now - lastInput < MaxAnimationWaitMs)
+                    || (IsLoading && Pending.Count == 0 && now - lastInput < MaxLoadingWaitMs))
                 {
                     loop.RunOne(SettleMs / 4);
                     continue;
@@ -70,6 +74,9 @@ namespace FormsHost
                 }
             }
         }
+
+        /// <summary>A loading overlay (IUserDialogs.ShowLoading) lies over the page: input waits until it hides (a dialog over it takes its answer).</summary>
+        public static volatile bool IsLoading;
 
         /// <summary>Shows a dialog over the page; the next input line answers it. Callable from any thread.</summary>
         public static void Show(Dialog dialog) => Host.Loop.Post(() => Pending.Add(dialog));

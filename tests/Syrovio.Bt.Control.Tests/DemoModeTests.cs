@@ -88,8 +88,9 @@ namespace Syrovio.Bt.Control.Tests
             // Scenes tab → Create scene → the Control tab's Save → the scene's name
             Assert.Contains("button: Create scene", _program.Type("2"));
             Assert.Contains("Save scene title", _program.Type("4", "4"));
-            _program.Type("1 Evening", "2");
+            _program.Type("1 Evening");
 
+            Assert.Contains("item: Evening", _program.Type("2"));
             var scenes = _program.ViewModel<ScenesTabViewModel>();
             Assert.Contains(scenes.SceneGroupcastList, scene => scene.Name == "Evening");
         }

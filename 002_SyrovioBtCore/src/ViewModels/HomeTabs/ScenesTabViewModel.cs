@@ -290,6 +290,9 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
 
         private void OnSceneCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
+            // Which list shows depends on whether there are scenes.
+            RaisePropertyChanged(nameof(AreGroupcastScenesVisible));
+            RaisePropertyChanged(nameof(AreBroadcastScenesVisible));
             switch (e.Action)
             {
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
