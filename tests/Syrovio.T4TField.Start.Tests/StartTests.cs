@@ -1,14 +1,19 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
-using System.Text;
-using System.Threading;
+using System.Runtime.CompilerServices;
+using MvvmCross;
+using Syrovio.TFTBackend.ImportService.Contracts;
 using Xunit;
 
 namespace Syrovio.T4TField.Start.Tests
 {
+    [Collection(ProgramCollection.Name)]
     public class StartTests
     {
+        private readonly RunningProgram _program;
+
+        public StartTests(RunningProgram program) => _program = program;
+
         /// <summary>
         /// The program starts as `dotnet run` starts it, on a fresh phone: the liability warning first; once it is
         /// confirmed and the online services are declined, the home page shows its feature tiles.
@@ -16,81 +21,42 @@ namespace Syrovio.T4TField.Start.Tests
         [Fact]
         public void StartShowsLiabilityThenOnlineServicesThenHomeWithItsFeatureTiles()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "t4t-start-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("SYROVIO_DATA", Path.Combine(folder, "data"));
-            Environment.SetEnvironmentVariable("SYROVIO_DATA_DIR", Path.Combine(folder, "db"));
-            Environment.SetEnvironmentVariable("SYROVIO_SETTINGS_DIR", Path.Combine(folder, "settings"));
-            var input = new BlockingCollection<string>();
-            var output = new Output();
-            Console.SetIn(new Input(input));
-            Console.SetOut(output);
-            var exitCode = -1;
-            var program = new Thread(() => exitCode = Syrovio.T4TField.Maui.Program.Main(Array.Empty<string>())) { IsBackground = true };
-            program.Start();
-            try
-            {
-                Assert.StartsWith("\n=== Liability & Warning ===", output.WaitFor("[2] button: Continue"));
-                input.Add("2");
-                Assert.Contains("[3] button: No", output.WaitFor("=== Online Services ==="));
-                input.Add("3");
-                var home = output.WaitFor("Luminaire Information");
-                home = home.Substring(home.LastIndexOf("=== Home ===", StringComparison.Ordinal));
-                Assert.Contains("tap: File: read_ecg.png | Read", home);
-                Assert.Contains("tap: File: tuning.png", home);
-                Assert.Contains("tap: File: icon_clock.png | Power-on delay", home);
-                Assert.Contains("tap: File: constant_lumen.png | Constant Lumen", home);
-                Assert.Contains("tap: File: dimming.png", home);
-                input.Add("quit");
-                Assert.True(program.Join(TimeSpan.FromSeconds(30)), output.Text);
-                Assert.Equal(0, exitCode);
-            }
-            finally
-            {
-                input.CompleteAdding();
-                program.Join(TimeSpan.FromSeconds(30));
-                Directory.Delete(folder, true);
-            }
+            var screen = _program.AtStart;
+            Assert.StartsWith("\n=== Liability & Warning ===", screen);
+            Assert.True(screen.IndexOf("=== Online Services ===", StringComparison.Ordinal) > 0, screen);
+            var home = screen.Substring(screen.LastIndexOf("=== Home ===", StringComparison.Ordinal));
+            Assert.Contains("tap: File: read_ecg.png | Read", home);
+            Assert.Contains("tap: File: tuning.png", home);
+            Assert.Contains("tap: File: icon_clock.png | Power-on delay", home);
+            Assert.Contains("tap: File: constant_lumen.png | Constant Lumen", home);
+            Assert.Contains("tap: File: dimming.png", home);
         }
 
-        private sealed class Input : TextReader
+        /// <summary>
+        /// With the sample driver's description imported (as the online services import it), the driver on the phone's
+        /// NFC reader is read, its tuning factor changed on the tuning page and programmed: the tag holds the new value.
+        /// </summary>
+        [Fact]
+        public void DriverIsReadAndItsTuningFactorProgrammedOnTheTag()
         {
-            private readonly BlockingCollection<string> _lines;
+            var description = FindDescription();
+            using (var xml = File.OpenRead(description))
+                Assert.True(Mvx.IoCProvider.Resolve<IImportService>().ImportFromDDStore(Path.GetFileName(description), xml, null).Result);
 
-            public Input(BlockingCollection<string> lines) => _lines = lines;
+            _program.Type("3", "[3] button: Accept");
+            _program.Type("3", "=== Home ===");
+            _program.Type("6", "Continue?");
+            Assert.Contains("[5] slider: 100 (60 to 100)", _program.Type("1", "Programming Mode"));
+            Assert.Contains("[4] tap: 3200 Lumen | 560mA", _program.Type("5 80", "slider: 80"));
+            _program.Type("7", "[3] button: Accept");
+            _program.Type("3", "+++ The ECG device was programmed +++");
+            _program.Type("1", "Programming Mode");
 
-            public override string ReadLine() => _lines.TryTake(out var line, Timeout.Infinite) ? line : null;
+            // tuning factor: byte 1 of the tuning-factor bank at 0x180
+            Assert.Equal(80, File.ReadAllBytes(Path.Combine(_program.Folder, "driver-tag.bin"))[0x181]);
         }
 
-        private sealed class Output : TextWriter
-        {
-            private readonly StringBuilder _text = new StringBuilder();
-
-            public override Encoding Encoding => Encoding.UTF8;
-
-            public string Text
-            {
-                get { lock (_text) return _text.ToString(); }
-            }
-
-            public override void Write(char value)
-            {
-                lock (_text) _text.Append(value);
-            }
-
-            public override void Write(string value)
-            {
-                lock (_text) _text.Append(value);
-            }
-
-            /// <summary>Waits until the screen shows <paramref name="text"/>; returns all that it printed.</summary>
-            public string WaitFor(string text)
-            {
-                var deadline = DateTime.UtcNow.AddSeconds(60);
-                while (!Text.Contains(text) && DateTime.UtcNow < deadline)
-                    Thread.Sleep(100);
-                Assert.Contains(text, Text);
-                return Text;
-            }
-        }
+        private static string FindDescription([CallerFilePath] string source = null) =>
+            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", "..", "stubs", "T4TService", "data", "dd", "LD40-1050-NFC_FW3_HW2.xml"));
     }
 }
