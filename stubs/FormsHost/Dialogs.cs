@@ -1,5 +1,6 @@
 // Stand-in for the Android platform's alert, action sheet and prompt windows: Page.DisplayAlert, DisplayActionSheet and
 // DisplayPromptAsync send their arguments through MessagingCenter, as on the phone, and are shown as a Dialog here.
+using ConsoleHost;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;

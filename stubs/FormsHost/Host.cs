@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Forms' Android start (Forms.Init in the main activity): puts this machine's platform services,
 // device info, system resources, alert handling and the dialogs of Acr.UserDialogs in place, and makes the calling thread the app's main thread.
+using ConsoleHost;
 using System;
 using System.IO;
 using System.Threading;
@@ -37,6 +38,10 @@ namespace FormsHost
             Device.SetFlags(Array.Empty<string>());
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
             Dialogs.Subscribe();
+            DialogScreen.Show = Screen.Show;
+            DialogScreen.Hide = Screen.Hide;
+            DialogScreen.Note = Screen.Note;
+            DialogScreen.Loading = loading => Screen.IsLoading = loading;
             UserDialogs.Instance = new ConsoleUserDialogs();
         }
 

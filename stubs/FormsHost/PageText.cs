@@ -1,6 +1,7 @@
 // Stand-in for the Android renderers: instead of drawing the current page, it writes it as text (title, labels, entries,
 // switches, pickers) and numbers every tappable thing (buttons, toolbar items, list items, tap gestures, tabs, menu),
 // keeping for each number what a tap on the phone would do.
+using ConsoleHost;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,6 @@
 // Stand-in for the Android Xamarin.Forms platform services (what Forms.Init puts in Device.PlatformServices): main
 // thread, timers, named font sizes, hashes, streams, app storage. Nothing is drawn: sizes are fixed numbers.
+using ConsoleHost;
 using System;
 using System.Collections.Generic;
 using System.IO;

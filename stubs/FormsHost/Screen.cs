@@ -1,6 +1,7 @@
 // Stand-in for the phone's screen and touch input: after every change it prints the current page (or the dialog over
 // it) as text with its tappable things numbered, and it reads lines from standard input: `N` taps item N, `N text` types
 // text into item N (or picks in it), `back` is the back button, `quit` (or the end of the input) ends the run.
+using ConsoleHost;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

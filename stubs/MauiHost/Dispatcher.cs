@@ -1,5 +1,6 @@
 // Stand-in for the Android dispatcher of MAUI (IDispatcherProvider, IDispatcher, IDispatcherTimer): every thread's
 // dispatcher is the main loop's, and its timers tick on the main loop.
+using ConsoleHost;
 using System;
 using System.Threading;
 using Microsoft.Maui.Dispatching;

@@ -1,5 +1,6 @@
 // Stand-in for the Android start of a MAUI app (MauiApplication / MauiAppCompatActivity): the dispatcher, the
 // Essentials services the platform gives, the dialogs of Acr.UserDialogs, and the calling thread made the main thread.
+using ConsoleHost;
 using System;
 using System.IO;
 using System.Threading;
@@ -55,6 +56,9 @@ namespace MauiHost
             Internals.CallStatic(typeof(Share), "SetDefault", os);
             Internals.CallStatic(typeof(Connectivity), "SetCurrent", os);
             Internals.CallStatic(typeof(Geolocation), "SetDefault", os);
+            DialogScreen.Show = Screen.Show;
+            DialogScreen.Hide = Screen.Hide;
+            DialogScreen.Note = Screen.Note;
             UserDialogs.Instance = new ConsoleUserDialogs();
             // The phone's app carries MAUI's compatibility layouts (Microsoft.Maui.Controls.Compatibility, not served
             // here); what its UseMauiCompatibility turns on lets the Controls' own copies of them be built.

@@ -1,5 +1,6 @@
 // Stand-in for the Android window's services: the app's services, plus the window's alert, action sheet and prompt
 // windows, which MAUI looks up under its keys (Microsoft.Maui.Controls.DisplayAlert, ...) and which show a Dialog here.
+using ConsoleHost;
 using System;
 using System.Collections.Generic;
 using System.Linq;

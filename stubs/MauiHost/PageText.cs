@@ -2,6 +2,7 @@
 // switches, pickers) and numbers every tappable thing (buttons, toolbar items, list items, tap gestures, tabs, menu),
 // with a popup shown over the page in place of the page
 // keeping for each number what a tap on the phone would do.
+using ConsoleHost;
 using System;
 using System.Collections;
 using System.Collections.Generic;

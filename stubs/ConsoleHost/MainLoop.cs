@@ -4,9 +4,9 @@ using System;
 using System.Collections.Concurrent;
 using System.Threading;
 
-namespace FormsHost
+namespace ConsoleHost
 {
-    internal sealed class MainLoop : SynchronizationContext
+    public sealed class MainLoop : SynchronizationContext
     {
         private readonly Thread _thread;
 

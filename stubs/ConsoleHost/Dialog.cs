@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-namespace FormsHost
+namespace ConsoleHost
 {
     public sealed class Dialog
     {

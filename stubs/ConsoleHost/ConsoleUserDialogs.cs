@@ -7,15 +7,15 @@ using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 
-namespace FormsHost
+namespace ConsoleHost
 {
     public sealed class ConsoleUserDialogs : IUserDialogs
     {
         public IDisposable Alert(string message, string title = null, string okText = null)
         {
             var dialog = new Dialog(title, message, new[] { okText ?? "Ok" }, 0, false, (index, text) => { });
-            Screen.Show(dialog);
-            return new Closer(() => Screen.Hide(dialog));
+            DialogScreen.Show(dialog);
+            return new Closer(() => DialogScreen.Hide(dialog));
         }
 
         public Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null) =>
@@ -55,8 +55,8 @@ namespace FormsHost
                     if (index >= 0)
                         options[index].Action?.Invoke();
                 });
-            Screen.Show(dialog);
-            return new Closer(() => Screen.Hide(dialog));
+            DialogScreen.Show(dialog);
+            return new Closer(() => DialogScreen.Hide(dialog));
         }
 
         public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
@@ -84,14 +84,14 @@ namespace FormsHost
 
         public void ShowLoading(string title = null, MaskType? maskType = null)
         {
-            Screen.IsLoading = true;
-            Screen.Note("loading: " + title);
+            DialogScreen.Loading(true);
+            DialogScreen.Note("loading: " + title);
         }
 
         public void HideLoading()
         {
-            Screen.IsLoading = false;
-            Screen.Note("loading ends");
+            DialogScreen.Loading(false);
+            DialogScreen.Note("loading ends");
         }
 
         public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
@@ -106,7 +106,7 @@ namespace FormsHost
 
         public IDisposable Toast(string title, TimeSpan? dismissTimer = null)
         {
-            Screen.Note("toast: " + title);
+            DialogScreen.Note("toast: " + title);
             return new Closer(() => { });
         }
 
@@ -115,10 +115,10 @@ namespace FormsHost
         {
             var answer = new TaskCompletionSource<T>();
             var dialog = new Dialog(title, message, options, cancel, takesText, (index, text) => answer.TrySetResult(result(index, text)));
-            Screen.Show(dialog);
+            DialogScreen.Show(dialog);
             cancelToken?.Register(() =>
             {
-                Screen.Hide(dialog);
+                DialogScreen.Hide(dialog);
                 answer.TrySetCanceled();
             });
             return answer.Task;
@@ -148,13 +148,13 @@ namespace FormsHost
             public void Show()
             {
                 this.IsShowing = true;
-                Screen.Note("loading: " + this.Title);
+                DialogScreen.Note("loading: " + this.Title);
             }
 
             public void Hide()
             {
                 if (this.IsShowing)
-                    Screen.Note("loading ends: " + this.Title);
+                    DialogScreen.Note("loading ends: " + this.Title);
                 this.IsShowing = false;
             }
 
