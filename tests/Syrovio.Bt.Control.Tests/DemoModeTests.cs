@@ -4,9 +4,8 @@ using System.Threading.Tasks;
 using MvvmCross;
 using Syrovio.Bt.Core.Contracts;
 using Syrovio.Bt.Core.ControllerCommunication;
-using Syrovio.Bt.Core.ViewModels;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
 using Syrovio.Bt.Core.ViewModels.ConfigurationPage;
-using Syrovio.Bt.Core.ViewModels.Diagnostic;
 using Syrovio.Bt.Core.ViewModels.HomeTabs;
 using Xunit;
 
@@ -99,30 +98,27 @@ namespace Syrovio.Bt.Control.Tests
         public void ConfigurationScreenReadsTheParametersAndWritesAChangedOne()
         {
             Connect(ControllerTypes.LuxEyeDali);
-            var shell = _program.ViewModel<MasterDetailViewModel>();
-            // as the menu's "Local parameters" item does (shown where the app's features name it)
-            _program.OnMain(() => shell.ShowViewModel<ActiveControllerConfigurationViewModel>());
-            _program.Type("x");
+            _program.Type("1");
+            _program.Type(_program.Item("Local parameters"));
+            Assert.Contains("Advanced settings title", _program.Until("=== Current configuration ==="));
+            _program.Type(_program.Item("Advanced settings title"));
             var configuration = _program.ViewModel<ActiveControllerConfigurationViewModel>();
-            Assert.Equal(ActiveController.Configuration.ConfigParameters.StandByLevel.Value, configuration.StandbyLevel.Value);
+            var stateAfterPowerFailure = ActiveController.Configuration.ConfigParameters.StateAfterPowerFailure;
+            Assert.Equal(stateAfterPowerFailure.Value, configuration.StateAfterPowerFailure.Value);
 
-            var changed = (byte)(configuration.StandbyLevel.Value + 5);
-            _program.OnMain(() => { configuration.StandbyLevel.Value = changed; return Task.FromResult(0); });
-            _program.Type("x");
+            _program.Type(_program.Item("picker \"\": Last state") + " Off");
 
-            var standByLevel = ActiveController.Configuration.ConfigParameters.StandByLevel;
-            Assert.True(_program.OnMain(() => standByLevel.GetAsync(true)).success);
-            Assert.Equal(changed, standByLevel.Value);
+            Assert.True(_program.OnMain(() => stateAfterPowerFailure.GetAsync(true)).success);
+            Assert.Equal(StatesAfterFailure.Off, stateAfterPowerFailure.Value);
         }
 
         [Fact]
         public void DiagnosticScreenShowsTheControllersStates()
         {
             Connect(ControllerTypes.DaliEcoRtcBt);
-            var shell = _program.ViewModel<MasterDetailViewModel>();
-            // as the menu's "Diagnostic" item does (shown where the app's features name it)
-            _program.OnMain(() => shell.ShowViewModel<DiagnosticViewModel>());
-            var page = _program.Type("x");
+            _program.Type("1");
+            _program.Type(_program.Item("Diagnostic main menu"));
+            var page = _program.Until("HasLightSensor");
 
             Assert.Contains("=== Diagnostic ===", page);
             Assert.Contains("HasLightSensor", page);
@@ -133,7 +129,8 @@ namespace Syrovio.Bt.Control.Tests
         {
             Connect(ControllerTypes.DaliAcuBt);
 
-            Assert.Contains("=== Settings ===", _program.Type("1", "3"));
+            _program.Type("1");
+            Assert.Contains("=== Settings ===", _program.Type(_program.Item("Settings")));
             var info = _program.Type("4");
             Assert.Contains("=== Controller info ===", info);
             Assert.Contains("DALI Acu BT", info);

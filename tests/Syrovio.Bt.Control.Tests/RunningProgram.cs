@@ -63,6 +63,25 @@ namespace Syrovio.Bt.Control.Tests
             return Screen.Substring(start);
         }
 
+        /// <summary>The number of the item of the page printed last whose line holds <paramref name="text"/>.</summary>
+        public string Item(string text)
+        {
+            var line = Page.Split('\n').First(l => l.StartsWith("[") && l.Contains(text));
+            return line.Substring(1, line.IndexOf(']') - 1);
+        }
+
+        /// <summary>Waits (at most 30 s) until the page printed last holds <paramref name="text"/> and the screen is still; returns the page.</summary>
+        public string Until(string text)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!Page.Contains(text) && DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(100);
+            }
+            Settle(0);
+            return Page;
+        }
+
         /// <summary>Runs <paramref name="job"/> on the main thread, as a tap does, and waits for its end.</summary>
         public T OnMain<T>(Func<Task<T>> job)
         {

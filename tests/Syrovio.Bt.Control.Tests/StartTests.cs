@@ -35,7 +35,7 @@ namespace Syrovio.Bt.Control.Tests
             var menu = _program.Type("1");
             Assert.Contains("=== Menu ===", menu);
             Assert.Contains("List of controllers", menu);
-            Assert.Contains("=== About ===", _program.Type("4"));
+            Assert.Contains("=== About ===", _program.Type(_program.Item("About")));
             // The start created the database (the obsolete-database check).
             Assert.True(File.Exists(Mvx.IoCProvider.Resolve<IConnectionProvider>().DbPath), screen);
         }
