@@ -45,6 +45,7 @@ namespace Syrovio.Bt.Control
             Directory.SetCurrentDirectory(Host.DataFolder);
             var setup = new Setup();
             setup.Initialize();
+            Renderers.Register(setup.FormsApplication);
             Host.Post(() => Mvx.IoCProvider.Resolve<IMvxAppStart>().StartAsync());
             Screen.Run(setup.FormsApplication);
             return 0;
