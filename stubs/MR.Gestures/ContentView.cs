@@ -1,5 +1,6 @@
-// Stand-in for MR.Gestures (ContentView): a Xamarin.Forms ContentView with the gesture events and the tapping command.
-// Gestures come from the platform's touch renderer; Raise* hands one in (the renderer is not here).
+// Stand-in for MR.Gestures (ContentView): a Xamarin.Forms ContentView with the gesture events its users handle and the
+// tapping command. Gestures come from the platform's touch renderer, which is not here: the events are never raised;
+// the text screen runs the tapping command as a tap.
 using System;
 using System.Windows.Input;
 
@@ -15,11 +16,7 @@ namespace MR.Gestures
 
         public event EventHandler<DownUpEventArgs> Down;
         public event EventHandler<DownUpEventArgs> Up;
-        public event EventHandler<TapEventArgs> Tapping;
         public event EventHandler<TapEventArgs> Tapped;
-        public event EventHandler<TapEventArgs> DoubleTapped;
-        public event EventHandler<LongPressEventArgs> LongPressing;
-        public event EventHandler<PanEventArgs> Panning;
 
         public ICommand TappingCommand
         {
@@ -32,26 +29,5 @@ namespace MR.Gestures
             get => GetValue(TappingCommandParameterProperty);
             set => SetValue(TappingCommandParameterProperty, value);
         }
-
-        public void RaiseDown(DownUpEventArgs e) => Down?.Invoke(this, e);
-
-        public void RaiseUp(DownUpEventArgs e) => Up?.Invoke(this, e);
-
-        /// <summary>A tap: Tapping and its command, then Tapped.</summary>
-        public void RaiseTapped(TapEventArgs e)
-        {
-            Tapping?.Invoke(this, e);
-            if (TappingCommand?.CanExecute(TappingCommandParameter) == true)
-            {
-                TappingCommand.Execute(TappingCommandParameter);
-            }
-            Tapped?.Invoke(this, e);
-        }
-
-        public void RaiseDoubleTapped(TapEventArgs e) => DoubleTapped?.Invoke(this, e);
-
-        public void RaiseLongPressing(LongPressEventArgs e) => LongPressing?.Invoke(this, e);
-
-        public void RaisePanning(PanEventArgs e) => Panning?.Invoke(this, e);
     }
 }
