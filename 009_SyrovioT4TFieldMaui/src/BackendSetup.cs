@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.Messaging;
 using MvvmCross;
 using MvvmCross.Plugin.Messenger;
 using Plugin.BLE;
@@ -57,7 +58,7 @@ namespace Syrovio.T4TField.Maui
             var services = builder.Services;
 
             // platform and plug-in services the backend builds on
-            Add<IMvxMessenger, MvxMessengerHub>(services);
+            Add<IMvxMessenger, AppMessenger>(services);
             Add<ISettings>(services, () => CrossSettings.Current);
             Add<IBluetoothLE>(services, () => CrossBluetoothLE.Current);
             Add<IResponseQueue, ResponseQueue>(services);
@@ -141,6 +142,25 @@ namespace Syrovio.T4TField.Maui
                 sp.GetRequiredService<IFeatureManager>();
                 return Mvx.IoCProvider.Resolve<TFeature>();
             });
+        }
+
+        /// <summary>
+        /// The backend's messenger. The app's pages listen on WeakReferenceMessenger, so each message the backend
+        /// publishes reaches them there too.
+        /// </summary>
+        private sealed class AppMessenger : IMvxMessenger
+        {
+            private readonly MvxMessengerHub _hub = new MvxMessengerHub();
+
+            public MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : MvxMessage => _hub.Subscribe(deliveryAction);
+
+            public void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionToken) where TMessage : MvxMessage => _hub.Unsubscribe<TMessage>(subscriptionToken);
+
+            public void Publish<TMessage>(TMessage message) where TMessage : MvxMessage
+            {
+                _hub.Publish(message);
+                WeakReferenceMessenger.Default.Send(message);
+            }
         }
     }
 }

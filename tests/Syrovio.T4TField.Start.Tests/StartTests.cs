@@ -34,17 +34,16 @@ namespace Syrovio.T4TField.Start.Tests
 
         /// <summary>
         /// With the sample driver's description imported (as the online services import it), the driver on the phone's
-        /// NFC reader is read, its tuning factor changed on the tuning page and programmed: the tag holds the new value.
+        /// NFC reader is read and shown on the home page, its tuning factor changed on the tuning page and programmed:
+        /// the tag holds the new value.
         /// </summary>
         [Fact]
         public void DriverIsReadAndItsTuningFactorProgrammedOnTheTag()
         {
-            var description = FindDescription();
-            using (var xml = File.OpenRead(description))
-                Assert.True(Mvx.IoCProvider.Resolve<IImportService>().ImportFromDDStore(Path.GetFileName(description), xml, null).Result);
+            Assert.True(SampleImported.Value);
 
             _program.Type("3", "[3] button: Accept");
-            _program.Type("3", "=== Home ===");
+            _program.Type("3", "GTIN: 4019999000041");
             _program.Type("6", "Continue?");
             Assert.Contains("[5] slider: 100 (60 to 100)", _program.Type("1", "Programming Mode"));
             Assert.Contains("[4] tap: 3200 Lumen | 560mA", _program.Type("5 80", "slider: 80"));
@@ -54,7 +53,15 @@ namespace Syrovio.T4TField.Start.Tests
 
             // tuning factor: byte 1 of the tuning-factor bank at 0x180
             Assert.Equal(80, File.ReadAllBytes(Path.Combine(_program.Folder, "driver-tag.bin"))[0x181]);
+            _program.Type("back", "=== Home ===");
         }
+
+        private static readonly Lazy<bool> SampleImported = new Lazy<bool>(() =>
+        {
+            var description = FindDescription();
+            using (var xml = File.OpenRead(description))
+                return Mvx.IoCProvider.Resolve<IImportService>().ImportFromDDStore(Path.GetFileName(description), xml, null).Result;
+        });
 
         private static string FindDescription([CallerFilePath] string source = null) =>
             Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", "..", "stubs", "T4TService", "data", "dd", "LD40-1050-NFC_FW3_HW2.xml"));
