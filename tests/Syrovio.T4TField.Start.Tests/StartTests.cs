@@ -56,6 +56,20 @@ namespace Syrovio.T4TField.Start.Tests
             _program.Type("back", "=== Home ===");
         }
 
+        /// <summary>
+        /// The copy page reads the driver on the reader as the source of a copy and shows it, ready to be written.
+        /// </summary>
+        [Fact]
+        public void CopyPageReadsTheDriverAsTheSourceOfACopy()
+        {
+            Assert.True(SampleImported.Value);
+
+            _program.Type("10", "[3] button: UC READ");
+            _program.Type("3", "[3] button: Accept");
+            Assert.Contains("[4] button: UC WRITE\n", _program.Type("3", "Basic Code: LD 40"));
+            _program.Type("back", "=== Home ===");
+        }
+
         private static readonly Lazy<bool> SampleImported = new Lazy<bool>(() =>
         {
             var description = FindDescription();

@@ -172,7 +172,7 @@ namespace Syrovio.TFTBackend.RestService
                 DataVersion = operationType,
                 GTINECG0 = configuration?.Gtin?.ToString(),
                 FirmwareVersionECG0 = configuration?.FW_Major.ToString(),
-                ProgrammedDataECG0 = properties
+                ProgrammedDataECG0 = properties?
                     .Select(p => new KeyValuePair<string, string>(ProgrammingNameConverter.ConvertDaliPropertyName(p.PropertyName), p.Value?.ToString()))
                     .Where(p => !ProgrammingNameConverter.NotWriteProperty.Contains(p.Key))
                     .GroupBy(p => p.Key)
