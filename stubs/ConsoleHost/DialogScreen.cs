@@ -1,5 +1,5 @@
-// Stand-in for the phone's screen as the dialogs see it: the host (FormsHost or MauiHost) hands in its text screen's
-// members when it starts.
+// Stand-in for the phone's screen as the dialogs see it: the text screen (TextScreen) hands in its members when the host
+// (FormsHost or MauiHost) makes it.
 using System;
 
 namespace ConsoleHost
