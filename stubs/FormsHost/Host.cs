@@ -3,8 +3,6 @@
 using ConsoleHost;
 using System;
 using System.IO;
-using System.Threading;
-using Acr.UserDialogs;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -12,7 +10,7 @@ namespace FormsHost
 {
     public static class Host
     {
-        internal static MainLoop Loop { get; private set; }
+        internal static MainLoop Loop => Screen.Input?.Loop;
 
         /// <summary>The app's private data folder: $SYROVIO_DATA, else a folder under the local application data.</summary>
         public static string DataFolder { get; private set; }
@@ -30,19 +28,13 @@ namespace FormsHost
                 DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SyrovioBt");
             Directory.CreateDirectory(DataFolder);
 
-            Loop = new MainLoop(Thread.CurrentThread);
-            SynchronizationContext.SetSynchronizationContext(Loop);
+            Screen.Input = new TextScreen();
             Device.PlatformServices = new PlatformServices(Loop);
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             Device.SetFlags(Array.Empty<string>());
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
             Dialogs.Subscribe();
-            DialogScreen.Show = Screen.Show;
-            DialogScreen.Hide = Screen.Hide;
-            DialogScreen.Note = Screen.Note;
-            DialogScreen.Loading = loading => Screen.IsLoading = loading;
-            UserDialogs.Instance = new ConsoleUserDialogs();
         }
 
         /// <summary>Runs <paramref name="action"/> on the main loop (as Device.BeginInvokeOnMainThread does).</summary>

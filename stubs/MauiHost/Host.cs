@@ -3,8 +3,6 @@
 using ConsoleHost;
 using System;
 using System.IO;
-using System.Threading;
-using Acr.UserDialogs;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
@@ -19,7 +17,7 @@ namespace MauiHost
 {
     public static class Host
     {
-        internal static MainLoop Loop { get; private set; }
+        internal static MainLoop Loop => Screen.Input?.Loop;
 
         /// <summary>The app's private data folder: $SYROVIO_DATA, else a folder under the local application data.</summary>
         public static string DataFolder { get; private set; }
@@ -39,8 +37,7 @@ namespace MauiHost
                 DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "T4TField");
             Directory.CreateDirectory(DataFolder);
 
-            Loop = new MainLoop(Thread.CurrentThread);
-            SynchronizationContext.SetSynchronizationContext(Loop);
+            Screen.Input = new TextScreen();
             DispatcherProvider.SetCurrent(new Dispatcher(Loop));
             Internals.CallStatic(typeof(MainThread), "SetCustomImplementation", new Func<bool>(() => Loop.IsMainThread), new Action<Action>(action => Loop.Post(action)));
 
@@ -56,10 +53,6 @@ namespace MauiHost
             Internals.CallStatic(typeof(Share), "SetDefault", os);
             Internals.CallStatic(typeof(Connectivity), "SetCurrent", os);
             Internals.CallStatic(typeof(Geolocation), "SetDefault", os);
-            DialogScreen.Show = Screen.Show;
-            DialogScreen.Hide = Screen.Hide;
-            DialogScreen.Note = Screen.Note;
-            UserDialogs.Instance = new ConsoleUserDialogs();
             // The phone's app carries MAUI's compatibility layouts (Microsoft.Maui.Controls.Compatibility, not served
             // here); what its UseMauiCompatibility turns on lets the Controls' own copies of them be built.
             Internals.CallStatic(typeof(Button).Assembly.GetType("Microsoft.Maui.Controls.Hosting.CompatibilityCheck"), "UseCompatibility");

@@ -1,51 +1,57 @@
-// Stand-in for the Android renderers: instead of drawing the current page, it writes it as text (title, labels, entries,
-// switches, pickers) and numbers every tappable thing (buttons, toolbar items, list items, tap gestures, tabs, menu),
-// keeping for each number what a tap on the phone would do.
+// Stand-in for the Android renderers (Xamarin.Forms, compiled into FormsHost) and handlers (MAUI, compiled into
+// MauiHost), whose controls have the same names and members: instead of drawing the current page, it writes it as text
+// (title, labels, entries, switches, pickers) and numbers every tappable thing (buttons, toolbar items, list items, tap
+// gestures, tabs, menu), keeping for each number what a tap on the phone would do; on MAUI a popup over the page is
+// shown in place of the page.
 using ConsoleHost;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Windows.Input;
-using Xamarin.Forms;
 
+#if FORMSHOST
 namespace FormsHost
+#else
+namespace MauiHost
+#endif
 {
-    internal sealed class PageText
+    internal sealed class PageText : TextPage
     {
         private static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> ItemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
 
-        private readonly StringBuilder _text = new StringBuilder();
         private readonly List<(string Text, Action<string> Tap)> _bar = new List<(string, Action<string>)>();
-
-        /// <summary>What tapping item N does (index N - 1); the argument is the text typed after N, or null.</summary>
-        public List<Action<string>> Taps { get; } = new List<Action<string>>();
 
         /// <summary>The pages shown, from the top page (the main page or the top modal page) to the innermost current page.</summary>
         public List<Page> Shown { get; } = new List<Page>();
 
-        public override string ToString() => this._text.ToString();
-
+#if FORMSHOST
         public static PageText Of(Application app)
         {
             var text = new PageText();
             var page = app?.MainPage?.Navigation.ModalStack.LastOrDefault() ?? app?.MainPage;
+#else
+        /// <param name="popups">Views shown over the page; the last one is on top.</param>
+        public static PageText Of(Window window, IReadOnlyList<View> popups)
+        {
+            var text = new PageText();
+            var page = window.Navigation.ModalStack.LastOrDefault() ?? window.Page;
+            if (popups.Count > 0)
+            {
+                text.Behind(page);
+                text.Line("=== (popup) ===");
+                text.Walk(popups[popups.Count - 1], false);
+                return text;
+            }
+#endif
             if (page == null)
                 text.Line("(no page)");
             else
                 text.Page(page, new List<ToolbarItem>());
             return text;
-        }
-
-        private void Line(string text) => this._text.Append(text).Append('\n');
-
-        private void Tap(string text, Action<string> tap)
-        {
-            this.Taps.Add(tap);
-            this.Line($"[{this.Taps.Count}] {text}");
         }
 
         private void Page(Page page, List<ToolbarItem> toolbar)
@@ -100,8 +106,6 @@ namespace FormsHost
 
         private static string TitleOf(Page page) => string.IsNullOrEmpty(page.Title) ? "(" + page.GetType().Name + ")" : page.Title;
 
-        private static string Off(bool enabled) => enabled ? string.Empty : " (disabled)";
-
         private void Children(Element element, bool quiet)
         {
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
@@ -136,6 +140,19 @@ namespace FormsHost
                         controller.SendClicked();
                     });
                     return;
+#if MAUIHOST
+                case ImageButton image:
+                    this.Tap("button: " + image.Source + Off(image.IsEnabled), _ =>
+                    {
+                        if (!image.IsEnabled)
+                            return;
+                        var controller = (IButtonController)image;
+                        controller.SendPressed();
+                        controller.SendReleased();
+                        controller.SendClicked();
+                    });
+                    return;
+#endif
                 case Entry entry:
                     this.Typed($"entry \"{entry.Placeholder}\": {(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}", entry.IsEnabled, entry.Placeholder, value =>
                     {
@@ -199,25 +216,17 @@ namespace FormsHost
                     this.Items(items);
                     return;
             }
-            this.Children(element, quiet);
-        }
-
-        /// <summary>A field that takes a text: `N text` sets it; `N` alone asks for the text.</summary>
-        private void Typed(string text, bool enabled, string hint, Action<string> set)
-        {
-            this.Tap(text + Off(enabled), value =>
+#if MAUIHOST
+            if (element is View custom && custom.GetType().Assembly != typeof(View).Assembly && custom.GetType().GetProperty("Current") is PropertyInfo current && current.CanWrite)
             {
-                if (!enabled)
-                    return;
-                if (value != null)
-                    set(value);
-                else
-                    Screen.Show(new Dialog(text, "Type " + hint, new[] { "OK", "Cancel" }, 1, true, (index, typed) =>
-                    {
-                        if (index == 0)
-                            set(typed ?? string.Empty);
-                    }));
-            });
+                // A number control that its handler draws (a wheel, a bar): `N value` sets its value.
+                var type = Nullable.GetUnderlyingType(current.PropertyType) ?? current.PropertyType;
+                this.Typed($"value: {current.GetValue(custom)} ({custom.GetType().GetProperty("Min")?.GetValue(custom)} to {custom.GetType().GetProperty("Max")?.GetValue(custom)})",
+                    custom.IsEnabled, "a number", value => current.SetValue(custom, Convert.ChangeType(value, type, CultureInfo.InvariantCulture)));
+                return;
+            }
+#endif
+            this.Children(element, quiet);
         }
 
         private void Picker(Picker picker)
@@ -236,15 +245,6 @@ namespace FormsHost
                             picker.SelectedIndex = index;
                     }));
             });
-        }
-
-        /// <summary>The index of the item named <paramref name="value"/>, or numbered so (from 1); else -1.</summary>
-        internal static int Pick(IList<string> items, string value)
-        {
-            var index = items.IndexOf(items.FirstOrDefault(i => string.Equals(i, value, StringComparison.OrdinalIgnoreCase)));
-            if (index < 0 && int.TryParse(value, out var number) && number >= 1 && number <= items.Count)
-                index = number - 1;
-            return index;
         }
 
         private void List(ListView list)
@@ -403,7 +403,11 @@ namespace FormsHost
                 return () =>
                 {
                     if (view.IsEnabled)
+#if FORMSHOST
                         gestures.ForEach(g => g.SendTapped(view));
+#else
+                        gestures.ForEach(g => Internals.Call(g, "SendTapped", view, null));
+#endif
                 };
             if (view is Button || view.GetType().Assembly == typeof(View).Assembly)
                 return null;
@@ -444,7 +448,5 @@ namespace FormsHost
             var text = Join(texts.ToArray());
             return text.Length > 0 ? text : "(" + element.GetType().Name + ")";
         }
-
-        private static string Join(params string[] texts) => string.Join(" | ", texts.Where(t => !string.IsNullOrWhiteSpace(t)).Select(t => t.Trim()));
     }
 }

@@ -1,119 +1,51 @@
-// Stand-in for the phone's screen and touch input: after every change it prints the current page (or the dialog over
-// it) as text with its tappable things numbered, and it reads lines from standard input: `N` taps item N, `N text` types
-// text into item N (or picks in it), `back` is the back button, `quit` (or the end of the input) ends the run.
+// Stand-in for the phone's screen, the part alike on Xamarin.Forms (compiled into FormsHost) and MAUI (compiled into
+// MauiHost): the text screen (ConsoleHost's TextScreen) that shows the dialogs and reads the input, and the current page
+// written for it, with Disappearing and Appearing raised as the pages shown change. Each host's own Screen.cs opens the
+// app and holds the back button.
 using ConsoleHost;
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
-using Xamarin.Forms;
 
+#if FORMSHOST
 namespace FormsHost
+#else
+namespace MauiHost
+#endif
 {
-    public static class Screen
+    public static partial class Screen
     {
-        /// <summary>How long the main loop must be idle before the screen is printed and the next line is read.</summary>
-        private const int SettleMs = 200;
-
-        /// <summary>The longest that running animations hold back the next input line: an endless one (a blinking icon) costs this much a line.</summary>
-        private const int MaxAnimationWaitMs = 1000;
-
-        /// <summary>The longest that busy work (continuations, posted actions: the app's start) holds back the next input line.</summary>
-        private const int MaxWorkWaitMs = 10000;
-
-        /// <summary>The longest that a loading overlay, which takes no touches on the phone, holds back the next input line.</summary>
-        private const int MaxLoadingWaitMs = 30000;
-
-        private static readonly List<Dialog> Pending = new List<Dialog>();
-        private static List<Action<string>> _taps = new List<Action<string>>();
-        private static string _last;
-        private static volatile bool _quit;
         private static List<Page> _shown = new List<Page>();
 
-        /// <summary>
-        /// Starts <paramref name="app"/> (OnStart) and runs the main loop with the screen until the input ends or reads
-        /// `quit`. Call it on the thread that called <see cref="Host.Init"/>.
-        /// </summary>
-        public static void Run(Application app)
-        {
-            var loop = Host.Loop ?? throw new InvalidOperationException("Call FormsHost.Host.Init first.");
-            _quit = false;
-            var input = new BlockingCollection<Action>();
-            var reader = new Thread(() =>
-            {
-                string line;
-                while ((line = Console.ReadLine()) != null)
-                {
-                    var text = line;
-                    input.Add(() => Handle(app, text));
-                }
-                input.Add(Quit);
-            }) { IsBackground = true, Name = "screen input" };
-            loop.Post(app.SendStart);
-            reader.Start();
-
-            var queues = new[] { loop.Queue, input };
-            var lastInput = Environment.TickCount64;
-            while (!_quit)
-            {
-                var now = Environment.TickCount64;
-                if ((now - loop.LastWork < SettleMs && now - lastInput < MaxWorkWaitMs) || (now - loop.LastActivity < SettleMs && now - lastInput < MaxAnimationWaitMs)
-                    || (IsLoading && Pending.Count == 0 && now - lastInput < MaxLoadingWaitMs))
-                {
-                    loop.RunOne(SettleMs / 4);
-                    continue;
-                }
-                if (!Update(app))
-                    continue;
-                var fromInput = BlockingCollection<Action>.TakeFromAny(queues, out var action) == 1;
-                MainLoop.Run(action);
-                if (fromInput)
-                {
-                    loop.Touch();
-                    lastInput = loop.LastWork;
-                }
-            }
-        }
-
-        /// <summary>A loading overlay (IUserDialogs.ShowLoading) lies over the page: input waits until it hides (a dialog over it takes its answer).</summary>
-        public static volatile bool IsLoading;
+        /// <summary>The text screen, whose loop is the main thread's; made by Host.Init.</summary>
+        internal static TextScreen Input { get; set; }
 
         /// <summary>Shows a dialog over the page; the next input line answers it. Callable from any thread.</summary>
-        public static void Show(Dialog dialog) => Host.Loop.Post(() => Pending.Add(dialog));
+        public static void Show(Dialog dialog) => Input.Show(dialog);
 
         /// <summary>Takes a dialog off the screen unanswered (it was closed by code). Callable from any thread.</summary>
-        public static void Hide(Dialog dialog) => Host.Loop.Post(() => Pending.Remove(dialog));
+        public static void Hide(Dialog dialog) => Input.Hide(dialog);
 
         /// <summary>Prints a one-line message (a toast, a note from a stand-in).</summary>
-        public static void Note(string text) => Console.WriteLine("(" + text + ")");
+        public static void Note(string text) => TextScreen.Note(text);
 
         /// <summary>Ends <see cref="Run"/> once the action running now is done.</summary>
-        public static void Quit()
-        {
-            _quit = true;
-            Host.Loop?.Post(() => { }, activity: false);
-        }
+        public static void Quit() => Input?.Quit();
 
-        /// <summary>Sends appearing to a page that came up, prints the screen if it changed; false if that started new work.</summary>
-        private static bool Update(Application app)
+        /// <summary>Sends appearing to a page that came up and writes the page; null if that started new work.</summary>
+        private static PageText Update(Func<PageText> write)
         {
-            var text = PageText.Of(app);
+            var text = write();
             if (Appear(text.Shown))
             {
-                if (Host.Loop.Queue.Count > 0)
-                    return false;
-                text = PageText.Of(app);
+                if (Input.Loop.Queue.Count > 0)
+                    return null;
+                text = write();
             }
-            _taps = text.Taps;
-            var output = Pending.FirstOrDefault()?.ToString() ?? text.ToString();
-            if (output != _last)
-                Console.Write("\n" + output);
-            _last = output;
-            return true;
+            return text;
         }
 
-        /// <summary>Raises Disappearing and Appearing as the renderers do when the pages shown change; false if none did.</summary>
+        /// <summary>Raises Disappearing and Appearing as the renderers (handlers) do when the pages shown change; false if none did.</summary>
         private static bool Appear(List<Page> shown)
         {
             if (shown.SequenceEqual(_shown))
@@ -124,63 +56,11 @@ namespace FormsHost
                 page.SendDisappearing();
             foreach (var page in shown.Where(p => !old.Contains(p)))
             {
-                // A rendered page is platform-enabled: its alerts, held back until then, are sent.
+                // A page on the screen is platform-enabled: its alerts, held back until then, are sent.
                 ((IVisualElementController)page).IsPlatformEnabled = true;
                 page.SendAppearing();
             }
             return true;
-        }
-
-        private static void Handle(Application app, string line)
-        {
-            line = line.Trim();
-            Console.WriteLine("> " + line);
-            var dialog = Pending.FirstOrDefault();
-            if (line == "quit")
-            {
-                Quit();
-                return;
-            }
-            if (line == "back")
-            {
-                if (dialog != null)
-                    Answer(dialog, dialog.Cancel, null);
-                else
-                    Back(app);
-                return;
-            }
-            var parts = line.Split(new[] { ' ' }, 2);
-            var text = parts.Length > 1 ? parts[1] : null;
-            if (!int.TryParse(parts[0], out var number))
-                Note("type N, N text, back or quit");
-            else if (dialog != null && number >= 1 && number <= dialog.Options.Count)
-                Answer(dialog, number - 1, text);
-            else if (dialog == null && number >= 1 && number <= _taps.Count)
-                _taps[number - 1](text);
-            else
-                Note("no item " + number);
-        }
-
-        private static void Answer(Dialog dialog, int index, string text)
-        {
-            Pending.Remove(dialog);
-            dialog.Answer(index, text);
-        }
-
-        /// <summary>The back button: closes an open menu, else the top modal page unless it handles back, else goes back in the main page.</summary>
-        private static void Back(Application app)
-        {
-            var modal = app.MainPage?.Navigation.ModalStack.LastOrDefault();
-            var menu = _shown.OfType<FlyoutPage>().LastOrDefault(f => f.IsPresented);
-            if (menu != null)
-                menu.IsPresented = false;
-            else if (modal != null)
-            {
-                if (!modal.SendBackButtonPressed())
-                    app.MainPage.Navigation.PopModalAsync();
-            }
-            else if (app.MainPage == null || !app.MainPage.SendBackButtonPressed())
-                Note("nothing to go back to: on the phone the app would close; type quit to end");
         }
     }
 }
