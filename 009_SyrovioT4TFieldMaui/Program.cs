@@ -6,6 +6,7 @@
  * screen and shows the App's main page until `quit` or the end of the input.
  */
 using CommunityToolkit.Maui.Views;
+using CommunityToolkit.Mvvm.Messaging;
 using MauiHost;
 using MauiHost.Nfc;
 using MvvmCross;
@@ -13,7 +14,9 @@ using MvvmCross.Base;
 using MvvmCross.Plugin.File;
 using Syrovio.T4TField.Maui.Platforms;
 using Syrovio.T4TField.Maui.Services;
+using Syrovio.TFTBackend.Messaging.Events;
 using Syrovio.TFTBackend.NfcService.Contracts;
+using Syrovio.TFTBackend.NfcService.NfcDataTypes;
 using Syrovio.T4TFieldBackend;
 
 namespace Syrovio.T4TField.Maui
@@ -54,6 +57,15 @@ namespace Syrovio.T4TField.Maui
             // MauiProgram starts the proxy on the Bluetooth reader; the phone's own reader is the default one here, as
             // IInfoUtils tells, and the proxy must hold it before the pages hook their handlers on it.
             IoCProvider.Resolve<ComunicationProxy>().SetImplementation(nfc);
+            // MainFlyoutPage hands the Bluetooth reader to the proxy when it is chosen; the phone's reader, chosen again
+            // on the home page, goes back into it here.
+            WeakReferenceMessenger.Default.Register<OnNfcReaderChangedEvent>(nfc, (r, m) =>
+            {
+                if (m.ReaderTypeSelected == NfcReaderType.Mobile)
+                {
+                    IoCProvider.Resolve<ComunicationProxy>().SetImplementation(nfc);
+                }
+            });
 
             Screen.Popups = () => Popup.OpenPopups;
             Screen.PopupBack = view =>

@@ -54,6 +54,22 @@ namespace Syrovio.T4TField.Start.Tests
             // tuning factor: byte 1 of the tuning-factor bank at 0x180
             Assert.Equal(80, File.ReadAllBytes(Path.Combine(_program.Folder, "driver-tag.bin"))[0x181]);
             _program.Type("back", "=== Home ===");
+            _program.Type("3", "[3] tap: File: read_ecg.png | Read");
+        }
+
+        /// <summary>
+        /// Back on the phone's own NFC reader after the Bluetooth one was chosen on the home page, the driver is read again.
+        /// </summary>
+        [Fact]
+        public void ThePhonesReaderChosenAgainReadsTheDriver()
+        {
+            Assert.True(SampleImported.Value);
+
+            _program.Type("2", "Your Bluetooth is enabled");
+            _program.Type("2", "NFC Enable now?");
+            _program.Type("3", "[3] button: Accept");
+            _program.Type("3", "GTIN: 4019999000041");
+            _program.Type("3", "[3] tap: File: read_ecg.png | Read");
         }
 
         /// <summary>
