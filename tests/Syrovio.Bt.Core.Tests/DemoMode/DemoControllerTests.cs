@@ -11,7 +11,7 @@ namespace Syrovio.Bt.Core.Tests.DemoMode
 {
     /// <summary>
     /// The packet rules of the demo controller that the controller screens rest on: property paging of the short,
-    /// medium and long characteristics, the status byte of an answer, and the light commands.
+    /// medium and long characteristics, the status byte of an answer, the timers, and the light commands.
     /// </summary>
     public class DemoControllerTests
     {
@@ -69,6 +69,18 @@ namespace Syrovio.Bt.Core.Tests.DemoMode
             var networkId = new ParameterFactory(device).CreateParameter<byte>(NetworkPropertyIds.NetworkId);
 
             Assert.False((await networkId.GetAsync(true)).success);
+        }
+
+        [Fact]
+        public async Task TimersOfANewControllerLoadAsDefaultsWrittenToIt()
+        {
+            var (_, handler) = DemoControllerConnection.Open();
+
+            Assert.True(await new TimersManager(handler).LoadInitTimersFromControllerAsync());
+
+            var read = new TimersManager(handler);
+            Assert.True(await read.LoadInitTimersFromControllerAsync());
+            Assert.Equal(new[] { 0, 1, 2, 3 }, read.TimersList.Select(t => (int)t.Id));
         }
 
         [Fact]

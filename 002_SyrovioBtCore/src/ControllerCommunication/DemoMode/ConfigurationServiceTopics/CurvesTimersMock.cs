@@ -1,5 +1,6 @@
 using System.Linq;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL;
 using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Characteristics;
 using Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers;
 using Syrovio.Bt.Core.Utils;
@@ -11,7 +12,8 @@ namespace Syrovio.Bt.Core.ControllerCommunication.ConfigurationServiceTopics
     /// (bit id) and the advanced view bit (bit id + 4) in byte 0 and the enabled bit in byte 1, and per timer the
     /// valid bit (bit id) and the enabled bit (bit id + 4) in byte 2. Curves (medium) come in packages: header byte
     /// bit 0 enabled, bit 1 curve id, bit 2 view, bits 3-5 package number. Timers (medium) carry their id in
-    /// bits 0-1 and the enabled bit in bit 2 of byte 0. Reads answer the stored package of the id asked for.
+    /// bits 0-1 and the enabled bit in bit 2 of byte 0. Reads answer the stored package of the id asked for; a timer
+    /// never written reads as zeros.
     /// </summary>
     public static class CurvesTimersMock
     {
@@ -49,7 +51,11 @@ namespace Syrovio.Bt.Core.ControllerCommunication.ConfigurationServiceTopics
                     return data.TryGetValue(CurveKey(dataValue[0]), out dataValue);
 
                 case CurvesTimersPropertyIds.TimerConfigurator:
-                    return data.TryGetValue(TimerKey + TimerId(dataValue[0]), out dataValue);
+                    if (!data.TryGetValue(TimerKey + TimerId(dataValue[0]), out dataValue))
+                    {
+                        dataValue = new byte[TimerConfigurator.PackageSize];
+                    }
+                    return true;
 
                 case CurvesTimersPropertyIds.CurveEnableGroup:
                     var curveId = dataValue[0];
