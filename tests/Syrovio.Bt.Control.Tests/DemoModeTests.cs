@@ -101,6 +101,9 @@ namespace Syrovio.Bt.Control.Tests
             _program.Type("1");
             _program.Type(_program.Item("Local parameters"));
             Assert.Contains("Advanced settings title", _program.Until("=== Current configuration ==="));
+            // sections open with their parameters: the timers (weekdays by their initials), the push buttons' names
+            Assert.Contains("button: M", _program.Type(_program.Item("Timer mnu title")));
+            Assert.Contains("Push button coupler description", _program.Type(_program.Item("Push button mnu title")));
             _program.Type(_program.Item("Advanced settings title"));
             var configuration = _program.ViewModel<ActiveControllerConfigurationViewModel>();
             var stateAfterPowerFailure = ActiveController.Configuration.ConfigParameters.StateAfterPowerFailure;

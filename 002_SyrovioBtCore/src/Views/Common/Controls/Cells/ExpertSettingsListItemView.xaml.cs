@@ -9,6 +9,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells {
 		}
 	}
 
+	[ContentProperty(nameof(ParameterView))]
 	public class GroupContentCellView : ContentView {
 		public static readonly BindableProperty IsModifiedProperty = BindableProperty.Create("IsModified", typeof(bool), typeof(GroupContentCellView), false, BindingMode.OneWay, propertyChanged: (bindable, oldValue, newValue) => ((GroupContentCellView)bindable)._starView.IsVisible = (bool)newValue);
 
