@@ -73,16 +73,20 @@ namespace Syrovio.T4TField.Start.Tests
         }
 
         /// <summary>
-        /// The copy page reads the driver on the reader as the source of a copy and shows it, ready to be written.
+        /// The copy page reads the driver on the reader as the source of a copy and shows it, ready to be written; the
+        /// copy is then written onto the driver.
         /// </summary>
         [Fact]
-        public void CopyPageReadsTheDriverAsTheSourceOfACopy()
+        public void CopyPageReadsTheDriverAsTheSourceOfACopyAndWritesIt()
         {
             Assert.True(SampleImported.Value);
 
             _program.Type("10", "[3] button: UC READ");
             _program.Type("3", "[3] button: Accept");
-            Assert.Contains("[4] button: UC WRITE\n", _program.Type("3", "Basic Code: LD 40"));
+            var copied = _program.Type("3", "Basic Code: LD 40");
+            Assert.Contains("[4] button: UC WRITE\n", copied);
+            _program.Type("4", "[3] button: Accept");
+            Assert.DoesNotContain("Operation failed", _program.Type("3", "=== Copy/Clone ===").Substring(copied.Length));
             _program.Type("back", "=== Home ===");
         }
 
