@@ -103,7 +103,7 @@ namespace Syrovio.Bt.Control.Tests
 
         /// <summary>The view model of type <typeparamref name="T"/> of a page shown now (tabs, pushed and modal pages).</summary>
         public T ViewModel<T>() where T : class => OnMain(() => Task.FromResult(
-            Pages(Application.Current.MainPage).Select(p => p.BindingContext).OfType<T>().FirstOrDefault()));
+            Pages(Application.Current.MainPage, new System.Collections.Generic.HashSet<Page>()).Select(p => p.BindingContext).OfType<T>().FirstOrDefault()));
 
         /// <summary>Ends the program (`quit`) and returns its exit code.</summary>
         public int Quit()
@@ -123,9 +123,10 @@ namespace Syrovio.Bt.Control.Tests
             Directory.Delete(Folder, true);
         }
 
-        private static System.Collections.Generic.IEnumerable<Page> Pages(Page page)
+        /// <summary>The page and those it holds, each once (a modal page's navigation lists the modal stack it stands in).</summary>
+        private static System.Collections.Generic.IEnumerable<Page> Pages(Page page, System.Collections.Generic.ISet<Page> seen)
         {
-            if (page == null)
+            if (page == null || !seen.Add(page))
             {
                 yield break;
             }
@@ -137,7 +138,7 @@ namespace Syrovio.Bt.Control.Tests
                 TabbedPage tabbed => tabbed.Children.ToArray(),
                 _ => page.Navigation.ModalStack.ToArray()
             };
-            foreach (var child in children.SelectMany(Pages))
+            foreach (var child in children.SelectMany(c => Pages(c, seen)))
             {
                 yield return child;
             }
