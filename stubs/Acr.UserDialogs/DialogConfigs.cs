@@ -13,10 +13,8 @@ namespace Acr.UserDialogs
 
     public enum MaskType
     {
-        Black,
         Clear,
-        Gradient,
-        None
+        Gradient
     }
 
     public class ConfirmConfig
@@ -56,21 +54,18 @@ namespace Acr.UserDialogs
 
         public bool Ok { get; }
         public string Text { get; }
-        public string Value => Text;
     }
 
     public class ActionSheetOption
     {
-        public ActionSheetOption(string text, Action action = null, string itemIcon = null)
+        public ActionSheetOption(string text, Action action = null)
         {
             Text = text;
             Action = action;
-            ItemIcon = itemIcon;
         }
 
         public string Text { get; set; }
         public Action Action { get; set; }
-        public string ItemIcon { get; set; }
     }
 
     public class ActionSheetConfig
@@ -80,12 +75,6 @@ namespace Acr.UserDialogs
         public ActionSheetOption Cancel { get; set; }
         public ActionSheetOption Destructive { get; set; }
         public IList<ActionSheetOption> Options { get; set; } = new List<ActionSheetOption>();
-
-        public ActionSheetConfig Add(string text, Action action = null, string itemIcon = null)
-        {
-            Options.Add(new ActionSheetOption(text, action, itemIcon));
-            return this;
-        }
     }
 
     public class DatePromptConfig
@@ -123,10 +112,5 @@ namespace Acr.UserDialogs
 
     public interface IProgressDialog : IDisposable
     {
-        string Title { get; set; }
-        int PercentComplete { get; set; }
-        bool IsShowing { get; }
-        void Show();
-        void Hide();
     }
 }
