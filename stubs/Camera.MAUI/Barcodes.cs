@@ -6,19 +6,7 @@ namespace Camera.MAUI
     /// <summary>The barcode formats a decoder can look for (the names ZXing gives them).</summary>
     public enum BarcodeFormat
     {
-        AZTEC,
-        CODABAR,
-        CODE_39,
-        CODE_93,
-        CODE_128,
-        DATA_MATRIX,
-        EAN_8,
-        EAN_13,
-        ITF,
-        PDF_417,
-        QR_CODE,
-        UPC_A,
-        UPC_E
+        DATA_MATRIX
     }
 
     /// <summary>What a decoder looks for.</summary>
@@ -35,8 +23,6 @@ namespace Camera.MAUI
     public class BarcodeResult
     {
         public string Text { get; set; }
-
-        public BarcodeFormat BarcodeFormat { get; set; }
     }
 
     /// <summary>Reads barcodes from an encoded image (PNG, JPEG, ...).</summary>

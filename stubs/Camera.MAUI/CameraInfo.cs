@@ -7,8 +7,6 @@ namespace Camera.MAUI
     /// <summary>A camera of the device.</summary>
     public class CameraInfo
     {
-        public string Name { get; set; }
-
         public List<Size> AvailableResolutions { get; } = new List<Size>();
     }
 }

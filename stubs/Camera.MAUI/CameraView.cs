@@ -21,7 +21,7 @@ namespace Camera.MAUI
         {
             if (!string.IsNullOrEmpty(FrameFile))
             {
-                this.Cameras.Add(new CameraInfo { Name = "Frame file", AvailableResolutions = { new Size(640, 480) } });
+                this.Cameras.Add(new CameraInfo { AvailableResolutions = { new Size(640, 480) } });
             }
         }
 

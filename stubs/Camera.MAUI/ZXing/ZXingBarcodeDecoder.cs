@@ -36,7 +36,7 @@ namespace Camera.MAUI.ZXing
             var results = this.readMultiple ? this.reader.DecodeMultiple(source) : new[] { this.reader.Decode(source) };
             return (results ?? Array.Empty<Result>())
                 .Where(r => r != null)
-                .Select(r => new BarcodeResult { Text = r.Text, BarcodeFormat = Enum.Parse<BarcodeFormat>(r.BarcodeFormat.ToString()) })
+                .Select(r => new BarcodeResult { Text = r.Text })
                 .ToArray();
         }
     }
