@@ -30,9 +30,6 @@ namespace CommunityToolkit.Maui.Views
         /// <summary>Raised when the popup has been shown.</summary>
         public event EventHandler<PopupOpenedEventArgs> Opened;
 
-        /// <summary>Raised when the popup has been closed.</summary>
-        public event EventHandler<PopupClosedEventArgs> Closed;
-
         /// <summary>Closes the popup with no result.</summary>
         public void Close() => this.Close(null);
 
@@ -44,7 +41,6 @@ namespace CommunityToolkit.Maui.Views
                 return;
             }
 
-            this.Closed?.Invoke(this, new PopupClosedEventArgs(result));
             this.closed?.TrySetResult(result);
         }
 
@@ -53,7 +49,7 @@ namespace CommunityToolkit.Maui.Views
             this.Parent ??= page;
             this.closed = new TaskCompletionSource<object>();
             openPopups.Add(this);
-            this.Opened?.Invoke(this, new PopupOpenedEventArgs(this));
+            this.Opened?.Invoke(this, new PopupOpenedEventArgs());
             return this.closed.Task;
         }
     }
