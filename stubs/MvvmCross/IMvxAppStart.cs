@@ -5,8 +5,6 @@ namespace MvvmCross.ViewModels
 {
     public interface IMvxAppStart
     {
-        bool IsStarted { get; }
-
         Task StartAsync();
     }
 }

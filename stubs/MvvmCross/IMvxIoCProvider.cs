@@ -6,16 +6,12 @@ namespace MvvmCross.IoC
     public interface IMvxIoCProvider
     {
         bool CanResolve<T>() where T : class;
-        bool CanResolve(Type type);
         T Resolve<T>() where T : class;
-        object Resolve(Type type);
         bool TryResolve<T>(out T resolved) where T : class;
-        bool TryResolve(Type type, out object resolved);
         T IoCConstruct<T>() where T : class;
         object IoCConstruct(Type type);
         void RegisterSingleton<TInterface>(TInterface theObject) where TInterface : class;
         void RegisterSingleton(Type tInterface, object theObject);
-        void RegisterSingleton<TInterface>(Func<TInterface> theConstructor) where TInterface : class;
         void RegisterType<TFrom, TTo>() where TFrom : class where TTo : class, TFrom;
         void LazyConstructAndRegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class;
         void LazyConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface;

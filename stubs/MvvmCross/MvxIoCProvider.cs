@@ -94,11 +94,6 @@ namespace MvvmCross.IoC
             Register(tInterface, () => theObject);
         }
 
-        public void RegisterSingleton<TInterface>(Func<TInterface> theConstructor) where TInterface : class
-        {
-            LazyConstructAndRegisterSingleton(theConstructor);
-        }
-
         public void RegisterType<TFrom, TTo>() where TFrom : class where TTo : class, TFrom
         {
             Register(typeof(TFrom), () => IoCConstruct(typeof(TTo)));

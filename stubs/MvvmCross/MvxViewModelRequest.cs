@@ -6,20 +6,13 @@ namespace MvvmCross.ViewModels
 {
     public class MvxViewModelRequest
     {
-        public MvxViewModelRequest()
-        {
-        }
-
         public MvxViewModelRequest(Type viewModelType, MvxBundle parameterBundle = null, MvxBundle presentationBundle = null)
         {
             ViewModelType = viewModelType;
-            ParameterValues = parameterBundle?.Data ?? new Dictionary<string, string>();
             PresentationValues = presentationBundle?.Data ?? new Dictionary<string, string>();
         }
 
         public Type ViewModelType { get; set; }
-
-        public IDictionary<string, string> ParameterValues { get; set; } = new Dictionary<string, string>();
 
         public IDictionary<string, string> PresentationValues { get; set; } = new Dictionary<string, string>();
     }

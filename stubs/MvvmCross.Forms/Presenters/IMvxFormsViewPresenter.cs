@@ -8,12 +8,9 @@ namespace MvvmCross.Forms.Presenters
     public interface IMvxFormsViewPresenter : IMvxViewPresenter
     {
         Application FormsApplication { get; set; }
-
-        IMvxFormsPagePresenter FormsPagePresenter { get; set; }
     }
 
     public interface IMvxFormsPagePresenter : IMvxViewPresenter
     {
-        IMvxFormsViewPresenter PlatformPresenter { get; set; }
     }
 }

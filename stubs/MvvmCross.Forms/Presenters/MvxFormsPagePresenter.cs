@@ -44,7 +44,7 @@ namespace MvvmCross.Forms.Presenters
             }
         }
 
-        public override async Task<bool> Close(IMvxViewModel viewModel)
+        public async Task<bool> Close(IMvxViewModel viewModel)
         {
             var navigation = CurrentNavigation();
             if (navigation == null)

@@ -19,7 +19,5 @@ namespace MvvmCross.Forms.Presenters
         public IMvxFormsPagePresenter FormsPagePresenter { get; set; }
 
         public override Task<bool> Show(MvxViewModelRequest request) => FormsPagePresenter.Show(request);
-
-        public override Task<bool> Close(IMvxViewModel viewModel) => FormsPagePresenter.Close(viewModel);
     }
 }

@@ -1,19 +1,15 @@
 // Stand-in for MvvmCross (Binding/BindingContext): a view's binding context, which holds its view model.
-using System;
 using MvvmCross.Base;
 
 namespace MvvmCross.Binding.BindingContext
 {
     public interface IMvxBindingContext : IMvxDataConsumer
     {
-        event EventHandler DataContextChanged;
     }
 
     public class MvxBindingContext : IMvxBindingContext
     {
         private object _dataContext;
-
-        public event EventHandler DataContextChanged;
 
         public object DataContext
         {
@@ -25,7 +21,6 @@ namespace MvvmCross.Binding.BindingContext
                     return;
                 }
                 _dataContext = value;
-                DataContextChanged?.Invoke(this, EventArgs.Empty);
             }
         }
     }

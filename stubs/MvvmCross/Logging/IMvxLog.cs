@@ -7,8 +7,6 @@ namespace MvvmCross.Logging
     {
         void Trace(string message);
         void Debug(string message);
-        void Info(string message);
-        void Warn(string message);
         void Error(string message);
     }
 
@@ -24,10 +22,6 @@ namespace MvvmCross.Logging
         public void Trace(string message) => Write("TRACE", message);
 
         public void Debug(string message) => Write("DEBUG", message);
-
-        public void Info(string message) => Write("INFO", message);
-
-        public void Warn(string message) => Write("WARN", message);
 
         public void Error(string message) => Write("ERROR", message);
 
