@@ -21,7 +21,6 @@ namespace MvvmCross.Plugin.File
 
     public interface IMvxFileStoreAsync
     {
-        Task<TryResult<byte[]>> TryReadBinaryFileAsync(string path, CancellationToken cancellationToken = default);
         Task WriteFileAsync(string path, byte[] contents, CancellationToken cancellationToken = default);
     }
 }
