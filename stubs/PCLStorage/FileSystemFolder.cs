@@ -22,8 +22,6 @@ namespace PCLStorage
 
     public interface IFile
     {
-        string Name { get; }
-        string Path { get; }
         Task DeleteAsync(CancellationToken cancellationToken = default);
         Task<string> ReadAllTextAsync();
         Task WriteAllTextAsync(string contents);
@@ -31,8 +29,6 @@ namespace PCLStorage
 
     public interface IFolder
     {
-        string Name { get; }
-        string Path { get; }
         Task<ExistenceCheckResult> CheckExistsAsync(string name, CancellationToken cancellationToken = default);
         Task<IFolder> CreateFolderAsync(string desiredName, CreationCollisionOption option, CancellationToken cancellationToken = default);
         Task<IFolder> GetFolderAsync(string name, CancellationToken cancellationToken = default);
@@ -45,10 +41,7 @@ namespace PCLStorage
         public FileSystemFolder(string path)
         {
             Path = path;
-            Name = System.IO.Path.GetFileName(path);
         }
-
-        public string Name { get; }
 
         public string Path { get; }
 
@@ -135,10 +128,7 @@ namespace PCLStorage
         public FileSystemFile(string path)
         {
             Path = path;
-            Name = System.IO.Path.GetFileName(path);
         }
-
-        public string Name { get; }
 
         public string Path { get; }
 
