@@ -67,7 +67,7 @@ namespace Plugin.BLE.Abstractions.Utils
 
         public Task ConnectToDeviceAsync(IDevice device, CancellationToken cancellationToken = default)
         {
-            return Task.FromException(new DeviceConnectionException(device?.Id ?? Guid.Empty, device?.Name, "No Bluetooth radio: the device cannot be reached."));
+            return Task.FromException(new DeviceConnectionException("No Bluetooth radio: the device cannot be reached."));
         }
 
         public Task DisconnectDeviceAsync(IDevice device)
@@ -77,7 +77,7 @@ namespace Plugin.BLE.Abstractions.Utils
 
         public Task<IDevice> ConnectToKnownDeviceAsync(Guid deviceGuid, CancellationToken cancellationToken = default)
         {
-            return Task.FromException<IDevice>(new DeviceConnectionException(deviceGuid, null, "No Bluetooth radio: the device cannot be reached."));
+            return Task.FromException<IDevice>(new DeviceConnectionException("No Bluetooth radio: the device cannot be reached."));
         }
     }
 }
