@@ -5,11 +5,6 @@ namespace Plugin.Geolocator.Abstractions
 {
     public class PositionEventArgs : EventArgs
     {
-        public PositionEventArgs(Position position)
-        {
-            Position = position;
-        }
-
         public Position Position { get; }
     }
 }
