@@ -30,10 +30,7 @@ namespace Plugin.InAppBilling.Abstractions
     {
         Unknown,
         Purchased,
-        Restored,
-        Canceled,
-        Refunded,
-        Failed
+        Restored
     }
 
     public enum ConsumptionState
