@@ -74,14 +74,6 @@ namespace Prism.Events
             }
         }
 
-        public virtual bool Contains(SubscriptionToken token)
-        {
-            lock (_subscriptions)
-            {
-                return _subscriptions.Any(s => s.Token.Equals(token));
-            }
-        }
-
         private sealed class Subscription
         {
             public Subscription(SubscriptionToken token, Delegate action, ThreadOption threadOption)

@@ -5,8 +5,6 @@ namespace Prism.Events
 {
     public class PubSubEvent : EventBase
     {
-        public SubscriptionToken Subscribe(Action action) => Subscribe(action, ThreadOption.PublisherThread);
-
         public virtual SubscriptionToken Subscribe(Action action, ThreadOption threadOption, bool keepSubscriberReferenceAlive = false)
         {
             return InternalSubscribe(action, threadOption);

@@ -1,6 +1,5 @@
-// Stand-in for Prism.Core (Mvvm/BindableBase): INotifyPropertyChanged with SetProperty and RaisePropertyChanged.
+// Stand-in for Prism.Core (Mvvm/BindableBase): INotifyPropertyChanged with RaisePropertyChanged.
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
@@ -10,17 +9,6 @@ namespace Prism.Mvvm
     public abstract class BindableBase : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
-
-        protected virtual bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
-        {
-            if (EqualityComparer<T>.Default.Equals(storage, value))
-            {
-                return false;
-            }
-            storage = value;
-            RaisePropertyChanged(propertyName);
-            return true;
-        }
 
         protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
