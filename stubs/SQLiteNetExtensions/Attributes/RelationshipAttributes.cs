@@ -12,39 +12,36 @@ namespace SQLiteNetExtensions.Attributes
         None = 0,
         CascadeRead = 1,
         CascadeInsert = 2,
-        CascadeDelete = 4,
-        All = CascadeRead | CascadeInsert | CascadeDelete
+        CascadeDelete = 4
     }
 
     [AttributeUsage(AttributeTargets.Property)]
     public abstract class RelationshipAttribute : IgnoreAttribute
     {
-        protected RelationshipAttribute(string foreignKey, string inverseForeignKey, string inverseProperty)
+        protected RelationshipAttribute(string foreignKey, string inverseForeignKey)
         {
             ForeignKey = foreignKey;
             InverseForeignKey = inverseForeignKey;
-            InverseProperty = inverseProperty;
         }
 
         public string ForeignKey { get; }
         public string InverseForeignKey { get; }
-        public string InverseProperty { get; }
         public CascadeOperation CascadeOperations { get; set; }
         public bool ReadOnly { get; set; }
     }
 
     public class OneToManyAttribute : RelationshipAttribute
     {
-        public OneToManyAttribute(string inverseForeignKey = null, string inverseProperty = null)
-            : base(null, inverseForeignKey, inverseProperty)
+        public OneToManyAttribute(string inverseForeignKey = null)
+            : base(null, inverseForeignKey)
         {
         }
     }
 
     public class ManyToOneAttribute : RelationshipAttribute
     {
-        public ManyToOneAttribute(string foreignKey = null, string inverseProperty = null)
-            : base(foreignKey, null, inverseProperty)
+        public ManyToOneAttribute(string foreignKey = null)
+            : base(foreignKey, null)
         {
         }
     }
@@ -53,7 +50,7 @@ namespace SQLiteNetExtensions.Attributes
     public class TextBlobAttribute : RelationshipAttribute
     {
         public TextBlobAttribute(string textProperty)
-            : base(null, null, null)
+            : base(null, null)
         {
             TextProperty = textProperty;
         }
