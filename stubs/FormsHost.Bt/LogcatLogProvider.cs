@@ -22,10 +22,6 @@ namespace FormsHost.Bt
 
             public void Debug(string message) => Logcat.Write("D", _tag, message);
 
-            public void Info(string message) => Logcat.Write("I", _tag, message);
-
-            public void Warn(string message) => Logcat.Write("W", _tag, message);
-
             public void Error(string message) => Logcat.Write("E", _tag, message);
         }
     }
