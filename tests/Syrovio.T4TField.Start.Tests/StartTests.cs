@@ -45,9 +45,9 @@ namespace Syrovio.T4TField.Start.Tests
             _program.Type("3", "[3] button: Accept");
             _program.Type("3", "GTIN: 4019999000041");
             _program.Type("6", "Continue?");
-            Assert.Contains("[5] slider: 100 (60 to 100)", _program.Type("1", "Programming Mode"));
-            Assert.Contains("[4] tap: 3200 Lumen | 560mA", _program.Type("5 80", "slider: 80"));
-            _program.Type("7", "[3] button: Accept");
+            Assert.Contains("[2] slider: 100 (60 to 100)", _program.Type("1", "Programming Mode"));
+            Assert.Contains("3200 Lumen\n560mA\n[2] slider: 80", _program.Type("2 80", "slider: 80"));
+            _program.Type("4", "[3] button: Accept");
             _program.Type("3", "+++ The ECG device was programmed +++");
             _program.Type("1", "Programming Mode");
 
@@ -87,6 +87,25 @@ namespace Syrovio.T4TField.Start.Tests
             Assert.Contains("[4] button: UC WRITE\n", copied);
             _program.Type("4", "[3] button: Accept");
             Assert.DoesNotContain("Operation failed", _program.Type("3", "=== Copy/Clone ===").Substring(copied.Length));
+            _program.Type("back", "=== Home ===");
+        }
+
+        /// <summary>
+        /// On the lock-memory page a service code is added, then deleted through the delete button of its row.
+        /// </summary>
+        [Fact]
+        public void ServiceCodeIsAddedAndDeletedOnTheLockMemoryPage()
+        {
+            _program.Type("1", "Lock Memory");
+            _program.Type("2", "=== Parameters ===");
+            _program.Type("2", "[7] button: Save");
+            _program.Type("1 Gate", "entry \"Description\": Gate");
+            for (var i = 2; i <= 5; i++)
+                _program.Type($"{i} {i}", $"[{i}] entry \"Code\": {i}");
+            Assert.Contains("[4] tap: File: delete.png", _program.Type("7", "| Gate |"));
+            _program.Type("4", "delete the password?: Gate?");
+            var deleted = _program.Type("1", "=== Parameters ===");
+            Assert.DoesNotContain("Gate", deleted.Substring(deleted.LastIndexOf("=== Parameters ===", StringComparison.Ordinal)));
             _program.Type("back", "=== Home ===");
         }
 

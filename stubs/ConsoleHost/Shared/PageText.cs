@@ -9,8 +9,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Windows.Input;
 
 #if FORMSHOST
@@ -106,21 +108,23 @@ namespace MauiHost
 
         private static string TitleOf(Page page) => string.IsNullOrEmpty(page.Title) ? "(" + page.GetType().Name + ")" : page.Title;
 
-        private void Children(Element element, bool quiet)
+        private void Children(Element element, bool quiet, bool nested = false)
         {
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
-                this.Walk(child, quiet);
+                this.Walk(child, quiet, nested);
         }
 
         /// <param name="quiet">Inside a tappable item whose text already shows the labels.</param>
-        private void Walk(Element element, bool quiet)
+        /// <param name="nested">Inside a list row: its labels stay quiet, but the tap gestures in it are tappable on their own.</param>
+        private void Walk(Element element, bool quiet, bool nested = false)
         {
-            if (element is VisualElement visual && !visual.IsVisible)
+            if (element is VisualElement visual && (!visual.IsVisible || InZeroRow(visual)))
                 return;
-            if (element is View view && !quiet && TapOf(view) is Action tapped)
+            if (element is View view && (!quiet || nested) && TapOf(view) is Action tapped)
             {
                 this.Tap("tap: " + TextOf(view), _ => tapped());
                 quiet = true;
+                nested = false;
             }
             switch (element)
             {
@@ -215,6 +219,14 @@ namespace MauiHost
                 case ItemsView items:
                     this.Items(items);
                     return;
+                case WebView web:
+                    // the page the app hands in as HTML, as its text; a web address as it is
+                    if (web.Source is HtmlWebViewSource html && html.Html != null)
+                        foreach (var line in HtmlText(html.Html))
+                            this.Line(line);
+                    else if (web.Source is UrlWebViewSource url)
+                        this.Line("(web page: " + url.Url + ")");
+                    return;
             }
 #if MAUIHOST
             if (element is View custom && custom.GetType().Assembly != typeof(View).Assembly && custom.GetType().GetProperty("Current") is PropertyInfo current && current.CanWrite)
@@ -226,7 +238,7 @@ namespace MauiHost
                 return;
             }
 #endif
-            this.Children(element, quiet);
+            this.Children(element, quiet, nested);
         }
 
         private void Picker(Picker picker)
@@ -321,12 +333,29 @@ namespace MauiHost
                 case ViewCell view when view.View != null:
                     if (!view.View.IsVisible)
                         return;
+                    // A tap gesture over the whole row (on the cell's view or the one view it holds) gets the row's
+                    // tap too; the buttons and gestures inside the row and the cell's menu items are tappable on their own.
+                    var row = view.View;
+                    while (TapOf(row) == null && ((IElementController)row).LogicalChildren.Count == 1 && ((IElementController)row).LogicalChildren[0] is View inner && inner.IsVisible)
+                        row = inner;
+                    var whole = TapOf(row);
                     this.Tap("item: " + TextOf(view.View) + Off(cell.IsEnabled), _ =>
                     {
-                        if (cell.IsEnabled)
-                            tapped();
+                        if (!cell.IsEnabled)
+                            return;
+                        tapped();
+                        whole?.Invoke();
                     });
-                    this.Walk(view.View, true);
+                    foreach (var menu in cell.ContextActions.ToList())
+                        this.Tap("menu: " + menu.Text + Off(menu.IsEnabled), _ =>
+                        {
+                            if (menu.IsEnabled)
+                                ((IMenuItemController)menu).Activate();
+                        });
+                    if (whole == null)
+                        this.Walk(view.View, true, true);
+                    else
+                        this.Children(row, true, true);
                     return;
             }
         }
@@ -409,7 +438,8 @@ namespace MauiHost
                         gestures.ForEach(g => Internals.Call(g, "SendTapped", view, null));
 #endif
                 };
-            if (view is Button || view.GetType().Assembly == typeof(View).Assembly)
+            // a control that holds its own slider (a wheel drawn as one) runs its Command with the slider's value, not on a tap
+            if (view is Button || view.GetType().Assembly == typeof(View).Assembly || HoldsSlider(view))
                 return null;
             var property = view.GetType().GetProperty("TappingCommand") ?? view.GetType().GetProperty("TappedCommand") ?? view.GetType().GetProperty("Command");
             if (property?.GetValue(view) is ICommand command)
@@ -424,6 +454,28 @@ namespace MauiHost
             return null;
         }
 
+        private static bool HoldsSlider(Element element) =>
+            ((IElementController)element).LogicalChildren.Any(child => child is Slider || HoldsSlider(child));
+
+        /// <summary>A view in a grid row of height 0: the phone shows nothing of it.</summary>
+        private static bool InZeroRow(VisualElement visual)
+        {
+            if (!(visual.Parent is Grid grid) || Grid.GetRowSpan(visual) != 1 || Grid.GetRow(visual) >= grid.RowDefinitions.Count)
+                return false;
+            var height = grid.RowDefinitions[Grid.GetRow(visual)].Height;
+            return height.IsAbsolute && height.Value == 0;
+        }
+
+        /// <summary>The text lines of an HTML page, as the web view shows them (tags, scripts and styles left out).</summary>
+        private static IEnumerable<string> HtmlText(string html)
+        {
+            var text = Regex.Replace(html, @"\s+", " ");
+            text = Regex.Replace(text, @"<(script|style)\b.*?</\1\s*>|<!--.*?-->", string.Empty, RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, @"<(br|/?p|/?div|/?h[1-6]|/?li|/?tr|/?table|/?ul|/?ol)\b[^>]*>", "\n", RegexOptions.IgnoreCase);
+            text = WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]*>", string.Empty));
+            return text.Split('\n').Select(line => line.Trim()).Where(line => line.Length > 0);
+        }
+
         private static string LabelText(Label label) =>
             label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
 
@@ -433,7 +485,7 @@ namespace MauiHost
             var texts = new List<string>();
             void Collect(Element e)
             {
-                if (e is VisualElement visual && !visual.IsVisible)
+                if (e is VisualElement visual && (!visual.IsVisible || InZeroRow(visual)))
                     return;
                 if (e is Label label)
                     texts.Add(LabelText(label));
