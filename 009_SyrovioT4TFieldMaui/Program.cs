@@ -26,6 +26,8 @@ namespace Syrovio.T4TField.Maui
         public static int Main(string[] args)
         {
             Host.Init();
+            // the phone's camera: its frames come from the image file the setting T4T_CAMERA_IMAGE names
+            Camera.MAUI.CameraView.FrameFile = Environment.GetEnvironmentVariable("T4T_CAMERA_IMAGE");
             // the phone's log (logcat): the backend's trace goes to logcat.txt in the data folder
             System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(Path.Combine(Host.DataFolder, "logcat.txt")));
             System.Diagnostics.Trace.AutoFlush = true;
