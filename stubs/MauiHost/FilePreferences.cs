@@ -1,11 +1,14 @@
-// Stand-in for the Android shared preferences behind MAUI's Preferences (IPreferences): the values are kept in
-// preferences.json in the host's data folder, one set per shared name.
+// Stand-in for the Android shared preferences behind MAUI's Preferences (IPreferences). The default set is the app's
+// default shared preferences, which Plugin.Settings (CrossSettings.Current) keeps too on the phone: its values are read
+// and written there, and preferences.json in the host's data folder lists their keys (for Clear); the values of the
+// other shared names are kept in preferences.json, one set per name.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text.Json;
 using Microsoft.Maui.Storage;
+using Plugin.Settings;
 
 namespace MauiHost
 {
@@ -24,6 +27,8 @@ namespace MauiHost
 
         public bool ContainsKey(string key, string sharedName = null)
         {
+            if (sharedName == null)
+                return CrossSettings.Current.GetValueOrDefault<object>(key, null) != null;
             lock (this._sets)
                 return this.Set(sharedName).ContainsKey(key);
         }
@@ -32,6 +37,8 @@ namespace MauiHost
         {
             lock (this._sets)
             {
+                if (sharedName == null)
+                    CrossSettings.Current.AddOrUpdateValue<object>(key, null);
                 this.Set(sharedName).Remove(key);
                 this.Save();
             }
@@ -41,6 +48,9 @@ namespace MauiHost
         {
             lock (this._sets)
             {
+                if (sharedName == null)
+                    foreach (var key in this.Set(null).Keys)
+                        CrossSettings.Current.AddOrUpdateValue<object>(key, null);
                 this.Set(sharedName).Clear();
                 this.Save();
             }
@@ -50,8 +60,12 @@ namespace MauiHost
         {
             lock (this._sets)
             {
+                if (sharedName == null)
+                    CrossSettings.Current.AddOrUpdateValue(key, value);
                 if (value == null)
                     this.Set(sharedName).Remove(key);
+                else if (sharedName == null)
+                    this.Set(null)[key] = string.Empty;
                 else
                     this.Set(sharedName)[key] = value switch
                     {
@@ -66,6 +80,8 @@ namespace MauiHost
 
         public T Get<T>(string key, T defaultValue, string sharedName = null)
         {
+            if (sharedName == null)
+                return this.ContainsKey(key) ? CrossSettings.Current.GetValueOrDefault(key, defaultValue) : defaultValue;
             string text;
             lock (this._sets)
             {
