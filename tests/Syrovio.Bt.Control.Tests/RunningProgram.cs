@@ -2,11 +2,11 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using FormsHost;
 using Xamarin.Forms;
+using Syrovio.Tests;
 using Xunit;
 
 namespace Syrovio.Bt.Control.Tests
@@ -18,7 +18,7 @@ namespace Syrovio.Bt.Control.Tests
     public sealed class RunningProgram : IDisposable
     {
         private readonly BlockingCollection<string> _input = new BlockingCollection<string>();
-        private readonly Output _output = new Output();
+        private readonly ScreenOutput _output = new ScreenOutput();
         private readonly Thread _program;
         private int _exitCode = -1;
 
@@ -28,7 +28,7 @@ namespace Syrovio.Bt.Control.Tests
             Environment.SetEnvironmentVariable("SYROVIO_DATA", Path.Combine(Folder, "data"));
             Environment.SetEnvironmentVariable("SYROVIO_SETTINGS_DIR", Path.Combine(Folder, "settings"));
             Environment.SetEnvironmentVariable("HOME", Path.Combine(Folder, "home"));
-            Console.SetIn(new Input(_input));
+            Console.SetIn(new ScreenInput(_input));
             Console.SetOut(_output);
             _program = new Thread(() => _exitCode = Program.Main(Array.Empty<string>())) { IsBackground = true };
             _program.Start();
@@ -171,37 +171,6 @@ namespace Syrovio.Bt.Control.Tests
         {
             var screen = Screen;
             return screen.LastIndexOf("(loading: ", StringComparison.Ordinal) > screen.LastIndexOf("(loading ends)", StringComparison.Ordinal);
-        }
-
-        private sealed class Input : TextReader
-        {
-            private readonly BlockingCollection<string> _lines;
-
-            public Input(BlockingCollection<string> lines) => _lines = lines;
-
-            public override string ReadLine() => _lines.TryTake(out var line, Timeout.Infinite) ? line : null;
-        }
-
-        private sealed class Output : TextWriter
-        {
-            private readonly StringBuilder _text = new StringBuilder();
-
-            public override Encoding Encoding => Encoding.UTF8;
-
-            public string Text
-            {
-                get { lock (_text) return _text.ToString(); }
-            }
-
-            public override void Write(char value)
-            {
-                lock (_text) _text.Append(value);
-            }
-
-            public override void Write(string value)
-            {
-                lock (_text) _text.Append(value);
-            }
         }
     }
 

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using System.Text;
 using System.Threading;
+using Syrovio.Tests;
 using Xunit;
 
 namespace Syrovio.T4TField.Start.Tests
@@ -14,7 +14,7 @@ namespace Syrovio.T4TField.Start.Tests
     public sealed class RunningProgram : IDisposable
     {
         private readonly BlockingCollection<string> _input = new BlockingCollection<string>();
-        private readonly Output _output = new Output();
+        private readonly ScreenOutput _output = new ScreenOutput();
         private readonly Thread _program;
         private int _exitCode = -1;
 
@@ -24,7 +24,7 @@ namespace Syrovio.T4TField.Start.Tests
             Environment.SetEnvironmentVariable("SYROVIO_DATA", Folder);
             Environment.SetEnvironmentVariable("SYROVIO_DATA_DIR", Path.Combine(Folder, "db"));
             Environment.SetEnvironmentVariable("SYROVIO_SETTINGS_DIR", Folder);
-            Console.SetIn(new Input(_input));
+            Console.SetIn(new ScreenInput(_input));
             Console.SetOut(_output);
             _program = new Thread(() => _exitCode = Maui.Program.Main(Array.Empty<string>())) { IsBackground = true };
             _program.Start();
@@ -58,37 +58,6 @@ namespace Syrovio.T4TField.Start.Tests
             Assert.True(_program.Join(TimeSpan.FromSeconds(30)), _output.Text);
             Assert.Equal(0, _exitCode);
             Directory.Delete(Folder, true);
-        }
-
-        private sealed class Input : TextReader
-        {
-            private readonly BlockingCollection<string> _lines;
-
-            public Input(BlockingCollection<string> lines) => _lines = lines;
-
-            public override string ReadLine() => _lines.TryTake(out var line, Timeout.Infinite) ? line : null;
-        }
-
-        private sealed class Output : TextWriter
-        {
-            private readonly StringBuilder _text = new StringBuilder();
-
-            public override Encoding Encoding => Encoding.UTF8;
-
-            public string Text
-            {
-                get { lock (_text) return _text.ToString(); }
-            }
-
-            public override void Write(char value)
-            {
-                lock (_text) _text.Append(value);
-            }
-
-            public override void Write(string value)
-            {
-                lock (_text) _text.Append(value);
-            }
         }
     }
 
