@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -17,10 +16,7 @@ namespace Syrovio.Bt.Control.Tests
     /// </summary>
     public sealed class RunningProgram : IDisposable
     {
-        private readonly BlockingCollection<string> _input = new BlockingCollection<string>();
-        private readonly ScreenOutput _output = new ScreenOutput();
-        private readonly Thread _program;
-        private int _exitCode = -1;
+        private readonly ConsoleProgram _program;
 
         public RunningProgram()
         {
@@ -28,17 +24,14 @@ namespace Syrovio.Bt.Control.Tests
             Environment.SetEnvironmentVariable("SYROVIO_DATA", Path.Combine(Folder, "data"));
             Environment.SetEnvironmentVariable("SYROVIO_SETTINGS_DIR", Path.Combine(Folder, "settings"));
             Environment.SetEnvironmentVariable("HOME", Path.Combine(Folder, "home"));
-            Console.SetIn(new ScreenInput(_input));
-            Console.SetOut(_output);
-            _program = new Thread(() => _exitCode = Program.Main(Array.Empty<string>())) { IsBackground = true };
-            _program.Start();
+            _program = new ConsoleProgram(Program.Main);
             Settle(0);
         }
 
         public string Folder { get; }
 
         /// <summary>All that the screen printed so far.</summary>
-        public string Screen => _output.Text;
+        public string Screen => _program.Text;
 
         /// <summary>The page (or dialog) printed last.</summary>
         public string Page
@@ -57,7 +50,7 @@ namespace Syrovio.Bt.Control.Tests
             foreach (var line in lines)
             {
                 var before = Screen.Length;
-                _input.Add(line);
+                _program.Type(line);
                 Settle(before);
             }
             return Screen.Substring(start);
@@ -105,20 +98,11 @@ namespace Syrovio.Bt.Control.Tests
         public T ViewModel<T>() where T : class => OnMain(() => Task.FromResult(
             Pages(Application.Current.MainPage, new System.Collections.Generic.HashSet<Page>()).Select(p => p.BindingContext).OfType<T>().FirstOrDefault()));
 
-        /// <summary>Ends the program (`quit`) and returns its exit code.</summary>
-        public int Quit()
-        {
-            _input.Add("quit");
-            _input.CompleteAdding();
-            Assert.True(_program.Join(TimeSpan.FromSeconds(30)), "the program did not end:\n" + Screen);
-            return _exitCode;
-        }
-
         public void Dispose()
         {
-            if (!_input.IsAddingCompleted)
+            if (!_program.HasEnded)
             {
-                Quit();
+                _program.Quit();
             }
             Directory.Delete(Folder, true);
         }

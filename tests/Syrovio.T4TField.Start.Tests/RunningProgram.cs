@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Threading;
 using Syrovio.Tests;
@@ -13,10 +12,7 @@ namespace Syrovio.T4TField.Start.Tests
     /// </summary>
     public sealed class RunningProgram : IDisposable
     {
-        private readonly BlockingCollection<string> _input = new BlockingCollection<string>();
-        private readonly ScreenOutput _output = new ScreenOutput();
-        private readonly Thread _program;
-        private int _exitCode = -1;
+        private readonly ConsoleProgram _program;
 
         public RunningProgram()
         {
@@ -24,10 +20,7 @@ namespace Syrovio.T4TField.Start.Tests
             Environment.SetEnvironmentVariable("SYROVIO_DATA", Folder);
             Environment.SetEnvironmentVariable("SYROVIO_DATA_DIR", Path.Combine(Folder, "db"));
             Environment.SetEnvironmentVariable("SYROVIO_SETTINGS_DIR", Folder);
-            Console.SetIn(new ScreenInput(_input));
-            Console.SetOut(_output);
-            _program = new Thread(() => _exitCode = Maui.Program.Main(Array.Empty<string>())) { IsBackground = true };
-            _program.Start();
+            _program = new ConsoleProgram(Maui.Program.Main);
             Type("2", "[3] button: No");
             AtStart = Type("3", "Luminaire Information");
         }
@@ -40,23 +33,20 @@ namespace Syrovio.T4TField.Start.Tests
         /// <summary>Types a line, then waits until the screen shows <paramref name="shown"/>; returns all it printed.</summary>
         public string Type(string line, string shown)
         {
-            var from = _output.Text.Length;
-            _input.Add(line);
+            var from = _program.Text.Length;
+            _program.Type(line);
             var deadline = DateTime.UtcNow.AddSeconds(60);
-            while (!_output.Text.Substring(from).Contains(shown) && DateTime.UtcNow < deadline)
+            while (!_program.Text.Substring(from).Contains(shown) && DateTime.UtcNow < deadline)
                 Thread.Sleep(100);
             Thread.Sleep(300);
-            var text = _output.Text;
+            var text = _program.Text;
             Assert.True(text.Substring(from).Contains(shown), text);
             return text;
         }
 
         public void Dispose()
         {
-            _input.Add("quit");
-            _input.CompleteAdding();
-            Assert.True(_program.Join(TimeSpan.FromSeconds(30)), _output.Text);
-            Assert.Equal(0, _exitCode);
+            Assert.Equal(0, _program.Quit());
             Directory.Delete(Folder, true);
         }
     }
