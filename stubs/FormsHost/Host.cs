@@ -2,7 +2,6 @@
 // device info, system resources, alert handling and the dialogs of Acr.UserDialogs in place, and makes the calling thread the app's main thread.
 using ConsoleHost;
 using System;
-using System.IO;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -23,10 +22,7 @@ namespace FormsHost
         {
             if (Loop != null)
                 return;
-            DataFolder = Environment.GetEnvironmentVariable("SYROVIO_DATA");
-            if (string.IsNullOrEmpty(DataFolder))
-                DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SyrovioBt");
-            Directory.CreateDirectory(DataFolder);
+            DataFolder = AppFolder.Create("SyrovioBt");
 
             Screen.Input = new TextScreen();
             Device.PlatformServices = new PlatformServices(Loop);

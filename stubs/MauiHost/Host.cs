@@ -2,7 +2,6 @@
 // Essentials services the platform gives, the dialogs of Acr.UserDialogs, and the calling thread made the main thread.
 using ConsoleHost;
 using System;
-using System.IO;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
@@ -32,10 +31,7 @@ namespace MauiHost
         {
             if (Loop != null)
                 return;
-            DataFolder = Environment.GetEnvironmentVariable("SYROVIO_DATA");
-            if (string.IsNullOrEmpty(DataFolder))
-                DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "T4TField");
-            Directory.CreateDirectory(DataFolder);
+            DataFolder = AppFolder.Create("T4TField");
 
             Screen.Input = new TextScreen();
             DispatcherProvider.SetCurrent(new Dispatcher(Loop));
