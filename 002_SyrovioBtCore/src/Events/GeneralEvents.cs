@@ -4,6 +4,7 @@ using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 
 namespace Syrovio.Bt.Core.Events
 {
+    public class OnLanguageChangedEvent : PubSubEvent { }
     public class OnDataChangedEvent : PubSubEvent { }
     public class OnConnectivityChangedEvent : PubSubEvent<bool>
     {

@@ -7,7 +7,7 @@ using System;
 using System.Globalization;
 using Xamarin.Forms;
 
-namespace Syrovio.Xamarin.Core.Converters
+namespace Syrovio.Bt.Core.Converters
 {
     public class NullReferenceToBooleanConverter : IValueConverter
     {
