@@ -1,7 +1,7 @@
 using System.Windows.Input;
-using Xamarin.Forms;
+using Microsoft.Maui.Controls;
 
-namespace Syrovio.T4TField.Controls
+namespace Syrovio.T4TField.Maui.Controls
 {
     public class ListViewEx : ListView
     {

@@ -2,9 +2,9 @@
  * Finds a view's position by adding its X and Y to those of each ancestor while walking up the
  * parent chain; the topmost element's own offset is not added.
  */
-using Xamarin.Forms;
+using Microsoft.Maui.Controls;
 
-namespace Syrovio.T4TField.Utils
+namespace Syrovio.T4TField.Maui.Utils
 {
     public static class ViewUtils
     {

@@ -1,4 +1,4 @@
-namespace Syrovio.T4TField.Controls.SliderWheel
+namespace Syrovio.T4TField.Maui.Controls.SliderWheel
 {
     /// <summary>
     /// SliderWheel constants.
