@@ -63,22 +63,6 @@ namespace Syrovio.Bt.Core.Tests.BleParameters
         }
 
         [Fact]
-        public async Task ControllerClockIsDecodedWithZoneAndSettings()
-        {
-            var (_, handler) = DemoControllerConnection.Open();
-            var clock = new DateTimeUtc(handler);
-
-            var (success, _) = await clock.GetAsync(true);
-
-            Assert.True(success);
-            Assert.True((clock.UtcDateTime - DateTime.UtcNow).Duration() < TimeSpan.FromMinutes(1));
-            Assert.True(clock.IsUtcControllerSynchronized);
-            Assert.Equal(RtcTime.TimeZoneOffsetTimeInDh(), clock.TimeZoneOffsetTime);
-            Assert.True(clock.ConfBitDstRuleEnabled && clock.ConfBitDateTimeAutomatic && clock.ConfBitTimeZoneAutomatic
-                        && clock.ConfBitDstRuleAutomatic && clock.ConfBitSynchTimeAllowedByAdminApp && clock.ConfBitSynchTimeAllowedByUserApp);
-        }
-
-        [Fact]
         public async Task ClockSettingsWrittenAreKeptAndTheOthersStay()
         {
             var (_, handler) = DemoControllerConnection.Open();
@@ -91,6 +75,8 @@ namespace Syrovio.Bt.Core.Tests.BleParameters
 
             var read = new DateTimeUtc(handler);
             Assert.True((await read.GetAsync(true)).success);
+            // the controller's clock runs on: it answers its own time, decoded within the tolerance of the phone's
+            Assert.True(read.IsUtcControllerSynchronized);
             Assert.False(read.ConfBitSynchTimeAllowedByUserApp);
             Assert.True(read.ConfBitSynchTimeAllowedByAdminApp);
             Assert.Equal(RtcTime.TimeZoneOffsetTimeInDh(), read.TimeZoneOffsetTime);

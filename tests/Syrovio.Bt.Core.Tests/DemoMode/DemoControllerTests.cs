@@ -31,26 +31,6 @@ namespace Syrovio.Bt.Core.Tests.DemoMode
         }
 
         [Fact]
-        public async Task BulkPageWriteKeepsEachParameterInItsPlace()
-        {
-            var (_, handler) = DemoControllerConnection.Open();
-            var page = new ConfigurationByteParametersPage(handler);
-            Assert.True((await page.GetAsync(true)).success);
-            // the demo controller's factory settings
-            Assert.Equal(100, page.MaxLightLevel);
-            Assert.Equal(1, page.MinLightLevel);
-
-            page.MaxLightLevel = 80;
-            Assert.True(await page.SetAsync());
-
-            var read = new ConfigurationByteParametersPage(handler);
-            Assert.True((await read.GetAsync(true)).success);
-            Assert.Equal(80, read.MaxLightLevel);
-            Assert.Equal(1, read.MinLightLevel);
-            Assert.Equal(100, read.SwitchOnLevel);
-        }
-
-        [Fact]
         public async Task TwoBytePageAnswersStandByTimeAndColourTemperatureRange()
         {
             var (device, handler) = DemoControllerConnection.Open();

@@ -58,9 +58,10 @@ namespace Syrovio.Bt.Core.Tests.Import
         {
             var phone = await ImportAsync(AppType.Config, new ControllerInfo { Id = Guid.NewGuid(), Name = "Backed up" }, checksumOk: false);
 
-            // not plain: the app asks for the backup's password, cancelled here
-            await Task.Delay(500);
-            Assert.False(phone.Alerted.IsCompleted);
+            // not plain: the app asks for the backup's password (cancelled here) before any alert
+            var answer = await Task.WhenAny(phone.Prompted, phone.Alerted).WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.Same(phone.Prompted, answer);
+            Assert.Equal(AppResources.DatabasePassword, await phone.Prompted);
             Assert.Empty(await new KnownControllersDataStore(_appDatabase).LoadAllAsync());
         }
 

@@ -11,12 +11,13 @@ using Syrovio.Bt.Core.Contracts;
 namespace Syrovio.Bt.Core.Tests.Import
 {
     /// <summary>
-    /// What the phone gives the import: the app flavour, dialogs that answer yes and note each alert, file access,
-    /// and SHA-1 (a backup here is never encrypted).
+    /// What the phone gives the import: the app flavour, dialogs that answer yes, note each alert and cancel the
+    /// password prompt, file access, and SHA-1 (a backup here is never encrypted).
     /// </summary>
     internal sealed class PhoneServices : MvxFileStoreBase, IAppInfo, IUserDialogs, ILuxEyeFileStoreAsync, ICryptographyService
     {
         private readonly TaskCompletionSource<string> _alert = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+        private readonly TaskCompletionSource<string> _prompt = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
 
         public PhoneServices(AppType appType) => AppType = appType;
 
@@ -39,6 +40,15 @@ namespace Syrovio.Bt.Core.Tests.Import
         {
             Confirmations.Add(message);
             return Task.FromResult(true);
+        }
+
+        /// <summary>The first prompt shown, answered with cancel.</summary>
+        public Task<string> Prompted => _prompt.Task;
+
+        public Task<PromptResult> PromptAsync(string message, string title = null, string okText = null, string cancelText = null, string placeholder = "", InputType inputType = InputType.Default, CancellationToken? cancelToken = null)
+        {
+            _prompt.TrySetResult(message);
+            return Task.FromResult(new PromptResult(false, string.Empty));
         }
 
         public Task<TryResult<byte[]>> TryReadStreamAsBinaryAsync(Stream inputStream) => TryReadStreamAsBinaryAsync(inputStream, CancellationToken.None);
@@ -68,8 +78,6 @@ namespace Syrovio.Bt.Core.Tests.Import
         public byte[] Decrypt(byte[] encryptedData, string encryptionPassword) => throw new NotSupportedException();
         public Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null) => throw new NotSupportedException();
         public Task<bool> ConfirmAsync(ConfirmConfig config, CancellationToken? cancelToken = null) => throw new NotSupportedException();
-        public Task<PromptResult> PromptAsync(string message, string title = null, string okText = null, string cancelText = null, string placeholder = "", InputType inputType = InputType.Default, CancellationToken? cancelToken = null)
-            => Task.FromResult(new PromptResult(false, string.Empty));
         public Task<PromptResult> PromptAsync(PromptConfig config, CancellationToken? cancelToken = null) => throw new NotSupportedException();
         public IDisposable ActionSheet(ActionSheetConfig config) => throw new NotSupportedException();
         public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons) => throw new NotSupportedException();
