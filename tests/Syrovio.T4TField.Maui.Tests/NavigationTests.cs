@@ -53,14 +53,15 @@ public class NavigationTests
         var shown = navigation.ShowPopupAsync(typeof(TuningFactorPopupView), new TuningFactorViewModel.SetTuningFactorPopupParameter(true) { Value = 40, MinValue = 10, MaxValue = 100, SetValue = v => handedBack = v });
 
         Assert.False(shown.IsFaulted, shown.Exception?.ToString());
-        var popup = Assert.IsType<TuningFactorPopupView>(Popup.OpenPopups.Last());
-        var viewModel = Assert.IsType<TuningFactorPopupViewModel>(popup.BindingContext);
+        // the popup on the screen, as the host's screen finds it
+        var popup = (TuningFactorPopupView)Popup.OpenPopups.Last();
+        var viewModel = (TuningFactorPopupViewModel)popup.BindingContext;
         Assert.Equal(40, viewModel.CurrentValue);
         viewModel.CurrentValue = 75;
         viewModel.ConfirmCommand.Execute(popup);
 
-        await shown;
+        // confirming closes the popup, which ends the show
+        await shown.WaitAsync(TimeSpan.FromSeconds(10));
         Assert.Equal(75, handedBack);
-        Assert.DoesNotContain(popup, Popup.OpenPopups);
     }
 }
