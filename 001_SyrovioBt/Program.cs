@@ -4,7 +4,8 @@
  * code and stay out of the build. This does what they do: Forms.Init and the dialogs (FormsHost.Host.Init), the
  * registrations of Setup and DroidSetup (with stand-ins from stubs/FormsHost.Bt where only Android code implements
  * the service), PlatformMvxApp's Initialize and PlatformFormsApp, then the app start; the text screen stands in for
- * the phone's screen until `quit` or the end of the input.
+ * the phone's screen until `quit` or the end of the input. A file named on the command line is opened with the app, as
+ * MainActivity hands the import service a file the phone opens with it.
  */
 using System;
 using System.IO;
@@ -47,8 +48,37 @@ namespace Syrovio.Bt.Control
             setup.Initialize();
             Renderers.Register(setup.FormsApplication);
             Host.Post(() => Mvx.IoCProvider.Resolve<IMvxAppStart>().StartAsync());
+            // A file opened with the app: on the phone the intent MainActivity takes (StartupState), here the first argument.
+            if (args.Length > 0)
+                Host.Post(() => OpenFile(args[0]));
+            // MainActivity.OnPause marks the app as in the background before Forms sends it to sleep.
+            Screen.Pausing = () => Core.Syrovio.AppState = AppState.Suspended;
             Screen.Run(setup.FormsApplication);
             return 0;
+        }
+
+        /// <summary>
+        /// Hands a file opened with the app to the import service by its extension, as MainActivity's HandleStartupIntents
+        /// does on resume; a file of another kind is not taken.
+        /// </summary>
+        public static void OpenFile(string path)
+        {
+            var importService = Mvx.IoCProvider.Resolve<IImportService>();
+            switch (Path.GetExtension(path))
+            {
+                case ".osrambtprofile":
+                    importService.ImportProfile(File.OpenRead(path));
+                    break;
+                case ".osrambtcontroller":
+                    importService.ImportController(File.OpenRead(path));
+                    break;
+                case ".osrambtdb":
+                    importService.ImportSyrovioBtDataBase(File.OpenRead(path));
+                    break;
+                case ".luxeyedb":
+                    importService.ImportLuxEyeDataBase(File.OpenRead(path));
+                    break;
+            }
         }
     }
 
@@ -88,7 +118,9 @@ namespace Syrovio.Bt.Control
             var ioc = base.InitializeIoC();
 
             // MvvmCross plugins (File, Email) of the phone
-            ioc.RegisterSingleton<IMvxFileStore>(new FileStore());
+            var fileStore = new FileStore();
+            ioc.RegisterSingleton<IMvxFileStore>(fileStore);
+            ioc.RegisterSingleton<IMvxFileStoreAsync>(fileStore);
             ioc.RegisterSingleton<IMvxComposeEmailTask>(new ComposeEmailTask());
 
             ioc.LazyConstructAndRegisterSingleton(() => UserDialogs.Instance);

@@ -1,7 +1,9 @@
 // Stand-in for the phone's screen and touch input, the part that knows no UI framework (the hosts' Screen hands in the
-// app's start, the current page and the back button): after every change it prints the current page (or the dialog
-// over it) as text with its tappable things numbered, and it reads lines from standard input: `N` taps item N, `N text`
-// types text into item N (or picks in it), `back` is the back button, `quit` (or the end of the input) ends the run.
+// app's start, the current page, the back button, sleep and resume): after every change it prints the current page (or
+// the dialog over it) as text with its tappable things numbered, and it reads lines from standard input: `N` taps item
+// N, `N text` types text into item N (or picks in it), `back` is the back button, `sleep` and `resume` send the app to
+// the background and back (the phone's Home button and the app's return: no touches reach it between them), `quit` (or
+// the end of the input) ends the run.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -30,6 +32,9 @@ namespace ConsoleHost
         private string _last;
         private volatile bool _quit;
 
+        /// <summary>The app is in the background (`sleep`) until `resume`.</summary>
+        private bool _background;
+
         /// <summary>A loading overlay (IUserDialogs.ShowLoading) lies over the page: input waits until it hides (a dialog over it takes its answer).</summary>
         private volatile bool _loading;
 
@@ -53,9 +58,10 @@ namespace ConsoleHost
         /// <summary>
         /// Runs the main loop with the screen until the input ends or reads `quit`, on the thread that made this screen.
         /// <paramref name="start"/> runs first; <paramref name="page"/> writes the current page, or gives null when showing
-        /// it started new work; <paramref name="back"/> is the back button while no dialog is open.
+        /// it started new work; <paramref name="back"/> is the back button while no dialog is open; <paramref name="sleep"/>
+        /// and <paramref name="resume"/> send the app to the background and back, on the main loop.
         /// </summary>
-        public void Run(Action start, Func<TextPage> page, Action back)
+        public void Run(Action start, Func<TextPage> page, Action back, Action sleep = null, Action resume = null)
         {
             this._quit = false;
             var input = new BlockingCollection<Action>();
@@ -65,7 +71,7 @@ namespace ConsoleHost
                 while ((line = Console.ReadLine()) != null)
                 {
                     var text = line;
-                    input.Add(() => this.Handle(text, back));
+                    input.Add(() => this.Handle(text, back, sleep, resume));
                 }
                 input.Add(this.Quit);
             }) { IsBackground = true, Name = "screen input" };
@@ -125,7 +131,7 @@ namespace ConsoleHost
             return true;
         }
 
-        private void Handle(string line, Action back)
+        private void Handle(string line, Action back, Action sleep, Action resume)
         {
             line = line.Trim();
             Console.WriteLine("> " + line);
@@ -133,6 +139,23 @@ namespace ConsoleHost
             if (line == "quit")
             {
                 this.Quit();
+                return;
+            }
+            if (line == "sleep" || line == "resume")
+            {
+                var sleeping = line == "sleep";
+                if (sleeping == this._background)
+                    Note(sleeping ? "the app is in the background already" : "the app is in the foreground already");
+                else
+                {
+                    this._background = sleeping;
+                    (sleeping ? sleep : resume)?.Invoke();
+                }
+                return;
+            }
+            if (this._background)
+            {
+                Note("the app is in the background: type resume");
                 return;
             }
             if (line == "back")
@@ -146,7 +169,7 @@ namespace ConsoleHost
             var parts = line.Split(new[] { ' ' }, 2);
             var text = parts.Length > 1 ? parts[1] : null;
             if (!int.TryParse(parts[0], out var number))
-                Note("type N, N text, back or quit");
+                Note("type N, N text, back, sleep, resume or quit");
             else if (dialog != null && number >= 1 && number <= dialog.Options.Count)
                 this.Answer(dialog, number - 1, text);
             else if (dialog == null && number >= 1 && number <= this._taps.Count)

@@ -1,7 +1,8 @@
 // Stand-in for the phone's screen and touch input: after every change it prints the current page (or the dialog over
 // it) as text with its tappable things numbered, and it reads lines from standard input: `N` taps item N, `N text` types
-// text into item N (or picks in it), `back` is the back button, `quit` (or the end of the input) ends the run. The part
-// alike on MAUI is in ../ConsoleHost/Shared/Screen.cs.
+// text into item N (or picks in it), `back` is the back button, `sleep` and `resume` send the app to sleep and resume it
+// (Application.SendSleep/SendResume, as the Android activity's pause and restart do), `quit` (or the end of the input)
+// ends the run. The part alike on MAUI is in ../ConsoleHost/Shared/Screen.cs.
 using System;
 using System.Linq;
 using Xamarin.Forms;
@@ -18,8 +19,15 @@ namespace FormsHost
         {
             if (Input == null)
                 throw new InvalidOperationException("Call FormsHost.Host.Init first.");
-            Input.Run(app.SendStart, () => Update(() => PageText.Of(app)), () => Back(app));
+            Input.Run(app.SendStart, () => Update(() => PageText.Of(app)), () => Back(app), () =>
+            {
+                Pausing?.Invoke();
+                app.SendSleep();
+            }, app.SendResume);
         }
+
+        /// <summary>What the app's own activity does on pause before the app sleeps (`sleep`); set by the start.</summary>
+        public static Action Pausing { get; set; }
 
         /// <summary>The back button: closes an open menu, else the top modal page unless it handles back, else goes back in the main page.</summary>
         private static void Back(Application app)

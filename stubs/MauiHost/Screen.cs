@@ -1,6 +1,7 @@
 // Stand-in for the phone's screen and touch input: after every change it prints the current page (or the popup or
 // dialog over it) as text with its tappable things numbered, and it reads lines from standard input: `N` taps item N,
-// `N text` types text into item N (or picks in it), `back` is the back button, `quit` (or the end of the input) ends.
+// `N text` types text into item N (or picks in it), `back` is the back button, `sleep` and `resume` send the app to the
+// background and back (the window's lifecycle, as the Android activity drives it), `quit` (or the end of the input) ends.
 // The part alike on Xamarin.Forms is in ../ConsoleHost/Shared/Screen.cs.
 using System;
 using System.Collections.Generic;
@@ -38,7 +39,17 @@ namespace MauiHost
             {
                 var popups = Popups?.Invoke() ?? Array.Empty<View>();
                 return Update(() => PageText.Of(window, popups));
-            }, () => Back(window));
+            }, () => Back(window), () =>
+            {
+                // the activity's OnPause and OnStop: the window is deactivated, then stopped (the App's OnSleep)
+                ((IWindow)window).Deactivated();
+                ((IWindow)window).Stopped();
+            }, () =>
+            {
+                // the activity's OnRestart and OnResume: the window is resumed (the App's OnResume), then activated
+                ((IWindow)window).Resumed();
+                ((IWindow)window).Activated();
+            });
         }
 
         /// <summary>

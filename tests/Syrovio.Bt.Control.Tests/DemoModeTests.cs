@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using MvvmCross;
+using Syrovio.Bt.Core;
 using Syrovio.Bt.Core.Contracts;
 using Syrovio.Bt.Core.ControllerCommunication;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
@@ -140,6 +141,26 @@ namespace Syrovio.Bt.Control.Tests
             Assert.Contains("1.0.0", info);
             _program.Type("back");
             Assert.Contains("Device user password", _program.Type("3"));
+        }
+
+        /// <summary>
+        /// `sleep` sends the app to the background as the phone's pause does (the app is marked suspended and goes
+        /// offline: the active controller is let go for the suspend) and takes no touches; `resume` brings it back.
+        /// </summary>
+        [Fact]
+        public void SleepSendsTheAppOfflineUntilResume()
+        {
+            Connect(ControllerTypes.DaliEcoBt);
+            var manager = Mvx.IoCProvider.Resolve<IBleControllerManager>();
+
+            Assert.Contains("the app is in the background", _program.Type("sleep", "1"));
+            Assert.Equal(AppState.Suspended, Core.Syrovio.AppState);
+            Assert.True(manager.IsDisconnectedForSuspend);
+
+            _program.Type("resume");
+            Assert.Equal(AppState.Resumed, Core.Syrovio.AppState);
+            Assert.Contains("=== Menu ===", _program.Type("1"));
+            _program.Type("back");
         }
 
         private int ReadLightLevel()

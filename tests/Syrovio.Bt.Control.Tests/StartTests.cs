@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using MvvmCross;
 using Syrovio.Bt.Core.Contracts.Persistence;
 using Xunit;
@@ -38,6 +39,23 @@ namespace Syrovio.Bt.Control.Tests
             Assert.Contains("=== About ===", _program.Type(_program.Item("About")));
             // The start created the database (the obsolete-database check).
             Assert.True(File.Exists(Mvx.IoCProvider.Resolve<IConnectionProvider>().DbPath), screen);
+        }
+
+        /// <summary>A database backup opened with the Control app (the start's argument) is refused: only the configuration app imports.</summary>
+        [Fact]
+        public void AFileOpenedWithTheAppIsRefusedByTheControlAppsImport()
+        {
+            var backup = Path.Combine(_program.Folder, "backup.osrambtdb");
+            File.WriteAllBytes(backup, new byte[40]);
+
+            _program.OnMain(() =>
+            {
+                Program.OpenFile(backup);
+                return Task.FromResult(0);
+            });
+
+            Assert.Contains("Import only in config app", _program.Until("Import only in config app"));
+            _program.Type("1");
         }
     }
 }
