@@ -34,8 +34,8 @@ namespace Syrovio.T4TField.Start.Tests
 
         /// <summary>
         /// With the sample driver's description imported (as the online services import it), the driver on the phone's
-        /// NFC reader is read and shown on the home page, its tuning factor changed on the tuning page and programmed:
-        /// the tag holds the new value.
+        /// NFC reader is read and shown on the home page, its tuning factor changed on the tuning page (by the slider, then
+        /// by the light output typed in its popup, which moves the slider) and programmed: the tag holds the new value.
         /// </summary>
         [Fact]
         public void DriverIsReadAndItsTuningFactorProgrammedOnTheTag()
@@ -47,12 +47,15 @@ namespace Syrovio.T4TField.Start.Tests
             _program.Type("6", "Continue?");
             Assert.Contains("[2] slider: 100 (60 to 100)", _program.Type("1", "Programming Mode"));
             Assert.Contains("3200 Lumen\n560mA\n[2] slider: 80", _program.Type("2 80", "slider: 80"));
+            _program.Type("3", "value: 3200 (2400 to 4000)");
+            _program.Type("1 2800", "value: 2800");
+            Assert.Contains("2800 Lumen\n490mA\n[2] slider: 70", _program.Type("3", "2800 Lumen"));
             _program.Type("4", "[3] button: Accept");
             _program.Type("3", "+++ The ECG device was programmed +++");
             _program.Type("1", "Programming Mode");
 
             // tuning factor: byte 1 of the tuning-factor bank at 0x180
-            Assert.Equal(80, File.ReadAllBytes(Path.Combine(_program.Folder, "driver-tag.bin"))[0x181]);
+            Assert.Equal(70, File.ReadAllBytes(Path.Combine(_program.Folder, "driver-tag.bin"))[0x181]);
             _program.Type("back", "=== Home ===");
             _program.Type("3", "[3] tap: File: read_ecg.png | Read");
         }

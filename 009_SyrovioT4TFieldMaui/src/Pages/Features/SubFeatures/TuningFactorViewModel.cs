@@ -355,7 +355,7 @@ namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures
                     }
                 }
                 InCaseOfPWMRecalculatePWMValue(value);
-                OnPropertyChanged(nameof(CurrentOutput));
+                OnAllPropertiesChanged();
             }
         }
 
