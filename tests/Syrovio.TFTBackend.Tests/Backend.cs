@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net.Http;
 using System.Text;
 using MvvmCross;
 using MvvmCross.Plugin.Messenger;
@@ -43,11 +44,11 @@ namespace Syrovio.TFTBackend.Tests
             Persistence.ImportConfiguration(fileName, new MemoryStream(Encoding.UTF8.GetBytes(xml)), null).Wait();
         }
 
-        public ProgrammingService.ProgrammingService Programming(IExtNfcReader tag)
+        public ProgrammingService.ProgrammingService Programming(IExtNfcReader tag, HttpClient onlineService = null)
         {
             Mvx.IoCProvider.RegisterSingleton<IExtNfcReader>(tag);
             var crypto = new CryptographyService.CryptographyService();
-            var rest = new RestService.RestService(Settings, ConfigurationDataStore, null);
+            var rest = new RestService.RestService(Settings, ConfigurationDataStore, null, onlineService);
             var service = new ProgrammingService.ProgrammingService(Messenger, tag, rest, Settings, Configuration, ConfigurationDataStore, Persistence, null, crypto);
             service.ProgressChange += (s, e) => { };
             return service;

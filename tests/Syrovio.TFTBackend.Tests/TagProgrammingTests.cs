@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using Syrovio.TFTBackend.BaseTypes;
 using Syrovio.TFTBackend.ConfigurationService.DataModel;
 using Syrovio.TFTBackend.Nfc2;
@@ -118,6 +120,24 @@ namespace Syrovio.TFTBackend.Tests
 
             Assert.Equal(new EcgSelector(DeviceDescriptions.Gtin, 2, 1), selector);
             Assert.Null(backend.Persistence.SelectDevice(selector).Result);
+        }
+
+        [Fact]
+        public void ProgrammingResultSentToTheOnlineServiceNamesTheDriverProgrammed()
+        {
+            using var backend = new Backend();
+            backend.Store("nfc2.xml", DeviceDescriptions.Xml(2, 1, DeviceDescriptions.Value("OTConfig-3:DefaultOpCurrent", 1, 0, 2)));
+            backend.Settings.AddOrUpdateValue("IsOnlineServicesActive", true);
+            backend.Settings.AddOrUpdateValue(RestService.RestService.RestServiceUrlKey, OnlineService.Url);
+            var service = new OnlineService();
+            var programming = backend.Programming(Nfc2Image(), new HttpClient(service));
+            ReadValues(backend, programming, "OTConfig-3:DefaultOpCurrent")[0].IntValue = 350;
+
+            programming.ProgramConfiguration(backend.Configuration.GetConfigurationProperties());
+
+            var posted = service.Posted.GetConsumingEnumerable(new CancellationTokenSource(10000).Token).First(p => p.Path == RestService.RestService.ProgrammingResultPath);
+            var result = JObject.Parse(posted.Body);
+            Assert.Equal(("0", DeviceDescriptions.Gtin.ToString(), "2", "1"), ((string)result["result"], (string)result["gtin"], (string)result["fw"], (string)result["hw"]));
         }
 
         /// <summary>

@@ -10,6 +10,9 @@ namespace Syrovio.TFTBackend.DataModel.Data
     {
         public DDProgrammingResult(Nfc1Tag _nfc1Tag = null, Nfc2Tag _nfc2Tag = null, Nfc3Tag _nfc3Tag = null)
         {
+            GTIN = _nfc1Tag?.DeviceIdentificationRegistersNfc1.Gtin.ToString() ?? _nfc2Tag?.DeviceIdentificationRegisters.Gtin.ToString() ?? _nfc3Tag?.TagContent.Gtin.Value.ToString();
+            FWVersion = _nfc1Tag?.DeviceIdentificationRegistersNfc1.FwMajorVersion.ToString() ?? _nfc2Tag?.DeviceIdentificationRegisters.FwMajorVersion.ToString() ?? _nfc3Tag?.TagContent.FW.Value.ToString();
+            HWVersion = _nfc1Tag?.DeviceIdentificationRegistersNfc1.HwMajorVersion.ToString() ?? _nfc2Tag?.DeviceIdentificationRegisters.HwMajorVersion.ToString() ?? _nfc3Tag?.TagContent.HW.Value.ToString();
         }
 
         [JsonProperty("hostid")]
