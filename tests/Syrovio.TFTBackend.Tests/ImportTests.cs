@@ -1,7 +1,10 @@
+using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net.Http;
 using System.Text;
+using Syrovio.TFTBackend.ImportService.Contracts;
 using Syrovio.TFTBackend.Messaging.Events;
 using Xunit;
 
@@ -38,6 +41,26 @@ namespace Syrovio.TFTBackend.Tests
 
             Assert.False(import.Import("driver.osrtup", new MemoryStream(Encoding.UTF8.GetBytes("<ECGDescription/>"))).Result);
             Assert.Empty(backend.Persistence.SelectGetAvailableOstrupConfigurations().Result);
+        }
+
+        [Fact]
+        public void TheOnlineImportStoresTheServicesNewDescriptionAndNotesTheTimeOnceItHasRun()
+        {
+            using var backend = new Backend();
+            var import = new ImportService.ImportService(new CompressionService.CompressionService(), new CryptographyService.CryptographyService(), backend.Persistence, backend.Messenger);
+            var service = new OnlineService((RestService.RestService.DDInfoPath, "[{\"xmlRef\": \"dd/driver.xml\", \"scopeField\": true}]"),
+                ("dd/driver.xml", DeviceDescriptions.Xml(2, 1, DeviceDescriptions.Value("SD-1:SDLevel", 0, 1, 1))));
+            var rest = new RestService.RestService(backend.Settings, backend.ConfigurationDataStore, new Lazy<IImportService>(() => import), new HttpClient(service));
+
+            // no address of the service: the import fails and no update is noted
+            rest.ImportNewConfigurations().Wait();
+            Assert.Equal("", backend.Settings.GetValueOrDefault("LastUpdateOnlineServices", ""));
+
+            backend.Settings.AddOrUpdateValue(RestService.RestService.RestServiceUrlKey, OnlineService.Url);
+            rest.ImportNewConfigurations().Wait();
+
+            Assert.Equal("driver.xml", backend.ConfigurationDataStore.LoadAllConfigurationsNames().Result.Single());
+            Assert.NotEqual("", backend.Settings.GetValueOrDefault("LastUpdateOnlineServices", ""));
         }
 
         private static MemoryStream Zip(params (string Name, byte[] Content)[] entries)

@@ -142,7 +142,8 @@ namespace Syrovio.TFTBackend.RestService
         }
 
         /// <summary>
-        /// Downloads the device descriptions the service offers that are not stored yet, and imports them.
+        /// Downloads the device descriptions the service offers that are not stored yet, imports them, and notes the time
+        /// of this last update (LastUpdateOnlineServices).
         /// </summary>
         public async Task ImportNewConfigurations()
         {
@@ -155,6 +156,7 @@ namespace Syrovio.TFTBackend.RestService
                     var picture = string.IsNullOrEmpty(driver.picRef) ? null : await GetAsyncPicture(driver.picRef);
                     await _importService.Value.ImportFromDDStore(Path.GetFileName(driver.xmlRef), await Buffer(xml), picture == null ? null : await Buffer(picture));
                 }
+                _settings.AddOrUpdateValue("LastUpdateOnlineServices", DateTime.Now.ToString("g"));
             }
             catch (Exception ex)
             {
