@@ -94,14 +94,15 @@ namespace Syrovio.T4TField.Start.Tests
         }
 
         /// <summary>
-        /// On the lock-memory page a service code is added, then deleted through the delete button of its row.
+        /// On the lock-memory page a service code is added (it is saved once it has a description), then deleted through
+        /// the delete button of its row.
         /// </summary>
         [Fact]
         public void ServiceCodeIsAddedAndDeletedOnTheLockMemoryPage()
         {
             _program.Type("1", "Lock Memory");
             _program.Type("2", "=== Parameters ===");
-            _program.Type("2", "[7] button: Save");
+            Assert.Contains("[7] button: Save (disabled)", _program.Type("2", "[7] button: Save"));
             _program.Type("1 Gate", "entry \"Description\": Gate");
             for (var i = 2; i <= 5; i++)
                 _program.Type($"{i} {i}", $"[{i}] entry \"Code\": {i}");

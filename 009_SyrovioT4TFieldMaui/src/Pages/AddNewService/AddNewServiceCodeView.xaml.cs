@@ -11,6 +11,7 @@ public partial class AddNewServiceCodeView : Popup
         InitializeComponent();
 		this.BindingContext = addNewServiceCodeViewModel;
 		CanBeDismissedByTappingOutsideOfPopup = false;
+		ServiceCodeDescription.TextChanged += (s, e) => addNewServiceCodeViewModel.IsSaveButtonEnable = !string.IsNullOrWhiteSpace(e.NewTextValue);
 	}
 	private void AddNewServiceCodePopup_Opened(object sender, PopupOpenedEventArgs e) {
 		(this.BindingContext as AddNewServiceCodeViewModel).Start();

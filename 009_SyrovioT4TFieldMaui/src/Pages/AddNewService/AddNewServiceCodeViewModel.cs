@@ -29,7 +29,7 @@ public partial class AddNewServiceCodeViewModel : BaseViewModel
     private string passwordByte4;
 
     [ObservableProperty]
-    private bool isSaveButtonEnable = true;
+    private bool isSaveButtonEnable;
 
     public LocalizedString CodeDescriptionPlaceHolder { get; } = new LocalizedString(() => AppResources.F_Description);
 
