@@ -4246,7 +4246,7 @@ namespace Syrovio.T4TField.Maui.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SYROVIO T4T Field App Version: {0}. If you have a question or suggestion or what you before sending the feedback, please make sure to include the following details to help us analyze your problematic App behavior..
+        ///   Looks up a localized string similar to SYROVIO T4T Field App Version. If you have a question or suggestion or what you before sending the feedback, please make sure to include the following details to help us analyze your problematic App behavior..
         /// </summary>
         public static string F_SendFeedback_AppVersion {
             get {
@@ -4278,7 +4278,7 @@ namespace Syrovio.T4TField.Maui.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Device: {1} ({3}).
+        ///   Looks up a localized string similar to Device.
         /// </summary>
         public static string F_SendFeedback_Idiom {
             get {
@@ -4290,7 +4290,7 @@ namespace Syrovio.T4TField.Maui.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Manufacturer: {2}, Model: {4}.
+        ///   Looks up a localized string similar to Manufacturer, Model.
         /// </summary>
         public static string F_SendFeedback_Model {
             get {
@@ -4301,7 +4301,7 @@ namespace Syrovio.T4TField.Maui.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to OS:{0}.
+        ///   Looks up a localized string similar to OS.
         /// </summary>
         public static string F_SendFeedback_OsVersion {
             get {
@@ -4311,7 +4311,7 @@ namespace Syrovio.T4TField.Maui.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Platform: {5}.
+        ///   Looks up a localized string similar to Platform.
         /// </summary>
         public static string F_SendFeedback_Platform {
             get {
