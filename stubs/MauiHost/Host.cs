@@ -24,8 +24,9 @@ namespace MauiHost
         /// <summary>
         /// Call it once, first, on the thread that then calls <see cref="Screen.Run"/>: that thread becomes the main
         /// thread, and what is dispatched to it (Dispatcher, MainThread, await continuations) runs in Run. Afterwards
-        /// Preferences, AppInfo, DeviceInfo, FileSystem, Launcher, Browser, Email, Share, Connectivity, Geolocation and MainThread
-        /// work (statics and .Default/.Current alike), and UserDialogs.Instance is a <see cref="ConsoleUserDialogs"/>.
+        /// Preferences, AppInfo, DeviceInfo, FileSystem, Launcher, Browser, Email, Share, Connectivity, Geolocation, FilePicker,
+        /// MainThread, Permissions (granted) and FileResult.OpenReadAsync work (statics and .Default/.Current alike), and
+        /// UserDialogs.Instance is a <see cref="ConsoleUserDialogs"/>.
         /// </summary>
         public static void Init()
         {
@@ -49,6 +50,8 @@ namespace MauiHost
             Internals.CallStatic(typeof(Share), "SetDefault", os);
             Internals.CallStatic(typeof(Connectivity), "SetCurrent", os);
             Internals.CallStatic(typeof(Geolocation), "SetDefault", os);
+            Internals.CallStatic(typeof(FilePicker), "SetDefault", os);
+            PlatformPatches.Apply();
             // The phone's app carries MAUI's compatibility layouts (Microsoft.Maui.Controls.Compatibility, not served
             // here); what its UseMauiCompatibility turns on lets the Controls' own copies of them be built.
             Internals.CallStatic(typeof(Button).Assembly.GetType("Microsoft.Maui.Controls.Hosting.CompatibilityCheck"), "UseCompatibility");

@@ -63,7 +63,7 @@ namespace MauiHost
                 (index, text) => index == 0 ? text ?? args.InitialValue ?? string.Empty : null);
         }
 
-        private static Task<T> Ask<T>(string title, string message, IList<string> options, int cancel, bool takesText, Func<int, string, T> result)
+        internal static Task<T> Ask<T>(string title, string message, IList<string> options, int cancel, bool takesText, Func<int, string, T> result)
         {
             var answer = new TaskCompletionSource<T>();
             Screen.Show(new Dialog(title, message, options, cancel, takesText, (index, text) => answer.TrySetResult(result(index, text))));

@@ -1,9 +1,12 @@
 // Stand-in for the Android services MAUI Essentials reaches (ILauncher, IBrowser, IEmail, IShare, IConnectivity,
-// IGeolocation): there is no browser, mail program or share sheet here, so what they are given is printed; the network
-// is on; there is no GPS, so no location is found (null, as on a phone without a fix).
+// IGeolocation, IFilePicker): there is no browser, mail program or share sheet here, so what they are given is printed;
+// the network is this machine's (as Plugin.Connectivity sees it); there is no GPS, so no location is found (null, as on
+// a phone without a fix); the file picker asks for the path of the file on the screen.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net.NetworkInformation;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Maui.ApplicationModel;
@@ -11,10 +14,12 @@ using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Networking;
+using Microsoft.Maui.Storage;
+using Plugin.Connectivity;
 
 namespace MauiHost
 {
-    internal sealed class OsServices : ILauncher, IBrowser, IEmail, IShare, IConnectivity, IGeolocation
+    internal sealed class OsServices : ILauncher, IBrowser, IEmail, IShare, Microsoft.Maui.Networking.IConnectivity, IGeolocation, IFilePicker
     {
         public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
 
@@ -61,9 +66,14 @@ namespace MauiHost
             return Task.CompletedTask;
         }
 
-        public IEnumerable<ConnectionProfile> ConnectionProfiles => new[] { ConnectionProfile.WiFi };
+        /// <summary>This machine's network interfaces that are up: Wi-Fi, else Ethernet.</summary>
+        public IEnumerable<ConnectionProfile> ConnectionProfiles => NetworkInterface.GetAllNetworkInterfaces()
+            .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+            .Select(n => n.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 ? ConnectionProfile.WiFi : ConnectionProfile.Ethernet)
+            .Distinct()
+            .ToList();
 
-        public NetworkAccess NetworkAccess => NetworkAccess.Internet;
+        public NetworkAccess NetworkAccess => CrossConnectivity.Current.IsConnected ? NetworkAccess.Internet : NetworkAccess.None;
 
         public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged
         {
@@ -83,6 +93,25 @@ namespace MauiHost
 
         public void StopListeningForeground()
         {
+        }
+
+        /// <summary>The phone's file picker: the path of the file is typed on the screen; cancelled, no file.</summary>
+        public async Task<FileResult> PickAsync(PickOptions options = null)
+        {
+            while (true)
+            {
+                var path = await HostServices.Ask(options?.PickerTitle ?? "Choose a file", "the file's path", new[] { "Open", "Cancel" }, 1, true,
+                    (index, text) => index == 0 ? text ?? string.Empty : null);
+                if (path == null || File.Exists(path))
+                    return path == null ? null : new FileResult(Path.GetFullPath(path));
+                Screen.Note("no such file: " + path);
+            }
+        }
+
+        public async Task<IEnumerable<FileResult>> PickMultipleAsync(PickOptions options = null)
+        {
+            var file = await this.PickAsync(options);
+            return file == null ? Enumerable.Empty<FileResult>() : new[] { file };
         }
 
         public event EventHandler<GeolocationLocationChangedEventArgs> LocationChanged
