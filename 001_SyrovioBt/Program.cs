@@ -148,6 +148,7 @@ namespace Syrovio.Bt.Control
         protected override void InitializeLastChance()
         {
             base.InitializeLastChance();
+            Mvx.IoCProvider.RegisterSingleton<Plugin.BLE.Abstractions.Contracts.IBluetoothLE>(new BluetoothRadio());
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IAppConfigurationLoaderService, AppConfigurationLoaderFromClassFileService>();
             Mvx.IoCProvider.LazyConstructAndRegisterSingleton<IControllersFeaturesLoaderService, ControllersFeaturesLoaderFromClassFileService>();
         }

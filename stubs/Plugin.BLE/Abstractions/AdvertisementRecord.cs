@@ -3,6 +3,12 @@ namespace Plugin.BLE.Abstractions
 {
     public class AdvertisementRecord
     {
+        public AdvertisementRecord(AdvertisementRecordType type, byte[] data)
+        {
+            Type = type;
+            Data = data;
+        }
+
         public AdvertisementRecordType Type { get; }
 
         public byte[] Data { get; }

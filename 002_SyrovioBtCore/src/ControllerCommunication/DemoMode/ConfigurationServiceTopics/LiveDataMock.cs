@@ -37,6 +37,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.ConfigurationServiceT
             {
                 case (byte)LiveDataPropertyIds.ControllerErrors:
                     dataValue = new byte[4];
+                    dataValue[0] = charMock.ControllerData.ControllerErrors;
                     break;
 
                 case (byte)LiveDataPropertyIds.OperationTimerPower:
@@ -66,6 +67,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.ConfigurationServiceT
 
                 case (byte)LiveDataPropertyIds.BulkAccess:
                     dataValue = new byte[13 + 4];
+                    dataValue[2] = charMock.ControllerData.ControllerErrors;
                     dataValue[12] = charMock.ControllerData.VirtualDevices.InputCounter(Models.Enums.InputChannelType.LightSensor);
 
                     var value = (charMock.ControllerData.VirtualDevices.HasTwActuator ? 1 : 0)

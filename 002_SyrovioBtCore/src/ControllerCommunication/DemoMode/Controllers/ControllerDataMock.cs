@@ -71,6 +71,11 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
         /// </summary>
         public ushort TwLevel { get; set; }
 
+        /// <summary>
+        /// The errors the controller reports, a bit per ErrorIndex (the demo controller has none).
+        /// </summary>
+        public byte ControllerErrors { get; set; }
+
         public uint ElapsedTimeAfterSwitchOnInMinute => (uint)(DateTime.Now - _switchOnTime).TotalMinutes;
 
         /// <summary>

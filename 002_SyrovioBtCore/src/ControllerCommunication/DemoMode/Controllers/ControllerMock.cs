@@ -25,7 +25,8 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
         /// </summary>
         public enum ControllerInfoStates : byte
         {
-            IsFactoryNew = AdvertisingStatesOfController.ControllerInfoStateMask.FactoryNew
+            IsFactoryNew = AdvertisingStatesOfController.ControllerInfoStateMask.FactoryNew,
+            HasUserPassword = AdvertisingStatesOfController.ControllerInfoStateMask.UserPassword
         }
 
         private readonly IReadOnlyList<IService> _services;
