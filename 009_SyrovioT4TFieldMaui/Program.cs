@@ -3,7 +3,8 @@
  * of the build). This does what it does: the phone's platform (MauiHost.Host.Init), the version check on the
  * preferences, then MauiProgram.CreateMauiApp with the platform's registrations (stand-ins in Platforms/Host and the
  * host's NFC reader where only Android code implements the service); the text screen stands in for the phone's
- * screen and shows the App's main page until `quit` or the end of the input.
+ * screen and shows the App's main page until `quit` or the end of the input. A file named on the command line is
+ * opened with the app, as the phone hands the import service a file it opens with the app.
  */
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.Messaging;
@@ -14,6 +15,7 @@ using MvvmCross.Base;
 using MvvmCross.Plugin.File;
 using Syrovio.T4TField.Maui.Platforms;
 using Syrovio.T4TField.Maui.Services;
+using Syrovio.TFTBackend.ImportService.Contracts;
 using Syrovio.TFTBackend.Messaging.Events;
 using Syrovio.TFTBackend.NfcService.Contracts;
 using Syrovio.TFTBackend.NfcService.NfcDataTypes;
@@ -32,6 +34,9 @@ namespace Syrovio.T4TField.Maui
             System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(Path.Combine(Host.DataFolder, "logcat.txt")));
             System.Diagnostics.Trace.AutoFlush = true;
             var mauiApp = Start(new MobileNfcReader());
+            // A file opened with the app: on the phone the file the app is opened with, here the first argument.
+            if (args.Length > 0)
+                OpenFile(args[0]);
             Screen.Run(mauiApp);
             return 0;
         }
@@ -78,6 +83,15 @@ namespace Syrovio.T4TField.Maui
                 }
             };
             return mauiApp;
+        }
+
+        /// <summary>
+        /// Hands a file opened with the app to the import service: a production configuration (.osrtup) is stored and
+        /// listed under "Open".
+        /// </summary>
+        public static Task<bool> OpenFile(string path)
+        {
+            return IoCProvider.Resolve<IImportService>().Import(Path.GetFileName(path), new MemoryStream(File.ReadAllBytes(path)));
         }
 
         private static void RegisterServices(MauiAppBuilder builder, MobileNfcReader nfc)

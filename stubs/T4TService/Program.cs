@@ -2,8 +2,9 @@
 // call: the device-description store (list, XML files, pictures), the conversions of a read tag (osrtur) into a
 // configuration (osrtup), of an osrtup into a report and into a family variant, and the uploads of user, programming
 // and result data. It listens on 127.0.0.1 (--urls, default http://127.0.0.1:5080) and works over a data folder
-// (--data, default the data/ folder beside it: dd/ holds the device descriptions); uploads are stored as JSON files
-// in --uploads (default uploads/ in the data folder).
+// (--data, default the data/ folder beside it: dd/ holds the device descriptions, osrtup/ a production configuration of
+// the sample driver for the app to open); uploads are stored as JSON files in --uploads (default uploads/ in the data
+// folder).
 using System;
 using System.IO;
 using System.Linq;
@@ -13,6 +14,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
+using Syrovio.TFTBackend.CompressionService;
 using Syrovio.TFTBackend.RestService;
 using T4TService;
 
@@ -35,7 +37,7 @@ app.MapGet("/" + DeviceCatalogue.PicturePath + "{file}", (string file) => SendFi
 app.MapPost("/" + RestService.OsrtupFromOsrturPath, async (HttpRequest request) => Answer(await Body(request), conversions.OsrtupFromOsrtur));
 app.MapPost("/" + RestService.RptFromOsrtupPath, async (HttpRequest request) => Answer(await Body(request), conversions.ReportFromOsrtup));
 app.MapPost("/" + RestService.FamilyDataPath, async (HttpRequest request, string gtin, byte fw, byte hw) =>
-    Answer(await Body(request), osrtup => conversions.FamilyVariant(osrtup, long.Parse(gtin), fw, hw)));
+    Answer(await Osrtup(request), osrtup => conversions.FamilyVariant(osrtup, long.Parse(gtin), fw, hw)));
 
 // uploads
 foreach (var path in new[] { RestService.UserDataPath, RestService.ProgrammingDataPath, RestService.ProgrammingDataLocalPath, RestService.ProgrammingResultPath })
@@ -58,6 +60,17 @@ static async Task<string> Body(HttpRequest request)
 {
     using var reader = new StreamReader(request.Body, Encoding.UTF8);
     return await reader.ReadToEndAsync();
+}
+
+// An osrtup as the app sends it: the file it keeps (an archive, whose description it unpacks as the app's import does) or
+// the description itself.
+static async Task<string> Osrtup(HttpRequest request)
+{
+    var body = new MemoryStream();
+    await request.Body.CopyToAsync(body);
+    body.Position = 0;
+    var archive = new CompressionService();
+    return archive.Decompress(body) ? new StreamReader(archive.DecompressedXmlStream).ReadToEnd() : Encoding.UTF8.GetString(body.ToArray());
 }
 
 static IResult SendFile(string file, string contentType)

@@ -20,6 +20,7 @@ namespace Syrovio.T4TField.Start.Tests
             Environment.SetEnvironmentVariable("SYROVIO_DATA", Folder);
             Environment.SetEnvironmentVariable("SYROVIO_DATA_DIR", Path.Combine(Folder, "db"));
             Environment.SetEnvironmentVariable("SYROVIO_SETTINGS_DIR", Folder);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder); // the local application data (a report unpacked)
             _program = new ConsoleProgram(Maui.Program.Main);
             Type("2", "[3] button: No");
             AtStart = Type("3", "Luminaire Information");

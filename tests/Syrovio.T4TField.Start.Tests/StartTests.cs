@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using MvvmCross;
 using Syrovio.TFTBackend.ImportService.Contracts;
@@ -113,14 +114,184 @@ namespace Syrovio.T4TField.Start.Tests
             _program.Type("back", "=== Home ===");
         }
 
-        private static readonly Lazy<bool> SampleImported = new Lazy<bool>(() =>
+        /// <summary>
+        /// Each feature tile of the sample driver opens its editor with the values read from the tag; a changed value
+        /// is programmed onto the tag.
+        /// </summary>
+        [Fact]
+        public void PowerOnDelayIsReadAndProgrammed()
         {
-            var description = FindDescription();
-            using (var xml = File.OpenRead(description))
-                return Mvx.IoCProvider.Resolve<IImportService>().ImportFromDDStore(Path.GetFileName(description), xml, null).Result;
-        });
+            Assert.Contains("[3] tap: 30\n[4] tap: 50", ReadDriverAndOpen("7"));
+            _program.Type("3", "value: 30 (0 to 600)");
+            _program.Type("1 45", "value: 45");
+            _program.Type("3", "[3] tap: 45");
+            ProgramAndGoHome("5");
+            Assert.Equal(45, TagOnTheReader()[0x303]);
+        }
 
-        private static string FindDescription([CallerFilePath] string source = null) =>
-            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", "..", "stubs", "T4TService", "data", "dd", "LD40-1050-NFC_FW3_HW2.xml"));
+        [Fact]
+        public void ConstantLumenIsReadAndProgrammed()
+        {
+            Assert.Contains("[6] tap: 10\n[7] tap: 92%", ReadDriverAndOpen("8"));
+            RaiseTheSecondLevel();
+            ProgramAndGoHome("20");
+            Assert.Equal(93, TagOnTheReader()[0x38A]);
+        }
+
+        [Fact]
+        public void DimmingIsReadAndProgrammed()
+        {
+            Assert.Contains("[6] value: 60 (10 to 100)", ReadDriverAndOpen("9"));
+            _program.Type("6 40", "[6] value: 40");
+            ProgramAndGoHome("13");
+            Assert.Equal(40, TagOnTheReader()[0x406]);
+        }
+
+        [Fact]
+        public void LuminaireInformationIsReadAndProgrammed()
+        {
+            Assert.Contains("GTIN\n4019999000102\nIdentification Number\n1234567", ReadDriverAndOpen("12"));
+            _program.Type("2 Hall B", "editor \"\": Hall B");
+            ProgramAndGoHome("5");
+            Assert.Equal("Hall B\0", System.Text.Encoding.UTF8.GetString(TagOnTheReader(), 0x48F, 7));
+        }
+
+        /// <summary>The report page reads the driver's monitoring banks and shows them decoded.</summary>
+        [Fact]
+        public void MonitoringDataIsReadAndReported()
+        {
+            Assert.True(SampleImported.Value);
+
+            _program.Type("11", "Read Monitoring");
+            _program.Type("4", "[3] button: Accept");
+            var report = _program.Type("3", "Light source current");
+            Assert.Contains("item: Operating time | 1234:00 h", report);
+            Assert.Contains("item: Active power | 35.5 W", report);
+            _program.Type("back", "=== Home ===");
+            _program.Type("3", "| Read");
+        }
+
+        /// <summary>
+        /// The second sample driver's constant lumen is locked by its service password: programming it asks for the
+        /// current service code, refuses a wrong one and programs with the right one (1-2-3-4).
+        /// </summary>
+        [Fact]
+        public void ServiceLockedFeatureIsProgrammedOnlyWithTheDriversServiceCode()
+        {
+            using var tag = new TagOnReader("stubs/MauiHost/Nfc/locked-driver-tag.bin", _program.Folder);
+            _program.Type("1", "Lock Memory");
+            _program.Type("2", "=== Parameters ===");
+            _program.Type("2", "[7] button: Save");
+            foreach (var entry in new[] { "1 Site", "2 9", "3 9", "4 9", "5 9" })
+                _program.Type(entry, "entry");
+            _program.Type("7", "| Site |");
+            _program.Type("2", ""); // the code chosen as the current one
+            _program.Type("back", "=== Home ===");
+
+            ReadDriverAndOpen("8");
+            RaiseTheSecondLevel();
+            _program.Type("20", "did not authenticate the secret key");
+            _program.Type("1", "Programming Mode");
+
+            _program.Type("back", "=== Home ===");
+            _program.Type("3", "| Read");
+            _program.Type("1", "Lock Memory");
+            _program.Type("2", "| Site |");
+            _program.Type("3", "[7] button: Save"); // the code edited to the driver's
+            foreach (var entry in new[] { "2 1", "3 2", "4 3", "5 4" })
+                _program.Type(entry, "entry");
+            _program.Type("7", "| Site |");
+            _program.Type("back", "=== Home ===");
+            ReadDriverAndOpen("8");
+            RaiseTheSecondLevel();
+            ProgramAndGoHome("20");
+            Assert.Equal(93, File.ReadAllBytes(tag.File)[0x28A]);
+
+            _program.Type("1", "Lock Memory");
+            _program.Type("2", "| Site |");
+            _program.Type("4", "delete the password?: Site?");
+            _program.Type("1", "=== Parameters ===");
+            _program.Type("back", "=== Home ===");
+        }
+
+        /// <summary>
+        /// A production configuration opened with the app (the start's argument) is listed under "Open"; Inspect shows
+        /// its report, Program writes it onto the driver, and it is deleted.
+        /// </summary>
+        [Fact]
+        public void ProductionConfigurationOpenedWithTheAppIsListedInspectedProgrammedAndDeleted()
+        {
+            Assert.True(SampleImported.Value);
+            using var tag = new TagOnReader("stubs/MauiHost/Nfc/driver-tag.bin", _program.Folder);
+            Assert.True(Maui.Program.OpenFile(Sample("stubs/T4TService/data/osrtup/LD40-1050-NFC_production.osrtup")).Result);
+
+            _program.Type("5", "LD40-1050-NFC_production.osrtup |");
+            _program.Type("2", "[4] button: Program");
+            Assert.Contains("item: HoldOnTime | 20", _program.Type("3", "item: HoldOnTime"));
+            _program.Type("back", "[4] button: Program");
+            _program.Type("4", "[3] button: Accept");
+            _program.Type("3", "+++ The ECG device was programmed +++");
+            _program.Type("1", "[4] button: Program");
+            Assert.Equal(new byte[] { 0x01, 0xF4 }, File.ReadAllBytes(tag.File)[0x101..0x103]); // 500 mA
+
+            _program.Type("back", "| File: delete.png");
+            _program.Type("3", "LD40-1050-NFC_production.osrtup?");
+            Assert.DoesNotContain("| File: delete.png", _program.Type("1", "=== Please select").Split("=== Please select").Last());
+            _program.Type("back", "=== Home ===");
+        }
+
+        /// <summary>Reads the driver on the reader from the home page and opens the feature tile; returns the screen.</summary>
+        private string ReadDriverAndOpen(string tile)
+        {
+            Assert.True(SampleImported.Value);
+            _program.Type("3", "[3] button: Accept");
+            _program.Type("3", "GTIN: ");
+            return _program.Type(tile, "Programming Mode");
+        }
+
+        /// <summary>On the constant-lumen page: the second level from 92 % to 93 %.</summary>
+        private void RaiseTheSecondLevel()
+        {
+            _program.Type("7", "value: 92 (90 to 94)");
+            _program.Type("1 93", "value: 93");
+            _program.Type("3", "[7] tap: 93%");
+        }
+
+        /// <summary>Programs the feature's changed values, then goes home and takes the driver off the home page.</summary>
+        private void ProgramAndGoHome(string programmingButton)
+        {
+            _program.Type(programmingButton, "[3] button: Accept");
+            _program.Type("3", "+++ The ECG device was programmed +++");
+            _program.Type("1", "Programming Mode");
+            _program.Type("back", "=== Home ===");
+            _program.Type("3", "| Read");
+        }
+
+        private byte[] TagOnTheReader() => File.ReadAllBytes(Path.Combine(_program.Folder, "driver-tag.bin"));
+
+        /// <summary>A copy of a sample tag put on the reader (the reader stand-in's setting) until disposed.</summary>
+        private sealed class TagOnReader : IDisposable
+        {
+            public TagOnReader(string sample, string folder)
+            {
+                File = Path.Combine(folder, Guid.NewGuid().ToString("N") + ".bin");
+                System.IO.File.Copy(Sample(sample), File);
+                Environment.SetEnvironmentVariable(MauiHost.Nfc.MobileNfcReader.ImageSettingName, File);
+            }
+
+            public string File { get; }
+
+            public void Dispose() => Environment.SetEnvironmentVariable(MauiHost.Nfc.MobileNfcReader.ImageSettingName, null);
+        }
+
+        private static readonly Lazy<bool> SampleImported = new Lazy<bool>(() =>
+            Directory.GetFiles(Sample("stubs/T4TService/data/dd"), "*.xml").All(description =>
+            {
+                using var xml = File.OpenRead(description);
+                return Mvx.IoCProvider.Resolve<IImportService>().ImportFromDDStore(Path.GetFileName(description), xml, null).Result;
+            }));
+
+        private static string Sample(string path, [CallerFilePath] string source = null) =>
+            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", "..", path));
     }
 }

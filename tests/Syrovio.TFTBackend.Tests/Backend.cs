@@ -21,6 +21,7 @@ namespace Syrovio.TFTBackend.Tests
         {
             Folder = Path.Combine(Path.GetTempPath(), "tftbackend-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
+            Environment.SetEnvironmentVariable("SYROVIO_DATA_DIR", Folder); // where the import service keeps the files imported
             Settings = new JsonFileSettings(Path.Combine(Folder, "settings.json"));
             Messenger = new MvxMessengerHub();
             ConnectionProvider = new ConnectionProvider(Folder);

@@ -13,7 +13,7 @@ namespace Syrovio.TFTBackend.Tests
     public class ImportTests
     {
         [Fact]
-        public void AConfigurationFileIsUnpackedAndStored()
+        public void AConfigurationFileIsUnpackedAndStoredAndKept()
         {
             using var backend = new Backend();
             var published = 0;
@@ -22,7 +22,9 @@ namespace Syrovio.TFTBackend.Tests
             var xml = DeviceDescriptions.Xml(2, 1, DeviceDescriptions.Value("SD-1:SDLevel", 0, 1, 1, dflt: 40));
             var picture = new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
 
-            Assert.True(import.Import("driver.osrtup", Zip(("driver.xml", Encoding.UTF8.GetBytes(xml)), ("driver.png", picture))).Result);
+            var file = Zip(("driver.xml", Encoding.UTF8.GetBytes(xml)), ("driver.png", picture));
+
+            Assert.True(import.Import("driver.osrtup", file).Result);
 
             var stored = backend.Persistence.SelectGetAvailableOstrupConfigurations().Result.Single();
             Assert.Equal("driver.osrtup", stored.FileName);
@@ -30,6 +32,7 @@ namespace Syrovio.TFTBackend.Tests
             var tuple = backend.Persistence.GetDeviceConfiguration(stored);
             Assert.Equal(xml, tuple.Xml);
             Assert.Equal(picture, tuple.ThePicture);
+            Assert.Equal(file.ToArray(), File.ReadAllBytes(Path.Combine(backend.Folder, "driver.osrtup"))); // kept whole: the app reads its report
             Assert.Equal(1, published);
         }
 

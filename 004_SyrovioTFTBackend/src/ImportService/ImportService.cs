@@ -60,6 +60,11 @@ namespace Syrovio.TFTBackend.ImportService
                             // if there isn't xml this may be an encrypted osrtup
                             await _persistenceService.ImportConfiguration(fileName, (!IsValidXml(xmlData) ? _cryptographyService.Decrypt(deflatedStreamInMemory, "") : deflatedStreamInMemory), _compressionService.DecompressedPictureStream);
 
+                            // the file itself is kept too: its report and its family variant are read from it
+                            configurationStream.Position = 0;
+                            using (var keptFile = File.Create(Path.Combine(InternalStoragePath, Path.GetFileName(fileName))))
+                                configurationStream.CopyTo(keptFile);
+
                             _messenger.Publish<OsrtupImportFinished>(new OsrtupImportFinished(this));
 
                             return true;

@@ -12,9 +12,10 @@ using Syrovio.TFTBackend.PersistenceService.Contracts;
 namespace Syrovio.TFTBackend.PersistenceService
 {
     /// <summary>
-    /// Stores imported device descriptions: the XML as a file of the imported name in the database folder, its
-    /// picture as "id.png" beside it, and a catalogue record with the driver it describes. An import of the same name
-    /// replaces the earlier one; content already stored under another name is not stored twice.
+    /// Stores imported device descriptions: the XML as "id.xml" in the database folder, its picture as "id.png" beside
+    /// it, and a catalogue record with the driver it describes; the name of the file imported stays free for the
+    /// file itself, which the import service keeps there. An import of the same name replaces the earlier one; content
+    /// already stored under another name is not stored twice.
     /// </summary>
     public class PersistenceService : IPersistenceService
     {
@@ -48,7 +49,7 @@ namespace Syrovio.TFTBackend.PersistenceService
             return new EcgTuple
             {
                 FileName = ecgDeviceInfo.FileName,
-                Xml = File.ReadAllText(StoragePath(ecgDeviceInfo.FileName)),
+                Xml = File.ReadAllText(_configurationDataStore.GetFileName(ecgDeviceInfo.Id, "xml")),
                 ThePicture = File.Exists(picturePath) ? File.ReadAllBytes(picturePath) : null
             };
         }
@@ -76,11 +77,11 @@ namespace Syrovio.TFTBackend.PersistenceService
             deviceInfo.Hash = hash;
 
             Directory.CreateDirectory(_configurationDataStore.DatabaseDirectory);
-            File.WriteAllText(StoragePath(fileName), xml);
             if (existing == null)
                 await _configurationDataStore.InsertConfiguration(deviceInfo);
             else
                 await _configurationDataStore.UpdateAsync(deviceInfo);
+            File.WriteAllText(_configurationDataStore.GetFileName(deviceInfo.Id, "xml"), xml);
 
             var picture = ReadBytes(pictureStream);
             if (picture != null)
@@ -98,6 +99,7 @@ namespace Syrovio.TFTBackend.PersistenceService
             if (deviceInfo == null)
                 return;
             File.Delete(StoragePath(deviceInfo.FileName));
+            File.Delete(_configurationDataStore.GetFileName(id, "xml"));
             File.Delete(_configurationDataStore.GetFileName(id, "png"));
             await _configurationDataStore.RemoveAsync(deviceInfo);
         }

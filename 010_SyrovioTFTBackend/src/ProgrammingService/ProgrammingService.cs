@@ -1181,7 +1181,7 @@ namespace Syrovio.TFTBackend.ProgrammingService
             {
                 for (int i = size - 1; i >= 0; --i)
                 {
-                    value += memoryBankData[offset + i] << shift;
+                    value += (long)memoryBankData[offset + i] << shift;
                     shift = shift - 8;
                 }
             }
@@ -1189,7 +1189,7 @@ namespace Syrovio.TFTBackend.ProgrammingService
             {
                 for (int i = 0; i < size; ++i)
                 {
-                    value += memoryBankData[offset + i] << shift;
+                    value += (long)memoryBankData[offset + i] << shift;
                     shift = shift - 8;
                 }
             }

@@ -183,7 +183,7 @@ namespace Syrovio.T4TField.Maui.Pages.OsrtupProgramming
 
                 try
                 {
-                    var zipDestinationPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), this.info.BasicCode);
+                    var zipDestinationPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), string.Join("_", this.info.BasicCode.Split(Path.GetInvalidFileNameChars())));
                     var filePath = Path.Combine(ImportService.InternalStoragePath, osrtupFileName);
 
                     bool isUnzippedDone = await UnzipFileAsync(filePath, zipDestinationPath);
