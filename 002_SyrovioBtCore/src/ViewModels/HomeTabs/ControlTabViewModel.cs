@@ -99,6 +99,7 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
             if (!IsOffline)
             {
                 await ActiveController.LoadLiveDataPageFastAsync(true);
+                await UpdateLevelsValueAsync();
             }
 
             RefreshUiProperties();
@@ -1111,6 +1112,7 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
                 {
                     _levelData.LightLevel = (await ActiveController.LightLevel.GetAsync()).Item2;
                 }
+                StoreLevelsData(_levelData);
                 await RaisePropertyChanged(nameof(LightIntensity));
             }
             catch (Exception ex)

@@ -5,10 +5,14 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Characteristics
 {
     /// <summary>
     /// Light Level and Colour Temperature (7 bytes): level, change-TW flag, TW level (2 bytes), version,
-    /// command type, address. A write sets the controller's level, and its TW level when the change-TW flag is set.
+    /// command type, address. A write sets the controller's level unless it is 255, and its TW level unless it is
+    /// 65535, the values the app's writers send for "keep" (the change-TW flag does not decide).
     /// </summary>
     public class LevelsCharacteristicMock : CharacteristicMock
     {
+        private const byte KeepLevel = 255;
+        private const ushort KeepTwLevel = 65535;
+
         private readonly ControllerDataMock _controllerData;
 
         public LevelsCharacteristicMock(ControllerDataMock controllerData) :
@@ -25,10 +29,15 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Characteristics
 
         public override void Write(byte[] data)
         {
-            // without the change-TW flag the TW level stays as it is
+            var level = Value[0];
             var twLevel = new[] { Value[2], Value[3] };
             WriteOver(data);
-            if ((Value[1] & 0x01) == 0)
+            if (Value[0] == KeepLevel)
+            {
+                Value[0] = level;
+            }
+
+            if (BitConverter.ToUInt16(Value, 2) == KeepTwLevel)
             {
                 Value[2] = twLevel[0];
                 Value[3] = twLevel[1];

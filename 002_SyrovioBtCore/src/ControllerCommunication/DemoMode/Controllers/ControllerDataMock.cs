@@ -32,7 +32,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
             ScenesDataMock = new ScenesDataMock();
             GroupingState = GroupingState.Disabled;
             AddressingState = AddressingState.NotRunning;
-            LightLevel = 0xFE;
+            LightLevel = 100;
             TwLevel = 2700;
         }
 
@@ -62,7 +62,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
         public AddressingState AddressingState { get; set; }
 
         /// <summary>
-        /// Light level (DALI arc power 0..254, 0 is off) as last written to the levels characteristic.
+        /// Light level (percent, 0 is off; the app reads and writes it as the percent its slider shows) as last written to the levels characteristic.
         /// </summary>
         public byte LightLevel { get; set; }
 

@@ -29,7 +29,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
                     byte[] bytes;
                     if (_lightState == false)
                     {
-                        bytes = new byte[] {0xFE};
+                        bytes = new byte[] {100};
                     }
                     else
                     {
