@@ -220,7 +220,7 @@ namespace Syrovio.Bt.Core.Commands
             }
             catch (SQLiteException exception)
             {
-                if (exception.Message != SQLite3.Result.Constraint.ToString())
+                if (exception.Result != SQLite3.Result.Constraint)
                 {
                     Track.TrackError(exception, GetType().Name, nameof(CreateUserSceneAsync));
                     throw;

@@ -218,7 +218,7 @@ namespace Syrovio.Bt.Core.Commands
             }
             catch (SQLiteException exception)
             {
-                if (exception.Message != SQLite3.Result.Constraint.ToString())
+                if (exception.Result != SQLite3.Result.Constraint)
                 {
                     Track.TrackError(exception, GetType().Name, nameof(CreateGroupcastUserSceneAsync));
                     throw;

@@ -22,6 +22,9 @@ namespace Syrovio.Bt.Core.Persistence
 
         public override async Task InsertAsync(SceneGroupcast entity)
         {
+            // SceneBase's index "UniqueNamePerController" names one index of the database, which the Scene table holds
+            await EnsureTableCreated;
+            await this.Connection.CreateIndexAsync("SceneGroupcast_UniqueNamePerController", nameof(SceneGroupcast), new[] { nameof(SceneBase.ControllerId), nameof(SceneBase.Name) }, true);
             await base.InsertAsync(entity);
             await this.Connection.UpdateWithChildrenAsync(entity);
         }
