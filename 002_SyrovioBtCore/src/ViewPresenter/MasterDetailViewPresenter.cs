@@ -1,11 +1,13 @@
 /*
  * Presents the app's pages inside the master-detail shell. A request may carry a RequestType:
  * Modal opens the page modally over the current one, Root makes it the new root of the detail,
- * Clean closes every modal and every page above the detail's root (the home page) and pushes it
- * there, so that closing it leads home again, None shows nothing; a
+ * Clean closes every modal and every page above the detail's root (the home page) and then shows it
+ * as a request without one (a page is pushed there, so that closing it leads home again; the shell
+ * replaces the shell), None shows nothing; a
  * request without one is shown as its view's presentation attribute says (the shell itself, its
- * menu, or a push). Every presented page goes to OnPagePresented, where a platform subclass can
- * hook in. The topmost page and its view model are what the app suspends and resumes.
+ * menu, or a push). A view model whose [Permission] excludes the running app type is not shown.
+ * Every presented page goes to OnPagePresented, where a platform subclass can hook in. The topmost
+ * page and its view model are what the app suspends and resumes.
  */
 using System;
 using System.Linq;
@@ -13,6 +15,7 @@ using System.Threading.Tasks;
 using MvvmCross.Forms.Presenters;
 using MvvmCross.ViewModels;
 using Syrovio.Bt.Core.ViewModels.Common;
+using Syrovio.Bt.Core.Views.Common;
 using Xamarin.Forms;
 
 namespace Syrovio.Bt.Core.ViewPresenter
@@ -41,12 +44,17 @@ namespace Syrovio.Bt.Core.ViewPresenter
         public override async Task<bool> Show(MvxViewModelRequest request)
         {
             var requestType = RequestTypeOf(request);
-            if (requestType == RequestType.None)
+            if (requestType == RequestType.None || !BaseView.IsPermitted(request.ViewModelType))
             {
                 return false;
             }
 
-            if (requestType == null || requestType == RequestType.MasterDetail || requestType == RequestType.PreAppStart)
+            if (requestType == RequestType.Clean)
+            {
+                await PopToRootAsync();
+            }
+
+            if (requestType == null || requestType == RequestType.MasterDetail || requestType == RequestType.PreAppStart || requestType == RequestType.Clean)
             {
                 _showingShell = true;
                 bool shown;
@@ -76,10 +84,6 @@ namespace Syrovio.Bt.Core.ViewPresenter
             {
                 case RequestType.Modal:
                     await CurrentNavigation().PushModalAsync(new NavigationPage(page));
-                    break;
-                case RequestType.Clean:
-                    await PopToRootAsync();
-                    await PushAsync(page, true);
                     break;
                 case RequestType.Root:
                     SetDetailRoot(page);
@@ -151,7 +155,7 @@ namespace Syrovio.Bt.Core.ViewPresenter
         private void SetDetailRoot(Page page)
         {
             var root = RootMasterDetailPage;
-            if (root == null && _showingShell)
+            if (_showingShell)
             {
                 _pendingDetailRoot = page;
                 return;

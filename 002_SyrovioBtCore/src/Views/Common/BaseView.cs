@@ -57,11 +57,13 @@ namespace Syrovio.Bt.Core.Views.Common
         /// <summary>
         /// True when no [Permission] of the page or of its view model excludes the running app type.
         /// </summary>
-        public bool IsPermissionGranted =>
-            new[] { GetType(), DataContext?.GetType() }
-                .Where(type => type != null)
-                .SelectMany(type => type.GetCustomAttributes<PermissionAttribute>(true))
-                .All(permission => permission.IsPermissionGranted);
+        public bool IsPermissionGranted => IsPermitted(GetType()) && (DataContext == null || IsPermitted(DataContext.GetType()));
+
+        /// <summary>
+        /// True when no [Permission] of the page, view model, view or cell type excludes the running app type.
+        /// </summary>
+        internal static bool IsPermitted(System.Type type) =>
+            type.GetCustomAttributes<PermissionAttribute>(true).All(permission => permission.IsPermissionGranted);
 
         protected virtual ConnectionStatusIndicator CreateConnectionStatusIndicator()
         {
@@ -143,7 +145,7 @@ namespace Syrovio.Bt.Core.Views.Common
         /// </summary>
         internal static void HideIfNotPermitted(Element element)
         {
-            if (element.GetType().GetCustomAttributes<PermissionAttribute>(true).All(permission => permission.IsPermissionGranted))
+            if (IsPermitted(element.GetType()))
             {
                 return;
             }
