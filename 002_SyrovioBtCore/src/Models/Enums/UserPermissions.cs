@@ -23,8 +23,12 @@ namespace Syrovio.Bt.Core.Models.Enums
         //No permissions
         None = 5,
 
-        //Permissions the Control app's tables (001 AppConfiguration, AppPermission) give
+        //Level of the features every user sees (001 AppConfiguration): a feature is shown to the users whose
+        //value is at most its own, None's included
         Customer = 6,
-        H725 = 7
+
+        //First of the special users (001 AppPermission), ahead of PowerUser: the one user with all permissions,
+        //whom the God checks are for
+        H725 = God
     }
 }
