@@ -120,6 +120,11 @@ namespace MauiHost
         {
             if (element is VisualElement visual && (!visual.IsVisible || InZeroRow(visual)))
                 return;
+            if (element is View round && IsRoundSlider(round.GetType()))
+            {
+                this.RoundSlider(round);
+                return;
+            }
             if (element is View view && (!quiet || nested) && TapOf(view) is Action tapped)
             {
                 this.Tap("tap: " + TextOf(view), _ => tapped());
@@ -258,6 +263,31 @@ namespace MauiHost
                     }));
             });
         }
+
+        /// <summary>
+        /// A round slider (the app's RoundSliderBase), which its renderer draws and touches through MR.Gestures: where it
+        /// dims, its value as the slider shows it, which `N value` sets in that form within its bounds as a drag does; its
+        /// centre button, whose tap runs the command its Up gesture there runs.
+        /// </summary>
+        private void RoundSlider(View slider)
+        {
+            object Get(string name) => slider.GetType().GetProperty(name).GetValue(slider);
+            if ((bool)Get("HasDimming"))
+                this.Typed($"slider: {LabelText(slider.FindByName<Label>("LevelStatusBallText"))} ({Get("MinValue")} to {Get("MaxValue")})", slider.IsEnabled, "a value",
+                    text =>
+                    {
+                        var number = Regex.Match(text, @"^\s*\d+");
+                        if (number.Success && int.TryParse(number.Value, out var value) && value >= (int)Get("MinValue") && value <= (int)Get("MaxValue"))
+                            slider.GetType().GetProperty("Value").SetValue(slider, value);
+                    });
+            this.Tap("button: " + TextOf(slider.FindByName<Element>("CentralButton")) + Off(slider.IsEnabled), _ =>
+            {
+                if (slider.IsEnabled)
+                    (Get("ButtonClickedCommand") as ICommand)?.Execute(null);
+            });
+        }
+
+        private static bool IsRoundSlider(Type type) => type != null && (type.Name == "RoundSliderBase" || IsRoundSlider(type.BaseType));
 
         private void List(ListView list)
         {
@@ -492,7 +522,7 @@ namespace MauiHost
                 else if (e is Button button)
                     texts.Add(button.Text);
                 else if (e is Image image)
-                    texts.Add(image.Source?.ToString());
+                    texts.Add(image.Source?.IsEmpty == false ? image.Source.ToString() : null);
                 foreach (var child in ((IElementController)e).LogicalChildren)
                     Collect(child);
             }
