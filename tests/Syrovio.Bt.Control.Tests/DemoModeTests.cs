@@ -1,10 +1,9 @@
 using System;
-using System.Threading;
-using System.Threading.Tasks;
 using MvvmCross;
 using Syrovio.Bt.Core;
 using Syrovio.Bt.Core.Contracts;
 using Syrovio.Bt.Core.ControllerCommunication;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
 using Syrovio.Bt.Core.ViewModels.ConfigurationPage;
 using Syrovio.Bt.Core.ViewModels.HomeTabs;
@@ -53,6 +52,9 @@ namespace Syrovio.Bt.Control.Tests
                 var page = Connect(type);
 
                 Assert.True(page.StartsWith("\n=== Control ===") && !page.Contains("Connect to a controller"), _program.Screen);
+                // the level read from the controller when the tab appears: the simulated light is on at full level
+                Slider();
+                Assert.Contains("slider: 100 % (0 to 100)", _program.Page);
                 Assert.Equal(type, ActiveController.Type);
                 Assert.Equal(ControllerState.Demo, ActiveController.State);
             }
@@ -64,20 +66,29 @@ namespace Syrovio.Bt.Control.Tests
             foreach (var type in PickerTypes)
             {
                 Connect(type);
-                var controlTab = _program.ViewModel<ControlTabViewModel>();
                 var level = ReadLightLevel();
 
-                _program.OnMain(() => { controlTab.ToggleLightCommand.Execute(null); return Task.FromResult(0); });
-                Thread.Sleep(500);
+                // the round slider's centre button, then its value typed as it shows it
+                _program.Type(_program.Item("onofficon.png"));
                 Assert.Equal(0, ReadLightLevel());
-                _program.OnMain(() => { controlTab.ToggleLightCommand.Execute(null); return Task.FromResult(0); });
-                Thread.Sleep(500);
+                _program.Type(_program.Item("onofficon.png"));
                 Assert.Equal(level, ReadLightLevel());
 
-                _program.OnMain(() => { controlTab.LightIntensity = 40; return Task.FromResult(0); });
-                Thread.Sleep(500);
+                Assert.Contains("slider: 40 %", _program.Type(Slider() + " 40 %"));
                 Assert.Equal(40, ReadLightLevel());
             }
+        }
+
+        [Fact]
+        public void ControlTabAppliesTheColourTemperatureTypedIntoItsSlider()
+        {
+            Connect(ControllerTypes.DaliAcuBt);
+            var level = ReadLevels().LightLevel;
+
+            Assert.Contains("slider: 4000 K", _program.Type(Slider(colour: true) + " 4000 K"));
+
+            Assert.Equal(4000, ReadLevels().TwLevel);
+            Assert.Equal(level, ReadLevels().LightLevel);
         }
 
         [Fact]
@@ -91,8 +102,26 @@ namespace Syrovio.Bt.Control.Tests
             _program.Type("1 Evening");
 
             Assert.Contains("item: Evening", _program.Type("2"));
+            // saved again under its name: the app asks to update the scene it has
+            _program.Type(_program.Item("tab: Control"));
+            Assert.Contains("Want to update existing scene", _program.Type(_program.Item("toolbar: Save"), "1 Evening"));
+            _program.Type("1", _program.Item("tab: Scenes"));
             var scenes = _program.ViewModel<ScenesTabViewModel>();
-            Assert.Contains(scenes.SceneGroupcastList, scene => scene.Name == "Evening");
+            Assert.Single(scenes.SceneGroupcastList, scene => scene.Name == "Evening");
+        }
+
+        [Fact]
+        public void ScenesTabAppliesASceneWithItsColourTemperature()
+        {
+            Connect(ControllerTypes.DaliEcoRtcBt);
+            _program.Type(Slider(colour: true) + " 5000 K");
+            _program.Type(_program.Item("toolbar: Save"), "1 Cool");
+            _program.Type(Slider(colour: true) + " 3000 K");
+
+            _program.Type(_program.Item("tab: Scenes"));
+            _program.Type(_program.Item("tap: Cool"));
+
+            Assert.Equal(5000, ReadLevels().TwLevel);
         }
 
         [Fact]
@@ -114,6 +143,11 @@ namespace Syrovio.Bt.Control.Tests
 
             Assert.True(_program.OnMain(() => stateAfterPowerFailure.GetAsync(true)).success);
             Assert.Equal(StatesAfterFailure.Off, stateAfterPowerFailure.Value);
+
+            // the motion detection's advanced settings are the configuration app's: the tap leaves the user here
+            _program.Type(_program.Item("Motion detection title"));
+            Assert.DoesNotContain("===", _program.Type(_program.Item("button: Configure")));
+            Assert.StartsWith("\n=== Current configuration ===", _program.Page);
         }
 
         [Fact]
@@ -163,14 +197,31 @@ namespace Syrovio.Bt.Control.Tests
             _program.Type("back");
         }
 
+        /// <summary>Shows the Control tab's round slider of the level (or of the colour temperature); returns its item.</summary>
+        private string Slider(bool colour = false)
+        {
+            // the image beside the slider shows the other one's
+            var other = colour ? "temperaturelevelslider.png" : "sliderBk.png";
+            if (_program.Page.Contains(other))
+            {
+                _program.Type(_program.Item(other));
+            }
+            return _program.Item("slider: ");
+        }
+
+        private LevelsData ReadLevels()
+        {
+            var (read, levels) = _program.OnMain(() => ActiveController.Levels.GetAsync());
+            Assert.True(read);
+            return levels;
+        }
+
         private int ReadLightLevel()
         {
             // A controller with tunable white is driven through its levels (light and colour) characteristic.
             if (ActiveController.Levels != null)
             {
-                var (read, levels) = _program.OnMain(() => ActiveController.Levels.GetAsync());
-                Assert.True(read);
-                return levels.LightLevel;
+                return ReadLevels().LightLevel;
             }
             var (success, value) = _program.OnMain(() => ActiveController.LightLevel.GetAsync());
             Assert.True(success);

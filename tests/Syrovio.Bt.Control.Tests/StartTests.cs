@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using MvvmCross;
+using Syrovio.Bt.Core.Contracts;
 using Syrovio.Bt.Core.Contracts.Persistence;
+using Syrovio.Bt.Core.Models.App;
+using Syrovio.Bt.Core.Models.Enums;
 using Xunit;
 
 namespace Syrovio.Bt.Control.Tests
@@ -56,6 +59,41 @@ namespace Syrovio.Bt.Control.Tests
 
             Assert.Contains("Import only in config app", _program.Until("Import only in config app"));
             _program.Type("1");
+        }
+
+        /// <summary>Choosing the language again rebuilds the home page with its menu in place of the one shown.</summary>
+        [Fact]
+        public void LanguageChosenShowsTheHomeAgain()
+        {
+            if (_program.Page.Contains("=== Agreements ==="))
+            {
+                _program.Type("3");
+            }
+            _program.Type("1");
+            _program.Type(_program.Item("Settings"));
+            _program.Type(_program.Item("Language"));
+            // the first tap selects the language, the second applies it
+            _program.Type(_program.Item("ENGLISH"), _program.Item("ENGLISH"));
+
+            Assert.StartsWith("\n=== Control ===\n[1] menu\n[2] tab: Scenes", _program.Page);
+        }
+
+        /// <summary>The special user H725 has every permission: the menu's features and the God checks.</summary>
+        [Fact]
+        public void SpecialUserH725SeesTheMenusFeaturesAndPassesTheGodChecks()
+        {
+            var users = Mvx.IoCProvider.Resolve<IUserService>();
+            var user = users.GetUser();
+            users.SaveUser(new User { Name = "H725", Company = "Syrovio" });
+            try
+            {
+                Assert.True(users.IsGod);
+                Assert.True(Mvx.IoCProvider.Resolve<IAppConfigurationService>().IsAppFeatureSupported(AppFeaturesType.Settings));
+            }
+            finally
+            {
+                users.SaveUser(user);
+            }
         }
     }
 }
