@@ -32,15 +32,15 @@ namespace MauiHost
         /// <summary>Ends <see cref="Run"/> once the action running now is done.</summary>
         public static void Quit() => Input?.Quit();
 
-        /// <summary>Sends appearing to a page that came up and writes the page; null if that started new work.</summary>
+        /// <summary>Sends appearing to a page that came up and writes the page; null if a page came up, whose appearing may have started new work.</summary>
         private static PageText Update(Func<PageText> write)
         {
             var text = write();
             if (Appear(text.Shown))
             {
-                if (Input.Loop.Queue.Count > 0)
-                    return null;
-                text = write();
+                // what appearing started may post on the loop only later (after a delay): the screen settles first
+                Input.Loop.Touch();
+                return null;
             }
             return text;
         }
