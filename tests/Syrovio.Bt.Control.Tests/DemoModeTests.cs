@@ -38,8 +38,11 @@ namespace Syrovio.Bt.Control.Tests
             {
                 _program.Type("3");
             }
-            var picker = _program.Type("1", "2", "2");
-            Assert.Contains("=== Select controller type ===", picker);
+            // the list may hold controllers (the radio tests') above its Demo mode
+            _program.Type("1", "2");
+            _program.Until("button: Demo mode");
+            _program.Type(_program.Item("button: Demo mode"));
+            Assert.Contains("=== Select controller type ===", _program.Until("=== Select controller type ==="));
             _program.Type((Array.IndexOf(PickerTypes, type) + 1).ToString());
             return _program.Page;
         }
