@@ -141,8 +141,6 @@ namespace ConsoleHost
         {
             public string Title { get; set; }
 
-            public int PercentComplete { get; set; }
-
             public bool IsShowing { get; private set; }
 
             public void Show()

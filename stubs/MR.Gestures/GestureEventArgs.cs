@@ -14,8 +14,6 @@ namespace MR.Gestures
         public Point[] Touches { get; }
 
         public int NumberOfTouches => Touches.Length;
-
-        public bool Handled { get; set; }
     }
 
     public class DownUpEventArgs : BaseGestureEventArgs

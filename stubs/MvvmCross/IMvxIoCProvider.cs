@@ -5,7 +5,6 @@ namespace MvvmCross.IoC
 {
     public interface IMvxIoCProvider
     {
-        bool CanResolve<T>() where T : class;
         T Resolve<T>() where T : class;
         bool TryResolve<T>(out T resolved) where T : class;
         T IoCConstruct<T>() where T : class;

@@ -13,16 +13,6 @@ namespace MvvmCross.IoC
         private readonly object _lock = new object();
         private readonly Dictionary<Type, Func<object>> _factories = new Dictionary<Type, Func<object>>();
 
-        public bool CanResolve<T>() where T : class => CanResolve(typeof(T));
-
-        public bool CanResolve(Type type)
-        {
-            lock (_lock)
-            {
-                return _factories.ContainsKey(type);
-            }
-        }
-
         public T Resolve<T>() where T : class => (T)Resolve(typeof(T));
 
         public object Resolve(Type type)

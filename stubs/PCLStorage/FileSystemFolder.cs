@@ -7,10 +7,7 @@ namespace PCLStorage
 {
     public enum CreationCollisionOption
     {
-        GenerateUniqueName,
-        ReplaceExisting,
-        FailIfExists,
-        OpenIfExists
+        ReplaceExisting
     }
 
     public enum ExistenceCheckResult
@@ -56,8 +53,8 @@ namespace PCLStorage
 
         public Task<IFolder> CreateFolderAsync(string desiredName, CreationCollisionOption option, CancellationToken cancellationToken = default)
         {
-            var path = UniquePath(desiredName, option, Directory.Exists);
-            if (option == CreationCollisionOption.ReplaceExisting && Directory.Exists(path))
+            var path = System.IO.Path.Combine(Path, desiredName);
+            if (Directory.Exists(path))
             {
                 Directory.Delete(path, true);
             }
@@ -77,11 +74,8 @@ namespace PCLStorage
 
         public Task<IFile> CreateFileAsync(string desiredName, CreationCollisionOption option, CancellationToken cancellationToken = default)
         {
-            var path = UniquePath(desiredName, option, File.Exists);
-            if (option != CreationCollisionOption.OpenIfExists || !File.Exists(path))
-            {
-                File.WriteAllBytes(path, new byte[0]);
-            }
+            var path = System.IO.Path.Combine(Path, desiredName);
+            File.WriteAllBytes(path, new byte[0]);
             return Task.FromResult<IFile>(new FileSystemFile(path));
         }
 
@@ -93,33 +87,6 @@ namespace PCLStorage
                 throw new FileNotFoundException("File does not exist", path);
             }
             return Task.FromResult<IFile>(new FileSystemFile(path));
-        }
-
-        private string UniquePath(string desiredName, CreationCollisionOption option, System.Func<string, bool> exists)
-        {
-            var path = System.IO.Path.Combine(Path, desiredName);
-            if (!exists(path))
-            {
-                return path;
-            }
-            switch (option)
-            {
-                case CreationCollisionOption.FailIfExists:
-                    throw new IOException("Already exists: " + path);
-                case CreationCollisionOption.GenerateUniqueName:
-                    var stem = System.IO.Path.GetFileNameWithoutExtension(desiredName);
-                    var extension = System.IO.Path.GetExtension(desiredName);
-                    for (var number = 2; ; number++)
-                    {
-                        var candidate = System.IO.Path.Combine(Path, $"{stem} ({number}){extension}");
-                        if (!exists(candidate))
-                        {
-                            return candidate;
-                        }
-                    }
-                default:
-                    return path;
-            }
         }
     }
 

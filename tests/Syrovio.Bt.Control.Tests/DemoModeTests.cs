@@ -48,27 +48,18 @@ namespace Syrovio.Bt.Control.Tests
         }
 
         [Fact]
-        public void DemoModeConnectsEachTypeThePickerOffersAndTheControlTabShowsIt()
+        public void DemoModeConnectsEachTypeThePickerOffersAndItsControlTabTurnsTheLightOffAndOnAndSetsItsLevel()
         {
             foreach (var type in PickerTypes)
             {
                 var page = Connect(type);
 
                 Assert.True(page.StartsWith("\n=== Control ===") && !page.Contains("Connect to a controller"), _program.Screen);
+                Assert.Equal(type, ActiveController.Type);
+                Assert.Equal(ControllerState.Demo, ActiveController.State);
                 // the level read from the controller when the tab appears: the simulated light is on at full level
                 Slider();
                 Assert.Contains("slider: 100 % (0 to 100)", _program.Page);
-                Assert.Equal(type, ActiveController.Type);
-                Assert.Equal(ControllerState.Demo, ActiveController.State);
-            }
-        }
-
-        [Fact]
-        public void ControlTabTurnsTheLightOffAndOnAndSetsItsLevel()
-        {
-            foreach (var type in PickerTypes)
-            {
-                Connect(type);
                 var level = ReadLightLevel();
 
                 // the round slider's centre button, then its value typed as it shows it
@@ -162,7 +153,8 @@ namespace Syrovio.Bt.Control.Tests
             var page = _program.Until("HasLightSensor");
 
             Assert.Contains("=== Diagnostic ===", page);
-            Assert.Contains("HasLightSensor", page);
+            // read from the controller's live data (no controller read shows No)
+            Assert.Contains("HasLightSensor\nYes", page);
         }
 
         [Fact]

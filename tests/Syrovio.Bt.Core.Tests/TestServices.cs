@@ -37,7 +37,7 @@ namespace Syrovio.Bt.Core.Tests
 
         private static void RegisterUnlessThere<TService>(Func<TService> create) where TService : class
         {
-            if (!Mvx.IoCProvider.CanResolve<TService>())
+            if (!Mvx.IoCProvider.TryResolve<TService>(out _))
             {
                 Mvx.IoCProvider.RegisterSingleton(create());
             }

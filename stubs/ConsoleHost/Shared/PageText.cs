@@ -86,7 +86,7 @@ namespace MauiHost
             foreach (var (text, tap) in this._bar)
                 this.Tap(text, tap);
             foreach (var item in toolbar)
-                this.Tap("toolbar: " + (item.Text ?? item.IconImageSource?.ToString()) + Off(item.IsEnabled), _ =>
+                this.Tap("toolbar: " + (item.Text ?? SourceText(item.IconImageSource)) + Off(item.IsEnabled), _ =>
                 {
                     if (item.IsEnabled)
                         ((IMenuItemController)item).Activate();
@@ -105,6 +105,9 @@ namespace MauiHost
             behind.Page(page, new List<ToolbarItem>());
             this.Shown.AddRange(behind.Shown);
         }
+
+        /// <summary>An image by its file (or address); one drawn from a stream has no name to show.</summary>
+        private static string SourceText(ImageSource source) => source is StreamImageSource ? "image" : source?.ToString();
 
         private static string TitleOf(Page page) => string.IsNullOrEmpty(page.Title) ? "(" + page.GetType().Name + ")" : page.Title;
 
@@ -139,7 +142,7 @@ namespace MauiHost
                         this.Line(text);
                     return;
                 case Button button:
-                    this.Tap("button: " + (button.Text ?? button.ImageSource?.ToString()) + Off(button.IsEnabled), _ =>
+                    this.Tap("button: " + (button.Text ?? SourceText(button.ImageSource)) + Off(button.IsEnabled), _ =>
                     {
                         if (!button.IsEnabled)
                             return;
@@ -151,7 +154,7 @@ namespace MauiHost
                     return;
 #if MAUIHOST
                 case ImageButton image:
-                    this.Tap("button: " + image.Source + Off(image.IsEnabled), _ =>
+                    this.Tap("button: " + SourceText(image.Source) + Off(image.IsEnabled), _ =>
                     {
                         if (!image.IsEnabled)
                             return;
@@ -522,7 +525,7 @@ namespace MauiHost
                 else if (e is Button button)
                     texts.Add(button.Text);
                 else if (e is Image image)
-                    texts.Add(image.Source?.IsEmpty == false ? image.Source.ToString() : null);
+                    texts.Add(image.Source?.IsEmpty == false ? SourceText(image.Source) : null);
                 foreach (var child in ((IElementController)e).LogicalChildren)
                     Collect(child);
             }

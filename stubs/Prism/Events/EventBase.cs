@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace Prism.Events
 {
@@ -43,9 +42,6 @@ namespace Prism.Events
                 {
                     case ThreadOption.UIThread when SynchronizationContext != null && SynchronizationContext.Current != SynchronizationContext:
                         SynchronizationContext.Post(_ => action.DynamicInvoke(arguments), null);
-                        break;
-                    case ThreadOption.BackgroundThread:
-                        Task.Run(() => action.DynamicInvoke(arguments));
                         break;
                     default:
                         action.DynamicInvoke(arguments);
