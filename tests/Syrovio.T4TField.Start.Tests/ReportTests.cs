@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Plugin.Settings;
@@ -104,7 +103,7 @@ namespace Syrovio.T4TField.Start.Tests
             listener.Start();
             var url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            var args = new[] { "--urls", url, "--data", ServiceData(), "--uploads", Path.Combine(Path.GetTempPath(), "t4t-start-uploads"), "--Logging:LogLevel:Default=None" };
+            var args = new[] { "--urls", url, "--data", StartTests.Sample("stubs/T4TService/data"), "--uploads", Path.Combine(Path.GetTempPath(), "t4t-start-uploads"), "--Logging:LogLevel:Default=None" };
             new Thread(() => typeof(T4TService.DeviceCatalogue).Assembly.EntryPoint.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
             CrossSettings.Current.AddOrUpdateValue(RestService.RestServiceUrlKey, url);
             using var client = new HttpClient();
@@ -121,8 +120,5 @@ namespace Syrovio.T4TField.Start.Tests
             }
             return false;
         });
-
-        private static string ServiceData([CallerFilePath] string source = null) =>
-            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", "..", "stubs", "T4TService", "data"));
     }
 }

@@ -291,7 +291,8 @@ namespace Syrovio.T4TField.Start.Tests
                 return Mvx.IoCProvider.Resolve<IImportService>().ImportFromDDStore(Path.GetFileName(description), xml, null).Result;
             }));
 
-        private static string Sample(string path, [CallerFilePath] string source = null) =>
+        /// <summary>A file of the repository by its path there.</summary>
+        internal static string Sample(string path, [CallerFilePath] string source = null) =>
             Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", "..", path));
     }
 }
