@@ -134,8 +134,15 @@ namespace Syrovio.T4TField.Start.Tests
         {
             Assert.Contains("[6] tap: 10\n[7] tap: 92%", ReadDriverAndOpen("8"));
             RaiseTheSecondLevel();
+            _program.Type("3", "value: 123 (0 to 279)");
+            _program.Type("1 150", "value: 150");
+            _program.Type("3", "[3] tap: 150");
             ProgramAndGoHome("20");
             Assert.Equal(93, TagOnTheReader()[0x38A]);
+            var read = ReadDriverAndOpen("8");
+            Assert.Contains("Lamp operating time (x 10 h)\n[3] tap: 150\n", read.Substring(read.LastIndexOf("=== Constant Lumen ===", StringComparison.Ordinal)));
+            _program.Type("back", "=== Home ===");
+            _program.Type("3", "| Read");
         }
 
         [Fact]

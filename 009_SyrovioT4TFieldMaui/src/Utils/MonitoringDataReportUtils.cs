@@ -141,7 +141,7 @@ internal class MonitoringDataReportUtils
                     csv.NextRecord();
 
                     //Write Body
-                    csv.WriteField(DateTime.Now.ToString("yyyy_MM_dd-hh_mm_ss"));
+                    csv.WriteField(DateTime.Now.ToString("yyyy_MM_dd-HH_mm_ss"));
                     foreach (var item in report)
                     {
                         foreach (var prop in item.ReportProperties)

@@ -239,10 +239,15 @@ namespace MauiHost
 #if MAUIHOST
             if (element is View custom && custom.GetType().Assembly != typeof(View).Assembly && custom.GetType().GetProperty("Current") is PropertyInfo current && current.CanWrite)
             {
-                // A number control that its handler draws (a wheel, a bar): `N value` sets its value.
+                // A number control that its handler draws (a wheel, a bar): `N value` sets its value within its bounds.
                 var type = Nullable.GetUnderlyingType(current.PropertyType) ?? current.PropertyType;
-                this.Typed($"value: {current.GetValue(custom)} ({custom.GetType().GetProperty("Min")?.GetValue(custom)} to {custom.GetType().GetProperty("Max")?.GetValue(custom)})",
-                    custom.IsEnabled, "a number", value => current.SetValue(custom, Convert.ChangeType(value, type, CultureInfo.InvariantCulture)));
+                object Bound(string name) => custom.GetType().GetProperty(name)?.GetValue(custom);
+                this.Typed($"value: {current.GetValue(custom)} ({Bound("Min")} to {Bound("Max")})", custom.IsEnabled, "a number", value =>
+                {
+                    var number = (IComparable)Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+                    if (number.CompareTo(Bound("Min") ?? number) >= 0 && number.CompareTo(Bound("Max") ?? number) <= 0)
+                        current.SetValue(custom, number);
+                });
                 return;
             }
 #endif
