@@ -96,12 +96,15 @@ namespace Syrovio.Bt.Control.Tests
             _program.Type("1 Evening");
 
             Assert.Contains("item: Evening", _program.Type("2"));
-            // saved again under its name: the app asks to update the scene it has
+            // saved again under its name at another level: the app asks to update the scene it has, which then applies that level
             _program.Type(_program.Item("tab: Control"));
+            _program.Type(Slider() + " 50");
             Assert.Contains("Want to update existing scene", _program.Type(_program.Item("toolbar: Save"), "1 Evening"));
             _program.Type("1", _program.Item("tab: Scenes"));
             var scenes = _program.ViewModel<ScenesTabViewModel>();
             Assert.Single(scenes.SceneGroupcastList, scene => scene.Name == "Evening");
+            _program.Type(_program.Item("tap: Evening"));
+            Assert.Equal(50, ReadLightLevel());
         }
 
         [Fact]

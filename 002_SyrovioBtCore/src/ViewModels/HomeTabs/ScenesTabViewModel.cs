@@ -205,6 +205,8 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
             SceneGroupcastViewModel sceneGroupcastViewModel = SceneGroupcastList.FirstOrDefault(s => s.Name == scene.Name && s.Scene.ControllerId == scene.ControllerId && s.IsControllerScene == scene.IsControllerScene);
             if (sceneGroupcastViewModel != null)
             {
+                sceneGroupcastViewModel.TwLevels = scene.TwLevels;
+                sceneGroupcastViewModel.LightLevels = scene.LightLevels;
                 sceneGroupcastViewModel.RaiseAllPropertiesChanged();
                 return;
             }
