@@ -25,8 +25,8 @@ namespace MauiHost
         /// Call it once, first, on the thread that then calls <see cref="Screen.Run"/>: that thread becomes the main
         /// thread, and what is dispatched to it (Dispatcher, MainThread, await continuations) runs in Run. Afterwards
         /// Preferences, AppInfo, DeviceInfo, FileSystem, Launcher, Browser, Email, Share, Connectivity, Geolocation, FilePicker,
-        /// MainThread, Permissions (granted) and FileResult.OpenReadAsync work (statics and .Default/.Current alike), and
-        /// UserDialogs.Instance is a <see cref="ConsoleUserDialogs"/>.
+        /// MainThread, Permissions (granted), FileResult.OpenReadAsync and Xamarin.Essentials' Connectivity.NetworkAccess work
+        /// (statics and .Default/.Current alike), and UserDialogs.Instance is a <see cref="ConsoleUserDialogs"/>.
         /// </summary>
         public static void Init()
         {

@@ -97,7 +97,7 @@ namespace Syrovio.T4TField.Start.Tests
             Regex.Matches(screen, @"\[(\d+)\] " + Regex.Escape(text)).Last().Groups[1].Value;
 
         /// <summary>The online service (stubs/T4TService) on a free port of this machine, set as the app's service.</summary>
-        private static readonly Lazy<bool> ServiceRuns = new Lazy<bool>(() =>
+        internal static readonly Lazy<bool> ServiceRuns = new Lazy<bool>(() =>
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -78,12 +78,14 @@ namespace Syrovio.T4TField.Start.Tests
 
         /// <summary>
         /// The copy page reads the driver on the reader as the source of a copy and shows it, ready to be written; the
-        /// copy is then written onto the driver.
+        /// copy is then written onto the driver, and onto the second sample driver (another type) through the online
+        /// service's family conversion: read back, that driver holds the first one's operating current.
         /// </summary>
         [Fact]
         public void CopyPageReadsTheDriverAsTheSourceOfACopyAndWritesIt()
         {
             Assert.True(SampleImported.Value);
+            Assert.True(ReportTests.ServiceRuns.Value);
 
             _program.Type("10", "[3] button: UC READ");
             _program.Type("3", "[3] button: Accept");
@@ -91,6 +93,13 @@ namespace Syrovio.T4TField.Start.Tests
             Assert.Contains("[4] button: UC WRITE\n", copied);
             _program.Type("4", "[3] button: Accept");
             Assert.DoesNotContain("Operation failed", _program.Type("3", "=== Copy/Clone ===").Substring(copied.Length));
+
+            using (var tag = new TagOnReader("stubs/MauiHost/Nfc/locked-driver-tag.bin", _program.Folder))
+            {
+                var pasting = _program.Type("4", "[3] button: Accept");
+                Assert.DoesNotContain("Operation failed", _program.Type("3", "=== Copy/Clone ===").Substring(pasting.Length));
+                Assert.Equal(new byte[] { 0x02, 0xBC }, File.ReadAllBytes(tag.File)[0x101..0x103]); // 700 mA (its own: 500 mA)
+            }
             _program.Type("back", "=== Home ===");
         }
 
