@@ -59,12 +59,12 @@ namespace Syrovio.Bt.Control
 
         /// <summary>
         /// Hands a file opened with the app to the import service by its extension, as MainActivity's HandleStartupIntents
-        /// does on resume; a file of another kind is not taken.
+        /// does on resume; a file of another kind, or a path that does not exist, is not taken.
         /// </summary>
         public static void OpenFile(string path)
         {
             var importService = Mvx.IoCProvider.Resolve<IImportService>();
-            switch (Path.GetExtension(path))
+            switch (File.Exists(path) ? Path.GetExtension(path) : null)
             {
                 case ".osrambtprofile":
                     importService.ImportProfile(File.OpenRead(path));

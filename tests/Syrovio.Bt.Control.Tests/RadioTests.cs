@@ -69,6 +69,29 @@ namespace Syrovio.Bt.Control.Tests
             }
         }
 
+        /// <summary>The favourite let go on sleep reconnects on resume; the page open before (Settings) is online again.</summary>
+        [Fact]
+        public void APageOpenBeforeSleepShowsTheConnectedControllersItemsAfterResume()
+        {
+            try
+            {
+                ScanAndConnect("DaliEcoBt,Study,1234", "Study");
+                _program.Type("1 1234");
+                _program.Until("=== Control ===");
+                _program.Type("1");
+                Assert.Contains("Controller info", _program.Type(_program.Item("Settings")));
+                Assert.DoesNotContain("Controller info", _program.Type("sleep"));
+
+                _program.Type("resume");
+                Assert.Contains("Controller info", _program.Until("Controller info"));
+                Assert.Contains("=== Settings ===", _program.Page);
+            }
+            finally
+            {
+                Disconnect();
+            }
+        }
+
         [Fact]
         public void NotificationsListTheErrorsAndNoDaliDevicesWizardDimsAndMutesItOnTheController()
         {

@@ -126,11 +126,12 @@ namespace Syrovio.Bt.Core.Views.Common
                 return;
             }
 
-            // Still on the stack and covered (or the root): suspended; taken off the stack: cleaned up.
+            // Still on the stack and covered (by a pushed page or a modal) or the root: suspended; taken off the stack: cleaned up.
             var isEntered = Navigation.NavigationStack.Contains(this) || Navigation.ModalStack.Any(page => page == this || (page as NavigationPage)?.RootPage == this);
             var isRoot = Navigation.NavigationStack.Count <= 1;
             var isLeaving = Navigation.NavigationStack.LastOrDefault() == this;
-            if (IsTab || (isEntered && (!isLeaving || isRoot)))
+            var isCovered = Navigation.ModalStack.LastOrDefault() is Page modal && modal != this && (modal as NavigationPage)?.Navigation.NavigationStack.Contains(this) != true;
+            if (IsTab || (isEntered && (!isLeaving || isRoot || isCovered)))
             {
                 viewModel.Suspended();
             }
