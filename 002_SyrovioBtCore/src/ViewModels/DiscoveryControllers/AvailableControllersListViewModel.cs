@@ -137,6 +137,8 @@ namespace Syrovio.Bt.Core.ViewModels.DiscoveryControllers
                 {
                     ConnectedItem = await CreateControllerVmFromDeviceAsync(BtService.ConnectedController);
                     Controllers.Insert(0, ConnectedItem);
+                    await RaisePropertyChanged(() => NoControllersAvailable);
+                    RaisePropertyChanged(nameof(DeviceListCounter));
                     TryUpdateConnectedItemName();
                 }
 
@@ -234,6 +236,8 @@ namespace Syrovio.Bt.Core.ViewModels.DiscoveryControllers
                 {
                     ConnectedItem = await CreateControllerVmFromDeviceAsync(BtService.ConnectedController);
                     Controllers.Insert(0, ConnectedItem);
+                    await RaisePropertyChanged(() => NoControllersAvailable);
+                    RaisePropertyChanged(nameof(DeviceListCounter));
                 }
                 else
                 {
