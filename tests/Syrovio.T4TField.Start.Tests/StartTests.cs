@@ -231,6 +231,25 @@ namespace Syrovio.T4TField.Start.Tests
         }
 
         /// <summary>
+        /// A driver read after another shows its own locks: the second sample driver, read after the first one, shows no
+        /// Master lock on its Tuning tile (the first one's permissions are not kept).
+        /// </summary>
+        [Fact]
+        public void DriverReadAfterAnotherShowsItsOwnLocks()
+        {
+            Assert.True(SampleImported.Value);
+            _program.Type("3", "[3] button: Accept");
+            _program.Type("3", "GTIN: 4019999000041");
+            _program.Type("3", "| Read");
+
+            using var tag = new TagOnReader("stubs/MauiHost/Nfc/locked-driver-tag.bin", _program.Folder);
+            _program.Type("3", "[3] button: Accept");
+            var read = _program.Type("3", "GTIN: 4019999000058");
+            Assert.Contains("[6] tap: File: tuning.png", read.Substring(read.LastIndexOf("=== Home ===", StringComparison.Ordinal)));
+            _program.Type("3", "| Read");
+        }
+
+        /// <summary>
         /// A production configuration opened with the app (the start's argument) is listed under "Open"; Inspect shows
         /// its report, Program writes it onto the driver, and it is deleted.
         /// </summary>

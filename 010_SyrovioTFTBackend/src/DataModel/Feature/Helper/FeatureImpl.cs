@@ -97,6 +97,7 @@ namespace Syrovio.TFTBackend.DataModel.Feature.Helper
             {
                 Info.IsAvailable = true;
             }
+            PermissionIndexes.Clear();
             
             foreach (FieldInfo prop in featureFields)
             {
