@@ -201,18 +201,18 @@ namespace MauiHost
                     return;
                 case DatePicker date:
                     this.Typed($"date \"{date.Format}\": {date.Date:yyyy-MM-dd}", date.IsEnabled, "a date, yyyy-MM-dd",
-                        value => date.Date = DateTime.Parse(value, CultureInfo.InvariantCulture));
+                        value => { if (DateTime.TryParse(value, CultureInfo.InvariantCulture, out var typed)) date.Date = typed; });
                     return;
                 case TimePicker time:
-                    this.Typed($"time: {time.Time:hh\\:mm}", time.IsEnabled, "a time, hh:mm", value => time.Time = TimeSpan.Parse(value, CultureInfo.InvariantCulture));
+                    this.Typed($"time: {time.Time:hh\\:mm}", time.IsEnabled, "a time, hh:mm", value => { if (TimeSpan.TryParse(value, CultureInfo.InvariantCulture, out var typed)) time.Time = typed; });
                     return;
                 case Slider slider:
                     this.Typed($"slider: {slider.Value} ({slider.Minimum} to {slider.Maximum})", slider.IsEnabled, "a number",
-                        value => slider.Value = double.Parse(value, CultureInfo.InvariantCulture));
+                        value => { if (double.TryParse(value, CultureInfo.InvariantCulture, out var typed)) slider.Value = typed; });
                     return;
                 case Stepper stepper:
                     this.Typed($"stepper: {stepper.Value} ({stepper.Minimum} to {stepper.Maximum})", stepper.IsEnabled, "a number",
-                        value => stepper.Value = double.Parse(value, CultureInfo.InvariantCulture));
+                        value => { if (double.TryParse(value, CultureInfo.InvariantCulture, out var typed)) stepper.Value = typed; });
                     return;
                 case ActivityIndicator busy:
                     if (busy.IsRunning)
@@ -244,7 +244,10 @@ namespace MauiHost
                 object Bound(string name) => custom.GetType().GetProperty(name)?.GetValue(custom);
                 this.Typed($"value: {current.GetValue(custom)} ({Bound("Min")} to {Bound("Max")})", custom.IsEnabled, "a number", value =>
                 {
-                    var number = (IComparable)Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+                    // a text that is no number of its type (or none) is refused as a value past the bounds is: the value stays
+                    IComparable number;
+                    try { number = (IComparable)Convert.ChangeType(value, type, CultureInfo.InvariantCulture); }
+                    catch (Exception e) when (e is FormatException || e is OverflowException) { return; }
                     if (number.CompareTo(Bound("Min") ?? number) >= 0 && number.CompareTo(Bound("Max") ?? number) <= 0)
                         current.SetValue(custom, number);
                 });
