@@ -35,7 +35,7 @@ namespace Syrovio.Bt.Core.Shared.Common.Services
         {
             try
             {
-                var activity = (Application.Context) as Android.App.Activity;
+                var activity = (Xamarin.Forms.Forms.Context) as Android.App.Activity;
                 var window = activity?.Window;
                 if (shouldPrevent)
                 {
