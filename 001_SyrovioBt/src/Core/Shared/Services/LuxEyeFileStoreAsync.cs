@@ -42,7 +42,7 @@ namespace Syrovio.Bt.Core.Shared.Services
                     {
                         char[] buffer = new char[BufferSize];
 
-                        while (reader.Peek() > 0)
+                        while (true)
                         {
                             if (cancellationToken.IsCancellationRequested)
                             {
@@ -50,6 +50,11 @@ namespace Syrovio.Bt.Core.Shared.Services
                             }
 
                             var bytesRead = await reader.ReadAsync(buffer, 0, BufferSize);
+                            if (bytesRead == 0)
+                            {
+                                break;
+                            }
+
                             contentStringBuilder.Append(buffer, 0, bytesRead);
                         }
 
