@@ -271,6 +271,7 @@ namespace Syrovio.Bt.Core.Commands
                 else
                 {
                     await _userDialogs.ShowErrorDialogAsync(AppResources.ErrorCreatingTheScene);
+                    return null;
                 }       
             }
             else
@@ -285,6 +286,7 @@ namespace Syrovio.Bt.Core.Commands
                 else
                 {
                     await _userDialogs.ShowErrorDialogAsync(AppResources.ErrorCreatingTheScene);
+                    return null;
                 }
             }
             
