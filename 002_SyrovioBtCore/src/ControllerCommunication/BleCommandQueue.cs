@@ -17,6 +17,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
         private readonly ConcurrentQueue<IBleCommand> _queue = new ConcurrentQueue<IBleCommand>();
         private readonly object _lock = new object();
         private bool _isBusy;
+        private volatile IBleCommand _currentCommand;
         private bool _shouldInvokeOnMainThread;
         private bool _enableGlobalTimeout;
         private int _globalTimeout;
@@ -50,7 +51,14 @@ namespace Syrovio.Bt.Core.ControllerCommunication
             _shouldInvokeOnMainThread = shouldInvokeOnMainThread;
         }
 
-        public Task AwaitAll() => Task.WhenAll(_queue.Select(q => q.Task));
+        public Task AwaitAll()
+        {
+            var current = _currentCommand;
+            var tasks = _queue.Select(q => q.Task).ToList();
+            if (current != null)
+                tasks.Add(current.Task);
+            return Task.WhenAll(tasks);
+        }
 
         public Task EnqueueCommand(
             Func<Task> taskConstructor,
@@ -105,6 +113,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
 
             if (_queue.TryDequeue(out var command))
             {
+                _currentCommand = command;
                 command.Execute(_shouldInvokeOnMainThread && isContinue);
                 var commandTimeout = _enableGlobalTimeout ? _globalTimeout : command.CommandTimeout;
                 var complete = await command.Task.WithTimeout(commandTimeout);
@@ -113,6 +122,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
                     command.Cancel();
                     Logger.Current.Debug("Command time-out " + command.Name);
                 }
+                _currentCommand = null;
             }
 
             // ReSharper disable once InconsistentlySynchronizedField
