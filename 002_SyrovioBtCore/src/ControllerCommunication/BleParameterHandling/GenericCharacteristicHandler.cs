@@ -15,8 +15,9 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
         public static int DelayTimeBeforeRead = 200;
 
         protected readonly IBleCommandQueue BleCommandQueue;
-        private readonly Lazy<Task<ICharacteristic>> _characteristicProviderTask;
-        private readonly Lazy<Task<IService>> _serviceProviderTask;
+        private Lazy<Task<ICharacteristic>> _characteristicProviderTask;
+        private Lazy<Task<IService>> _serviceProviderTask;
+        private readonly IDevice _bleDevice;
         private readonly Action<T> _notificationCallback;
         private readonly Guid _gattServiceUuid;
         private readonly Guid _gattCharacteristicUuid;
@@ -33,8 +34,8 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
             _gattServiceUuid = gattServiceUuid;
             _gattCharacteristicUuid = gattCharacteristicUuid;
             _notificationCallback = notificationCallback;
-            _serviceProviderTask = new Lazy<Task<IService>>(() => bleDevice.GetServiceAsync(gattServiceUuid));
-            _characteristicProviderTask = new Lazy<Task<ICharacteristic>>(() => GetCharacteristicAsync(gattCharacteristicUuid));
+            _bleDevice = bleDevice;
+            CreateProviderTasks();
         }
 
         public virtual async Task<(bool success, T)> GetAsync()
@@ -111,16 +112,28 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
 
         protected ILogger Logger => Helpers.Logger.Current;
 
+        private void CreateProviderTasks()
+        {
+            _serviceProviderTask = new Lazy<Task<IService>>(() => _bleDevice.GetServiceAsync(_gattServiceUuid));
+            _characteristicProviderTask = new Lazy<Task<ICharacteristic>>(() => GetCharacteristicAsync(_gattCharacteristicUuid));
+        }
+
         private Task<ICharacteristic> GetCharacteristicAsync()
         {
-            return _characteristicProviderTask.Value;
+            var task = _characteristicProviderTask.Value;
+            if (task.IsFaulted || task.IsCanceled)
+            {
+                CreateProviderTasks();
+                task = _characteristicProviderTask.Value;
+            }
+            return task;
         }
 
         private void OnCharacteristicValueUpdated(object sender, Plugin.BLE.Abstractions.EventArgs.CharacteristicUpdatedEventArgs e)
         {
             if (e.Characteristic?.Value != null)
             {
-                _notificationCallback.Invoke(Getter(e.Characteristic.Value));
+                _notificationCallback?.Invoke(Getter(e.Characteristic.Value));
             }
         }
 
@@ -135,8 +148,9 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
                 await characteristic.ReadAsync();
                 success = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Exception("ReadAsync", ex);
                 success = false;
             }
 
