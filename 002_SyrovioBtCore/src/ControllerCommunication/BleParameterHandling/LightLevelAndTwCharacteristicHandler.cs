@@ -138,7 +138,17 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + LightLevel.GetHashCode();
+                hash = hash * 31 + TwLevel.GetHashCode();
+                hash = hash * 31 + ChangeTw.GetHashCode();
+                hash = hash * 31 + IsOn.GetHashCode();
+                hash = hash * 31 + CmdType.GetHashCode();
+                hash = hash * 31 + Address.GetHashCode();
+                return hash;
+            }
         }
     }
 }
