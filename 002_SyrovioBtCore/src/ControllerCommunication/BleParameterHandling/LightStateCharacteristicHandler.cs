@@ -26,6 +26,11 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
 
         public override LightCommandExtended Getter(byte[] data)
         {
+            if (data.Length < 4)
+            {
+                return new LightCommandExtended() { LightState = (LightState)data[0] };
+            }
+
             return new LightCommandExtended()
             {
                 LightState = (LightState)data[0],
