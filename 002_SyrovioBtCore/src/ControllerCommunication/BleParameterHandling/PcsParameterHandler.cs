@@ -90,9 +90,9 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
 
                 var (readSucceeded, readData) = await BleCommandQueue.EnqueueCommand(
                     () => readParameterAsync(parameter), $"Read {propertyType}: {parameter}", 5000);
-                parameter.Data = readData;
                 if (readSucceeded)
                 {
+                    parameter.Data = readData;
                     parameter.IsUpdated = true;
                 }
 
@@ -214,7 +214,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
             }
             catch (Exception ex)
             { 
-                System.Console.WriteLine($"ERROR in ReadCharacteristic [{characteristic.Value[0]}.{characteristic.Value[1]}] {characteristic.Name}: \n" + ex);
+                System.Console.WriteLine($"ERROR in ReadCharacteristic {characteristic.Name}: \n" + ex);
 				return false;
             }
         }
@@ -351,7 +351,10 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
                 totalDataToBeSendSize -= propertyPackageData.Data.Length;
                 propertyPackageData.IsLastPacket = totalDataToBeSendSize > 0;
 
-                await WriteCharacteristic(characteristic, propertyPackageData, 1000);
+                if (!await WriteCharacteristic(characteristic, propertyPackageData, 1000))
+                {
+                    return false;
+                }
 
                 var eventArgs = new PackageTransmissionEventArgs(TransmissionError.NoError,
                     (uint) totalDataToSend.Length, totalDataSentSize, (uint) propertyPackageData.Data.Length);
@@ -387,7 +390,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameterHandling
             }
             catch (Exception ex)
             {
-                System.Console.WriteLine($"ERROR in WriteCharacteristic {characteristic.Value[0]}.{characteristic.Value[1]} - {ex}");
+                System.Console.WriteLine($"ERROR in WriteCharacteristic {characteristic.Name} - {ex}");
                 return false;
             }
 
