@@ -105,7 +105,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Devices
             var success = false;
             var ipbConfiguration = new InpDevIpbConfiguration();
 
-            (success, ipbConfiguration) = await IntegratedPushButton.GetParametersAsync(true);
+            (success, ipbConfiguration) = await IntegratedPushButton.GetParametersAsync(forceLoad);
 
             return (success, ipbConfiguration);
         }
