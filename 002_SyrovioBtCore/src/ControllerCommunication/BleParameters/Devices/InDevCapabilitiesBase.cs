@@ -53,9 +53,10 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Devices
         /// <summary>
         /// Get capabilities parameter
         /// </summary>
-        public async Task GetParameterAsync(bool forceLoad = false)
+        public async Task<bool> GetParameterAsync(bool forceLoad = false)
         {
-            await GetAsync(forceLoad);
+            var (success, _) = await GetAsync(forceLoad);
+            return success;
         }
     }
 }

@@ -102,7 +102,10 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Devices
             {
                 if (i < 3)
                 {
-                    await _inDevCapabilitiesListParam[i].GetParameterAsync(forceLoad);
+                    if (!await _inDevCapabilitiesListParam[i].GetParameterAsync(forceLoad))
+                    {
+                        return false;
+                    }
                 }
                 else
                 {
