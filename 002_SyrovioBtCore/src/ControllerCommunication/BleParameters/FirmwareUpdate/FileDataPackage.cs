@@ -26,12 +26,17 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.FirmwareUpdate
 			// Subscribe for the sending progress event.
 			ParameterHandler.LongCharacteristicPackageSent += _longCharacteristicPackageSentCallback;
 
-			bool res = await base.SetAsync(cancellationToken);
+			try
+			{
+				bool res = await base.SetAsync(cancellationToken);
 
-			// Unsubscribe.
-			ParameterHandler.LongCharacteristicPackageSent -= _longCharacteristicPackageSentCallback;
-
-			return res;
+				return res;
+			}
+			finally
+			{
+				// Unsubscribe.
+				ParameterHandler.LongCharacteristicPackageSent -= _longCharacteristicPackageSentCallback;
+			}
 		}
 	}
 }
