@@ -178,7 +178,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.FirmwareUpdate
 			{
 				return new Version((int)Data[(int)FileInfoPackageIndexes.FirmwareVersionMajor],
 								   (int)Data[(int)FileInfoPackageIndexes.FirmwareVersionMinor],
-								   (int)BitConverter.ToInt16(Data, (int)FileInfoPackageIndexes.FirmwareVersionBuild));
+								   (int)BitConverter.ToUInt16(Data, (int)FileInfoPackageIndexes.FirmwareVersionBuild));
 			}
 			set
 			{
