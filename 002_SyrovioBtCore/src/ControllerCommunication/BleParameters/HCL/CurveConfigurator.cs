@@ -192,7 +192,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.HCL
                 var curvePointsCount = curveDataSize / BytesPerPoint;
                 // 05.03.2018 Data is divided in 3 points, since each point is 5 bytes => 15
                 // We need to check if we have a correct packet or apply some padding -> e.g. filling with 0
-                if ((curveDataSize % _bytesPerChunk) != 0) // Padding needed
+                if ((curveDataSize % _bytesPerChunk) != 0 && (curveDataSize % BytesPerPoint) == 0) // Padding needed
                 {
                     int paddingLength = _bytesPerChunk - (curveDataSize % _bytesPerChunk);
                     var originalSize = curveByteArray.Length;
