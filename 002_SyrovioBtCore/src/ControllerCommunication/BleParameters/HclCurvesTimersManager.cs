@@ -50,11 +50,10 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
         {
             if (idCurve < 2)
             {
-                if (await CurveDeleteAsync(idCurve))
+                var data = HclCurves.FirstOrDefault(x => x.Id == idCurve)?.ToByteArray();
+                if (data != null && data.Length > 0 && await CurveDeleteAsync(idCurve))
                 {
-                    var data = HclCurves.First(x => x.Id == idCurve)?.ToByteArray();
-                    if (data != null && data.Length > 0)
-                        await _hclCuveConf.SetDataAsync(data);                    
+                    await _hclCuveConf.SetDataAsync(data);                    
                 }
             }
 
@@ -196,6 +195,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
             var curve = HclCurves.FirstOrDefault(x => x.Id == idCurve);
             if (curve != null)
             {
+                _hclCuveEnableGroup.CurveId = idCurve;
                 var response = await _hclCuveEnableGroup.GetAsync(true);
                 retVal = response.Item1;
                 if (retVal)
