@@ -21,7 +21,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
         ReadRights = 0x01,
         Validity = 0x02,
         Implementation = 0x04,
-        LastPacketIndicator = 0x05,
+        LastPacketIndicator = 0x08,
     }
 
     public enum StopConditions
