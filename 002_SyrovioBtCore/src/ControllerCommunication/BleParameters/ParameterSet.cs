@@ -106,7 +106,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
                 throw new ArgumentException(string.Format("Current ParameterSet does not contain the parameter \"{0}\".", parameterName), "parameterName");
             }
 
-            return (TComplexParameter)Convert.ChangeType(parameter, typeof(TComplexParameter));
+            return (TComplexParameter)(object)parameter;
         }
 
 
