@@ -38,13 +38,13 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
 
         private bool Equals(PcsParameter<TValue> other)
         {
-            return Value.Equals(other.Value);
+            return object.Equals(Value, other.Value);
         }
 
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Value?.GetHashCode() ?? 0;
         }
 
         public Task<(bool success, TValue value)> GetAsync(bool forceUpdate=false)
