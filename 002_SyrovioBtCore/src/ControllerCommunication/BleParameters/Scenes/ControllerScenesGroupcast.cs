@@ -205,7 +205,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Scenes
         {
             try
             {
-                int previousControllerScenesCount = ControllerScenesList.Count;
+                int previousControllerScenesCount = ControllerScenesList.Keys.DefaultIfEmpty(-1).Max() + 1;
                 ControllerScenesList.Remove(sceneIndex);
                 ControllerScenesListFillEmptyGap(sceneIndex);
                 await ControllerScenesListSynchronizeWithController(
