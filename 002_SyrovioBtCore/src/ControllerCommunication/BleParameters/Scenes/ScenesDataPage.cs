@@ -40,7 +40,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Scenes
         {
             for (int i = 0; i < 4; i++)
             {
-                Data[(index * 4) + i] = scene.Data[i];
+                Data[(index * 4) + i] = scene != null ? scene.Data[i] : (byte)0;
             }
         }
     }
