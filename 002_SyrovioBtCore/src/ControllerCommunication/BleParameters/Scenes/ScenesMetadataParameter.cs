@@ -28,8 +28,8 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Scenes
         {
             if (scene < 24)//max id + 1
             {
-                BitUtils.SetBit(Data[(int)ScenesParameterIndexes.PresenceFlags + (scene / 8)],
-                    (byte)(scene % 8)); 
+                int index = (int)ScenesParameterIndexes.PresenceFlags + (scene / 8);
+                Data[index] = isPresent ? BitUtils.SetBit(Data[index], (byte)(scene % 8)) : BitUtils.ResetBit(Data[index], (byte)(scene % 8));
             }
             else
             {
