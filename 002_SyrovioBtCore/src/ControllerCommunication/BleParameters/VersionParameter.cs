@@ -46,7 +46,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
 
         public Version Version
         {
-            get => new Version(Major, Minor, Build);
+            get => new Version(Major, Minor, (ushort) Build);
             set
             {
                 Major = (byte) value.Major;
