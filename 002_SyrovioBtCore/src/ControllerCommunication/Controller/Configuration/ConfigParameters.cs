@@ -408,18 +408,9 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration
 				hashCode = (hashCode * 397) ^ (PhysMinCtLevel?.GetHashCode() ?? 0);
 				hashCode = (hashCode * 397) ^ (ErrorFilter?.GetHashCode() ?? 0);
 				hashCode = (hashCode * 397) ^ (PushButtonBehaviour?.GetHashCode() ?? 0);
-				hashCode = (hashCode * 397) ^ (IntegratedPushButtonBehaviour?.GetHashCode() ?? 0);
 				hashCode = (hashCode * 397) ^ (DaliParamSystemFailureLevel.GetHashCode());
 				hashCode = (hashCode * 397) ^ (DaliParamPowerOnLevel.GetHashCode());
 
-				hashCode = (hashCode * 397) ^ GroupingEnabled.GetHashCode();
-                hashCode = (hashCode * 397) ^ Group1Name.GetHashCode();
-                hashCode = (hashCode * 397) ^ Group2Name.GetHashCode();
-                hashCode = (hashCode * 397) ^ Group3Name.GetHashCode();
-                hashCode = (hashCode * 397) ^ Group4Name.GetHashCode();
-                hashCode = (hashCode * 397) ^ HclCurve1.GetHashCode();
-
-                hashCode = (hashCode * 397) ^ (Scenes?.GetHashCode() ?? 0);
                 hashCode = (hashCode * 397) ^ (SwarmEnable?.GetHashCode() ?? 0);
                 hashCode = (hashCode * 397) ^ (SwarmArea?.GetHashCode() ?? 0);
                 hashCode = (hashCode * 397) ^ (SwarmRoom?.GetHashCode() ?? 0);
