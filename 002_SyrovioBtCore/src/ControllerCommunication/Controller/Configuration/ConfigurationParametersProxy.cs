@@ -1017,7 +1017,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration
 
         public override int GetHashCode()
         {
-            var hashCode = this.Id;
+            var hashCode = 0;
             hashCode = (hashCode * 397) ^ (int)this.Type;
 
             hashCode = (hashCode * 397) ^ (this.Info?.GetHashCode() ?? 0);
