@@ -85,7 +85,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration
             }
             catch (Exception)
             {
-                return controllerType.ToString();
+                return profileType.ToString();
             }
         }
 
