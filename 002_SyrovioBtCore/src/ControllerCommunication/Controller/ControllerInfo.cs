@@ -58,6 +58,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controller
             UserPasswordLocked = controllerInfo.UserPasswordLocked;
             LastAccess = controllerInfo.LastAccess;
             ControllerScenes = controllerInfo.ControllerScenes;
+            ControllerScenesGroupcast = controllerInfo.ControllerScenesGroupcast;
             Location = controllerInfo.Location;
             Project = controllerInfo.Project;
             ProjectId = controllerInfo.ProjectId;
@@ -166,7 +167,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controller
             set
             {
                 this.SetParameterValue(x => x.Name, Utils.Utils.EncodeName(value));
-                _eventAggregator.GetEvent<ControllerNameChangedEvent>().Publish();
+                (_eventAggregator ?? ServiceUtils.GetService<IEventAggregator>()).GetEvent<ControllerNameChangedEvent>().Publish();
             }
         }
 
@@ -523,7 +524,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controller
 
         private bool IsVersionParameter(string parameterName)
         {
-            return parameterName == nameof(FwVersion) || parameterName == nameof(HwVersion);
+            return parameterName == nameof(FwVersion) || parameterName == nameof(HwVersion) || parameterName == nameof(BtFwVersion);
         }
     }
 }
