@@ -67,7 +67,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controller
             }
             catch(Exception)
             {
-                value = StringUtils.BytesToString(Data);
+                value = StringUtils.BytesToString(Data.Skip(1).ToArray());
             }
 
             return value;
