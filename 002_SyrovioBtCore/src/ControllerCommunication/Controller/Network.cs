@@ -164,7 +164,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controller
                         break;
                     }
 
-                    var controller = new ZigBeeController(_parameterFactory, type, (byte)(i * 8 + j), controllersListParam.GetPbSynchType(j), controllersListParam.GetPirSynchType(j));
+                    var controller = new ZigBeeController(_parameterFactory, type, (byte)(i + j), controllersListParam.GetPbSynchType(j), controllersListParam.GetPirSynchType(j));
 
                     Controllers.Add(controller);
                 }
@@ -194,6 +194,10 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controller
                 {
                     await controller.NameParam.GetAsync(forceUpdate);
                 }
+            }
+            else
+            {
+                Controllers.Clear();
             }
         }
 
