@@ -302,12 +302,12 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
             return SendCommandAsync(ControllerActionStatePropertyIds.StartPirTest);
         }
 
-        public Task StopPirTestAsync()
+        public async Task StopPirTestAsync()
         {
             var watch = Stopwatch.StartNew();
             try
             {
-                return SendCommandAsync(ControllerActionStatePropertyIds.StopPirTest);
+                await SendCommandAsync(ControllerActionStatePropertyIds.StopPirTest);
             }
             finally
             {
