@@ -29,7 +29,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
 
         public Task<IReadOnlyList<IService>> GetServicesAsync(CancellationToken cancellationToken = default)
         {
-            return new Task<IReadOnlyList<IService>>(() => new List<IService>());
+            return Task.FromResult<IReadOnlyList<IService>>(new List<IService>());
         }
 
         public Task<IService> GetServiceAsync(Guid id, CancellationToken cancellationToken = default)
@@ -39,12 +39,12 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
 
         public Task<bool> UpdateRssiAsync()
         {
-            return new Task<bool>(() => false);
+            return Task.FromResult(false);
         }
 
         public Task<int> RequestMtuAsync(int requestValue)
         {
-            return new Task<int>(() => 0);
+            return Task.FromResult(0);
         }
 
         public bool UpdateConnectionInterval(ConnectionInterval interval)
