@@ -103,7 +103,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
                     Peripherals.Add(new Peripheral(_parameterFactory, ZIndex, i));
                 }
 
-                for (byte i = 0; i < OutputPeripherals; i++)
+                for (byte i = (byte)InputPeripherals; i < InputPeripherals + OutputPeripherals; i++)
                 {
                     Peripherals.Add(new Peripheral(_parameterFactory, ZIndex, i));
                 }
