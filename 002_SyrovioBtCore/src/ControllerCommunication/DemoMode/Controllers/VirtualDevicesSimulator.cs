@@ -500,7 +500,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
             byte devId = configurationData[0];
             var pushButtons = VirtualInputDevices.Where(x =>
                 x.DeviceId == devId && x.ChannelType == InputChannelType.ButtonSwitchInput).ToList();
-            if (pushButtons != null)
+            if (pushButtons.Count >= 4)
             {
                 byte[] data = new byte[configurationData.Length];
                 data[0] = devId;
@@ -587,7 +587,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.DemoMode.Controllers
             byte devId = configurationData[0];
             var pushButtons = VirtualInputDevices.Where(x =>
                 x.DeviceId == devId && x.ChannelType == InputChannelType.ButtonSwitchInput).ToList();
-            if (pushButtons != null)
+            if (pushButtons.Count >= 4)
             {
                 int offset = 0;
                 for (int i = 0; i < 4; i++)
