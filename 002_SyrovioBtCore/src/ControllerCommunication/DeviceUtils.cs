@@ -83,9 +83,9 @@ namespace Syrovio.Bt.Core.ControllerCommunication
         {
             // Obtaining current controller state while scanning depends on advertising format version
             // for SwitchBT advertising format does not contain state code at all
-            var chrAdvertVers = advertisedControllerName?.ToCharArray()[(int) AdvStringIndexes.DeviceSeparator] ?? ' ';
-            var state =  (advertisedControllerName?.ToCharArray()[(int) AdvStringIndexes.DeviceStates] ?? '0') - 48;
-            return (SeparatorCharNew == chrAdvertVers || SeparatorCharOld == chrAdvertVers) ? new AdvertisingStatesOfController((byte) state) : new AdvertisingStatesOfController(0x01);
+            if (advertisedControllerName?.GetAdvertisingVersion() is AdvTypeVers.New or AdvTypeVers.Old)
+                return new AdvertisingStatesOfController((byte)(advertisedControllerName[(int) AdvStringIndexes.DeviceStates] - 48));
+            return new AdvertisingStatesOfController(0x01);
         }
 
         public static AdvTypeVers GetAdvertisingVersion(this string advertisedControllerName)
