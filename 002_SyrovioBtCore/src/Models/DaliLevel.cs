@@ -58,7 +58,7 @@ namespace Syrovio.Bt.Core.Models
                 percent = Math.Min(100, percent);
                 value = percent.Equals(0)
                     ? Convert.ToByte(0)
-                    : Convert.ToByte(Math.Round((Math.Log10(percent) + 1) * DaliDevisor + 1));
+                    : Convert.ToByte(Math.Max(1, Math.Round((Math.Log10(percent) + 1) * DaliDevisor + 1)));
             }
 
             return new DaliLevel(value);
