@@ -23,7 +23,7 @@ namespace Syrovio.Bt.Core.Models
 
         public List<Group> GroupList { get; set; }
 
-        public Group SelectedGroup => GroupList?.First(x => x.IsSelected) ?? GroupList?[0];
+        public Group SelectedGroup => GroupList?.FirstOrDefault(x => x.IsSelected) ?? GroupList?[0];
 
         public GroupIdType SelectedGroupId => SelectedGroup?.Id ?? GroupIdType.GroupIdAll;
 
@@ -134,7 +134,7 @@ namespace Syrovio.Bt.Core.Models
         /// <returns>is selected</returns>
         public bool IsGroupSelected(GroupIdType groupId)
         {
-            return (GroupList.First(x => x.IsSelected)?.Id ?? GroupIdType.Invalid) == groupId;
+            return (GroupList.FirstOrDefault(x => x.IsSelected)?.Id ?? GroupIdType.Invalid) == groupId;
         }
 
         /// <summary>
