@@ -87,13 +87,12 @@ namespace Syrovio.Bt.Core.Models.HCL
         {
             var result = false;
 
-            if (point.IsValidPoint && this.Points.Count < 24)
+            if (point.IsValidPoint && (this.Points.Count < 24 || this.Points.Any(x => x.TimeInMinutes == point.TimeInMinutes)))
             {
                 var existPoint = this.Points.FirstOrDefault(x => x.TimeInMinutes == point.TimeInMinutes);
                 if (existPoint != null)
                 {
-                    existPoint.LightLevel = point.LightLevel;
-                    existPoint.ColorTemperature = point.ColorTemperature;
+                    this.Points[this.Points.IndexOf(existPoint)] = point;
                 }
                 else
                 {
