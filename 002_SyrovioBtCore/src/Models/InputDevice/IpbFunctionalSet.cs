@@ -39,7 +39,7 @@ namespace Syrovio.Bt.Core.Models.InputDevice
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.FunctionSet.GetHashCode();
         }
 
 
