@@ -68,7 +68,15 @@ namespace Syrovio.Bt.Core.Models.InputDevice
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + CommandExtendedSp.GetHashCode();
+                hash = hash * 31 + CommandExtendedLp.GetHashCode();
+                hash = hash * 31 + CommandExtendedDp.GetHashCode();
+                hash = hash * 31 + TargetGroupBitMask.GetHashCode();
+                return hash;
+            }
         }
 
     }
