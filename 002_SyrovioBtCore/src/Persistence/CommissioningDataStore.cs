@@ -80,7 +80,7 @@ namespace Syrovio.Bt.Core.Persistence
 
                 case QueryType.Load:
                 default:
-                    selectAsterisk = $"*";
+                    selectAsterisk = $"Commissioning.*";
                     break;
 
             }
