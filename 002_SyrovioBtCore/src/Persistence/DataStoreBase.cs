@@ -92,9 +92,10 @@ namespace Syrovio.Bt.Core.Persistence
             await Connection.CreateTableAsync<T>();
         }
 
-        public Task<int> CountAllAsync()
+        public async Task<int> CountAllAsync()
         {
-            return this.Connection.Table<T>().CountAsync();
+            await EnsureTableCreated;
+            return await this.Connection.Table<T>().CountAsync();
         }
 
         protected virtual T CreatePersistableAdapter(T entity)
