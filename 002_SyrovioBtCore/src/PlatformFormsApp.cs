@@ -50,6 +50,7 @@ namespace Syrovio.Bt.Core
             ResumeTopmostView();
             Syrovio.AppState = AppState.Resumed;
             this._cancellationTokenForGoingOffline?.Cancel();
+            MessagingCenter.Unsubscribe<DisconnectMessage>(this, DisconnectMessage.Name);
             MessagingCenter.Send(this, AppResumedMessage);
         }
 
@@ -95,6 +96,7 @@ namespace Syrovio.Bt.Core
                     {
                         MessagingCenter.Send(new WaitForDisconnectingMessage(token), AppGoOfflineMessage);
 
+                        MessagingCenter.Unsubscribe<DisconnectMessage>(this, DisconnectMessage.Name);
                         MessagingCenter.Subscribe<DisconnectMessage>(this, DisconnectMessage.Name, m => Device.BeginInvokeOnMainThread(() => MessagingCenter.Send(this, AppGoOfflineMessage)));
                     }
                     else
