@@ -60,7 +60,7 @@ namespace Syrovio.Bt.Core
             {
                 Id = bleDeviceToChange.Id,
                 Text = bleDeviceToChange.Text,
-                IsActive = !bleDeviceToChange.IsActive,
+                IsActive = true,
             });
         }
     }
