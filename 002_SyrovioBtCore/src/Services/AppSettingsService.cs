@@ -101,7 +101,7 @@ namespace Syrovio.Bt.Core.Services
             _tokenListArray.Add((controllerId, token));
 
             // Removing the old tokens to keep the settings file small
-            while (_tokenListArray.Count >= TokensMaxStorage)
+            while (_tokenListArray.Count > TokensMaxStorage)
             {
                 _tokenListArray.RemoveAt(0);
             }
