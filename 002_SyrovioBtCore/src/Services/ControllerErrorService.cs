@@ -49,7 +49,7 @@ namespace Syrovio.Bt.Core.Services
                     await LoadErrors();
                     break;
                 default:
-                    throw new ArgumentOutOfRangeException();
+                    break;
             }
         }
 
