@@ -247,7 +247,7 @@ namespace Syrovio.Bt.Core.Services
                 case TypesUpdate.HiSpeedWithFwType:
                     return UploadFwHiSpeedWithFwTypeAsync(fwType, cancellationToken, fwDescription);
             }
-            return null;
+            return Task.CompletedTask;
         }
         public async Task StartFirmwareTransferAsync(CancellationToken cancellationToken, FirmwareTypes fwType = FirmwareTypes.Controller)
         {
@@ -556,6 +556,7 @@ namespace Syrovio.Bt.Core.Services
                
                 if (firmwareDescription == null)
                 {
+                    EndCurrentUpload();
                     return false;
                 }
                 
@@ -586,6 +587,7 @@ namespace Syrovio.Bt.Core.Services
                 SendFirmwareUpdateErrorMessage();
 
                 Track.TrackError(e, GetType().Name, nameof(LoadDataForUpdateAsync));
+                EndCurrentUpload();
                 return false;
             }
         }
@@ -610,6 +612,7 @@ namespace Syrovio.Bt.Core.Services
                 
                 if (firmwareDescription == null)
                 {
+                    EndCurrentUpload();
                     return false;
                 }
 
@@ -642,6 +645,7 @@ namespace Syrovio.Bt.Core.Services
                 SendFirmwareUpdateErrorMessage();
 
                 Track.TrackError(e, GetType().Name, nameof(LoadDataForUpdateAsync));
+                EndCurrentUpload();
                 return false;
             }
         }
@@ -660,6 +664,7 @@ namespace Syrovio.Bt.Core.Services
             finally
             {
                 _remoteInfoPackage = null;
+                _remoteInfoExtendedPackage = null;
             }
         }
 
@@ -674,13 +679,16 @@ namespace Syrovio.Bt.Core.Services
         }
 
 
+        private void EndCurrentUpload()
+        {
+            TryCancelCurrentUpload();
+            _cancellationTokenSource?.Dispose();
+            _cancellationTokenSource = null;
+        }
+
         private void RegisterCancellationToken(CancellationToken cancellationToken)
         {
-            _cancellationTokenSource = new CancellationTokenSource();
-            cancellationToken.Register(() =>
-            {
-                _cancellationTokenSource?.Cancel();
-            });
+            _cancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
         }
 
         private async Task FinalizeFirmwareUploadAsync(byte deviceId = 0)
