@@ -35,9 +35,10 @@ namespace Syrovio.Bt.Core.Services
             var tempDbPath = _connectionProvider.DbPath + ".tempdb";
             await _fileStore.WriteFileAsync(tempDbPath, dbBackupContent);
 
+            SQLite.SQLiteAsyncConnection srcDatabase = null;
             try
             {
-                var srcDatabase = new SQLite.SQLiteAsyncConnection(tempDbPath, SQLite.SQLiteOpenFlags.ReadOnly);
+                srcDatabase = new SQLite.SQLiteAsyncConnection(tempDbPath, SQLite.SQLiteOpenFlags.ReadOnly);
 
                 // The backup's DeviceInfo table is read into ControllerInfo rows.
                 var controllerInfoList = await srcDatabase.QueryAsync<ControllerInfo>("SELECT * FROM DeviceInfo");
@@ -58,6 +59,8 @@ namespace Syrovio.Bt.Core.Services
             }
             finally
             {
+                if (srcDatabase != null)
+                    await srcDatabase.CloseAsync();
                 File.Delete(tempDbPath);
             }
         }
