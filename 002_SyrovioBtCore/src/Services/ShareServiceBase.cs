@@ -61,12 +61,18 @@ namespace Syrovio.Bt.Core.Services
             if (profiles == null || profiles.Count == 0) return;
 
             var profilesToShare = new List<string>(profiles.Count);
+            var usedFileNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
             foreach (var profile in profiles)
             {
                 string serializedProfile = SerializeObject(profile);
 
                 var fileName = GetProfileFilename(profile.Name);
+                for (var i = 1; usedFileNames.Contains(fileName); i++)
+                {
+                    fileName = GetProfileFilename($"{profile.Name}({i})");
+                }
+                usedFileNames.Add(fileName);
                 var filePath = await CreateTemporaryFileAsync(fileName, serializedProfile);
                 profilesToShare.Add(filePath);
             }
@@ -100,7 +106,7 @@ namespace Syrovio.Bt.Core.Services
 
         private static string GetControllerFilename(ControllerInfo controller, IList<ControllerInfo> controllers)
         {
-            var normedName = controller.Name;
+            var normedName = Utils.Utils.GetHumanReadableFileName(controller.Name);
             var count = 0;
             foreach (var controllerInfo in controllers)
             {
