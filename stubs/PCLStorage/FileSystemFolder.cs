@@ -7,7 +7,8 @@ namespace PCLStorage
 {
     public enum CreationCollisionOption
     {
-        ReplaceExisting
+        ReplaceExisting,
+        OpenIfExists
     }
 
     public enum ExistenceCheckResult
@@ -54,7 +55,7 @@ namespace PCLStorage
         public Task<IFolder> CreateFolderAsync(string desiredName, CreationCollisionOption option, CancellationToken cancellationToken = default)
         {
             var path = System.IO.Path.Combine(Path, desiredName);
-            if (Directory.Exists(path))
+            if (option == CreationCollisionOption.ReplaceExisting && Directory.Exists(path))
             {
                 Directory.Delete(path, true);
             }

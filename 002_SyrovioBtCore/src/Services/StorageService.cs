@@ -40,7 +40,7 @@ namespace Syrovio.Bt.Core.Services
         {
             try
             {
-                IFolder folder = await _rootFolder.CreateFolderAsync(FolderName, CreationCollisionOption.ReplaceExisting);
+                IFolder folder = await _rootFolder.CreateFolderAsync(FolderName, CreationCollisionOption.OpenIfExists);
                 var file = await folder.CreateFileAsync(fileName, CreationCollisionOption.ReplaceExisting);
                 await file.WriteAllTextAsync(content);
             }
