@@ -198,7 +198,7 @@ namespace Syrovio.Bt.Core.Utils
             var memberExpression = Expression.PropertyOrField(Expression.Constant(obj), memberName);
             var paramExpression = Expression.Parameter(typeof(object), "x");
 
-            return Expression.Lambda<Func<object, object>>(memberExpression, paramExpression).Compile();
+            return Expression.Lambda<Func<object, object>>(Expression.Convert(memberExpression, typeof(object)), paramExpression).Compile();
         }
 
         public static Action<TObject, TProperty> GetPropertySetter<TObject, TProperty>(string propertyName)
