@@ -117,11 +117,11 @@ namespace Syrovio.Bt.Core.Utils
 
                 TProperty referenceValue = _propertyGetter(ReferenceObject);
                 if (referenceValue == null)
-                    return false;
+                    return _propertyGetter(ActualObject) != null;
 
                 TProperty actualValue = _propertyGetter(ActualObject);
                 if (actualValue == null)
-                    return false;
+                    return true;
 
                 return !actualValue.Equals(referenceValue);
             }
@@ -137,7 +137,7 @@ namespace Syrovio.Bt.Core.Utils
                 return;
 
             TProperty actualValue = _propertyGetter(ActualObject);
-            if (value.Equals(actualValue))
+            if (value == null ? actualValue == null : value.Equals(actualValue))
                 return;
 
             // Update
