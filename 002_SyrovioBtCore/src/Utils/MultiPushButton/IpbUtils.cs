@@ -357,8 +357,12 @@ namespace Syrovio.Bt.Core.Utils.MultiPushButton
                     ipbConfiguration.ChannelB.CommandExtendedDp.Item2 == item.ChannelB.CommandExtendedDp.Item2 &&
                     ipbConfiguration.ChannelB.TargetGroupBitMask == item.ChannelB.TargetGroupBitMask;
 
+                // the preset's PbConfigurationBase.Equals compares the same commands and groups (not the position)
+                bool channelCequal = item.ChannelC.Equals(ipbConfiguration.ChannelC);
 
-                if (channelAequal && channelBequal)
+                bool channelDequal = item.ChannelD.Equals(ipbConfiguration.ChannelD);
+
+                if (channelAequal && channelBequal && channelCequal && channelDequal)
                 {
                     return item.FunctionSet;
                 }
