@@ -34,7 +34,7 @@ namespace Syrovio.Bt.Core.Utils
             return GetTableRow(new List<string>
             {
                GetTableRowCell(deviceCell, halfWidth: true),
-               GetTableRowCell(password, halfWidth: true)
+               GetTableRowCell(Utils.EscapeHtml(password), halfWidth: true)
             });
         }
 
@@ -227,7 +227,7 @@ namespace Syrovio.Bt.Core.Utils
                     var tablesAsHtmlStr = tables.Aggregate("", (current, table) => current + table);
 
                     var header = !withControllerInfo ?
-                                    AppResources.Device + " (" + controllerInfo.Name + ") " :
+                                    AppResources.Device + " (" + Utils.EscapeHtml(controllerInfo.Name) + ") " :
                                     AppResources.Device;
                     var tableHtml = "<li>" +
                                     "<h2>" + title + "</h2>" +
@@ -385,7 +385,7 @@ namespace Syrovio.Bt.Core.Utils
                 rows.Add(GetTableRow(new List<string>
                 {
                     GetTableRowCell(AppResources.AdminPassword, halfWidth: true),
-                    GetTableRowCell(controllerInfo.AdminPassword, halfWidth: true)
+                    GetTableRowCell(Utils.EscapeHtml(controllerInfo.AdminPassword), halfWidth: true)
                 }));
             }
 
@@ -394,7 +394,7 @@ namespace Syrovio.Bt.Core.Utils
                 rows.Add(GetTableRow(new List<string>
                 {
                     GetTableRowCell(AppResources.UserPassword, halfWidth: true),
-                    GetTableRowCell(controllerInfo.UserPassword, halfWidth: true)
+                    GetTableRowCell(Utils.EscapeHtml(controllerInfo.UserPassword), halfWidth: true)
                 }));
             }
             return rows;
