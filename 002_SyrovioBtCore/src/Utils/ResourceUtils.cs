@@ -66,13 +66,12 @@ namespace Syrovio.Bt.Core.Utils
                 string localizedFileName = localizationService.GetLocalizedFileName(resourceName, false);
                 string defaultFileName = localizationService.GetLocalizedFileName(resourceName, true);
 
-                // FirstOrDefault returns the first manifest name, in the assembly's own listing
-                // order, that matches any of the three candidates ignoring case; the predicate
-                // does not rank the localized name over the default or bare name.
-                string manifest = assembly.GetManifestResourceNames().FirstOrDefault(
-                    x => x.Equals(localizedFileName, StringComparison.OrdinalIgnoreCase)
-                        || x.Equals(defaultFileName, StringComparison.OrdinalIgnoreCase)
-                        || x.Equals(resourceName, StringComparison.OrdinalIgnoreCase));
+                // Candidates are tried in order, ignoring case: the localized name first, then the
+                // default name, then the bare name.
+                string[] manifestNames = assembly.GetManifestResourceNames();
+                string manifest = new[] { localizedFileName, defaultFileName, resourceName }
+                    .Select(n => manifestNames.FirstOrDefault(x => x.Equals(n, StringComparison.OrdinalIgnoreCase)))
+                    .FirstOrDefault(x => x != null);
                 return manifest == null ? null : assembly.GetManifestResourceStream(manifest);
             }
             catch (Exception ex)
