@@ -30,7 +30,7 @@ namespace Syrovio.Bt.Core.ViewModels
         public virtual bool IsBusy
         {
             get => _isBusy;
-            set { _isBusy = value; RaisePropertyChanged(nameof(IsBusy)); }
+            set { _isBusy = value; RaisePropertyChanged(nameof(IsBusy)); (_skipStepCommand as Command)?.ChangeCanExecute(); }
         }
 
         public string? Title
@@ -56,7 +56,7 @@ namespace Syrovio.Bt.Core.ViewModels
         #region Commands
 
         public ICommand SkipStepCommand => 
-            _skipStepCommand ??= new Command(TerminateStep, CanExecuteSkipStepCommand);
+            _skipStepCommand ??= new Command(() => { Skipped = true; TerminateStep(); }, CanExecuteSkipStepCommand);
         private bool CanExecuteSkipStepCommand()
         {
             return IsBusy;
