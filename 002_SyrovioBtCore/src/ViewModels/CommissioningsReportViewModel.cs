@@ -324,6 +324,8 @@ namespace Syrovio.Bt.Core.ViewModels
             var itemSource = new List<ActionSheetOption>();
 
             var converter = new CommissioningReportSourceTypeToNameConverter();
+            itemSource.Add(new ActionSheetOption(converter.Convert(CommissioningsReportSourceType.FromControllers, null, null, null).ToString(), OnFromControllersSelected));
+            itemSource.Add(new ActionSheetOption(converter.Convert(CommissioningsReportSourceType.FromProject, null, null, null).ToString(), OnFromProjectSelected));
             itemSource.Add(new ActionSheetOption(converter.Convert(CommissioningsReportSourceType.FromCommissionings, null, null, null).ToString(), OnFromCommissioningsSelected));
 
             var config = new ActionSheetConfig();
@@ -477,14 +479,14 @@ namespace Syrovio.Bt.Core.ViewModels
 
                 if (CommissioningReport.Project == null)
                 {
-                    CommissioningReport.Project = _projects[0];
+                    CommissioningReport.Project = _projects.FirstOrDefault();
                 }
                 _selectProjectViewModelParameter = new SelectProjectViewModel.Parameter(false)
                 {
                     Projects = _projects,
                     OnOk = OnOkSelectProject,
                     AllowMultipleSelection = false,
-                    SelectedProjects = new List<int> { CommissioningReport.Project.Id }
+                    SelectedProjects = CommissioningReport.Project == null ? new List<int>() : new List<int> { CommissioningReport.Project.Id }
                 };
 
                 UserDialogs.HideLoading();
