@@ -124,7 +124,7 @@ namespace Syrovio.Bt.Core.ViewModels.Common
             }
         }
 
-        public bool NoItemsAvailable => Items.Count == 0;
+        public bool NoItemsAvailable => Items == null || Items.Count == 0;
 
         public string SortIcon
         {
@@ -170,6 +170,7 @@ namespace Syrovio.Bt.Core.ViewModels.Common
                 {
                     await DeleteItemAsync(i);
                     _listOfSelectedItemViewModels.Remove(i);
+                    UpdateToolBarItems();
                     await RaisePropertyChanged(nameof(ShowSearchBar));
                 });
 
@@ -441,7 +442,10 @@ namespace Syrovio.Bt.Core.ViewModels.Common
             if (l.Count > 0)
             {
                 await SendSelectedItemsAsync(l);
+                foreach (var it in l)
+                    it.SetSelected(false);
                 _listOfSelectedItemViewModels.Clear();
+                UpdateToolBarItems();
             }
         }
 
@@ -464,6 +468,8 @@ namespace Syrovio.Bt.Core.ViewModels.Common
 
         public ObservableCollectionEx(IEnumerable<T> collection) : base(collection)
         {
+            foreach (var item in this)
+                item.PropertyChanged += OnItemPropertyChanged;
         }
 
         /// <summary>
