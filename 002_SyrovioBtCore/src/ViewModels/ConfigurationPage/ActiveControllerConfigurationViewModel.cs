@@ -647,8 +647,19 @@ namespace Syrovio.Bt.Core.ViewModels.ConfigurationPage
                     await ActiveController.StopPirTestAsync();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Track.TrackWarning(ex, nameof(ActiveControllerConfigurationViewModel), nameof(MotionDetectionTest));
+                try
+                {
+                    await ActiveController.StopPirTestAsync();
+                }
+                catch (Exception stopEx)
+                {
+                    Track.TrackWarning(stopEx, nameof(ActiveControllerConfigurationViewModel), nameof(MotionDetectionTest));
+                }
+
+                await UserDialogs.ShowErrorDialogAsync(AppResources.ErrorWhileTryingToWriteParameter);
             }
             finally
             {
