@@ -90,10 +90,11 @@ namespace Syrovio.Bt.Core.ViewModels.ConfigurationPage
             get => ActiveController?.RtcManager.DateTimeUtc.ConfBitDstRuleAutomatic ?? true;
             set
             {
+                bool changed = (ActiveController?.RtcManager.DateTimeUtc.ConfBitDstRuleAutomatic ?? true) != value;
                 ActiveController.RtcManager.DateTimeUtc.ConfBitDstRuleAutomatic = value;
                 RaisePropertyChanged(() => RtcDstRuleAutomatic);
 
-                if ((ActiveController?.RtcManager.DateTimeUtc.ConfBitDstRuleAutomatic ?? true) != value)
+                if (changed)
                     SetDstRuleAutomaticAsync(value);
             }
         }
