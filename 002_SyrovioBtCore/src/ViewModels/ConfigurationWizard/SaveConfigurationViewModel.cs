@@ -191,7 +191,7 @@ namespace Syrovio.Bt.Core.ViewModels.ConfigurationWizard
                             AppResources.No);
 
                     if (overwriteProfile)
-                        OverwriteConfiguration();
+                        await OverwriteConfiguration();
                 }
                 else
                 {
@@ -225,7 +225,7 @@ namespace Syrovio.Bt.Core.ViewModels.ConfigurationWizard
             }
         }
 
-        private async void OverwriteConfiguration()
+        private async Task OverwriteConfiguration()
         {
             UserDialogs.ShowLoading(AppResources.PleaseWait);
 
