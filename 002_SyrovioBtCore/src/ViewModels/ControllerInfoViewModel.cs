@@ -27,6 +27,7 @@ namespace Syrovio.Bt.Core.ViewModels
         private string _name;
         private string _description;
         private Filter _oldFilter;
+        private bool _filterChanged;
 
         public ControllerInfoViewModel(ICommissioningDataStore commissioningsDataStore, ILocationService locationService, IConnectivity connectivity)
         {
@@ -44,9 +45,17 @@ namespace Syrovio.Bt.Core.ViewModels
             {
                 if (await UserDialogs.ConfirmAsync(AppResources.ResetToFNConfirm2, string.Empty, AppResources.Ok, AppResources.Cancel))
                 {
-                    await ActiveController.ResetControllerToFactoryDefaults();
+                    try
+                    {
+                        await ActiveController.ResetControllerToFactoryDefaults();
 
-                    await UserDialogs.AlertAsync(AppResources.ResetToFNFinalAlert);
+                        await UserDialogs.AlertAsync(AppResources.ResetToFNFinalAlert);
+                    }
+                    catch (Exception e)
+                    {
+                        await UserDialogs.ShowErrorDialogAsync(e.Message);
+                        Track.TrackWarning(e, GetType().Name);
+                    }
                 }
             }
         }
@@ -166,6 +175,7 @@ namespace Syrovio.Bt.Core.ViewModels
             if (MemoryCache.ContainsKey(filterCacheKey))
                 _oldFilter = MemoryCache[filterCacheKey] as Filter;
 
+            _filterChanged = true;
             MemoryCache[filterCacheKey] = new Filter
             {
                 ControllerIds = new List<Guid> { ControllerInfo.Id }
@@ -276,6 +286,9 @@ namespace Syrovio.Bt.Core.ViewModels
 
             if (_oldFilter != null)
                 MemoryCache["CommissioningFilterCacheKey"] = _oldFilter;
+            else if (_filterChanged)
+                MemoryCache.Remove("CommissioningFilterCacheKey");
+            _filterChanged = false;
 
             try
             {
