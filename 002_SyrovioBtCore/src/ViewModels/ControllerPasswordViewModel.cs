@@ -120,11 +120,11 @@ namespace Syrovio.Bt.Core.ViewModels
             }
         }
 
-        public bool IsAdminPasswordMissing => string.IsNullOrEmpty(ConfigPasswordPreview);
+        public bool IsAdminPasswordMissing => string.IsNullOrEmpty(CurrentControllerInfo?.AdminPassword);
 
-        public bool IsAdminPasswordExisting => !string.IsNullOrEmpty(ConfigPasswordPreview);
+        public bool IsAdminPasswordExisting => !string.IsNullOrEmpty(CurrentControllerInfo?.AdminPassword);
 
-        public bool IsUserPasswordExisting => !string.IsNullOrEmpty(UserPasswordPreview);
+        public bool IsUserPasswordExisting => !string.IsNullOrEmpty(CurrentControllerInfo?.UserPassword);
 
         public ICommand ChangeAdminPasswordCommand => new Command(async () => { await ChangeAdminPasswordAsync(); });
 
@@ -142,7 +142,7 @@ namespace Syrovio.Bt.Core.ViewModels
 
         private void OnExit()
         {
-            if (_parameters.ShallGoBackHomeOnExit)
+            if (_parameters != null && _parameters.ShallGoBackHomeOnExit)
             {
                 GoBackHome();
             }
