@@ -259,7 +259,7 @@ namespace Syrovio.Bt.Core.ViewModels
 					case ControllerStatusReportSourceType.FromProject:
 						return commissioningsReport.Project != null;
 					case ControllerStatusReportSourceType.FromControllers:
-						return commissioningsReport.ListOfControllerIds.Count > 0;
+						return commissioningsReport.ListOfControllerIds?.Count > 0;
 					default:
 						return false;
 				}
@@ -309,6 +309,12 @@ namespace Syrovio.Bt.Core.ViewModels
 		private async void SendReportAsync()
 		{
 			try {
+				if (ReportSourceType == ControllerStatusReportSourceType.FromProject &&
+					this.ControllerStatusReport.Project == null)
+				{
+					return;
+				}
+
 				UserDialogs.ShowLoading(AppResources.PleaseWait);
 				
 				var ControllerStatusReport = this.ControllerStatusReport;
