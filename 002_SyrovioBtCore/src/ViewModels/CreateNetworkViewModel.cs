@@ -74,7 +74,7 @@ namespace Syrovio.Bt.Core.ViewModels
 				}
 
 				_createNetwork = _parameterFactory.CreateCreateNetworkParameter();
-				_createNetwork.Name = "Ciao";
+				_createNetwork.Name = Name;
 				_createNetwork.IsOpenForConnection = true;
 
 				await _createNetwork.SetAsync();
@@ -97,6 +97,7 @@ namespace Syrovio.Bt.Core.ViewModels
 					if (i == maxNumberOfTries - 1)
 					{
 						await UserDialogs.ShowErrorDialogAsync(AppResources.ErrorNotAnleToCreateNetwork);
+						return;
 					}
 				}
 
