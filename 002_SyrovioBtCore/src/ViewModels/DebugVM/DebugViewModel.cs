@@ -373,9 +373,16 @@ namespace Syrovio.Bt.Core.ViewModels.DebugVM
         #endregion
 
         #region Functions
-        private void LoadConfigurationParameters()
+        private async void LoadConfigurationParameters()
         {
-            this.ActiveController.LoadConfigurationParametersAtStartUpAsync(true);
+            try
+            {
+                await this.ActiveController.LoadConfigurationParametersAtStartUpAsync(true);
+            }
+            catch (Exception ex)
+            {
+                UserDialogs.Alert($"Load configuration parameters FAILED: {ex.Message}");
+            }
         }
 
         /// <summary>
@@ -384,7 +391,11 @@ namespace Syrovio.Bt.Core.ViewModels.DebugVM
         /// <param name="obj">The command parameter (not used)</param>
         private async void IdentifyDevice(object obj)
         {
-            var deviceId = int.Parse(this.DeviceId);
+            if (!int.TryParse(this.DeviceId, out var deviceId))
+            {
+                UserDialogs.Alert("Invalid device id");
+                return;
+            }
             var result = await ((IdentifyV2CharacteristicHandler)this.ActiveController.IdentifyV2).StartFieldDeviceAsync(FieldDeviceType.Actuator, (byte)deviceId, 10);    // blink for 10 seconds
 
             if (result)
@@ -395,8 +406,12 @@ namespace Syrovio.Bt.Core.ViewModels.DebugVM
 
         private async void SetDeviceGroup(object obj)
         {
-            var deviceId = int.Parse(this.DeviceId);
-            var groupId = (GroupIdType)int.Parse(this.GroupId);
+            if (!int.TryParse(this.DeviceId, out var deviceId) || !int.TryParse(this.GroupId, out var groupValue))
+            {
+                UserDialogs.Alert("Invalid device or group id");
+                return;
+            }
+            var groupId = (GroupIdType)groupValue;
 
             (var result, var actualGroup) = await this.ActiveController.GroupsManager.AddDeviceToGroupAsync(deviceId, groupId);
 
