@@ -150,7 +150,7 @@ namespace Syrovio.Bt.Core.ViewModels.DiscoveryControllers
             }
             catch (Exception e)
             {
-                Console.WriteLine(e);
+                LogBle.Current.Exception("Start", e);
             }
         }
 
@@ -276,7 +276,7 @@ namespace Syrovio.Bt.Core.ViewModels.DiscoveryControllers
         {
             try
             {
-                var deviceViewModel = Controllers.First(controllerVm => controllerVm.Device.Id == device.Id);
+                var deviceViewModel = Controllers.FirstOrDefault(controllerVm => controllerVm.Device.Id == device.Id);
 
                 if (deviceViewModel != null)
                 {
@@ -293,7 +293,7 @@ namespace Syrovio.Bt.Core.ViewModels.DiscoveryControllers
 
         private void OnControllerConnectionError(DeviceAttempts deviceAttempts)
         {
-            if (deviceAttempts.AttemptsNumber-- > 1)
+            if (deviceAttempts.AttemptsNumber > 1)
             {
                 BtService.ConnectControllerAsync(deviceAttempts.Device, deviceAttempts.AttemptsNumber - 1);
             }
