@@ -131,7 +131,11 @@ namespace Syrovio.Bt.Core.ViewModels.EcgList
             });
 
 
-            GroupingPage_StateTaskUpdate();
+            GroupingPage_StateTaskUpdate().ContinueWith(t =>
+            {
+                UserDialogs.HideLoading();
+                Logger.Current.Exception("GroupingPage_StateTaskUpdate", t.Exception);
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         private void DeviceGroupOnChangeRequest(object sender, EventArgs e)
@@ -243,11 +247,17 @@ namespace Syrovio.Bt.Core.ViewModels.EcgList
                                                okText: AppResources.Yes, cancelText: AppResources.No))
             {
                 UserDialogs.ShowLoading(AppResources.PleaseWait);
-                await ActiveController.EcgDevicesManager.DisableGroupingMode();
-                await Task.Delay(TimeSpan.FromSeconds(1));
-                await GroupingPage_StateTaskUpdate(true);
-                ActiveController.UpdateGroupDataInConfiguration();
-                UserDialogs.HideLoading();
+                try
+                {
+                    await ActiveController.EcgDevicesManager.DisableGroupingMode();
+                    await Task.Delay(TimeSpan.FromSeconds(1));
+                    await GroupingPage_StateTaskUpdate(true);
+                    ActiveController.UpdateGroupDataInConfiguration();
+                }
+                finally
+                {
+                    UserDialogs.HideLoading();
+                }
             }
         }
 
@@ -370,7 +380,8 @@ namespace Syrovio.Bt.Core.ViewModels.EcgList
                         TskUpdateEnabled = IsShown;
                         break;
                     case ControllerStateMachine.Addressing:
-                        _addressingInProgress = true;
+                        if (GroupProgressValue < 100)
+                            _addressingInProgress = true;
                         UserDialogs.HideLoading();
                         _ecgsCounterEnabled = true;
                         if (timeOutAddressing > 0)
