@@ -36,6 +36,7 @@ namespace Syrovio.Bt.Core.ViewModels.Hcl
         private bool _pointEditorShowed;
         private bool _isFastPlayRunning;
         private bool _isVisibleFastPlayDemoView;
+        private HclPoint _editedHclPoint;
 
         public HclPointViewModel SelectedHclPoint { get; set; }
         public HclPoint NewHclPoint { get; set; }
@@ -177,8 +178,8 @@ namespace Syrovio.Bt.Core.ViewModels.Hcl
         {
             if (HclCurrentCurveNrPoint < 24)
             {
-                HclPoint prevPoint = SelectedHclPoint == null ? HclCurve.Points.Last() : SelectedHclPoint.HclPoint;
-                NewHclPoint = new HclPoint { TimeInTimeSpan = prevPoint.TimeInTimeSpan, LightLevel = prevPoint.LightLevel, ColorTemperature = prevPoint.ColorTemperature };
+                HclPoint prevPoint = SelectedHclPoint == null ? HclCurve?.Points.LastOrDefault() : SelectedHclPoint.HclPoint;
+                NewHclPoint = prevPoint == null ? new HclPoint() : new HclPoint { TimeInTimeSpan = prevPoint.TimeInTimeSpan, LightLevel = prevPoint.LightLevel, ColorTemperature = prevPoint.ColorTemperature };
                 IsVisiblePointEditor = true;
                 RaisePropertyChanged("NewHclPoint");
                 return;
@@ -189,6 +190,11 @@ namespace Syrovio.Bt.Core.ViewModels.Hcl
 
         public void SaveHclPoint()
         {
+            if (_editedHclPoint != null)
+            {
+                HclCurve?.DeletePoint(_editedHclPoint);
+                _editedHclPoint = null;
+            }
             HclCurve?.AddPoint(NewHclPoint);
             IsVisiblePointEditor = false;
             RaisePropertyChanged(nameof(IsVisiblePointEditor));
@@ -200,6 +206,7 @@ namespace Syrovio.Bt.Core.ViewModels.Hcl
         public void CancelAction()
         {
             NewHclPoint = new HclPoint();
+            _editedHclPoint = null;
             IsVisiblePointEditor = false;
         }
 
@@ -286,6 +293,7 @@ namespace Syrovio.Bt.Core.ViewModels.Hcl
             catch (Exception error)
             {
                 Logger.Current.Exception("HclBasicCurveSaveToControllerAsync", error);
+                await UserDialogs.AlertAsync(AppResources.HCL_SaveToControllerError);
             }
 
             _isCurveUpdating = false;
@@ -317,7 +325,7 @@ namespace Syrovio.Bt.Core.ViewModels.Hcl
             bool confirmRemove = await UserDialogs.ConfirmAsync(AppResources.HCL_CurvePointRemovalAlert);
             if (confirmRemove)
             {
-                ActiveController.HclManager.HclCurves[HclCurve.Id].DeletePoint(hclPoint);
+                HclCurve?.DeletePoint(hclPoint);
                 UpdateHclPointViewModels();
                 HclCurveSaveToControllerAsync();
             }
@@ -329,7 +337,7 @@ namespace Syrovio.Bt.Core.ViewModels.Hcl
             IsVisiblePointEditor = true;
             await RaisePropertyChanged("NewHclPoint");
 
-            ActiveController.HclManager.HclCurves[HclCurve.Id].DeletePoint(hclPoint);
+            _editedHclPoint = hclPoint;
         }
 
         public void ShowPointOptionsMenu(HclPointViewModel param)
