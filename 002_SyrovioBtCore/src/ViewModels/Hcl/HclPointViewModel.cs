@@ -27,7 +27,7 @@ namespace Syrovio.Bt.Core.ViewModels.Hcl
             }
         }
         private string Spacing => GetSpace(_spaceSizeChars + (_maxLightLevelLengthChars - LightLevel.Length));
-        public string Value => TimeSet + Spacing + LightLevel + Spacing + ColorTemperature;
+        public string Value => TimeSet + Spacing + LightLevel + GetSpace(_spaceSizeChars) + ColorTemperature;
         public string LightLevel => $"{_hclPoint.LightLevel}%";
         public string LightLevelToImage => new Converters.LightLevelToImageConverter().Convert((int)_hclPoint.LightLevel, typeof(string), null, null) as string;
         public string ColorTemperature => $"{_hclPoint.ColorTemperature}K";
