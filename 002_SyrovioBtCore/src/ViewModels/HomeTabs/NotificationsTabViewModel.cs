@@ -545,6 +545,10 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
                     await ActiveController.StopPresentationModeAsync();
                 }
             }
+            catch (Exception ex)
+            {
+                Track.TrackWarning(ex, nameof(NotificationsTabViewModel), nameof(StopPresentationMode));
+            }
             finally
             {
                 UserDialogs.HideLoading();
