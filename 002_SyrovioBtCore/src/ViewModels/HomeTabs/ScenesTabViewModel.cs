@@ -166,17 +166,31 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
 
         private async void OnSceneGroupcastChangeIdTimeout(object state)
         {
-            if (_startSceneId != _nextSceneId)
+            byte startSceneId;
+            byte nextSceneId;
+            lock (_sceneGroupcastChangeIdLock)
             {
-                await SceneGroupcastSwapIdAsync(_startSceneId, _nextSceneId);
+                startSceneId = _startSceneId;
+                nextSceneId = _nextSceneId;
+                _nextSceneId = 255;
+                _startSceneId = 255;
             }
 
-            SceneGroupcastListSort();
+            try
+            {
+                if (startSceneId != nextSceneId)
+                {
+                    await SceneGroupcastSwapIdAsync(startSceneId, nextSceneId);
+                }
 
-            EventAggregator.Publish<SceneChangeIdEndEvent, byte>(_startSceneId);
+                SceneGroupcastListSort();
 
-            _nextSceneId = 255;
-            _startSceneId = 255;
+                EventAggregator.Publish<SceneChangeIdEndEvent, byte>(startSceneId);
+            }
+            catch (Exception exp)
+            {
+                Logger.Current.Exception(nameof(OnSceneGroupcastChangeIdTimeout), exp);
+            }
         }
 
         private async Task SceneGroupcastSwapIdAsync(byte startId, byte endId)
