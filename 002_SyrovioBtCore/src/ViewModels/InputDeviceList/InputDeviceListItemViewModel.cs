@@ -209,7 +209,7 @@ namespace Syrovio.Bt.Core.ViewModels.InputDeviceList
         public InputDeviceListItemViewModel(InputDeviceListViewModel vm, InputDeviceType funcMultiType, byte deviceId)
         {
             _vmBase = vm;
-            _tokenSource = new CancellationTokenSource();
+            _tokenSource = _tokenSource ?? new CancellationTokenSource();
             this._funcMultiType = funcMultiType;
             InputDeviceChannels = new Common.ObservableCollectionEx<InpDevChannelViewModel>();
             DeviceId = deviceId;
