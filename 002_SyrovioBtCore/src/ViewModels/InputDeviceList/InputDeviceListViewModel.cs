@@ -241,7 +241,9 @@ namespace Syrovio.Bt.Core.ViewModels.InputDeviceList
             IInputDevice channelCfg = ActiveController.InpDevicesManager.InputChannelsList?.Find(x => x.ChannelAddress == data.Address) as IInputDevice;
             if (channelCfg != null)
             {
-                InputDeviceListItemViewModel device = this.InputDevicesListFiltered.First(x => x.DeviceId == channelCfg.DeviceId);
+                InputDeviceListItemViewModel device = this.InputDevicesListFiltered.FirstOrDefault(x => x.DeviceId == channelCfg.DeviceId);
+                if (device == null)
+                    return;
                 this.SelectedInputDeviceListItem = device;
                 //Visual identification
                 await device.IdentifyCell(data.Address, false);
