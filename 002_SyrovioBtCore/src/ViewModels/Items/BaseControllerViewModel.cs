@@ -182,7 +182,11 @@ namespace Syrovio.Bt.Core.ViewModels.Items
             if (Syrovio.IsUserApp)
             {
                 var controller = await KnownControllersDataStore.LoadControllerByIdNumberAsync(Device.Id);
-                if (controller != null) CustomName = controller.UserName;
+                if (controller != null)
+                {
+                    CustomName = controller.UserName;
+                    RaisePropertyChanged(nameof(Name));
+                }
             }
         }
         public virtual async void BlinkAsync()
