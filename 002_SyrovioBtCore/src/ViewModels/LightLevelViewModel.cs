@@ -191,13 +191,19 @@ namespace Syrovio.Bt.Core.ViewModels
 
 		private async void Save()
 		{
+			var saved = false;
 			try
 			{
-				await SaveImplAsync();
+				saved = await SaveImplAsync();
 			}
 			catch (System.Exception ex)
 			{
 				Track.TrackWarning(ex, GetType().Name, nameof(Save));
+			}
+
+			if (!saved)
+			{
+				return;
 			}
 
 			IsSaveNeeded = false;
