@@ -78,7 +78,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
             }
             set
             {
-                if (value != _actionType)
+                if (value != _actionType || Title == null)
                 {
                     _actionType = value;
                     UpdateTexts();
