@@ -468,6 +468,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
             catch (Exception exp)
             {
                 Console.WriteLine("ReadDeviceStateFromControllerAsync => Error: " + exp.Message);
+                try { IsConnected = !await BtService.DirectDisconnectionAsync(Device); } catch { }
                 return false;
             }
 
@@ -494,6 +495,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
             }
             catch (Exception exp)
             {
+                try { await BtService.DirectDisconnectionAsync(Device); } catch { }
                 IsConnected = false;
                 Console.WriteLine(exp);
                 return false;
@@ -579,62 +581,67 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
                         var oldPwd = fromFreePwd ? "" : res.Text;
                         var newPwd = res.Text;
 
-                        var (resp, pcsHandler) = await BtService.DirectSecureConnectionAsync(Device, oldPwd);
-                        if (resp)
+                        try
                         {
-                            if (fromFreePwd)
+                            var (resp, pcsHandler) = await BtService.DirectSecureConnectionAsync(Device, oldPwd);
+                            if (resp)
                             {
-                                var adPrm = new AdminPasswordParameter(pcsHandler);
+                                if (fromFreePwd)
+                                {
+                                    var adPrm = new AdminPasswordParameter(pcsHandler);
 
-                                resp = await adPrm.SetAsync(newPwd);
-                                if (resp)
-                                {
-                                    resp = !(await BtService.DirectDisconnectionAsync(Device));
-                                }
-                                if (resp)
-                                {
-                                    // Check if new password is Ok
-                                    await Task.Delay(200);
-                                    (resp, pcsHandler) = await BtService.DirectSecureConnectionAsync(Device, newPwd);
+                                    resp = await adPrm.SetAsync(newPwd);
+                                    resp = await BtService.DirectDisconnectionAsync(Device) && resp;
                                     if (resp)
-                                        IsKnownPasswordChecked = true;
+                                    {
+                                        // Check if new password is Ok
+                                        await Task.Delay(200);
+                                        (resp, pcsHandler) = await BtService.DirectSecureConnectionAsync(Device, newPwd);
+                                        if (resp)
+                                            IsKnownPasswordChecked = true;
 
-                                    await BtService.DirectDisconnectionAsync(Device);
-                                }
-                            }
-                            else
-                            {
-                                // Not required, because protection status is LOCKED
-                                // NO need to try to set admin password as factory default which was not accepted by controller 
-                                await BtService.DirectDisconnectionAsync(Device);
-                                IsKnownPasswordChecked = true;  // Also set to true, otherwise refreshlist not possible any more
-                            }
-                            if (IsKnownPasswordChecked)
-                            {
-                                // Save or Update
-                                var saveCrtl = await KnownControllersDataStore.LoadControllerByIdNumberAsync(Device.Id);
-                                if (saveCrtl != null)
-                                {
-                                    saveCrtl.AdminPassword = newPwd;
+                                        await BtService.DirectDisconnectionAsync(Device);
+                                    }
                                 }
                                 else
                                 {
-                                    saveCrtl = new ControllerInfo
-                                    {
-                                        Id = Device.Id,
-                                        Type = ControllerType,
-                                        Name = Name,
-                                        FwVersion = VersionUtils.ToVersion(FwVersion, 3).ToString(),     // To have format like 1.03
-                                        AdminPassword = newPwd,
-                                    };
+                                    // Not required, because protection status is LOCKED
+                                    // NO need to try to set admin password as factory default which was not accepted by controller 
+                                    await BtService.DirectDisconnectionAsync(Device);
+                                    IsKnownPasswordChecked = true;  // Also set to true, otherwise refreshlist not possible any more
                                 }
-                                await KnownControllersDataStore.SaveOrUpdateAsync(saveCrtl);
+                                if (IsKnownPasswordChecked)
+                                {
+                                    // Save or Update
+                                    var saveCrtl = await KnownControllersDataStore.LoadControllerByIdNumberAsync(Device.Id);
+                                    if (saveCrtl != null)
+                                    {
+                                        saveCrtl.AdminPassword = newPwd;
+                                    }
+                                    else
+                                    {
+                                        saveCrtl = new ControllerInfo
+                                        {
+                                            Id = Device.Id,
+                                            Type = ControllerType,
+                                            Name = Name,
+                                            FwVersion = VersionUtils.ToVersion(FwVersion, 3).ToString(),     // To have format like 1.03
+                                            AdminPassword = newPwd,
+                                        };
+                                    }
+                                    await KnownControllersDataStore.SaveOrUpdateAsync(saveCrtl);
 
-                                KnownController = true;
-                                KnownAdminPassword = newPwd;
+                                    KnownController = true;
+                                    KnownAdminPassword = newPwd;
+                                }
+
+                                IsNewData = true;
                             }
-
-                            IsNewData = true;
+                        }
+                        catch (Exception exp)
+                        {
+                            Console.WriteLine("SetAdminPasswordAsync => Error: " + exp.Message);
+                            try { await BtService.DirectDisconnectionAsync(Device); } catch { }
                         }
                     }
                 }
