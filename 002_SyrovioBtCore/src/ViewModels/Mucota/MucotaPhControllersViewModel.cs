@@ -158,9 +158,9 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
                                 }
 #endregion
                             }
-                            catch (Exception) {
+                            catch (Exception ex) {
                                 controller.IsInUpdateData = false;
-                                IsTaskUpdateDataAndPasswordInExecution = false;
+                                Console.WriteLine("ERROR in ControllerUpdateDataAsync for controller => Step " + step + ":   " + ex);
                             }
                             finally {
                                 if (controller.IsConnected) {
@@ -189,7 +189,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
             await Task.Delay(3000);
             try {
                 IsTaskUpdateDataAndPasswordInExecution = true;
-                ControllerUpdateDataAsync();
+                await ControllerUpdateDataAsync();
             }
             catch (Exception ex) {
                 IsTaskUpdateDataAndPasswordInExecution = false;
