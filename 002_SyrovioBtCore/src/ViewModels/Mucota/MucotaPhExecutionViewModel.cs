@@ -272,7 +272,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
         {
             ParentVm.RemoveAllActionsExecutedAndDone();
             IsRetryStartActionsExecution = true;
-            StartActionsExecutionAsync();
+            await StartActionsExecutionAsync();
         }
 
         public async Task<bool> ExecuteAction(MucotaControllerViewModel controller, MucotaActionModel act, int actionNr, System.Threading.CancellationTokenSource cancellationToken)
@@ -585,7 +585,14 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
             while (DateTime.Now < dt.AddSeconds(time))
             {
                 DirectMessage($"{msg} {i}s\n", DebugMessage.UiCommands.BackRow);
-                await Task.Delay(1000, cancellationToken.Token);
+                try
+                {
+                    await Task.Delay(1000, cancellationToken.Token);
+                }
+                catch (OperationCanceledException)
+                {
+                    break;
+                }
                 i--;
             }
             DirectMessage("", DebugMessage.UiCommands.BackRow); // Cancella riga wait
