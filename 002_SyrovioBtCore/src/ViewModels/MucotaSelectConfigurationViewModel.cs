@@ -44,8 +44,8 @@ namespace Syrovio.Bt.Core.ViewModels
             set
             {
                 _parameter = value;
-                Title = _parameter.Title;
-                IsCurrentConfigurationShown = _parameter.IsCurrentConfigurationShown;
+                Title = _parameter?.Title;
+                IsCurrentConfigurationShown = _parameter?.IsCurrentConfigurationShown == true;
             }
         }
 
@@ -88,7 +88,7 @@ namespace Syrovio.Bt.Core.ViewModels
             try
             {
                 UserDialogs.ShowLoading();
-                var groupMy = await LoadMyConfigurationsAsync(false);
+                var groupMy = await LoadMyConfigurationsAsync(_parameter?.FilterByControllerType == true);
                 if (groupMy.Any())
                 {
                     ProfileList.Add(groupMy);
