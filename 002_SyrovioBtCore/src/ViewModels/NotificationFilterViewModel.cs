@@ -43,8 +43,7 @@ namespace Syrovio.Bt.Core.ViewModels
 					var mute = !value;
 					if (_controllerErrorService.IsErrorMuted(Error) != mute)
 					{
-						_controllerErrorService.MuteErrorAsync(Error, mute);
-						RaisePropertyChanged();
+						MuteAndNotifyAsync(mute);
 					}
 				}
 				catch (Exception e)
@@ -59,5 +58,18 @@ namespace Syrovio.Bt.Core.ViewModels
 		/// </summary>
 		/// <value>The error.</value>
 		public ErrorIndex Error { get; }
+
+		private async void MuteAndNotifyAsync(bool mute)
+		{
+			try
+			{
+				await _controllerErrorService.MuteErrorAsync(Error, mute);
+				RaisePropertyChanged(nameof(IsEnabled));
+			}
+			catch (Exception e)
+			{
+				Track.TrackWarning(e, nameof(NotificationFilterViewModel), nameof(_controllerErrorService.MuteErrorAsync));
+			}
+		}
 	}
 }
