@@ -49,7 +49,7 @@ namespace Syrovio.Bt.Core.ViewModels
 
         protected override Task<List<PeripheralItemViewModel>> LoadAllFromDataStoreAsync()
         {
-            return new Task<List<PeripheralItemViewModel>>(() =>
+            return Task.Run(() =>
             {
                 if (ClassParameter is Parameter parameter)
                 {
