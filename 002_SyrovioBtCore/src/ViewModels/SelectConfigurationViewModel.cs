@@ -73,8 +73,8 @@ namespace Syrovio.Bt.Core.ViewModels
             set
             {
                 _parameter = value;
-                Title = _parameter.Title;
-                IsCurrentConfigurationShown = _parameter.IsCurrentConfigurationShown;
+                Title = _parameter?.Title ?? Title;
+                IsCurrentConfigurationShown = _parameter?.IsCurrentConfigurationShown ?? false;
             }
         }
 
