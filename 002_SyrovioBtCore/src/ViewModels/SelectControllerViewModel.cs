@@ -87,15 +87,16 @@ namespace Syrovio.Bt.Core.ViewModels
             switch (_sortby)
             {
                 case SortBy.Name:
-                    Utils.Utils.Sort(Controllers, p => p.Name, false);
+                    Utils.Utils.Sort(_controllers, p => p.Name, false);
                     break;
                 case SortBy.Time:
-                    Utils.Utils.Sort(Controllers, p => p.ControllerInfo.LastAccess, false);
+                    Utils.Utils.Sort(_controllers, p => p.ControllerInfo.LastAccess, false);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
 
+            RaisePropertyChanged("Controllers");
             RaisePropertyChanged("SortIcon");
         }
 
@@ -146,7 +147,7 @@ namespace Syrovio.Bt.Core.ViewModels
             {
                 if (selectedItems.Count > 0)
                 {
-                    foreach (ControllerItemViewModel selectedVm in _controllers.Where(x => x.IsSelected))
+                    foreach (ControllerItemViewModel selectedVm in _controllers.Where(x => x.IsSelected && x != controllerVm))
                     {
                         selectedVm.SetSelected(false);
                     }
