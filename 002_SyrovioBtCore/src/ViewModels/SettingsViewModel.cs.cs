@@ -118,6 +118,10 @@ namespace Syrovio.Bt.Core.ViewModels
                         await ActiveController.StopPresentationModeAsync();
                 }
             }
+            catch (Exception ex)
+            {
+                Track.TrackWarning(ex, nameof(SettingsViewModel), nameof(ChangePresentationMode));
+            }
             finally
             {
                 UserDialogs.HideLoading();
