@@ -90,6 +90,8 @@ namespace Syrovio.Bt.Core.ViewModels
         private async Task GenerateFakeDataAsync()
         {
             string action = await UserDialogs.ActionSheetAsync("Generate Data", "Cancel", CleanAllStorage, CancellationToken.None, Add5Controllers, Add5Configurations, Add5Commissionings, AddProjectWith5Controllers);
+            if (action == "Cancel")
+                return;
             try
             {
                 var config = new Acr.UserDialogs.ProgressDialogConfig()
