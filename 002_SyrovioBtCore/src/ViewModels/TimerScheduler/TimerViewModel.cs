@@ -381,7 +381,7 @@ namespace Syrovio.Bt.Core.ViewModels.TimerScheduler
                 {
                     // count the activated days [number_of_days]
                     int number_of_days = ((uint)(timerData.StartActionWeekly ^ timerData.StopActionWeekly)).BitCounter();
-                    if (number_of_days == 0)
+                    if (number_of_days == 0 && nVal != timerData.StartTimeInMinutes)
                     {
                         await UserDialogs.AlertAsync(AppResources.Timer_ErrSameValue);
                         // rollback to the old value
@@ -431,7 +431,7 @@ namespace Syrovio.Bt.Core.ViewModels.TimerScheduler
                 {
                     // count the activated days [number_of_days]
                     int number_of_days = ((uint)(timerData.StartActionWeekly ^ timerData.StopActionWeekly)).BitCounter();
-                    if (number_of_days == 0)
+                    if (number_of_days == 0 && nVal != timerData.StopTimeInMinutes)
                     {
                         await UserDialogs.AlertAsync(AppResources.Timer_ErrSameValue);
                         // rollback to the old value
