@@ -69,9 +69,9 @@ namespace Syrovio.Bt.Core.ViewModels.Troubleshooting.DaliShortcut
                         break;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                UserDialogs.Alert(ex.Message);
             }
         }
     }
