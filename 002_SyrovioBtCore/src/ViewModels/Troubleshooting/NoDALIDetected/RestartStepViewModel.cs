@@ -95,17 +95,19 @@ namespace Syrovio.Bt.Core.ViewModels.Troubleshooting.NoDALIDetected
             TerminateStep();
         }
 
-        private void RestartLuxEyeController()
+        private async void RestartLuxEyeController()
         {
             DataContainer.OnConnectionMessage = AppResources.TroubleshootingWaitToRestart;
             RestartStepPhases = RestartStepPhases.Restarting;
             try
             {
-                _controllerManager.ActiveController.RebootAsync();
+                await _controllerManager.ActiveController.RebootAsync();
             }
             catch (Exception e)
             {
                 Track.TrackWarning(e, GetType().Name, nameof(RestartLuxEyeController));
+                if (IsRestartingPhase)
+                    RestartStepPhases = RestartStepPhases.AskToRestart;
             }
         }
 
