@@ -123,21 +123,28 @@ namespace Syrovio.Bt.Core.ViewModels.Troubleshooting.NoDALIDetected
 
         private async void ApplyCurrentLightLevel()
         {
-            if (ActiveController.IsTunableWhiteCmdSupported)
+            try
             {
-                LevelsData lightLevel = new LevelsData
+                if (ActiveController.IsTunableWhiteCmdSupported)
                 {
-                    ChangeTw = false,
-                    IsOn = _levelData.IsOn,
-                    LightLevel = _levelData.LightLevel,
-                    TwLevel = 65535
-                };
+                    LevelsData lightLevel = new LevelsData
+                    {
+                        ChangeTw = false,
+                        IsOn = _levelData.IsOn,
+                        LightLevel = _levelData.LightLevel,
+                        TwLevel = 65535
+                    };
 
-                await _levelsValueSampler.EnqueueWrite(lightLevel);
+                    await _levelsValueSampler.EnqueueWrite(lightLevel);
+                }
+                else
+                {
+                    await _lightLevelValueSampler.EnqueueWrite((byte)LightIntensity);
+                }
             }
-            else
+            catch (Exception e)
             {
-                await _lightLevelValueSampler.EnqueueWrite((byte)LightIntensity);
+                Track.TrackError(e, nameof(ControlTabViewModel), nameof(ChangeLightLevel));
             }
         }
 
@@ -223,6 +230,9 @@ namespace Syrovio.Bt.Core.ViewModels.Troubleshooting.NoDALIDetected
         {
 
             _levelData.LightLevel = (byte)(_levelData.LightLevel > 0 ? 0 : 100);
+            RaisePropertyChanged(nameof(LightIntensity));
+            RaisePropertyChanged(nameof(IsOn));
+            RaisePropertyChanged(nameof(IsOff));
 
             if (ActiveController.IsTunableWhiteCmdSupported)
                 await _levelsValueSampler.EnqueueWrite(_levelData);
