@@ -198,11 +198,14 @@ namespace Syrovio.Bt.Core.ViewModels
 				UserDialogs.ShowLoading();
 				await Task.Delay(TimeSpan.FromSeconds(1));
 				await UpdateResumeStatusAsync();
-				UserDialogs.HideLoading();
 			}
 			catch (Exception ex)
 			{
 				Logger.Current.Exception("StopFirmwareUpdate", ex);
+			}
+			finally
+			{
+				UserDialogs.HideLoading();
 			}
 			await ViewStatesSetFirmwareInfoAsync();
 		}
@@ -220,9 +223,10 @@ namespace Syrovio.Bt.Core.ViewModels
 
 		private async void StartFirmwareUpdate()
 		{
+			var cts = new CancellationTokenSource();
 			try
 			{
-				_cancellationTokenSource = new CancellationTokenSource();
+				_cancellationTokenSource = cts;
 				ViewStates = UpdateViewStates.InProgress;
 
 				if (!UserService.IsGod)
@@ -242,8 +246,11 @@ namespace Syrovio.Bt.Core.ViewModels
 			}
 			finally
 			{
-				_cancellationTokenSource?.Dispose();
-				_cancellationTokenSource = null;
+				cts.Dispose();
+				if (_cancellationTokenSource == cts)
+				{
+					_cancellationTokenSource = null;
+				}
 			}
 		}
 
@@ -256,10 +263,14 @@ namespace Syrovio.Bt.Core.ViewModels
 
 				await _firmwareUpdaterService.BeginOrResumeFirmwareTransferAsync(_cancellationTokenSource.Token, FirmwareUpdateService.FirmwareTypes.BtModule, null);
 			}
+			catch (TaskCanceledException)
+			{
+			}
 			catch (Exception ex)
 			{
 				Console.WriteLine(ex);
-				throw;
+				Track.TrackError(ex, nameof(UpdateFirmwareViewModel), nameof(StartBtModFirmwareUpdate));
+				ResultMessage = AppResources.FwTransmissionError;
 			}
 		}
 
