@@ -162,7 +162,9 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
                 on = !on;
             }
 
-            _imageBlinkingOn.IsVisible = false;
+            // A newer loop may already own the overlay; hide it only when no loop is running.
+            if (_tokenSource == null)
+                _imageBlinkingOn.IsVisible = false;
             // StopBlinking only cancels, so the loop disposes the source it was given once it
             // ends.
             tokenSource.Dispose();
