@@ -158,8 +158,12 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
                 on = !on;
             }
 
-            // Hides the overlay and disposes its own source after cancellation ends the loop.
-            _imageBlinkingOn.IsVisible = false;
+            // Hides the overlay unless a newer loop is running, and disposes its own source after
+            // cancellation ends the loop.
+            if (_tokenSource == null)
+            {
+                _imageBlinkingOn.IsVisible = false;
+            }
             tokenSource.Dispose();
         }
     }
