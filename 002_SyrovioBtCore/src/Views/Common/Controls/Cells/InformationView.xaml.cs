@@ -9,7 +9,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
 	public partial class InformationView : Grid
     {
         public static readonly BindableProperty OpenDescriptionOnStartProperty =
-            BindableProperty.Create("DescriptionLabel", typeof(bool), typeof(InformationView), false,BindingMode.TwoWay,
+            BindableProperty.Create("OpenDescriptionOnStart", typeof(bool), typeof(InformationView), false,BindingMode.TwoWay,
                 propertyChanged: (bindable, value, newValue) =>
                     ((InformationView) bindable).DescriptionLabel.IsVisible = (bool)newValue);
 
@@ -30,7 +30,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Cells
 	    }
 
         public static readonly BindableProperty DescriptionProperty =
-            BindableProperty.Create("DescriptionLabel", typeof(string), typeof(InformationView), "", BindingMode.TwoWay,
+            BindableProperty.Create("Description", typeof(string), typeof(InformationView), "", BindingMode.TwoWay,
                 propertyChanged: (bindable, value, newValue) => ((InformationView) bindable).DescriptionLabel.Text = (string) newValue);
 
         public string Description
