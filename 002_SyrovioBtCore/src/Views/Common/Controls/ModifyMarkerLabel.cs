@@ -38,6 +38,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
 		{
 			_orginalColor = TextColor;
 			_orginalBackgroundColor = BackgroundColor;
+			SetAsModified(IsModified);
 		}
 
 		public bool IsModified
