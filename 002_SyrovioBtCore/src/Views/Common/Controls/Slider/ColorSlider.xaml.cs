@@ -69,6 +69,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Slider
             {
                 if (e.NumberOfTouches != 1)
                 {
+                    IsDragging = false;
                     return;
                 }
 
@@ -189,7 +190,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Slider
         {
             _touchPosition = NormalizePosition(position);
 
-            _currentRelativeDistanceFromCenter = _touchPosition.Distance(_controlCenterPosition) / _controlRadix;
+            _currentRelativeDistanceFromCenter = Math.Min(_touchPosition.Distance(_controlCenterPosition) / _controlRadix, 1);
 
             CurrentAngleInDegree = (int)SliderUtils.GetTouchDegrees(_touchPosition, _controlCenterPosition, true, false);
         }
