@@ -256,7 +256,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Slider
             OnLongPressed(e);
             if (IsDragging)
             {
-                if (e.NumberOfTouches == 1 || HasDimming)
+                if (e.NumberOfTouches == 1 && HasDimming)
                 {
                     UpdateValue();
                 }
