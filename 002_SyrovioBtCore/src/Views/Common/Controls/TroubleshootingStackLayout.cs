@@ -37,8 +37,8 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
         }
 
         /// <summary>
-        /// Relies on Children matching ItemsSource one to one, in the same order, and on
-        /// CurrentItem being in ItemsSource. For example, with three items and the second one
+        /// Relies on Children matching ItemsSource one to one, in the same order; a CurrentItem not in
+        /// ItemsSource closes every step. For example, with three items and the second one
         /// current, the index is 1: child 0 closes, child 1 opens and child 2 closes. Children that
         /// are not BaseStepView are skipped.
         /// </summary>
@@ -54,7 +54,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
                 }
             }
 
-            if (Children[indexSelected] is BaseStepView view)
+            if (indexSelected >= 0 && Children[indexSelected] is BaseStepView view)
             {
                 view.State = StepState.Opened;
             }
