@@ -26,14 +26,14 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
         }
 
         /// <summary>
-        /// The valid branch drops the label's last character whatever it is, so it relies on an
-        /// earlier invalid call having added the asterisk. For example, "Name" becomes "Name*" when
+        /// The valid branch drops the label's last character only when it is an asterisk, so a
+        /// label set while invalid keeps its own text. For example, "Name" becomes "Name*" when
         /// invalid and "Name" again when valid.
         /// </summary>
         public void UpdateColor(bool value)
         {
             LabelColor = value ? _originalLabelColor : Color.Maroon;
-            Label = value ? Label.Substring(0, Label.Length - 1) : $"{Label}*";
+            Label = value ? (Label.EndsWith("*") ? Label.Substring(0, Label.Length - 1) : Label) : $"{Label}*";
         }
 
         public static readonly BindableProperty ValidProperty = BindableProperty.Create(
