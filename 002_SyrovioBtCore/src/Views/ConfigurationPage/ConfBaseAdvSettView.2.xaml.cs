@@ -140,7 +140,6 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage
             twLevelsGroup.SetBinding(VisualElement.IsVisibleProperty, "AreMinMaxTwShown");
 
             var maxTwCell = CreateCell(AppResources.MaxTwLevel, "MaxTwLevel.IsModified", "MaxTwLevelDescription");
-            maxTwCell.SetBinding(VisualElement.IsVisibleProperty, "IsDimController");
             var maxTwParameters = CreateHorizontalLayout();
             var maxTwPicker = new TwPicker();
             maxTwPicker.SetValue(TwPicker.StepProperty, 100);
