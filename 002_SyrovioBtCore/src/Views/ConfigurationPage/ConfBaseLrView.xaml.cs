@@ -15,6 +15,7 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage
 
         protected override void OnBindingContextChanged()
         {
+            ConfBaseLrGroups.Children.Clear();
             if (BindingContext is ConfigurationBaseViewModel configurationBaseViewModel)
             {
                 foreach (var confBaseLrGroupsViewModel in configurationBaseViewModel.ConfBaseLrGroupsViewModels)
