@@ -82,7 +82,7 @@ namespace Syrovio.Bt.Core.Views.InputDeviceList
                         await viewModel.SendIdentify(item, identifyOnOff);
                     }
                 }
-                else if (item.IsSelected && item.IsInIdentificationMode)
+                else if ((item != null) && item.IsSelected && item.IsInIdentificationMode)
                 {
                     // turn off identification mode for a single
                     if ((viewModel != null) && (item != null))
