@@ -23,7 +23,7 @@ namespace Syrovio.Bt.Core.Views.Mucota
 
         private async void OnDirectControllerConnectionMessageAsync(DebugMessage msg)
         {
-            await ScrollViewExecution.ScrollToAsync(0, ScrollViewExecution.Height, false);
+            await ScrollViewExecution.ScrollToAsync(ScrollViewExecution.Content, ScrollToPosition.End, false);
         }
     }
 }
