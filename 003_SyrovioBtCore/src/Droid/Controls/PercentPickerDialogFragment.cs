@@ -45,7 +45,7 @@ namespace Syrovio.Bt.Core.Droid.Controls
             return new AndroidX.AppCompat.App.AlertDialog.Builder(Activity).SetView(CreateView())
                 .SetPositiveButton(AppResources.Ok, (sender, args) =>
                 {
-                    _taskCompletionSource.TrySetResult(new Tuple<bool, int>(true, PercentPicker.Value));
+                    _taskCompletionSource?.TrySetResult(new Tuple<bool, int>(true, PercentPicker.Value));
                     Dismiss();
                 })
                 .SetNegativeButton(AppResources.Cancel, (s, args) => { Dismiss(); })
@@ -104,14 +104,14 @@ namespace Syrovio.Bt.Core.Droid.Controls
         {
             PercentPicker.ValueChanged -= PercentPicker_ValueChanged;
             base.Dismiss();
-            this._taskCompletionSource.TrySetResult(new Tuple<bool, int>(false, 0));
+            this._taskCompletionSource?.TrySetResult(new Tuple<bool, int>(false, 0));
         }
 
         public override void OnCancel(IDialogInterface dialog)
         {
             PercentPicker.ValueChanged -= PercentPicker_ValueChanged;
             base.OnCancel(dialog);
-            this._taskCompletionSource.TrySetResult(new Tuple<bool, int>(false, 0));
+            this._taskCompletionSource?.TrySetResult(new Tuple<bool, int>(false, 0));
         }
 
         private Task<Tuple<bool, int>> InternalShowAsync(FragmentManager fragmentManager)
