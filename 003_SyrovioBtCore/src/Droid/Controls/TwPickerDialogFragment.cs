@@ -28,6 +28,7 @@ namespace Syrovio.Bt.Core.Droid.Controls
         {
             this._minValue = 2400;
             this._maxValue = 7000;
+            this._step = 50;
         }
 
         public TwPickerDialogFragment(int twValue, int minValue = 2400, int maxValue = 7000, int step = 50) : base()
@@ -45,7 +46,7 @@ namespace Syrovio.Bt.Core.Droid.Controls
             return new AndroidX.AppCompat.App.AlertDialog.Builder(this.Activity).SetView(CreateView())
                 .SetPositiveButton(AppResources.Ok, (sender, args) =>
                     {
-                        this._taskCompletionSource.TrySetResult(new Tuple<bool, int>(true, this.TwPicker.Value));
+                        this._taskCompletionSource?.TrySetResult(new Tuple<bool, int>(true, this.TwPicker.Value));
                         this.Dismiss();
                     })
                 .SetNegativeButton(AppResources.Cancel, (s, args) => { this.Dismiss(); })
@@ -94,14 +95,14 @@ namespace Syrovio.Bt.Core.Droid.Controls
         {
             this.TwPicker.ValueChanged -= TwPicker_ValueChanged;
             base.Dismiss();
-            this._taskCompletionSource.TrySetResult(new Tuple<bool, int>(false, 0));
+            this._taskCompletionSource?.TrySetResult(new Tuple<bool, int>(false, 0));
         }
 
         public override void OnCancel(IDialogInterface dialog)
         {
             this.TwPicker.ValueChanged -= TwPicker_ValueChanged;
             base.OnCancel(dialog);
-            this._taskCompletionSource.TrySetResult(new Tuple<bool, int>(false, 0));
+            this._taskCompletionSource?.TrySetResult(new Tuple<bool, int>(false, 0));
         }
 
         private Task<Tuple<bool, int>> InternalShowAsync(FragmentManager fragmentManager)
