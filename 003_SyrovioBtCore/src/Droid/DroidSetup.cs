@@ -37,13 +37,15 @@ namespace Syrovio.Bt.Core.Droid
         private void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             var exception = e.ExceptionObject as Exception;
-            Log.Error("UnhandledException: " + (exception?.ToString() ?? e.ExceptionObject.ToString()));
+            var message = "UnhandledException: " + (exception?.ToString() ?? e.ExceptionObject?.ToString());
+            if (Log != null) Log.Error(message); else Console.WriteLine(message);
         }
 
         private void OnUnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
         {
             var exception = e.Exception;
-            Log.Error($"UnobservedTaskException: {exception}");
+            var message = $"UnobservedTaskException: {exception}";
+            if (Log != null) Log.Error(message); else Console.WriteLine(message);
         }
 
         protected override void InitializeLoggingServices()
