@@ -45,6 +45,8 @@ namespace Syrovio.Bt.Core.Droid
 
     private GoogleApiClient _googleApiClient;
 
+    private bool _isHandlingStartupIntents;
+
     protected override void OnCreate(Bundle bundle)
     {
       // get default activity and toolbar layouts from the android library of this app
@@ -331,10 +333,12 @@ namespace Syrovio.Bt.Core.Droid
 
     private async void HandleStartupIntents()
     {
-      if (!StartupState.HasData)
+      if (_isHandlingStartupIntents || !StartupState.HasData)
       {
         return;
       }
+
+      _isHandlingStartupIntents = true;
 
       try
       {
@@ -352,6 +356,7 @@ namespace Syrovio.Bt.Core.Droid
       {
         Snackbar.Make(FindViewById(Android.Resource.Id.Content), AppResources.StoragePermissionDenied, Snackbar.LengthShort).Show();
         StartupState.Clear();
+        _isHandlingStartupIntents = false;
         return;
       }
 
@@ -375,6 +380,7 @@ namespace Syrovio.Bt.Core.Droid
       }
 
       StartupState.Clear();
+      _isHandlingStartupIntents = false;
     }
 
     private enum RequestCode
