@@ -72,7 +72,7 @@ namespace Syrovio.Bt.Core.Droid.Renderer
                 }
                 else if (newText.Length < previousText.Length && selectionStart > 0)
                 {
-                    selectionStart -= previousText.Length - newText.Length;
+                    selectionStart = Math.Max(0, selectionStart - (previousText.Length - newText.Length));
                 }
 
                 Control.SetSelection(selectionStart);
