@@ -39,6 +39,7 @@ namespace Syrovio.Bt.Core.Droid.Renderer
             Control.SetTextColor(ColorExtensions.ToAndroid(Styles.ControlTextColor));
 
             Control.Focusable = false;
+            Control.Click -= ControlOnClick;
             Control.Click += ControlOnClick;
 
             if (e.NewElement != null)
@@ -52,10 +53,12 @@ namespace Syrovio.Bt.Core.Droid.Renderer
         {
             base.OnElementPropertyChanged(sender, e);
 
-            // MinValue and the disabled flag are read from the element, so each Percent change is
-            // formatted with their current values.
+            // MinValue and the disabled flag are read from the element, so each Percent, MinValue or
+            // flag change is formatted with their current values.
             var pickerCtrl = (PercentPicker)Element;
-            if (e.PropertyName == PercentPicker.PercentProperty.PropertyName)
+            if (e.PropertyName == PercentPicker.PercentProperty.PropertyName
+                || e.PropertyName == PercentPicker.MinValueProperty.PropertyName
+                || e.PropertyName == PercentPicker.IsMinValueShownAsDisabledProperty.PropertyName)
             {
                 var percent = ((PercentPicker)sender).Percent;
                 Control.Text = GetString(percent, pickerCtrl.MinValue, pickerCtrl.IsMinValueShownAsDisabled);
