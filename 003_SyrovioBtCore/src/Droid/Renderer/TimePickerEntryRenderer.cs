@@ -24,6 +24,7 @@ namespace Syrovio.Bt.Core.Droid.Renderer
             Control.SetCursorVisible(false);
             Control.SetTextColor(Syrovio.Bt.Core.Styles.ControlTextColor.ToAndroid());
             Control.Focusable = false;
+            Control.Click -= ControlOnClick;
             Control.Click += ControlOnClick;
 
             if (e.NewElement != null)
