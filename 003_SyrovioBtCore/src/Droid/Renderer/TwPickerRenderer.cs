@@ -38,6 +38,7 @@ namespace Syrovio.Bt.Core.Droid.Renderer
 
             // With focus disabled, a tap raises Click instead of bringing up the keyboard.
             Control.Focusable = false;
+            Control.Click -= ControlOnClick;
             Control.Click += ControlOnClick;
 
             if (e.NewElement != null)
