@@ -20,6 +20,8 @@ namespace Syrovio.Bt.Core.Droid.Services
         /// </summary>
         public static int NotificationIconId { get; set; }
 
+        private const string ChannelId = "local_notifications";
+
         public void Show(string title, string body, int id = 0)
         {
             var contentIntent = CreateContentIntent();
@@ -42,7 +44,8 @@ namespace Syrovio.Bt.Core.Droid.Services
 
         private static NotificationCompat.Builder CreateNotificationBuilder(string title, string body)
         {
-            var notificationBuilder = new NotificationCompat.Builder(Application.Context);
+            EnsureChannel();
+            var notificationBuilder = new NotificationCompat.Builder(Application.Context, ChannelId);
 
             notificationBuilder.SetContentTitle(title);
             notificationBuilder.SetContentText(body);
@@ -56,6 +59,14 @@ namespace Syrovio.Bt.Core.Droid.Services
                 notificationBuilder.SetSmallIcon(NotificationIconId);
 
             return notificationBuilder;
+        }
+
+        private static void EnsureChannel()
+        {
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.O)
+                return;
+            var manager = (NotificationManager)Application.Context.GetSystemService(Context.NotificationService);
+            manager.CreateNotificationChannel(new NotificationChannel(ChannelId, "Notifications", NotificationImportance.Default));
         }
 
         private static PendingIntent CreateContentIntent()
