@@ -19,7 +19,7 @@ namespace Syrovio.Bt.Core.Shared.Common.Services
         public string GetIPAddress()
         {
             var wifi = GetConnectionInfo()?.IpAddress;
-            return wifi == null ? string.Empty : new IPAddress(wifi.Value).ToString();
+            return wifi == null ? string.Empty : new IPAddress(unchecked((uint)wifi.Value)).ToString();
         }
 
         public string GetSSID()
