@@ -36,7 +36,7 @@ namespace Syrovio.Bt.Core.Shared.Common.Services
         {
             try
             {
-                var window = (Application.Context as Android.App.Activity)?.Window;
+                var window = (Forms.Context as Android.App.Activity)?.Window;
 
                 if (shouldPrevent)
                 {
