@@ -34,13 +34,13 @@ namespace Syrovio.Bt.Core.Shared.Services
 				using (var reader = new StreamReader(stream))
 				{
 					var buffer = new char[BufferSize];
-					while (reader.Peek() > 0)
+					int count;
+					while ((count = await reader.ReadAsync(buffer, 0, BufferSize)) > 0)
 					{
 						if (cancellationToken.IsCancellationRequested)
 						{
 							return false;
 						}
-						var count = await reader.ReadAsync(buffer, 0, BufferSize);
 						contentStringBuilder.Append(buffer, 0, count);
 					}
 					return true;
