@@ -121,10 +121,8 @@ public class DeviceDescriptionFileLoader
         configuration.NewMasterPassword = (uint)GetAttributeOrDefault(oem, "code", uint.MaxValue);
 
         var rework = rootElement.Element("MetaData")?.Element("Rework");
-        if (rework == null)
-            return;
-
-        configuration.OldMasterPassword = (uint)GetAttributeOrDefault(rework, "code", uint.MaxValue);
+        if (rework != null)
+            configuration.OldMasterPassword = (uint)GetAttributeOrDefault(rework, "code", uint.MaxValue);
 
         if (configuration.NewMasterPassword != uint.MaxValue && configuration.OldMasterPassword == uint.MaxValue)
         {
