@@ -72,7 +72,7 @@ namespace Syrovio.TFTBackend.LocationService
                 hh = Convert.ToInt32(Math.Truncate(searchFrom/3600));
                 mi = Convert.ToInt32(Math.Truncate((searchFrom%3600)/60));
                 sec = Convert.ToInt32(Math.Truncate(searchFrom))%60;
-            } while (SunPosition(year, month, day, hh, mi, sec, lat, lon, timezone) > 0 && searchFrom > timeCorrect);
+            } while (SunPosition(year, month, day, hh, mi, sec, lat, lon, timezone) > 0 && searchFrom < timeCorrect);
 
             searchTo = searchFrom - inter;
             do
@@ -296,7 +296,7 @@ namespace Syrovio.TFTBackend.LocationService
                 else
                 {
                     decimal.TryParse(strinput[0], out t1);
-                    decimal.TryParse(strinput[1], out t2);
+                    decimal.TryParse(strinput.Length > 1 ? strinput[1] : null, out t2);
                     var Time = Convert.ToDouble(t1 * 60) + Convert.ToDouble(t2);
                     etime = 0.00028 * Time;
                 }
