@@ -82,7 +82,8 @@ namespace Syrovio.TFTBackend.LocationService
         {
             if (Locations != null)
             {
-                var selectedLocation = Locations.Where(x => (x.Latitude == latitude) && (x.Longitude == longitude) && (x.Offset == offset)).FirstOrDefault();
+                var convertedOffset = new Location { Offset = offset }.Offset;
+                var selectedLocation = Locations.Where(x => (x.Latitude == latitude) && (x.Longitude == longitude) && (x.Offset == convertedOffset)).FirstOrDefault();
                 if (selectedLocation != null)
                     return selectedLocation;
                 else
