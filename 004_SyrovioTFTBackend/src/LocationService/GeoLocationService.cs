@@ -11,7 +11,6 @@ namespace Syrovio.TFTBackend.LocationService
 
         #region Variable Declarations
         private IGeolocator _locator;
-        private EventHandler<PositionEventArgs> handler;
         #endregion
 
         #region Construstor
@@ -46,6 +45,7 @@ namespace Syrovio.TFTBackend.LocationService
                 Logger.TaggedError("GeolocatorPlugin", "Geolocation is not enabled on this device");
                 return null;
             }
+            EventHandler<PositionEventArgs> handler = null;
             try
             {
                 if (!_locator.IsListening)
@@ -53,26 +53,38 @@ namespace Syrovio.TFTBackend.LocationService
                     await _locator.StartListeningAsync(1, 1, false);
                 }
 
-                handler = async (sender, e) =>
+                handler = (sender, e) =>
                 {
                     result.Timestamp = e.Position.Timestamp;
                     result.Latitude = e.Position.Latitude;
                     result.Longitude = e.Position.Longitude;
                     result.Accuracy = e.Position.Accuracy;
                     _locator.PositionChanged -= handler;
-                    tcs.SetResult(result);
-                    await _locator.StopListeningAsync();
+                    tcs.TrySetResult(result);
                 };
 
                 _locator.PositionChanged += handler;
 
                 await _locator.GetPositionAsync(timeoutInMilliSeconds).ContinueWith(t => { });
+                await Task.WhenAny(tcs.Task, Task.Delay(timeoutInMilliSeconds));
+                tcs.TrySetResult(null);
 
             }
             catch (Exception e)
             {
                 Logger.Trace("Unable to get location, may need to increase timeout. Exception: " + e.Message);
-                tcs.SetException(e);
+                tcs.TrySetException(e);
+            }
+            finally
+            {
+                if (handler != null)
+                {
+                    _locator.PositionChanged -= handler;
+                }
+                if (_locator.IsListening)
+                {
+                    await _locator.StopListeningAsync();
+                }
             }
 
             return tcs.Task.Result;
