@@ -117,6 +117,7 @@ namespace Syrovio.TFTBackend.Nfc2.TagStructures
             Prr = data.GetUInt32(0);
             Urr = data.GetUInt32(4);
             Mlr = (byte)data[8];
+            IsModified = false;
         }
 
         /// <summary>
