@@ -44,9 +44,24 @@ namespace Syrovio.TFTBackend.NfcService
         /// </summary>
         public int RetryCount
         {
-            get;
-            set;
-        } = 5;
+            get
+            {
+                return _retryCount;
+            }
+            set
+            {
+                _retryCount = value;
+                if (_nfcCommunication != null)
+                {
+                    _nfcCommunication.RetryCount = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Backing value of the retry count
+        /// </summary>
+        private int _retryCount = 5;
 
         /// <summary>
         /// Tag serial number
@@ -490,7 +505,11 @@ namespace Syrovio.TFTBackend.NfcService
             for (int i = 0; i < numberOfAddressedBlocks; ++i)
             {
                 var dataToWrite = totalBytesToCommit.Mid(i * NfcUtils.BytesInBlock, NfcUtils.BytesInBlock).ToArray();
-                SendWriteSingleBlockCommand(wBlockStart + i, dataToWrite);
+                var responseCode = SendWriteSingleBlockCommand(wBlockStart + i, dataToWrite);
+                if (responseCode != 0)
+                {
+                    throw new InvalidOperationException(string.Format("Writing block {0} failed with response code {1:X2}", wBlockStart + i, responseCode));
+                }
             }
         }
 
