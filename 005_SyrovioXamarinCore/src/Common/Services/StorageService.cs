@@ -55,7 +55,7 @@ namespace Syrovio.Xamarin.Core.Common.Services
         {
             try
             {
-                IFolder folder = await _rootFolder.CreateFolderAsync(FolderName, CreationCollisionOption.ReplaceExisting);
+                IFolder folder = await _rootFolder.CreateFolderAsync(FolderName, CreationCollisionOption.OpenIfExists);
                 // ReplaceExisting means the new content replaces any earlier file of that name
                 // rather than being appended to it.
                 IFile file = await folder.CreateFileAsync(fileName, CreationCollisionOption.ReplaceExisting);
