@@ -169,7 +169,7 @@ namespace Syrovio.Xamarin.Core.Common.Utils
             var parameter = Expression.Parameter(typeof(object), "x");
 
             return Expression.Lambda<Func<object, object>>(
-                    member,
+                    Expression.Convert(member, typeof(object)),
                     parameter).Compile();
         }
 
