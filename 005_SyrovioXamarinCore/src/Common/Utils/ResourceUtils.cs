@@ -48,10 +48,10 @@ namespace Syrovio.Xamarin.Core.Common.Utils
                 // manifest names ignoring case.
                 var localizedFileName = localizationService.GetLocalizedFileName(resourceName, false);
                 var defaultFileName = localizationService.GetLocalizedFileName(resourceName, true);
-                var finalResourceName = assembly.GetManifestResourceNames().
-                                        FirstOrDefault((x => x.Equals(localizedFileName, StringComparison.OrdinalIgnoreCase) ||
-                                        x.Equals(defaultFileName, StringComparison.OrdinalIgnoreCase) ||
-                                        x.Equals(resourceName, StringComparison.OrdinalIgnoreCase)));
+                var manifestNames = assembly.GetManifestResourceNames();
+                var finalResourceName = manifestNames.FirstOrDefault(x => x.Equals(localizedFileName, StringComparison.OrdinalIgnoreCase)) ??
+                                        manifestNames.FirstOrDefault(x => x.Equals(defaultFileName, StringComparison.OrdinalIgnoreCase)) ??
+                                        manifestNames.FirstOrDefault(x => x.Equals(resourceName, StringComparison.OrdinalIgnoreCase));
                 // A null here leaves the caller returning an empty string.
                 return finalResourceName != null ? assembly.GetManifestResourceStream(finalResourceName) : null;
             }
