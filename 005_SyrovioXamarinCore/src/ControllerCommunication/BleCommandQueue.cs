@@ -89,6 +89,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication
     private volatile bool _shouldInvokeOnMainThread;
     private volatile bool _enableGlobalTimeout;
     private int _globalTimeout;
+    private volatile IBleCommand _currentCommand;
 
     public BleCommandQueue(bool enableGlobalTimeout = false, int globalTimeout = 5000, bool shouldInvokeOnMainThread = true)
     {
@@ -110,7 +111,9 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication
 
     public Task AwaitAll()
     {
-      return Task.WhenAll(_queue.Select(q => q.Task));
+      var current = _currentCommand;
+      var tasks = _queue.Select(q => q.Task);
+      return Task.WhenAll(current == null ? tasks : tasks.Concat(new[] { current.Task }));
     }
 
     public Task EnqueueCommand(Func<Task> taskConstructor, string name = "", int commandTimeout = 5000)
@@ -152,6 +155,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication
       IBleCommand command;
       if (_queue.TryDequeue(out command))
       {
+        _currentCommand = command;
         command.Execute(_shouldInvokeOnMainThread && isContinue);
 
         var timeout = _enableGlobalTimeout ? _globalTimeout : command.CommandTimeout;
@@ -161,6 +165,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication
           command.Cancel();
           Logger.Current.Debug($"Command time-out {command.Name}");
         }
+        _currentCommand = null;
       }
       lock (_lock)
         _isBusy = false;
