@@ -291,9 +291,12 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication
                 catch (Exception ex)
                 {
                     Logger.Current.Exception("DisconnectControllerAsyncfor not expected controller", ex);
+                    _userDialogs.HideLoading();
                     return;
                 }
 
+                _userDialogs.HideLoading();
+                return;
             }
 
             Logger.Current.Debug("StartingOnDeviceConnectedAsync");
@@ -509,6 +512,8 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication
                         _eventAggregator.GetEvent<ConnectionFailledNoName>().Publish(device);
                         break;
                 }
+
+                Logger.Current.Exception("OnDeviceConnectedAsync", ex);
 
 
                 _userDialogs.HideLoading();
