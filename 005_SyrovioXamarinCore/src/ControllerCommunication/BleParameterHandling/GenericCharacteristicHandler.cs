@@ -17,8 +17,9 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameterHandling
 
         protected readonly IBleCommandQueue BleCommandQueue;
 
-        private readonly Lazy<Task<ICharacteristic>> _characteristicProviderTask;
-        private readonly Lazy<Task<IService>> _serviceProviderTask;
+        private Lazy<Task<ICharacteristic>> _characteristicProviderTask;
+        private Lazy<Task<IService>> _serviceProviderTask;
+        private readonly IDevice _bleDevice;
 
         private readonly Action<T> _notificationCallback;
         private readonly Guid _gattServiceUuid;
@@ -34,9 +35,9 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameterHandling
             _gattServiceUuid = gattServiceUuid;
             _gattCharacteristicUuid = gattCharacteristicUuid;
             _notificationCallback = notificationCallback;
+            _bleDevice = bleDevice;
 
-            _serviceProviderTask = new Lazy<Task<IService>>(() => bleDevice.GetServiceAsync(gattServiceUuid));
-            _characteristicProviderTask = new Lazy<Task<ICharacteristic>>(() => GetCharacteristicAsync(gattCharacteristicUuid));
+            CreateProviderTasks();
         }
 
         protected TService GetService<TService>() where TService : class
@@ -107,9 +108,21 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameterHandling
             _notificationCharacteristic = null;
         }
 
+        private void CreateProviderTasks()
+        {
+            _serviceProviderTask = new Lazy<Task<IService>>(() => _bleDevice.GetServiceAsync(_gattServiceUuid));
+            _characteristicProviderTask = new Lazy<Task<ICharacteristic>>(() => GetCharacteristicAsync(_gattCharacteristicUuid));
+        }
+
         private Task<ICharacteristic> GetCharacteristicAsync()
         {
-            return _characteristicProviderTask.Value;
+            var task = _characteristicProviderTask.Value;
+            if (task.IsFaulted || task.IsCanceled)
+            {
+                CreateProviderTasks();
+                task = _characteristicProviderTask.Value;
+            }
+            return task;
         }
 
         protected async Task<ICharacteristic> GetCharacteristicAsync(Guid gattCharacteristicUuid)
