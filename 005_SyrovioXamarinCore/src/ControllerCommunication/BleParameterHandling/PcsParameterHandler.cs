@@ -224,11 +224,12 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameterHandling
                     throw new InvalidOperationException();
             }
 
-            parameter.IsUpdated = true;
+            parameter.IsUpdated = false;
             await this.BleCommandQueue.EnqueueCommand(async () =>
             {
                 await writeParameterAsync(parameter);
             }, $"Write {propertyType}: {parameter}", timeout);
+            parameter.IsUpdated = true;
 
 
             _eventAggregator.GetEvent<ConfigurationParameterSetEvent>().Publish(parameter);
