@@ -183,9 +183,9 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Configurati
             set
             {
                 if (value)
-                    Data[3].SetBit(0);
+                    Data[3] = Data[3].SetBit(0);
                 else
-                    Data[3].ResetBit(0);
+                    Data[3] = Data[3].ResetBit(0);
             }
         }
 
@@ -195,9 +195,9 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Configurati
             set
             {
                 if (value)
-                    Data[3].SetBit(1);
+                    Data[3] = Data[3].SetBit(1);
                 else
-                    Data[3].ResetBit(1);
+                    Data[3] = Data[3].ResetBit(1);
             }
         }
     }
