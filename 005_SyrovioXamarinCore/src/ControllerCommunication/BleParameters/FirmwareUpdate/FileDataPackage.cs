@@ -33,10 +33,14 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.FirmwareUpd
         public override async Task<bool> SetAsync(CancellationToken cancellationToken = default(CancellationToken))
         {
             ParameterHandler.LongCharacteristicPackageSent += _longCharacteristicPackageSentCallback;
-            var result = await base.SetAsync(cancellationToken);
-            ParameterHandler.LongCharacteristicPackageSent -= _longCharacteristicPackageSentCallback;
-
-            return result;
+            try
+            {
+                return await base.SetAsync(cancellationToken);
+            }
+            finally
+            {
+                ParameterHandler.LongCharacteristicPackageSent -= _longCharacteristicPackageSentCallback;
+            }
         }
 
         #endregion
