@@ -9,7 +9,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
         public const int PackageSize = 16;
 
         public ControllerName(IPcsParameterHandler parameterHandler, byte zIndex = 0)
-            : base(new ParameterMetaData(TopicIds.Network, (byte)NetworkPropertyIds.ControllerName, PropertyType.Medium, nameof(ControllerDescription)),
+            : base(new ParameterMetaData(TopicIds.Network, (byte)NetworkPropertyIds.ControllerName, PropertyType.Medium, nameof(ControllerName)),
                 parameterHandler, new byte[PackageSize])
         {
             ZIndex = zIndex;
