@@ -80,7 +80,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network
                     return;
                 }
 
-                var valueSize = value.Length;
+                var valueSize = Math.Min(value.Length, NetworkNameSize);
 
                 for (var i = 0; i < valueSize; i++)
                 {
