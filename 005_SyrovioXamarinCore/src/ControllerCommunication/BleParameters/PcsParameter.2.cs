@@ -142,6 +142,8 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters
                 case byte[] dataValue:
                     Data = dataValue;
                     break;
+                case null:
+                    break;
                 default:
                     throw new InvalidCastException($"Type '{value.GetType().Name}' not supported for PcsParameter");
             }
