@@ -39,7 +39,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Scenes
 
         public int ActualLightSensorValue => BitConverter.ToInt16(Data, (int)LiveDataPageParameterIndexes.ActualLightSensorValue);
 
-        public int ControllerErrors => BitConverter.ToInt32(Data, (int)LiveDataPageParameterIndexes.ControllerErrors);
+        public int ControllerErrors => BitConverter.ToUInt16(Data, (int)LiveDataPageParameterIndexes.ControllerErrors);
 
         public int OperationTimerPower => BitConverter.ToInt16(Data, (int)LiveDataPageParameterIndexes.OperationTimerPower);
 
