@@ -9,7 +9,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Scenes
 
         public ScenesDataPage(IPcsParameterHandler parameterHandler, byte pageIndex)
             : base(new ParameterMetaData(TopicIds.Scenes,
-                (byte)(ScenesPropertyIds.ScenePage0 + pageIndex),
+                (byte)(ScenesPropertyIds.ScenesDataPage1 + pageIndex),
                 PropertyType.Medium,
                 nameof(ScenesDataPage),
                 StopCondition.None,
