@@ -26,7 +26,14 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Scenes
         {
             if (scene < 24)
             {
-                BitUtils.SetBit(Data[0 + scene / 8], (byte)(scene % 8));
+                if (isPresent)
+                {
+                    Data[0 + scene / 8] = BitUtils.SetBit(Data[0 + scene / 8], (byte)(scene % 8));
+                }
+                else
+                {
+                    Data[0 + scene / 8] = BitUtils.ResetBit(Data[0 + scene / 8], (byte)(scene % 8));
+                }
             }
             else
             {
