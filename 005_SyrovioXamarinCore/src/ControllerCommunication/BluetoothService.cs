@@ -178,11 +178,17 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication
                 }
                 try
                 {
-                    _adapter.StartScanningForDevicesAsync();
+                    var scanTask = _adapter.StartScanningForDevicesAsync();
+                    if (scanTask.IsFaulted)
+                    {
+                        Logger.Exception("Start scanning exception", scanTask.Exception);
+                        return Task.FromResult(false);
+                    }
                 }
                 catch (Exception ex)
                 {
                     Logger.Exception("Start scanning exception", ex);
+                    return Task.FromResult(false);
                 }
 
                 return Task.FromResult(true);
@@ -278,7 +284,15 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication
                 {
                     if (!IsConnectedDevice(device))
                     {
-                        await _adapter.ConnectToDeviceAsync(device);
+                        try
+                        {
+                            await _adapter.ConnectToDeviceAsync(device);
+                        }
+                        catch
+                        {
+                            PendingBlinkControllers.Remove(device);
+                            throw;
+                        }
                     }
 
                     ConnectedControllers.Add(device);
