@@ -177,6 +177,6 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.Controller.Configuration
         /// https://stackoverflow.com/a/1988341
         /// </summary>
         public override int GetHashCode()
-            => (((this.Id * 397) ^ (int)this.Type) * 397 ^ (this.Info?.GetHashCode() ?? 0)) * 397 ^ (this.ConfigParameters?.GetHashCode() ?? 0);        
+            => (((int)this.Type * 397) ^ (this.Info?.GetHashCode() ?? 0)) * 397 ^ (this.ConfigParameters?.GetHashCode() ?? 0);        
     }
 }
