@@ -169,6 +169,10 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.Controller
                     await controller.NameParam.GetAsync(forceUpdate);
                 }
             }
+            else
+            {
+                Controllers.Clear();
+            }
         }
 
         /// <summary>
