@@ -101,7 +101,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.Controllers
                 {
                     Peripherals.Add(new Controller.Peripheral(_parameterFactory, ZIndex, index));
                 }
-                for (byte index = 0; index < OutputPeripherals; index++)
+                for (byte index = (byte)InputPeripherals; index < InputPeripherals + OutputPeripherals; index++)
                 {
                     Peripherals.Add(new Controller.Peripheral(_parameterFactory, ZIndex, index));
                 }
