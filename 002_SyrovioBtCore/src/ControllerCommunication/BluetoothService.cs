@@ -226,11 +226,17 @@ namespace Syrovio.Bt.Core.ControllerCommunication
                  {
                      _adapter.ScanMode = scanMode;
                      _adapter.ScanTimeout = scanTimeout;
-                     _adapter.StartScanningForDevicesAsync();
+                     var scanTask = _adapter.StartScanningForDevicesAsync();
+                     if (scanTask.IsFaulted)
+                     {
+                         Logger.Exception("Start scanning exception", scanTask.Exception);
+                         return Task.FromResult(false);
+                     }
                  }
                  catch (Exception ex)
                  {
                      Logger.Exception("Start scanning exception", ex);
+                     return Task.FromResult(false);
                  }
                  return Task.FromResult(true);
              },

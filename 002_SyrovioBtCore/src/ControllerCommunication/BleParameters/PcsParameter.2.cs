@@ -424,6 +424,8 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
                 case SwarmCommands val:
                     SetSwarmCommandArray(val);
                     break;
+                case null:
+                    break;
                 default:
                     throw new InvalidCastException("Type '" + value.GetType().Name + "' not supported for PcsParameter");
             }
