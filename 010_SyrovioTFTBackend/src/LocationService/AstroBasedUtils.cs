@@ -389,7 +389,7 @@ namespace Syrovio.TFTBackend.LocationService
                 else
                 {
                     decimal.TryParse(splitString[0], out astroFadeTimeDecimal);
-                    decimal.TryParse(splitString[1], out astroFadeTimeDecimal1);
+                    decimal.TryParse(splitString.Length > 1 ? splitString[1] : null, out astroFadeTimeDecimal1);
                     var num = Convert.ToDouble(astroFadeTimeDecimal*60) + Convert.ToDouble(astroFadeTimeDecimal1);
                     returnValue = 0.00028*num;
                 }

@@ -19,10 +19,11 @@ namespace Syrovio.TFTBackend.LocationService
         {
             if (Locations != null)
             {
+                var convertedOffset = new Location { Offset = offset }.Offset;
                 Location loc1 = Locations.Where(x =>
                         x.Latitude == latitude &&
                         x.Longitude == longitude &&
-                        x.Offset == offset).FirstOrDefault();
+                        x.Offset == convertedOffset).FirstOrDefault();
 
                 if (loc1 != null)
                     return loc1;

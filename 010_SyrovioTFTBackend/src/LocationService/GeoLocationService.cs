@@ -59,7 +59,7 @@ namespace Syrovio.TFTBackend.LocationService
                     result.Longitude = e.Position.Longitude;
                     result.Accuracy = e.Position.Accuracy;
                     _locator.PositionChanged -= handler;
-                    tcs.SetResult(result);
+                    tcs.TrySetResult(result);
                     await _locator.StopListeningAsync();
                 };
 
@@ -81,6 +81,7 @@ namespace Syrovio.TFTBackend.LocationService
             if (await Task.WhenAny(tcs.Task, Task.Delay(timeoutInMilliSeconds)) != tcs.Task)
             {
                 _locator.PositionChanged -= handler;
+                await _locator.StopListeningAsync();
                 return null;
             }
             return await tcs.Task;
