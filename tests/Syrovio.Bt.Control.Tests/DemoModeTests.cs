@@ -172,7 +172,10 @@ namespace Syrovio.Bt.Control.Tests
             Assert.Contains("DALI Acu BT", info);
             Assert.Contains("1.0.0", info);
             _program.Type("back");
-            Assert.Contains("Device user password", _program.Type("3"));
+            var passwords = _program.Type("3");
+            Assert.Contains("Device user password", passwords);
+            // the simulated controller has no user password (shown hidden as ****): there is none to reset
+            Assert.DoesNotContain("Reset password", passwords);
         }
 
         /// <summary>
