@@ -41,6 +41,14 @@ namespace Syrovio.TFTBackend.Tests
             Assert.Equal(new byte[] { 0xEE, 0xEE }, reader.Read(0x1FFE, 2).ToArray());
         }
 
+        [Fact]
+        public void AWriteTheTagRefusesIsNotTakenAsStored()
+        {
+            var reader = Connect(new IsoTag(8192, 0x4E) { LockedBlock = 2 });
+
+            Assert.Throws<InvalidOperationException>(() => reader.Write(4, new ByteArray(new byte[] { 1, 2, 3, 4, 5, 6 })));
+        }
+
         private static NfcReader Connect(IsoTag tag)
         {
             Mvx.IoCProvider.RegisterSingleton<INfcCommunication>(tag);
@@ -66,6 +74,9 @@ namespace Syrovio.TFTBackend.Tests
 
             public byte[] Memory { get; }
 
+            /// <summary>A block whose writes the tag answers with an error (the block is locked).</summary>
+            public int LockedBlock { get; set; } = -1;
+
             public ByteArray SendCommand(ByteArray command)
             {
                 bool extended = (command[0] & ProtocolExtensionFlag) != 0;
@@ -83,6 +94,8 @@ namespace Syrovio.TFTBackend.Tests
                     case 0x20:
                         return new ByteArray(new byte[] { 0x00 }.Concat(Memory.Skip(block * 4).Take(4)));
                     case 0x21:
+                        if (block == LockedBlock)
+                            return new ByteArray { 0x01, 0x12 };
                         command.Skip(dataStart).Take(4).ToArray().CopyTo(Memory, block * 4);
                         return new ByteArray { 0x00 };
                     default:
