@@ -468,7 +468,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
             catch (Exception exp)
             {
                 Console.WriteLine("ReadDeviceStateFromControllerAsync => Error: " + exp.Message);
-                try { IsConnected = !await BtService.DirectDisconnectionAsync(Device); } catch { }
+                IsConnected = !await BtService.DirectDisconnectionAsync(Device);
                 return false;
             }
 
@@ -495,7 +495,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
             }
             catch (Exception exp)
             {
-                try { await BtService.DirectDisconnectionAsync(Device); } catch { }
+                await BtService.DirectDisconnectionAsync(Device);
                 IsConnected = false;
                 Console.WriteLine(exp);
                 return false;
@@ -641,7 +641,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
                         catch (Exception exp)
                         {
                             Console.WriteLine("SetAdminPasswordAsync => Error: " + exp.Message);
-                            try { await BtService.DirectDisconnectionAsync(Device); } catch { }
+                            await BtService.DirectDisconnectionAsync(Device);
                         }
                     }
                 }
