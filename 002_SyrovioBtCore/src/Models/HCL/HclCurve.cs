@@ -87,9 +87,9 @@ namespace Syrovio.Bt.Core.Models.HCL
         {
             var result = false;
 
-            if (point.IsValidPoint && (this.Points.Count < 24 || this.Points.Any(x => x.TimeInMinutes == point.TimeInMinutes)))
+            var existPoint = this.Points.FirstOrDefault(x => x.TimeInMinutes == point.TimeInMinutes);
+            if (point.IsValidPoint && (this.Points.Count < 24 || existPoint != null))
             {
-                var existPoint = this.Points.FirstOrDefault(x => x.TimeInMinutes == point.TimeInMinutes);
                 if (existPoint != null)
                 {
                     this.Points[this.Points.IndexOf(existPoint)] = point;
