@@ -76,7 +76,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication
 
                 daliValue = percent.Equals(0)
                     ? Convert.ToByte(0)
-                    : Convert.ToByte(Math.Round((Math.Log10(percent) + 1.0d)*DaliDevisor + 1,0));
+                    : Convert.ToByte(Math.Max(1d, Math.Round((Math.Log10(percent) + 1.0d)*DaliDevisor + 1,0)));
             }
 
             return new DaliLevel(daliValue);
