@@ -10,6 +10,8 @@ namespace Syrovio.Xamarin.Core.Controls
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(BindablePicker), null, BindingMode.OneWay, null, OnItemsSourcePropertyChanged);
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(BindablePicker), null, BindingMode.TwoWay, null, OnSelectedItemPropertyChanged);
 
+        private NotifyCollectionChangedEventHandler _collectionChangedHandler;
+
         public BindablePicker()
         {
             SelectedIndexChanged += OnSelectedIndexChanged;
@@ -30,10 +32,24 @@ namespace Syrovio.Xamarin.Core.Controls
         private static void OnItemsSourcePropertyChanged(BindableObject bindable, object value, object newValue)
         {
             var picker = (BindablePicker) bindable;
+            if (value is INotifyCollectionChanged oldCollection && picker._collectionChangedHandler != null)
+            {
+                oldCollection.CollectionChanged -= picker._collectionChangedHandler;
+                picker._collectionChangedHandler = null;
+            }
             if (newValue is INotifyCollectionChanged obsCollection)
             {
-                obsCollection.CollectionChanged += (sender, args) =>
+                picker._collectionChangedHandler = (sender, args) =>
                 {
+                    if (args.Action == NotifyCollectionChangedAction.Reset)
+                    {
+                        picker.Items.Clear();
+                        foreach (var o in (IEnumerable)sender)
+                        {
+                            picker.Items.Add((o ?? "").ToString());
+                        }
+                    }
+
                     if (args.NewItems != null)
                     {
                         foreach (var o in args.NewItems)
@@ -50,12 +66,12 @@ namespace Syrovio.Xamarin.Core.Controls
                         }
                     }
                 };
+                obsCollection.CollectionChanged += picker._collectionChangedHandler;
             }
 
+            picker.Items.Clear();
             if (newValue == null)
                 return;
-
-            picker.Items.Clear();
             foreach (var o in (IEnumerable)newValue)
             {
                 picker.Items.Add((o ?? "").ToString());
@@ -103,7 +119,6 @@ namespace Syrovio.Xamarin.Core.Controls
         int IndexOf(object obj)
         {
             var enumerator = ItemsSource.GetEnumerator();
-            enumerator.Reset();
             var index = 0;
             while (enumerator.MoveNext())
             {
@@ -117,7 +132,6 @@ namespace Syrovio.Xamarin.Core.Controls
         object ElementAt(int index)
         {
             var enumerator = ItemsSource.GetEnumerator();
-            enumerator.Reset();
             var counter = 0;
             while (enumerator.MoveNext())
             {
