@@ -75,6 +75,8 @@ namespace Syrovio.Xamarin.Core.Controls
                 case NotifyCollectionChangedAction.Replace:
                 case NotifyCollectionChangedAction.Move:
                 case NotifyCollectionChangedAction.Reset:
+                    Children.Clear();
+                    AddItems(ItemsSource);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
