@@ -41,7 +41,7 @@ namespace Syrovio.Xamarin.Core.Controls
         public BleControllerStatusBall()
         {
             _grid = new Grid {HeightRequest = 16, WidthRequest = 16};
-            _imageConnected = new Image {Source = "connected.png", HeightRequest = 16, BackgroundColor = Color.Transparent};
+            _imageConnected = new Image {Source = "connected.png", HeightRequest = 16, BackgroundColor = Color.Transparent, IsVisible = false};
             _imageNotConnected = new Image {Source = "notconnected.png", HeightRequest = 16, BackgroundColor = Color.Transparent};
             _imageBlinkingOn = new Image {Source = "blinkon.png", HeightRequest = 16, BackgroundColor = Color.Transparent, IsVisible = false};
             _activityIndicator = new ActivityIndicator {HeightRequest = 16, Color = Styles.ActivityIndicatorColor};
@@ -137,7 +137,10 @@ namespace Syrovio.Xamarin.Core.Controls
                 await _imageBlinkingOn.FadeTo(on ? 0 : 1, 500).ConfigureAwait(true);
                 on = !on;
             }
-            _imageBlinkingOn.IsVisible = false;
+            if (_tokenSource == null)
+            {
+                _imageBlinkingOn.IsVisible = false;
+            }
             tokenSource.Dispose();
         }
     }
