@@ -139,7 +139,9 @@ namespace Syrovio.Xamarin.Core.Controls
                 await _imageBlinkingOn.FadeTo(on ? 0 : 1, 500).ConfigureAwait(true);
                 on = !on;
             }
-            _imageBlinkingOn.IsVisible = false;
+            // A loop started after this one was stopped owns the blink image now.
+            if (_tokenSource == null)
+                _imageBlinkingOn.IsVisible = false;
             tokenSource.Dispose();
         }
 
