@@ -204,7 +204,7 @@ namespace Syrovio.Xamarin.Core.Controls.Slider
         {
             _touchPosition = NormalizePosition ( position );
 
-            _currentRelativeDistanceFromCenter = ( _touchPosition.Distance ( _controlCenterPosition ) / _controlRadix );
+            _currentRelativeDistanceFromCenter = Math.Min ( 1, _touchPosition.Distance ( _controlCenterPosition ) / _controlRadix );
 
             CurrentAngleInDegree = ( int ) SliderUtils.GetTouchDegrees ( _touchPosition, _controlCenterPosition, true, false );
         }
