@@ -6,6 +6,7 @@ namespace Syrovio.Xamarin.Core.Controls.Slider
 	{
 		public RoundButton()
 		{
+			InitializeComponent();
 		}
 	}
 }
