@@ -88,7 +88,7 @@ namespace Syrovio.Xamarin.Core.Extensions
             catch (ReflectionTypeLoadException ex)
             {
                 Logger.Current.Exception(nameof(ExceptionSafeGetTypes), ex);
-                return new Type[0];
+                return ex.Types.Where(t => t != null);
             }
         }
 
@@ -99,7 +99,7 @@ namespace Syrovio.Xamarin.Core.Extensions
             {
                 stringBuilder.Append($"\n--> {ex.Message}");
             }
-            stringBuilder.Append(ex.Message);
+            stringBuilder.Append($"\n--> {ex.Message}");
 
             return stringBuilder.ToString();
         }
