@@ -53,7 +53,7 @@ namespace Syrovio.Xamarin.Core.Models
                 percent = Math.Max(0.0, percent);
                 percent = Math.Min(100.0, percent);
                 // Example: 50% gives (log10 50 + 1) × 84.33 + 1 ≈ 228.6, which rounds to 229.
-                value = percent.Equals(0.0) ? Convert.ToByte(0) : Convert.ToByte(Math.Round((Math.Log10(percent) + 1) * DaliDevisor + 1));
+                value = percent.Equals(0.0) ? Convert.ToByte(0) : Convert.ToByte(Math.Max(1.0, Math.Round((Math.Log10(percent) + 1) * DaliDevisor + 1)));
             }
             return new DaliLevel(value);
         }
