@@ -77,7 +77,7 @@ namespace Syrovio.Xamarin.Core.Persistence
                     selectionQuery = $"MIN({nameof(com.LastModified)}) as {nameof(countResult.MinDate)}, MAX({nameof(com.LastModified)}) as {nameof(countResult.MaxDate)}, COUNT(*) as {nameof(countResult.Count)}";
                     break;
                 case QueryType.Load:
-                    selectionQuery = "*";
+                    selectionQuery = $"{nameof(Commissioning)}.*";
                     break;
             }
 
@@ -89,14 +89,15 @@ namespace Syrovio.Xamarin.Core.Persistence
             {
                 queryBuilder.Append(
                     $" INNER JOIN {nameof(ControllerInfo)} ON {nameof(Commissioning)}.{nameof(com.DeviceId)} = {nameof(ControllerInfo)}.{nameof(con.Id)} " +
-                    $"WHERE {nameof(con.ProjectId)} IN (?");
+                    $"WHERE {nameof(con.ProjectId)} IN (");
 
                 // Each id gets one placeholder and its argument in the same order. For example,
                 // ids 3 and 7 give "IN (?, ?)" with args 3, 7.
-                args.Add(filter.ProjectIds.First());
-                foreach (var projectId in filter.ProjectIds.Skip(1))
+                var separator = "";
+                foreach (var projectId in filter.ProjectIds)
                 {
-                    queryBuilder.Append(", ?");
+                    queryBuilder.Append(separator + "?");
+                    separator = ", ";
                     args.Add(projectId);
                 }
                 queryBuilder.Append(")");
