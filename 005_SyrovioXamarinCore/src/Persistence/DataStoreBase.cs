@@ -93,9 +93,10 @@ namespace Syrovio.Xamarin.Core.Persistence
             await Connection.CreateTableAsync<T>();
         }
 
-        public Task<int> CountAllAsync()
+        public async Task<int> CountAllAsync()
         {
-            return Connection.Table<T>().CountAsync();
+            await EnsureTableCreated;
+            return await Connection.Table<T>().CountAsync();
         }
 
         /// <summary>
