@@ -22,6 +22,8 @@ namespace Syrovio.Xamarin.Core.Services.BleRequestService.Impl
         private ICharacteristic _inputCharacteristic;
         private ICharacteristic _outputCharacteristic;
         private BleResult _result;
+        private readonly object _writeAndReadLock = new object();
+        private Task _startUpdatesTask;
 
         public void AddObserver(IObserver<string> observer)
         {
@@ -33,8 +35,13 @@ namespace Syrovio.Xamarin.Core.Services.BleRequestService.Impl
         /// </summary>
         public async Task Enable()
         {
+            _startUpdatesTask = null;
             await ProphesyBleDevice.Instance.Connect();
             EnableOutputNotifications(ProphesyBleDevice.Instance.ConnectedDevice);
+            if (_startUpdatesTask != null)
+            {
+                await _startUpdatesTask;
+            }
 
         }
 
@@ -77,13 +84,13 @@ namespace Syrovio.Xamarin.Core.Services.BleRequestService.Impl
                         _bleOutputObservable?.OnNext($"{BleResultNotValid}:{null}");
                     }
                 };
-                _outputCharacteristic.StartUpdatesAsync();
+                _startUpdatesTask = _outputCharacteristic.StartUpdatesAsync();
             }
         }
 
         public async Task<BleResult> WriteCharacteristic(string inputData)
         {
-            _result = new BleResult()
+            var result = new BleResult()
             {
                 WriteSuccess = false,
                 ReceiveSuccess = false,
@@ -92,55 +99,75 @@ namespace Syrovio.Xamarin.Core.Services.BleRequestService.Impl
 
             return await Task.Factory.StartNew(() =>
               {
-                      while (_writeAndReadCharacteristicBusy)
+                      while (true)
                       {
+                          lock (_writeAndReadLock)
+                          {
+                              if (!_writeAndReadCharacteristicBusy)
+                              {
+                                  _writeAndReadCharacteristicBusy = true;
+                                  break;
+                              }
+                          }
                           Task.Delay(1).Wait();
                       }
-                      _writeAndReadCharacteristicBusy = true;
-                      CharacteristicResult characteristicResult = null;
-
-                      if (_inputCharacteristic == null)
+                      try
                       {
-                          _inputCharacteristic = ProphesyBleDevice.Instance?.GetInputCharacteristic();
-                      }
+                          CharacteristicResult characteristicResult = null;
 
-                      _inputCharacteristic?.WriteAsync(inputData.GetHexValueFromCommand()).Wait();
-                      _result.WriteSuccess = true;
-                      if (_outputParser == null)
-                      {
-                          _outputParser = new OutputParser();
-                      }
-                      else
-                      {
-                          _outputParser.Reset();
-                      }
-
-                      Task.Delay(2000).Wait();
-
-                      _parsedBleResult = _outputParser.Result;
-                      if (_parsedBleResult.ResultReceived)
-                      {
-                          if (_parsedBleResult.Code.Equals(NoError))
+                          if (_inputCharacteristic == null)
                           {
-                              characteristicResult = _parsedBleResult.Bytearray;
-                              _result.ReceiveSuccess = true;
-                              _result.ReadData = characteristicResult.Lines.Aggregate("", (current, line) => current + line.PrintableString);
+                              _inputCharacteristic = ProphesyBleDevice.Instance?.GetInputCharacteristic();
+                          }
+
+                          if (_inputCharacteristic == null)
+                          {
+                              return result;
+                          }
+
+                          _inputCharacteristic.WriteAsync(inputData.GetHexValueFromCommand()).Wait();
+                          result.WriteSuccess = true;
+                          if (_outputParser == null)
+                          {
+                              _outputParser = new OutputParser();
                           }
                           else
                           {
-                              _result.ReceiveSuccess = false;
-                              _result.Error = GetErrorFromErrorCode(_parsedBleResult.Code);
+                              _outputParser.Reset();
+                          }
+
+                          Task.Delay(2000).Wait();
+
+                          _parsedBleResult = _outputParser.Result;
+                          if (_parsedBleResult.ResultReceived)
+                          {
+                              if (_parsedBleResult.Code.Equals(NoError))
+                              {
+                                  characteristicResult = _parsedBleResult.Bytearray;
+                                  result.ReceiveSuccess = true;
+                                  result.ReadData = characteristicResult.Lines.Aggregate("", (current, line) => current + line.PrintableString);
+                              }
+                              else
+                              {
+                                  result.ReceiveSuccess = false;
+                                  result.Error = GetErrorFromErrorCode(_parsedBleResult.Code);
+                              }
+                          }
+                          else
+                          {
+                              result.ReceiveSuccess = false;
+                              result.Error = BleServiceErrors.ReceiveResultNotAvailable;
                           }
                       }
-                      else
+                      finally
                       {
-                          _result.ReceiveSuccess = false;
-                          _result.Error = BleServiceErrors.ReceiveResultNotAvailable;
+                          lock (_writeAndReadLock)
+                          {
+                              _writeAndReadCharacteristicBusy = false;
+                          }
                       }
 
-                      _writeAndReadCharacteristicBusy = false;
-
-                return _result;
+                return result;
               }
             );
         }
