@@ -58,7 +58,7 @@ namespace Syrovio.Xamarin.Core.Services.BleRequestService.Impl
 
         public ParsedBleResult Result => _parsedBleResult;
 
-        public int ResultCode => Convert.ToInt32(_parsedBleResult?.Code);
+        public int ResultCode => Convert.ToInt32(_parsedBleResult?.Code, 16);
 
         private void CreateParsedBleResult(ICharacteristicResult charResult)
         {
