@@ -366,6 +366,7 @@ namespace Syrovio.Xamarin.Core.Services
             }
             catch (Exception e)
             {
+                TryCancelCurrentUpload ();
                 SendFirmwareUpdateErrorMessage ();
                 Track.TrackError (e, GetType ().Name, nameof (ImprovedBeginOrResumeFirmwareTransferAsync));
             }
@@ -456,9 +457,8 @@ namespace Syrovio.Xamarin.Core.Services
                         {
                             await Task.Delay (TimeSpan.FromSeconds (1));
                             await FinalizeFirmwareUploadAsync ();
+                            TryCancelCurrentUpload ();
                         }
-
-                        TryCancelCurrentUpload ();
                     }
                 }
                 catch (TaskCanceledException)
