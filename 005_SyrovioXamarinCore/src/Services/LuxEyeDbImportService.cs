@@ -25,9 +25,10 @@ namespace Syrovio.Xamarin.Core.Services
         {
             var tempDbPath = _connectionProvider.DbPath + ".tempdb";
             await _fileStore.WriteFileAsync(tempDbPath, dbBackupContent);
+            SQLiteAsyncConnection srcDatabase = null;
             try
             {
-                var srcDatabase = new SQLiteAsyncConnection(tempDbPath, SQLiteOpenFlags.ReadOnly, true);
+                srcDatabase = new SQLiteAsyncConnection(tempDbPath, SQLiteOpenFlags.ReadOnly, true);
                 var controllerInfoList = await srcDatabase.QueryAsync<ControllerInfo>("SELECT * FROM DeviceInfo");
                 var configurationList = await srcDatabase.QueryAsync<Configuration>("SELECT * FROM Configuration");
                 var projectList = await srcDatabase.QueryAsync<Project>("SELECT * FROM Project");
@@ -45,6 +46,10 @@ namespace Syrovio.Xamarin.Core.Services
             }
             finally
             {
+                if (srcDatabase != null)
+                {
+                    await srcDatabase.CloseAsync();
+                }
                 File.Delete(tempDbPath);
             }
         }
