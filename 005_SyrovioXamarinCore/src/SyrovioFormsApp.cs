@@ -91,10 +91,15 @@ namespace Syrovio.Xamarin.Core
                         // token in a WaitForDisconnectingMessage, and when a DisconnectMessage
                         // arrives the offline message is sent on the main thread.
                         MessagingCenter.Send(new WaitForDisconnectingMessage(token), AppGoOfflineMessage);
+                        MessagingCenter.Unsubscribe<DisconnectMessage>(this, DisconnectMessage.Name);
                         MessagingCenter.Subscribe<DisconnectMessage>(this, DisconnectMessage.Name, m =>
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {
+                                if (token.IsCancellationRequested)
+                                {
+                                    return;
+                                }
                                 MessagingCenter.Send(this, AppGoOfflineMessage);
                             });
                         });
