@@ -183,7 +183,7 @@ namespace Syrovio.Xamarin.Core.Utils
 
             var propertyOrFieldExpr = Expression.PropertyOrField(constExpr, memberName);
             var parameterExpr = Expression.Parameter(typeof(object), "x");
-            var lambdaExpr = Expression.Lambda<Func<object, object>>(propertyOrFieldExpr, parameterExpr);
+            var lambdaExpr = Expression.Lambda<Func<object, object>>(Expression.Convert(propertyOrFieldExpr, typeof(object)), parameterExpr);
             return lambdaExpr.Compile();
         }
 
