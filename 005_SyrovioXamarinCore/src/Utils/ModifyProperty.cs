@@ -76,11 +76,11 @@ namespace Syrovio.Xamarin.Core.Utils
 
                 var referenceValue = _propertyGetter.Invoke(ReferenceObject);;
 
-                if (referenceValue == null) { return false; }
+                if (referenceValue == null) { return _propertyGetter.Invoke(ActualObject) != null; }
 
                 var actualValue = _propertyGetter.Invoke(ActualObject);
 
-                return actualValue != null && !(actualValue.Equals(referenceValue));
+                return !Equals(actualValue, referenceValue);
 
             }
         }
