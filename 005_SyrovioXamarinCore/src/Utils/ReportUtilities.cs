@@ -188,7 +188,7 @@ namespace Syrovio.Xamarin.Core.Utils
                     }
                     if (withDeviceNotificationStatus)
                     {
-                        var matchingCommisioning = commissionings.FirstOrDefault((Commissioning c) => { return c.ControllerInfo.Id == controllerInfo.Id; });
+                        var matchingCommisioning = commissionings?.FirstOrDefault((Commissioning c) => { return c.ControllerInfo.Id == controllerInfo.Id; });
                         List<string> notifications = new List<string>();
                         if (matchingCommisioning != null)
                         {
