@@ -11,6 +11,7 @@ using Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Network;
 using Syrovio.Xamarin.Core.Events;
 using Syrovio.Xamarin.Core.Extensions;
 using Syrovio.Xamarin.Core.Messages.CurrentController;
+using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Xamarin.Forms;
 using Syrovio.Xamarin.Core.Messages.Bluetooth;
@@ -34,6 +35,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
         private string _countDown;
         private ICommand _checkForControllerPasswordCommand;
         private JoinNetwork _joinNetwork;
+        private bool _countDownStarted;
 
         public class Parameter : BaseViewModelParameter
         {
@@ -110,7 +112,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
                 foreach (var device in devices)
                 {
                     var controllerType = DeviceUtils.GetControllerType(device);
-                    if (controllerType != ControllerType.Unknown && ConnectedItem != null && ConnectedItem.Controller.Id != device.Id)
+                    if (controllerType != ControllerType.Unknown && (ConnectedItem == null || ConnectedItem.Controller.Id != device.Id))
                     {
                         ControllerDiscovered(device, controllerType);
                     }
@@ -202,38 +204,46 @@ namespace Syrovio.Xamarin.Core.ViewModels
 
         protected async void OnGenericControllerConnectionStateChanged(ControllerConnectionStateMessage controllerConnectionStateMessage)
         {
-            if (DeviceInConnection != null && DeviceInConnection.Id == controllerConnectionStateMessage.BleController.Id)
+            if (DeviceInConnection != null && DeviceInConnection.Id == controllerConnectionStateMessage.BleController.Id
+                && controllerConnectionStateMessage.BleController.BleDevice.State == DeviceState.Connected)
             {
-                ParameterFactory parameterFactory = new ParameterFactory(controllerConnectionStateMessage.BleController.BleDevice);
-                _joinNetwork = parameterFactory.CreateJoinNetwork(ViewParameter.PANID, ViewParameter.ChannelId);
-                await _joinNetwork.SetAsync();
-                await Task.Delay(10000);
-
-                for (int i = 0; i < 10; i++) // try 10 times and wait 1 second for response
-                {
-                    await _joinNetwork.GetAsync(true);
-                    if(_joinNetwork.Result != JoiningNetworkNodeResult.NotJoined) break; 
-                    await Task.Delay(1000);
-                }
-                switch (_joinNetwork.Result)
-                {
-                    case JoiningNetworkNodeResult.NotJoined:
-                        await _userDialogs.ShowErrorDialogAsync(AppResources.TimeExpiredForJoinNetwork, 2000);
-                        break;
-                    case JoiningNetworkNodeResult.Joined:
-                        await _userDialogs.ShowSuccessDialogAsync(AppResources.DeviceJoinedToNetwork, 4000);
-
-                        ViewParameter.OnClose?.Invoke(true);
-                        Close();
-                        break;
-                    case JoiningNetworkNodeResult.Error:
-                        await _userDialogs.ShowErrorDialogAsync(AppResources.ErrorDuringJoiningTheNetwork, 2000);
-                        break;
-                    default:
-                        throw new ArgumentOutOfRangeException();
-                }
-
                 DeviceInConnection = null;
+                try
+                {
+                    ParameterFactory parameterFactory = new ParameterFactory(controllerConnectionStateMessage.BleController.BleDevice);
+                    _joinNetwork = parameterFactory.CreateJoinNetwork(ViewParameter.PANID, ViewParameter.ChannelId);
+                    await _joinNetwork.SetAsync();
+                    await Task.Delay(10000);
+
+                    for (int i = 0; i < 10; i++) // try 10 times and wait 1 second for response
+                    {
+                        await _joinNetwork.GetAsync(true);
+                        if(_joinNetwork.Result != JoiningNetworkNodeResult.NotJoined) break; 
+                        await Task.Delay(1000);
+                    }
+                    switch (_joinNetwork.Result)
+                    {
+                        case JoiningNetworkNodeResult.NotJoined:
+                            await _userDialogs.ShowErrorDialogAsync(AppResources.TimeExpiredForJoinNetwork, 2000);
+                            break;
+                        case JoiningNetworkNodeResult.Joined:
+                            await _userDialogs.ShowSuccessDialogAsync(AppResources.DeviceJoinedToNetwork, 4000);
+
+                            ViewParameter.OnClose?.Invoke(true);
+                            Close();
+                            break;
+                        case JoiningNetworkNodeResult.Error:
+                            await _userDialogs.ShowErrorDialogAsync(AppResources.ErrorDuringJoiningTheNetwork, 2000);
+                            break;
+                        default:
+                            throw new ArgumentOutOfRangeException();
+                    }
+                }
+                catch (Exception e)
+                {
+                    Logger.Current.Exception(nameof(OnGenericControllerConnectionStateChanged), e);
+                }
+
                 IsBusy = false;
             }
         }
@@ -353,6 +363,10 @@ namespace Syrovio.Xamarin.Core.ViewModels
         
         private async void StartCountDown()
         {
+            if (_countDownStarted)
+                return;
+            _countDownStarted = true;
+
             var dateTime = DateTime.Now;
             dateTime = dateTime.AddMinutes(3);
             CountDown countDown = new CountDown(TimeSpan.FromTicks(dateTime.Ticks), CountDownTicker, CountDownElapsed);
