@@ -139,7 +139,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
         {
             try
             {
-                var deviceViewModel = Controllers.First(controllerVm => controllerVm.Controller.Id == bleController.Id);
+                var deviceViewModel = Controllers.FirstOrDefault(controllerVm => controllerVm.Controller.Id == bleController.Id);
 
                 if (deviceViewModel != null)
                 {
@@ -163,7 +163,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
         {
             try
             {
-                var deviceViewModel = Controllers.First(controllerVm => controllerVm.Controller.Id == device.Id);
+                var deviceViewModel = Controllers.FirstOrDefault(controllerVm => controllerVm.Controller.Id == device.Id);
 
                 if (deviceViewModel != null)
                 {
@@ -451,6 +451,10 @@ namespace Syrovio.Xamarin.Core.ViewModels
                 if (deviceViewModel == null)
                 {
                     var newDeviceViewModel = await CreateDeviceViewModelAsync(device);
+                    if (Controllers.Any(d => d.Controller.Id == device.Id))
+                    {
+                        return;
+                    }
                     AddOrUpdateDevicePositionOnList(newDeviceViewModel);
 
                     RaisePropertyChanged(nameof(NoControllersAvailable));
@@ -550,9 +554,12 @@ namespace Syrovio.Xamarin.Core.ViewModels
                     case ControllerState.Offline:
                         var oldConnectedItem = ConnectedItem;
                         ConnectedItem = null;
-                        oldConnectedItem.IsConnected = false;
-                        oldConnectedItem.IsBusy = false;
-                        oldConnectedItem.IsConnecting = false;
+                        if (oldConnectedItem != null)
+                        {
+                            oldConnectedItem.IsConnected = false;
+                            oldConnectedItem.IsBusy = false;
+                            oldConnectedItem.IsConnecting = false;
+                        }
 
                         IsAppConnecting = false;
                         break;
