@@ -96,7 +96,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
                     return;
 
                 _userDialogs.ShowLoading(AppResources.PleaseWait);
-                await _shareService.ShareDbAsync(FileName, Password);
+                await _shareService.ShareDbAsync(FileName, IsEncryptActive ? Password : string.Empty);
                 _userDialogs.HideLoading();
             }
             catch (Exception exc)
