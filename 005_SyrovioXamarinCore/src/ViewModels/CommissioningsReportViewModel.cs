@@ -483,6 +483,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
             catch (Exception ex)
             {
                 Track.TrackWarning(ex, this.GetType().Name);
+                await _userDialogs.ShowErrorDialogAsync(ex.Message);
             }
             return new List<Commissioning>();
         }
