@@ -35,7 +35,13 @@ namespace Syrovio.Xamarin.Core.ViewModels.Common
         public ObservableCollectionEx() { }
 
         public ObservableCollectionEx(IEnumerable<T> collection)
-            : base(collection) { }
+            : base(collection)
+        {
+            foreach (T item in Items)
+            {
+                item.PropertyChanged += OnItemPropertyChanged;
+            }
+        }
 
         /// <summary>
         /// Only Add and Remove adjust item subscriptions; Replace, Move and Reset pass straight
@@ -162,7 +168,7 @@ namespace Syrovio.Xamarin.Core.ViewModels.Common
             }
         }
 
-        public bool NoItemsAvailable => Items.Count == 0;
+        public bool NoItemsAvailable => Items != null && Items.Count == 0;
 
         public string SortIcon => Sortby == SortBy.Name ? "orderedbyname.png" : "orderedbytime.png";
 
@@ -192,6 +198,7 @@ namespace Syrovio.Xamarin.Core.ViewModels.Common
                  {
                      await DeleteItemAsync(item);
                      _listOfSelectedItemViewModels.Remove(item);
+                     UpdateToolBarItems();
                      RaisePropertyChanged(() => ShowSearchBar);
                  });
                 return _deleteItemCommand;
@@ -428,6 +435,8 @@ namespace Syrovio.Xamarin.Core.ViewModels.Common
             _listOfSelectedItemViewModels.Clear();
             UpdateToolBarItems();
             RaisePropertyChanged(() => ShowSearchBar);
+            RaisePropertyChanged(() => NoItemsAvailableText);
+            RaisePropertyChanged(() => NoItemsAvailable);
         }
 
         protected async Task SendSelectedItems()
@@ -439,9 +448,14 @@ namespace Syrovio.Xamarin.Core.ViewModels.Common
             if (selectedItems.Count > 0)
             {
                 await SendSelectedItemsAsync(selectedItems);
-                // Cleared only after sending completes; the items' IsSelected flags are not reset
-                // here.
+                // Cleared only after sending completes; the items' IsSelected flags are reset
+                // here too.
                 _listOfSelectedItemViewModels.Clear();
+                foreach (var item in selectedItems)
+                {
+                    item.SetSelected(false);
+                }
+                UpdateToolBarItems();
             }
         }
         /// <summary>
