@@ -657,7 +657,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
             catch (Exception ex)
             {
                 Track.TrackWarning(ex, GetType().Name, nameof(StopPirTestAsync));
-                await UserDialogs.ShowErrorDialogAsync(nameof(StopPirTestAsync));
+                await UserDialogs.ShowErrorDialogAsync(ex.Message);
             }
         }
 
