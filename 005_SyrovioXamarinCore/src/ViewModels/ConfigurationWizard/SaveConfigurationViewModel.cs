@@ -206,7 +206,7 @@ namespace Syrovio.Xamarin.Core.ViewModels.ConfigurationWizard
                     // shown.
                     if (await _userDialogs.ConfirmAsync(AppResources.OverwriteConfiguration, AppResources.NameAlreadyExists, AppResources.Yes, AppResources.No))
                     {
-                        OverwriteConfiguration();
+                        await OverwriteConfiguration();
                     }
                 }
                 else
@@ -247,7 +247,7 @@ namespace Syrovio.Xamarin.Core.ViewModels.ConfigurationWizard
             }
         }
 
-        private async void OverwriteConfiguration()
+        private async Task OverwriteConfiguration()
         {
             _userDialogs.ShowLoading(AppResources.PleaseWait);
             // The Id of the stored configuration with the same name is copied over, so
