@@ -30,6 +30,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
         private string _name;
         private string _description;
         private Filter _oldFilter;
+        private Filter _controllerFilter;
 
         public ControllerInfoViewModel(
             ICommissioningDataStore commissioningsDataStore, 
@@ -181,6 +182,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
                 }
             };
             MemoryCache[filterCacheKey] = filter;
+            this._controllerFilter = filter;
 
             var parameter = new CommissioningsListViewModel.Parameter(false)
             {
@@ -300,6 +302,15 @@ namespace Syrovio.Xamarin.Core.ViewModels
             {
                 MemoryCache["CommissioningFilterCacheKey"] = this._oldFilter;
             }
+            else if (this._controllerFilter != null
+                     && MemoryCache.ContainsKey("CommissioningFilterCacheKey")
+                     && ReferenceEquals(MemoryCache["CommissioningFilterCacheKey"], this._controllerFilter))
+            {
+                MemoryCache.Remove("CommissioningFilterCacheKey");
+            }
+
+            this._oldFilter = null;
+            this._controllerFilter = null;
 
             try
             {
