@@ -188,6 +188,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
       }
       catch (Exception e) {
         Track.TrackWarning(e, nameof(ControllerPasswordViewModel), nameof(LockUserPasswordAsync));
+        _isUserPasswordLocked = !lockPassword;
       }
     }
 
@@ -335,6 +336,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
     private async Task SetAdminPasswordAsync(string password)
     {
       if (password.Length > 10) {
+        await _userDialogs.AlertAsync(AppResources.PasswordTooLong);
         return;
       }
 
@@ -426,6 +428,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
     private async Task SetUserPasswordAsync(string password)
     {
       if (password.Length > 10) {
+        await _userDialogs.AlertAsync(AppResources.PasswordTooLong);
         return;
       }
 
