@@ -626,6 +626,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
             catch (Exception ex)
             {
                 Track.TrackWarning(ex, "ControllerStatusReportViewModel", "LoadDeviceCommissionings");
+                await _userDialogs.ShowErrorDialogAsync(ex.Message);
                 return new List<Commissioning>();
             }
         }
