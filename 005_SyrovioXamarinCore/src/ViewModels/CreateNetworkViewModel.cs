@@ -88,7 +88,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
                 else
                 {
                     _createNetwork = _parameterFactory.CreateCreateNetworkParameter();
-                    _createNetwork.Name = "Ciao";
+                    _createNetwork.Name = Name;
                     _createNetwork.IsOpenForConnection = true;
                     await _createNetwork.SetAsync();
                     for (int i = 0; i < 10; i++)
@@ -103,6 +103,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
                         if (i == 10 - 1)
                         {
                             await _userDialogs.ShowErrorDialogAsync(AppResources.ErrorNotAnleToCreateNetwork, 2000);
+                            return;
                         }
                     }
                     await Task.Delay(500);
