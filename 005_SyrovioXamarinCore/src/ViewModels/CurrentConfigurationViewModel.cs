@@ -393,6 +393,8 @@ namespace Syrovio.Xamarin.Core.ViewModels
                 catch (Exception exception)
                 {
                     Track.TrackWarning(exception, nameof(CurrentConfigurationViewModel), nameof(StartAutoCalibrationAsync));
+                    _configurationNeedUpdate = true;
+                    _userDialogs.Alert("Auto calibration failed");
                 }
                 finally
                 {
@@ -435,9 +437,19 @@ namespace Syrovio.Xamarin.Core.ViewModels
                     await ActiveController.StopPirTestAsync();
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
-                //Ignore
+                Track.TrackWarning(exception, nameof(CurrentConfigurationViewModel), nameof(MotionDetectionTest));
+                try
+                {
+                    await ActiveController.StopPirTestAsync();
+                }
+                catch (Exception stopException)
+                {
+                    Logger.Current.Exception(nameof(MotionDetectionTest), stopException);
+                }
+                _userDialogs.HideLoading();
+                _userDialogs.Alert("Motion detection test failed");
             }
             finally
             {
