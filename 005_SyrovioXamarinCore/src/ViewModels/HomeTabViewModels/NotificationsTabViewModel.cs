@@ -424,11 +424,19 @@ namespace Syrovio.Xamarin.Core.ViewModels.HomeTabViewModels
             {
                 foreach (var error in this._controllerErrorService.Errors)
                 {
-                    this.AddErrorInList(error);
+                    try
+                    {
+                        this.AddErrorInList(error);
+                    }
+                    catch (Exception ex)
+                    {
+                        Track.TrackWarning(ex, "NotificationsTabViewModel", "LoadErrors");
+                    }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Track.TrackWarning(ex, "NotificationsTabViewModel", "LoadErrors");
             }
         }
 
@@ -501,6 +509,10 @@ namespace Syrovio.Xamarin.Core.ViewModels.HomeTabViewModels
                     this._userDialogs.ShowLoading(AppResources.PleaseWait);
                     await this.ActiveController.StopPresentationModeAsync();
                 }
+            }
+            catch (Exception ex)
+            {
+                Track.TrackWarning(ex, "NotificationsTabViewModel", "StopPresentationMode");
             }
             finally
             {
