@@ -17,6 +17,7 @@ namespace Syrovio.Xamarin.Core.ViewModels.HomeTabViewModels
     public class ScenesTabViewModel : ConnectionBaseViewModel
     {
         private readonly ISceneDataStore _sceneDataStore;
+        private readonly System.Threading.SemaphoreSlim _refreshLock = new System.Threading.SemaphoreSlim(1, 1);
         private bool _isSceneListRefreshing;
 
         public override string Title => Resources.AppResources.Scenes;
@@ -179,11 +180,12 @@ namespace Syrovio.Xamarin.Core.ViewModels.HomeTabViewModels
 
         private async System.Threading.Tasks.Task RefreshSceneListAsync()
         {
-            SceneList.Clear();
+            await _refreshLock.WaitAsync();
             IsBusy = true;
             
             try
             {
+                SceneList.Clear();
                 switch (CurrentDeviceState)
                 {
                     case Contracts.ControllerState.Demo:
@@ -213,6 +215,7 @@ namespace Syrovio.Xamarin.Core.ViewModels.HomeTabViewModels
             finally
             {
                 IsBusy = false;
+                _refreshLock.Release();
             }
 
             RaisePropertyChanged(() => NoScenesAvailable);
@@ -285,8 +288,8 @@ namespace Syrovio.Xamarin.Core.ViewModels.HomeTabViewModels
                     return;
                 }
 
-                DeleteScene(sceneViewModel);
                 await _sceneDataStore.RemoveAsync(sceneViewModel.Scene);
+                DeleteScene(sceneViewModel);
             }
             catch (System.Exception ex)
             {
@@ -481,7 +484,7 @@ namespace Syrovio.Xamarin.Core.ViewModels.HomeTabViewModels
                         existingScene = await _sceneDataStore.GetSceneByName(sceneViewModel.Scene.ControllerId, config.Text);
                     }
 
-                    if (existingScene == null)
+                    if (existingScene == null || config.Text == sceneViewModel.Name)
                     {
                         sceneViewModel.Name = config.Text;
                         hasRenameSucceeded = true;
