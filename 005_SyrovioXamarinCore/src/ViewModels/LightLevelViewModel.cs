@@ -105,13 +105,19 @@ namespace Syrovio.Xamarin.Core.ViewModels
 		#region Methods "Save"
 		private async void Save()
 		{
+			bool saved = false;
 			try
 			{
-				await SaveImplAsync();
+				saved = await SaveImplAsync();
 			}
 			catch (Exception e)
 			{
 				Track.TrackWarning(e, GetType().Name, "Save");
+			}
+
+			if (!saved)
+			{
+				return;
 			}
 
 			IsSaveNeeded = false;
