@@ -75,7 +75,14 @@ namespace Syrovio.Xamarin.Core.ViewModels
 
         private async void ClickZigbeeControllerAction(ListItemViewModel listItemViewModel)
         {
-            await ((NetworkDeviceViewModel)listItemViewModel).ZigBeeController.LoadPeripheralsAsync(false);
+            try
+            {
+                await ((NetworkDeviceViewModel)listItemViewModel).ZigBeeController.LoadPeripheralsAsync(false);
+            }
+            catch (Exception ex)
+            {
+                _userDialogs.Alert(ex.Message);
+            }
         }
 
         private void SelectZigbeeControllerAction(ListItemViewModel listItemViewModel)
