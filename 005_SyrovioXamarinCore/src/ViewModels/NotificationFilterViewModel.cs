@@ -28,8 +28,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
                     bool show = !value;
                     if (_controllerErrorService.IsErrorMuted(Error) != show)
                     {
-                        _controllerErrorService.MuteErrorAsync(Error, show);
-                        RaisePropertyChanged(nameof(IsEnabled));
+                        MuteErrorAndNotify(show);
                     }
                 }
                 catch (Exception exception)
@@ -37,6 +36,19 @@ namespace Syrovio.Xamarin.Core.ViewModels
                     Track.TrackWarning(exception, nameof(NotificationFilterViewModel), nameof(_controllerErrorService.MuteErrorAsync));
                 }
             }
+        }
+
+        private async void MuteErrorAndNotify(bool show)
+        {
+            try
+            {
+                await _controllerErrorService.MuteErrorAsync(Error, show);
+            }
+            catch (Exception exception)
+            {
+                Track.TrackWarning(exception, nameof(NotificationFilterViewModel), nameof(_controllerErrorService.MuteErrorAsync));
+            }
+            RaisePropertyChanged(nameof(IsEnabled));
         }
 
         public ErrorIndex Error { get; }
