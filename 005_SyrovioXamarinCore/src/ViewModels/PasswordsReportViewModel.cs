@@ -63,6 +63,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
                     PasswordReport.Name = newValue;
                     RaisePropertyChanged(() => Name);
                     RaisePropertyChanged(() => IsNameValid);
+                    RaisePropertyChanged(() => IsOkButtonShown);
                 }
             }
         }
