@@ -49,7 +49,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
 
         protected override System.Threading.Tasks.Task<List<PeripheralItemViewModel>> LoadAllFromDataStoreAsync()
         {
-            return new System.Threading.Tasks.Task<List<PeripheralItemViewModel>>(() =>
+            return System.Threading.Tasks.Task.Run(() =>
             {
                 Parameter parameter = ClassParameter as Parameter;
                 if (parameter != null)
