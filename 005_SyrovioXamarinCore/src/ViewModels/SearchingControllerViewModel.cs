@@ -60,7 +60,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
 
         private async void ActiveControllerDidNotConnect(IDevice device)
         {
-            if (device.Id == _favoriteController.Id)
+            if (device.Id == _favoriteController?.Id)
             {
                 await EnsureSearchHasBeenDoneAtLeastOnes();
                 AttemptConnectionAsync(device.Id);
