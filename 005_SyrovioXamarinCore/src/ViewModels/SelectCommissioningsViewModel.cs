@@ -98,7 +98,7 @@ namespace Syrovio.Xamarin.Core.ViewModels
             public List<Commissioning>   Commissionings          { get; set; }
             public List<int>              SelectedCommissionings { get; set; }
             public Action                 OnOk                   { get; set; }
-            public bool                   AllowMultipleSelection { get; }
+            public bool                   AllowMultipleSelection { get; set; }
         }
     }
 }
