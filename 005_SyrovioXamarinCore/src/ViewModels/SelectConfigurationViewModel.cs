@@ -53,6 +53,8 @@ namespace Syrovio.Xamarin.Core.ViewModels
             set
             {
                 _parameter = value;
+                if (_parameter == null)
+                    return;
                 Title = _parameter.Title;
                 IsCurrentConfigurationShown = _parameter.IsCurrentConfigurationShown;
             }
