@@ -82,17 +82,18 @@ namespace Syrovio.Xamarin.Core.ViewModels
             switch (_sortby)
             {
                 case SortBy.Name:
-                    Utils.Utils.Sort(Controllers, p => p.Name, false);
+                    Utils.Utils.Sort(_controllers, p => p.Name, false);
                     break;
 
                 case SortBy.Time:
-                    Utils.Utils.Sort(Controllers, p => p.ControllerInfo.LastAccess, false);
+                    Utils.Utils.Sort(_controllers, p => p.ControllerInfo.LastAccess, false);
                     break;
 
                 default:
                     throw new ArgumentOutOfRangeException();
             }
 
+            RaisePropertyChanged(nameof(Controllers));
             RaisePropertyChanged(nameof(SortIcon));
         }
 
