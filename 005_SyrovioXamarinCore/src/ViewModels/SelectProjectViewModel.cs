@@ -82,17 +82,18 @@ namespace Syrovio.Xamarin.Core.ViewModels
             switch (_sortby)
             {
                 case SortBy.Name:
-                    Utils.Utils.Sort(Projects, p => p.Name, false);
+                    Utils.Utils.Sort(_projects, p => p.Name, false);
                     break;
 
                 case SortBy.Time:
-                    Utils.Utils.Sort(Projects, p => p.Project.CreationDate, false);
+                    Utils.Utils.Sort(_projects, p => p.Project.CreationDate, false);
                     break;
 
                 default:
                     throw new ArgumentOutOfRangeException();
             }
 
+            RaisePropertyChanged(nameof(Projects));
             RaisePropertyChanged(nameof(SortIcon));
         }
 
