@@ -120,6 +120,10 @@ namespace Syrovio.Xamarin.Core.ViewModels
                     await ActiveController.StopPresentationModeAsync();
                 }
             }
+            catch (Exception ex)
+            {
+                Track.TrackWarning(ex, nameof(SettingsViewModel), nameof(ChangePresentationMode));
+            }
             finally
             {
                 _userDialogs.HideLoading();
