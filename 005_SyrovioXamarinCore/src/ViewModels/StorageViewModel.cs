@@ -95,6 +95,10 @@ namespace Syrovio.Xamarin.Core.ViewModels
         private async Task GenerateFakeDataAsync()
         {
             var action = await _userDialogs.ActionSheetAsync("Generate Data", "Cancel", CleanAllStorage, CancellationToken.None, Add5Controllers, Add5Configurations, Add5Commissionings, AddProjectWith5Controllers);
+            if (action == "Cancel")
+            {
+                return;
+            }
             try
             {
                 var config = new ProgressDialogConfig()
