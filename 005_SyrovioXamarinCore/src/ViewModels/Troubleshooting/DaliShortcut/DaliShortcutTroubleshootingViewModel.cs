@@ -67,8 +67,17 @@ namespace Syrovio.Xamarin.Core.ViewModels.Troubleshooting.DaliShortcut
                     Close();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Diagnostics.Debug.WriteLine(ex);
+                try
+                {
+                    ShowResult();
+                }
+                catch (Exception showEx)
+                {
+                    System.Diagnostics.Debug.WriteLine(showEx);
+                }
             }
         }
     }
