@@ -50,7 +50,7 @@ namespace Syrovio.Xamarin.Core.ViewModels.Troubleshooting.NoDALIDetected
                     }
                     break;
                 default:
-                    throw new ArgumentOutOfRangeException();
+                    break;
             }
         }
 
@@ -84,18 +84,20 @@ namespace Syrovio.Xamarin.Core.ViewModels.Troubleshooting.NoDALIDetected
             TerminateStep();
         }
 
-        private void RestartLuxEyeController()
+        private async void RestartLuxEyeController()
         {
             DataContainer.OnConnectionMessage = AppResources.TroubleshootingWaitToRestart;
             RestartStepPhases = RestartStepPhases.Restarting;
 
             try
             {
-                _controllerManager.ActiveController.RebootAsync();
+                await _controllerManager.ActiveController.RebootAsync();
             }
             catch(Exception ex)
             {
                 Track.TrackWarning(ex, GetType().Name, nameof(RestartLuxEyeController));
+                if (IsRestartingPhase)
+                    RestartStepPhases = RestartStepPhases.AskToRestart;
             }
         }
 
