@@ -224,6 +224,9 @@ namespace Syrovio.Xamarin.Core.ViewModels.Troubleshooting.NoDALIDetected
         private void Toggle()
         {
             _levelData.LightLevel = (byte) (_levelData.LightLevel > 0 ? 0 : 100);
+            RaisePropertyChanged(() => LightIntensity);
+            RaisePropertyChanged(() => IsOn);
+            RaisePropertyChanged(() => IsOff);
             if (ActiveController.SupportsTunnableWhite)
             {
                 _levelsValueSampler.EnqueueWrite(_levelData);
