@@ -129,11 +129,14 @@ namespace Syrovio.Xamarin.Core.ViewModels
                 _userDialogs.ShowLoading();
                 await Task.Delay(TimeSpan.FromSeconds(1));
                 await UpdateResumeStatusAsync();
-                _userDialogs.HideLoading();
             }
             catch (Exception ex)
             {
                 Logger.Current.Exception(nameof(StopFirmwareUpdate), ex);
+            }
+            finally
+            {
+                _userDialogs.HideLoading();
             }
             ViewStates = UpdateViewStates.FirmwareInfo;
         }
@@ -154,11 +157,13 @@ namespace Syrovio.Xamarin.Core.ViewModels
 
         private async void StartFirmwareUpdate()
         {
+            CancellationTokenSource cancellationTokenSource = null;
             try
             {
-                _cancellationTokenSource = new CancellationTokenSource();
+                cancellationTokenSource = new CancellationTokenSource();
+                _cancellationTokenSource = cancellationTokenSource;
                 ViewStates = UpdateViewStates.InProgress;
-                await _firmwareUpdaterService.BeginOrResumeFirmwareTransferAsync(_cancellationTokenSource.Token);
+                await _firmwareUpdaterService.BeginOrResumeFirmwareTransferAsync(cancellationTokenSource.Token);
             }
             catch (TaskCanceledException)
             {
@@ -167,11 +172,15 @@ namespace Syrovio.Xamarin.Core.ViewModels
             {
                 Track.TrackError(ex, nameof(UpdateFirmwareViewModel), nameof(StartFirmwareUpdate));
                 ResultMessage = AppResources.FwTransmissionError;
+                ViewStates = UpdateViewStates.FinishedUpdating;
             }
             finally
             {
-                _cancellationTokenSource?.Dispose();
-                _cancellationTokenSource = null;
+                cancellationTokenSource?.Dispose();
+                if (_cancellationTokenSource == cancellationTokenSource)
+                {
+                    _cancellationTokenSource = null;
+                }
             }
         }
         #endregion
