@@ -15,7 +15,7 @@ namespace Syrovio.Xamarin.Core.Views.HomeTabs
     public partial class HomeView : BaseTabbedView
     {
         public static readonly BindableProperty PageIndexProperty =
-            BindableProperty.Create(nameof(PageIndex), typeof(string), typeof(HomeView), "", BindingMode.TwoWay,
+            BindableProperty.Create(nameof(PageIndex), typeof(int), typeof(HomeView), 0, BindingMode.TwoWay,
                 propertyChanged: (bindable, value, newValue) =>
                 {
                     var homeViewPage = (HomeView)bindable;      
