@@ -46,7 +46,7 @@ namespace Syrovio.Xamarin.Core.Droid.Controls
                 .SetView(CreateView())
                 .SetPositiveButton(AppResources.Ok, (sender, args) =>
                 {
-                    _taskCompletionSource.TrySetResult(Tuple.Create(true, PercentPicker.Value));
+                    _taskCompletionSource?.TrySetResult(Tuple.Create(true, PercentPicker.Value));
                     Dismiss();
                 })
                 .SetNegativeButton(AppResources.Cancel, (s, args) =>
@@ -100,14 +100,14 @@ namespace Syrovio.Xamarin.Core.Droid.Controls
         {
             PercentPicker.ValueChanged -= PercentPicker_ValueChanged;
             base.Dismiss();
-            _taskCompletionSource.TrySetResult(Tuple.Create(false, 0));
+            _taskCompletionSource?.TrySetResult(Tuple.Create(false, 0));
         }
 
         public override void OnCancel(IDialogInterface dialog)
         {
             PercentPicker.ValueChanged -= PercentPicker_ValueChanged;
             base.OnCancel(dialog);
-            _taskCompletionSource.TrySetResult(Tuple.Create(false, 0));
+            _taskCompletionSource?.TrySetResult(Tuple.Create(false, 0));
         }
 
         #endregion
