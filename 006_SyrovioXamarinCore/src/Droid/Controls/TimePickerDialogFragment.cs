@@ -30,6 +30,7 @@ namespace Syrovio.Xamarin.Core.Droid.Controls
             _time = initialTime;
             _minValueInSeconds = minValueInSeconds;
             _withInfinity = withInfinity;
+            RetainInstance = true;
         }
 
         private TaskCompletionSource<Tuple<bool, TimeSpan>> _taskCompletionSource;
@@ -44,7 +45,7 @@ namespace Syrovio.Xamarin.Core.Droid.Controls
                 .SetView(CreateView())
                 .SetPositiveButton(AppResources.Ok, (sender, args) =>
                 {
-                    _taskCompletionSource.TrySetResult(Tuple.Create(true, TimePicker.CurrentTime));
+                    _taskCompletionSource?.TrySetResult(Tuple.Create(true, TimePicker.CurrentTime));
                     Dismiss();
                 })
                 .SetNegativeButton(AppResources.Cancel, (s, args) =>
@@ -85,14 +86,23 @@ namespace Syrovio.Xamarin.Core.Droid.Controls
         {
             TimePicker.TimeChanged -= TimePicker_TimeChanged;
             base.Dismiss();
-            _taskCompletionSource.TrySetResult(Tuple.Create(false, TimeSpan.Zero));
+            _taskCompletionSource?.TrySetResult(Tuple.Create(false, TimeSpan.Zero));
+        }
+
+        public override void OnDestroyView()
+        {
+            if (Dialog != null && RetainInstance)
+            {
+                Dialog.SetDismissMessage(null);
+            }
+            base.OnDestroyView();
         }
 
         public override void OnCancel(IDialogInterface dialog)
         {
             TimePicker.TimeChanged -= TimePicker_TimeChanged;
             base.OnCancel(dialog);
-            _taskCompletionSource.TrySetResult(Tuple.Create(false, TimeSpan.Zero));
+            _taskCompletionSource?.TrySetResult(Tuple.Create(false, TimeSpan.Zero));
         }
         
         #endregion
