@@ -30,6 +30,7 @@ namespace Syrovio.Xamarin.Core.Droid.Controls
         {
             _minValue = 2400;
             _maxValue = 7000;
+            _step = 50;
         }
 
         public TwPickerDialogFragment(int twValue, int minValue = 2400, int maxValue = 7000, int step = 50)
@@ -48,7 +49,7 @@ namespace Syrovio.Xamarin.Core.Droid.Controls
                 .SetView(CreateView())
                 .SetPositiveButton(AppResources.Ok, (sender, args) =>
                 {
-                    _taskCompletionSource.TrySetResult(Tuple.Create(true, TwPicker.Value));
+                    _taskCompletionSource?.TrySetResult(Tuple.Create(true, TwPicker.Value));
                     Dismiss();
                 })
             .SetNegativeButton(AppResources.Cancel, (s, args) =>
@@ -81,7 +82,7 @@ namespace Syrovio.Xamarin.Core.Droid.Controls
 
             if (_twValue > TwPicker.MaxValue * _step + _minValue)
             {
-                _twValue = TwPicker.Value * _step + _minValue;
+                _twValue = TwPicker.MaxValue * _step + _minValue;
             }
             TwPicker.Value = (_twValue - _minValue) / _step;
             TwPicker.ValueChanged += TwPicker_ValueChanged;
@@ -104,14 +105,14 @@ namespace Syrovio.Xamarin.Core.Droid.Controls
         {
             TwPicker.ValueChanged -= TwPicker_ValueChanged;
             base.Dismiss();
-            _taskCompletionSource.TrySetResult(Tuple.Create(false, 0));
+            _taskCompletionSource?.TrySetResult(Tuple.Create(false, 0));
         }
 
         public override void OnCancel(IDialogInterface dialog)
         {
             TwPicker.ValueChanged -= TwPicker_ValueChanged;
             base.OnCancel(dialog);
-            _taskCompletionSource.TrySetResult(Tuple.Create(false, 0));
+            _taskCompletionSource?.TrySetResult(Tuple.Create(false, 0));
         }
 
         #endregion
