@@ -55,6 +55,8 @@ namespace Syrovio.Xamarin.Core.Droid
 
         private const string LocationSettingsTag = "SyrovioBT-Location-Settings";
 
+        private bool _isHandlingStartupIntents;
+
         /// <summary>
         /// Provides the entry point to Google's unified location services
         /// </summary>
@@ -354,10 +356,12 @@ namespace Syrovio.Xamarin.Core.Droid
 
         private async void HandleStartupIntents()
         {
-            if (!StartupState.HasData)
+            if (!StartupState.HasData || _isHandlingStartupIntents)
             {
                 return;
             }
+
+            _isHandlingStartupIntents = true;
 
             try
             {
@@ -378,6 +382,7 @@ namespace Syrovio.Xamarin.Core.Droid
                 Snackbar.Make(rootView, AppResources.StoragePermissionDenied, Snackbar.LengthShort)
                         .Show();
                 StartupState.Clear();
+                _isHandlingStartupIntents = false;
                 return;
             }
              
@@ -405,6 +410,7 @@ namespace Syrovio.Xamarin.Core.Droid
             }
 
             StartupState.Clear();
+            _isHandlingStartupIntents = false;
         }
 
         /// <summary>
