@@ -25,7 +25,8 @@ public class CustomEditorRenderer : EditorRenderer
 
 		if (Control != null)
 		{
-			_originalBackground = Control.Background;
+			if (_originalBackground == null)
+				_originalBackground = Control.Background;
 			Control.TextAlignment = Android.Views.TextAlignment.ViewEnd;
 			Control.Gravity = Android.Views.GravityFlags.Right;
 		}
@@ -49,9 +50,9 @@ public class CustomEditorRenderer : EditorRenderer
 
 		if (e.PropertyName == global::Xamarin.Forms.Entry.TextProperty.PropertyName)
 		{
-			if (selectionEnd > Element.Text.Length)
+			if (selectionEnd > (Element.Text?.Length ?? 0))
 			{
-				selectionEnd = Element.Text.Length;
+				selectionEnd = Element.Text?.Length ?? 0;
 			}
 			else if ((oldText.Length < controlText.Length) && (selectionEnd > 0))
 			{
