@@ -29,6 +29,7 @@ public class PercentPickerRenderer : EntryRenderer
 		Control.SetCursorVisible(false);
 		Control.SetTextColor(Android.Graphics.Color.Black);
 		Control.Focusable = false;
+		Control.Click -= ControlOnClick;
 		Control.Click += ControlOnClick;
 
 		if (e.NewElement != null)
