@@ -33,6 +33,7 @@ public class TwPickerRenderer: EntryRenderer
 		Control.SetCursorVisible(false);
 		Control.SetTextColor(Android.Graphics.Color.Black);
 		Control.Focusable = false;
+		Control.Click -= ControlOnClick;
 		Control.Click += ControlOnClick;
 
 		if (e.NewElement != null)
