@@ -45,8 +45,10 @@ public class UriExtensions
 			else if (IsDownloadsDocument(uri))
 			{
 				var id = DocumentsContract.GetDocumentId(uri);
-				// Convert.ToInt64 throws if the downloads document id is not numeric.
-				var contentUri = ContentUris.WithAppendedId(Uri.Parse("content://downloads/public_downloads"), Convert.ToInt64(id));
+				// A downloads document id that is not numeric gives null.
+				if (!long.TryParse(id, out var numericId))
+					return null;
+				var contentUri = ContentUris.WithAppendedId(Uri.Parse("content://downloads/public_downloads"), numericId);
 				return GetDataColumn(context, contentUri, null, null);
 			}
 			else if (IsMediaDocument(uri))
@@ -89,8 +91,8 @@ public class UriExtensions
 
 	/// <summary>
 	/// Queries only the requested column and returns the first row's value, or null when the cursor
-	/// is null or empty. The cursor is closed in every case, and GetColumnIndexOrThrow throws if
-	/// the column is missing.
+	/// is null or empty. The cursor is closed in every case, and null is also returned if the
+	/// column is missing or the provider rejects the query.
 	/// </summary>
 	static string GetDataColumn(Context context, Android.Net.Uri uri, string selection, string[] selectionArgs, string column = "_data")
 	{
@@ -105,6 +107,12 @@ public class UriExtensions
 				var index = cursor.GetColumnIndexOrThrow(column);
 				return cursor.GetString(index);
 			}
+		}
+		catch (Java.Lang.IllegalArgumentException)
+		{
+		}
+		catch (Android.Database.Sqlite.SQLiteException)
+		{
 		}
 		finally
 		{
