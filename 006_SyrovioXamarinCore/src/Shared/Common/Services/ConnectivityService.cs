@@ -19,7 +19,7 @@ namespace Syrovio.Xamarin.Core.Shared.Common.Services
         {
             int? ipAddress = GetConnectionInfo()?.IpAddress;
             if (ipAddress != null)
-                return new System.Net.IPAddress((long)ipAddress.Value).ToString();
+                return new System.Net.IPAddress((long)(uint)ipAddress.Value).ToString();
             return string.Empty;
         }
 
