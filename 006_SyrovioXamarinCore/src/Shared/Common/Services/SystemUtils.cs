@@ -37,7 +37,7 @@ namespace Syrovio.Xamarin.Core.Shared.Common.Services
         {
             try
             {
-                var window = (Application.Context as Activity)?.Window;
+                var window = (global::Xamarin.Forms.Forms.Context as Activity)?.Window;
                 if (shouldPrevent)
                 {
                     window?.AddFlags(WindowManagerFlags.KeepScreenOn);
