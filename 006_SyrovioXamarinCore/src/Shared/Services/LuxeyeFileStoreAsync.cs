@@ -39,12 +39,14 @@ namespace Syrovio.Xamarin.Core.Shared.Services
                 using (var reader = new StreamReader(stream))
                 {
                     var buffer = new char[BufferSize];
-                    // Peek() always returns a -1 if no more characters are available to read!!! Otherwise will return > 0
-                    while (reader.Peek() > 0)
+                    // ReadAsync() returns 0 once the end of the stream has been reached
+                    while (true)
                     {
                         if (cancellationToken.IsCancellationRequested)
                             return false;
                         var readCount = await reader.ReadAsync(buffer, 0, BufferSize);
+                        if (readCount == 0)
+                            break;
                         contentStringBuilder.Append(buffer, 0, readCount);
                     }
                     return true;
