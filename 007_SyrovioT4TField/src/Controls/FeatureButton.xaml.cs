@@ -142,11 +142,11 @@ namespace Syrovio.T4TField.Controls
         }
 
         /// <summary>
-        ///  Binable property protection lock state: true - show, false - hide
+        ///  Binable property protection lock type
         /// </summary>
-        public bool LockType
+        public ProtectionLock LockType
         {
-            get { return (bool)(GetValue(LockTypeProperty)); }
+            get { return (ProtectionLock)(GetValue(LockTypeProperty)); }
             set { SetValue(LockTypeProperty, value); }
         }
 
