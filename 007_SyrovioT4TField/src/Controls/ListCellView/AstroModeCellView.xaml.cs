@@ -21,7 +21,7 @@ namespace Syrovio.T4TField.Controls.ListCellView
             (bindable, value, newValue) =>
             {
                 AstroModeCellView control = (AstroModeCellView)bindable;
-                control.ModeAstroDim.IsEnabled = (bool)newValue;
+                control.EnableDisableOperatingModePicker(control._operatingModeData.GetCurrentOperatingModeEnum());
             });
 
         private readonly IMvxMessenger _messenger;
