@@ -32,7 +32,7 @@ namespace Syrovio.T4TField.Maui.Controls
 
         void OnItemTapped(object sender, ItemTappedEventArgs e)
         {
-            if (e.Item != null && ItemClickCommand != null && ItemClickCommand.CanExecute(e))
+            if (e.Item != null && ItemClickCommand != null && ItemClickCommand.CanExecute(e.Item))
             {
                 ItemClickCommand.Execute(e.Item);
             }
