@@ -35,7 +35,7 @@ namespace Syrovio.T4TField.Maui.Controls
 
         public static readonly BindableProperty MinProperty = BindableProperty.Create(
             "Min",
-            typeof(int),
+            typeof(int?),
             typeof(XFormNumberPicker),
             defaultValue: 12,
             defaultBindingMode: BindingMode.TwoWay,
@@ -44,7 +44,7 @@ namespace Syrovio.T4TField.Maui.Controls
 
         public static readonly BindableProperty MaxProperty = BindableProperty.Create(
             "Max",
-            typeof(int),
+            typeof(int?),
             typeof(XFormNumberPicker),
             defaultValue: 12,
             defaultBindingMode: BindingMode.TwoWay,
