@@ -223,7 +223,7 @@ namespace Syrovio.T4TField.Utils
             }
             catch (Exception)
             {
-                throw new Exception();
+                throw;
             }
         }
 
