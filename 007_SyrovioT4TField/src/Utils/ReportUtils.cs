@@ -479,7 +479,7 @@ namespace Syrovio.T4TField.Utils
                     }
                     if ((_constantLumen.Times.Element6 != _constantLumen.TimesOff.Element6) && ValidateNFC3CLOTimes((int)_constantLumen.Times.Element6, (int)_constantLumen.Times.Element5, configuration))
                     {
-                        constantLumenFeature.ReportProperties.Add(new ReportProperty() { Name = $"{AppResources.F_Report_Step} 6", Value = configuration.InterfaceTypes.Contains("NFC3") ? CreateNFC3OutputValue((int)_constantLumen.Times.Element6, AppResources.F_Report_KiloWattHour, _constantLumen.DutyCycleHB1_8, AppResources.F_Report_Percentage, 6) : CreateOutputValue((int)_constantLumen.Times.Element6, AppResources.F_Report_KiloWattHour, (int)_constantLumen.AdjustmentLevels.Element6, AppResources.F_Report_Percentage) });
+                        constantLumenFeature.ReportProperties.Add(new ReportProperty() { Name = $"{AppResources.F_Report_Step} 6", Value = configuration.InterfaceTypes.Contains("NFC3") ? CreateNFC3OutputValue((int)_constantLumen.Times.Element6, AppResources.F_Report_KiloHour, _constantLumen.DutyCycleHB1_8, AppResources.F_Report_Percentage, 6) : CreateOutputValue((int)_constantLumen.Times.Element6, AppResources.F_Report_KiloHour, (int)_constantLumen.AdjustmentLevels.Element6, AppResources.F_Report_Percentage) });
                     }
                     if ((_constantLumen.Times.Element7 != _constantLumen.TimesOff.Element7) && ValidateNFC3CLOTimes((int)_constantLumen.Times.Element7, (int)_constantLumen.Times.Element6, configuration))
                     {
@@ -901,7 +901,7 @@ namespace Syrovio.T4TField.Utils
                     corridorFeature.ReportProperties.Add(new ReportProperty() { Name = AppResources.F_Report_TouchDimSetResetLevel, Value = _corridor.SetResetLevel ? AppResources.F_Report_Yes : AppResources.F_Report_No });
                     corridorFeature.ReportProperties.Add(new ReportProperty() { Name = AppResources.F_Report_TouchDimDim, Value = _corridor.DimUpDown ? AppResources.F_Report_Yes : AppResources.F_Report_No });
 
-                    string fadeTime1 = ConstantListValues.Instance.TouchDimFadeTimes.Find(x => x.Key == _touchDim.FadeTime1).Value;
+                    string fadeTime1 = ConstantListValues.Instance.TouchDimFadeTimes.Find(x => x.Key == _corridor.FadeTime1).Value;
                     corridorFeature.ReportProperties.Add(new ReportProperty() { Name = AppResources.F_Report_CorridorOFadeTime, Value = TimeSpan.FromSeconds(double.Parse(fadeTime1)).ToString($@"mm\:ss\.fff", System.Globalization.CultureInfo.InvariantCulture) + " " + AppResources.F_Report_mmss });
                     string holdTime2 = ConstantListValues.Instance.TouchDimHoldTimes2RangeValues.Find(x => x.Key == _corridor.HoldTime2).Value;
                     corridorFeature.ReportProperties.Add(new ReportProperty() { Name = AppResources.F_Report_CorridorOHoldTime, Value = holdTime2 == "" ? AppResources.Infinite : TimeSpan.FromSeconds(double.Parse(holdTime2)).ToString($@"hh\:mm\:ss", System.Globalization.CultureInfo.InvariantCulture) + " " + AppResources.F_Report_hhmmss });
