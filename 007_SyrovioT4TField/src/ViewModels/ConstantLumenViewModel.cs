@@ -73,7 +73,8 @@ namespace Syrovio.T4TField.ViewModels
             {
                 isLPOTAvailable = true;
                 MaxOperatingTimeValue = (long)(config.PropertyDictonary["Info-0:LampOperationCounter"].IntMaxValue / 60000u);
-                OperatingTimeValue = LampOperatingTimeFeature.LampOperationCounter / 60000;
+                operatingTimeValue = LampOperatingTimeFeature.LampOperationCounter / 60000;
+                LPOTValue = operatingTimeValue;
             }else if (isOnTimeResettable)
             {
                 isLPOTAvailable = true;
@@ -83,8 +84,9 @@ namespace Syrovio.T4TField.ViewModels
                 6, monitoringValue,
                 4, 4);
                 Array.Reverse(monitoringValue);
-                OnTimeResettableCounter = (long)BitConverter.ToUInt64(
-                    monitoringValue, 0) / 3600000;
+                onTimeResettableCounter = (long)BitConverter.ToUInt64(
+                    monitoringValue, 0);
+                LPOTValue = onTimeResettableCounter / 3600000;
                 if (LPOTValue == 1193) OnTimeDefaultValue = false;
 
 
