@@ -245,7 +245,7 @@ namespace Syrovio.T4TField.ViewModels
         /// </summary>
         private bool ValidateTimeBasedTime(DateTime newTime)
         {
-            return CheckDateRange(TimePrev, newTime, TimeNext);
+            return CheckDateRange(TimePrev, newTime, itemSelected == 6 ? DateTime.MaxValue : TimeNext);
         }
 
         /// <summary>
