@@ -482,8 +482,8 @@ namespace Syrovio.T4TField.ViewModels
             CurrentCarouselPage = FeaturesViewModels.ElementAt(position);
             // Watches the new page so that an OperatingModeEnum change on it updates the button at
             // once.
-            CurrentCarouselPage.PropertyChanged += (sender, e) =>
-            OnCurrentCarouselPageOperatingModeEnumeChanged(sender, e);
+            CurrentCarouselPage.PropertyChanged -= OnCurrentCarouselPageOperatingModeEnumeChanged;
+            CurrentCarouselPage.PropertyChanged += OnCurrentCarouselPageOperatingModeEnumeChanged;
             // AstroDimViewModel always shows the global parameter bar;
             // AstroDimInformationViewModel shows it only in advanced mode.
             if (
