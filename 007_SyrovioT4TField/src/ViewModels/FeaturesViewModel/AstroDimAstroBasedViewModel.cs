@@ -323,8 +323,9 @@ namespace Syrovio.T4TField.ViewModels.FeaturesViewModel
                 }
                 RaisePropertyChanged(() => ScheduleTime);
             }
-            catch
+            catch (Exception ex)
             {
+                Logger.Exception("AstroDim CalculateSchedulerValues", ex);
             }
             lockLocationChange = false;
         }
@@ -374,6 +375,7 @@ namespace Syrovio.T4TField.ViewModels.FeaturesViewModel
         public override async Task Cleanup()
         {
             UnsubscribeToMessages();
+            ScheduleOutputLevel.Changed -= UpdateEnergySaving;
             await base.Cleanup();
         }
 
