@@ -399,6 +399,7 @@ namespace Syrovio.T4TField.ViewModels.FeaturesViewModel
                     if (locationSelected != null)
                         _messenger.Publish(new SelectedAstroLocationEvent(this, selectedLocation));
                     locationSelected = selectedLocation;
+                    RaisePropertyChanged(nameof(LocationSelected));
 
                     UpdateLocationInfo();
                 }
