@@ -237,7 +237,8 @@ namespace Syrovio.T4TField.ViewModels.FeaturesViewModel
                     else
                     {
                         // calculating the gap between next and prev
-                        var gap = new TimeSpan(0, hrBwCurrTimeAndPrevTime.Hours, hrBwCurrTimeAndPrevTime.Minutes, 0, 0);
+                        var prevNextTimeGap = nextTime.Subtract(prevTime);
+                        var gap = new TimeSpan(0, prevNextTimeGap.Hours, prevNextTimeGap.Minutes, 0, 0);
 
                         // pushes if the gap is greater then calculated
                         if (gap >= System.TimeSpan.FromTicks(requiredTimeStamp.Ticks * 2))
