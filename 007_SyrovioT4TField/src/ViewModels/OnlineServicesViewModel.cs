@@ -34,21 +34,21 @@ namespace Syrovio.T4TField.ViewModels
         {
             // The flag is written before the import is requested. Close then runs without using
             // any result of ImportNewConfigurations.
-            settings.AddOrUpdateValue("IsOnlineServicesActive", true);
+            _settings.AddOrUpdateValue("IsOnlineServicesActive", true);
             _restService.ImportNewConfigurations();
             Close();
 
         }
         private void OnDisableCommand()
         {
-            settings.AddOrUpdateValue("IsOnlineServicesActive", false);
+            _settings.AddOrUpdateValue("IsOnlineServicesActive", false);
             Close();
         }
 
         public override void Start()
         {
             base.Start();
-            var isOnlineServicesViewModelPopupShown = settings.GetValueOrDefault("IsLiabilityPopupShown", false);
+            var isOnlineServicesViewModelPopupShown = _settings.GetValueOrDefault("IsLiabilityPopupShown", false);
             if (!isOnlineServicesViewModelPopupShown)
             {
                 
