@@ -207,8 +207,8 @@ namespace Syrovio.T4TField.ViewModels
                             // which leaves familyProperties null.
                             var memory = new MemoryStream();
                             var filepath = Path.Combine(Syrovio.TFTBackend.ImportService.ImportService.InternalStoragePath, configuration.FileName);
-                            var fileStream = File.OpenRead(filepath);
-                            fileStream.CopyTo(memory);
+                            using (var fileStream = File.OpenRead(filepath))
+                                fileStream.CopyTo(memory);
 
                             // .Result blocks until the cloud responds. Any exception, including
                             // one from a missing response, is logged and swallowed, so failure
