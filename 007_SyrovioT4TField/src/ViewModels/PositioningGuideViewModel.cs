@@ -61,7 +61,7 @@ namespace Syrovio.T4TField.ViewModels
 
             if (IsSwitchSelected)
             {
-                settings.AddOrUpdateValue(IsPositioningGuidePopupShown, true);
+                _settings.AddOrUpdateValue(IsPositioningGuidePopupShown, true);
             }
             _navigation.Close(this);
             // The callback's Task is not awaited. A parameter without an Action makes this throw
