@@ -123,10 +123,12 @@ namespace Syrovio.T4TField.ViewModels
                             var uriToHex = ConvertHex(data);
                             if (string.IsNullOrEmpty(data) || string.IsNullOrEmpty(uriToHex))
                                 Mvx.IoCProvider.Resolve<IUserDialogs>().AlertAsync(AppResources.ErrorNoData).GetAwaiter();
-                            else
+                            else if (Uri.TryCreate(uriToHex, UriKind.Absolute, out var uri))
                             {
-                                Launcher.OpenAsync(new Uri(uriToHex));
+                                Launcher.OpenAsync(uri);
                             }
+                            else
+                                Mvx.IoCProvider.Resolve<IUserDialogs>().AlertAsync(AppResources.ErrorNoData).GetAwaiter();
                             break;
                         }
                     case 2:
@@ -184,22 +186,24 @@ namespace Syrovio.T4TField.ViewModels
                         if (result != null)
                         {
                             string Text = result.FileName;
-                            Stream stream = await result.OpenReadAsync();
                             MemoryStream FilePickerStream = new MemoryStream();
 
-                            stream.CopyTo(FilePickerStream);
+                            using (Stream stream = await result.OpenReadAsync())
+                                stream.CopyTo(FilePickerStream);
 
                             Task.Factory.StartNew(() =>
                             {
                                 _reportFromFilePicker = ReportFromXmlUtils.Instance.GetReportFromFilePicker(FilePickerStream, Text).Result;
+                                FilePickerStream.Dispose();
                                 ReportFlatList = ReportFromXmlUtils.Instance.GetFlatReport(_reportFromFilePicker);
                             });
                         }
 
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        throw new Exception();
+                        System.Diagnostics.Debug.WriteLine(ex);
+                        _userDialogs.Alert(AppResources.ErrorNoData);
                     }
 
                 }
