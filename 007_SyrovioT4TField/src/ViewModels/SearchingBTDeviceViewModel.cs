@@ -261,7 +261,12 @@ namespace Syrovio.T4TField.ViewModels
 
         public override Task Cleanup()
         {
-            RestoreBleEvent();
+            _bluetoothNfcReader.DeviceDiscovered -= DeviceDiscovered;
+            _bluetoothNfcReader.DeviceConnected -= DeviceConnected;
+            _bluetoothNfcReader.DeviceDisconnected -= DeviceDisconnected;
+            _bluetoothNfcReader.DeviceLost -= DeviceLost;
+            _bluetoothNfcReader.DeviceScanTimeoutElapsed -= DeviceScanTimeoutElapsed;
+            _bluetoothNfcReader.DeviceConnectionTimeoutElapsed -= DeviceConnectionTimeoutElapsed;
             blePopupShown = false;
             return base.Cleanup();
         }
