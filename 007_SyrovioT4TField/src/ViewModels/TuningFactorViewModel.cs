@@ -54,7 +54,7 @@ namespace Syrovio.T4TField.ViewModels
 
             if (!tuningFactorFeature.Info.IsEnabled)
             {
-                if (!this.IsMasterPasswordProtected || operatingCurrentFeature.OperatingCurrent != 0)
+                if (operatingCurrentFeature.OperatingCurrent != 0)
                 {
                     this.IsEnabled = true;
                 }
@@ -152,8 +152,9 @@ namespace Syrovio.T4TField.ViewModels
             {
                 if (this.ReferenceLumenOutput == 0)
                 {
-                    this.TuningFactorFeature.TuningFactor =
-                        (long)Math.Round(value / (float)this.OperatingCurrentFeature.OperatingCurrent * 100.0f);
+                    this.TuningFactorFeature.TuningFactor = this.IsLEDSet2 || this.OperatingCurrentFeature.OperatingCurrent == 0
+                        ? value
+                        : (long)Math.Round(value / (float)this.OperatingCurrentFeature.OperatingCurrent * 100.0f);
                 }
                 else
                 {
