@@ -100,6 +100,7 @@ namespace Syrovio.T4TField.Droid.Controls
             this.IsEnabled = isBarEnabled;
             this.IsValid = isValid;
             this.id = automationId + "_Value";
+            this.Color = color;
 
             this.textBar = this.InitTextBar();
 
@@ -263,7 +264,7 @@ namespace Syrovio.T4TField.Droid.Controls
                     {
                         this.textBar.Text = Convert.ToString(_MinValue);
                     }
-                    this.textBar.SetHeight((int)heightToTotalRatio * 10); //Lower value. Less than 10
+                    this.textBar.SetHeight((int)(heightToTotalRatio * 10)); //Lower value. Less than 10
                 }
                 else if (up_val_double > _MinValue)
                 {
@@ -336,7 +337,7 @@ namespace Syrovio.T4TField.Droid.Controls
                     float maxy = max_y - min_y;
                     float topy = this.textBar.Top;
                     float heightToTotalRatio = maxy / _MaxValue;
-                    int height = LimitedMaxValue * (int)heightToTotalRatio;
+                    int height = (int)(LimitedMaxValue * heightToTotalRatio);
                     int alpha = (int)((height * 200) / maxy) + 55;
                     this.textBar.Text = Convert.ToString(LimitedMaxValue);
                     this.textBar.SetHeight(height);
