@@ -33,10 +33,10 @@ namespace Syrovio.T4TField.Droid.Renderer
         }
         protected override void Dispose(bool disposing)
         {
-            base.Dispose(true);
+            base.Dispose(disposing);
             if (IsAdvancedMode)
             {
-                GetToolbar().RemoveAllViews();
+                GetToolbar()?.RemoveAllViews();
             }
         }
 
