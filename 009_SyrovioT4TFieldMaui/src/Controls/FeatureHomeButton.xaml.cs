@@ -213,6 +213,10 @@ public partial class FeatureHomeButton : ContentView
     private static void OnCommandPropertyChanged(BindableObject bindable, FeatureInfoButton oldValue, FeatureInfoButton newValue)
     {
         FeatureHomeButton customView = (FeatureHomeButton)bindable;
+        if (newValue == null)
+        {
+            return;
+        }
 
         // When the feature is unavailable, the translucent box covers the whole grid.
         if (newValue.FeatureInfo.IsAvailable)
