@@ -24,6 +24,10 @@ public partial class StackLayoutButton : ContentView
     private static void OnCommandPropertyChanged(BindableObject bindable, ImageButton oldValue, ImageButton newValue)
     {
         StackLayoutButton control = (StackLayoutButton)bindable;
+        if (newValue == null)
+        {
+            return;
+        }
         if (newValue.IsEnabled == true)
         {
             control.DisabledBox.IsVisible = false;
