@@ -30,6 +30,9 @@ public partial class StackLayoutButtonFeature : ContentView
     {
         StackLayoutButtonFeature stackLayout = (StackLayoutButtonFeature)bindable;
 
+        if (newValue == null)
+            return;
+
         if (newValue.IsEnabled)
         {
             stackLayout.DisabledBox.IsVisible = false;
