@@ -192,6 +192,13 @@ namespace Syrovio.T4TField.Maui.Pages
                 NfcReader.AdapterConnected -= OnAdapterConnected;
                 NfcReader.AdapterDisconnected -= OnAdapterDisconnected;
             }
+
+            if (BluetoothReader != null)
+            {
+                BluetoothReader.DeviceDisconnected -= DeviceDisconnected;
+                BluetoothReader.DeviceLost -= DeviceDisconnected;
+                BluetoothReader.DeviceConnected -= DeviceConnected;
+            }
         }
 
         private void OnAdapterDisconnected(object sender, EventArgs e)
@@ -273,6 +280,7 @@ namespace Syrovio.T4TField.Maui.Pages
                 if (IoCProvider.TryResolve(out NfcReader))
                 {
                     SetAdapterEvents();
+                    IsNfcEnabled();
                 }
             }
             else
