@@ -271,7 +271,10 @@ public class CopyPasteConfigurationViewModel : ConnectionBaseViewModel
                     _sourceNFC1Tag = programmingService.CopyNFC1Device();
                     DeviceDescriptionFileLoader deviceDescriptionFileLoader =
                         new DeviceDescriptionFileLoader();
-                    _sourceNFC1Tag.OsrturStream = deviceDescriptionFileLoader.GenerateOsrturFromTag(_sourceNFC1Tag, null, null);
+                    if (_sourceNFC1Tag != null)
+                    {
+                        _sourceNFC1Tag.OsrturStream = deviceDescriptionFileLoader.GenerateOsrturFromTag(_sourceNFC1Tag, null, null);
+                    }
                     result = _sourceNFC1Tag != null;
                     break;
                 case NfcTagType.NFC2:
