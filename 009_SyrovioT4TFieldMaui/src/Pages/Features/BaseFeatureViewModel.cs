@@ -42,6 +42,7 @@ public class BaseFeatureViewModel : BaseViewModel
         {
             _lock = value;
             OnPropertyChanged(nameof(Lock));
+            OnPropertyChanged(nameof(IsEditable));
         }
     }
 
