@@ -25,7 +25,7 @@ public partial class FeaturesCarouselView: SelectableView
         if(ev.Mode == AstroDimMode.AstroBased)
         {
             FeaturesCarousel.Position = 0;
-            if(IsAdvancedMode)
+            if(IsAdvancedMode && IndexOfAstroView() < 0)
             {
                 FeaturesCarousel.ItemsSource.Add(IoCProvider.Resolve<AstroDimAstroBasedView>());
             }                
@@ -35,9 +35,10 @@ public partial class FeaturesCarouselView: SelectableView
             FeaturesCarousel.Position = 0;
             if (IsAdvancedMode)
             {
-                if (FeaturesCarousel.ItemsSource.GetCount() > 2)
+                var astroIndex = IndexOfAstroView();
+                if (astroIndex >= 0)
                 {
-                    FeaturesCarousel.ItemsSource.RemoveAt(1);
+                    FeaturesCarousel.ItemsSource.RemoveAt(astroIndex);
                 }
             }
         }
@@ -53,6 +54,20 @@ public partial class FeaturesCarouselView: SelectableView
     protected override void OnBindingContextChanged()
     {
         base.OnBindingContextChanged();
+    }
+
+    private int IndexOfAstroView()
+    {
+        var index = 0;
+        foreach (var item in FeaturesCarousel.ItemsSource)
+        {
+            if (item is AstroDimAstroBasedView)
+            {
+                return index;
+            }
+            index++;
+        }
+        return -1;
     }
 
     private void OnChidAddedd()
