@@ -55,6 +55,7 @@ namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures
         public override System.Threading.Tasks.Task Cleanup()
         {
             UnsubscribeToMessages();
+            ScheduleOutputLevel.Changed -= new System.EventHandler<int>(this.UpdateEnergySaving);
             return base.Cleanup();
         }
 
