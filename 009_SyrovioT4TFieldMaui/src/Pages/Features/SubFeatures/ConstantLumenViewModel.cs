@@ -63,7 +63,8 @@ public partial class ConstantLumenViewModel : BaseFeatureViewModel
             isLPOTAvailable = true;
             MaxOperatingTimeValue = (long)(configuration.PropertyDictonary["Info-0:LampOperationCounter"].IntMaxValue / 60000);
 
-            OperatingTimeValue = (long)(LampOperatingTimeFeature.LampOperationCounter / 60000);
+            operatingTimeValue = (long)(LampOperatingTimeFeature.LampOperationCounter / 60000);
+            LPOTValue = operatingTimeValue;
         }
         else if (isOnTimeResettable)
         {
@@ -71,7 +72,8 @@ public partial class ConstantLumenViewModel : BaseFeatureViewModel
             byte[] arrayOnTimeResettable = new byte[8];
             Array.Copy(LampOperatingTimeFeature.OneTimeResettableMonitoring._arrayProgrammingValue, 6, arrayOnTimeResettable, 4, 4);
             Array.Reverse(arrayOnTimeResettable);
-            OnTimeResettableCounter = (long)BitConverter.ToUInt64(arrayOnTimeResettable, 0) / 3600000;
+            onTimeResettableCounter = (long)BitConverter.ToUInt64(arrayOnTimeResettable, 0);
+            LPOTValue = onTimeResettableCounter / 3600000;
 
             if (LPOTValue == 1193)
             {
@@ -134,12 +136,12 @@ public partial class ConstantLumenViewModel : BaseFeatureViewModel
         ParameteryType type;
         if (isLampOperatingActive)
         {
-            value = (int)LampOperatingTimeFeature.LampOperationCounter / 60000;
+            value = (int)(LampOperatingTimeFeature.LampOperationCounter / 60000);
             type = ParameteryType.OperatingTime;
         }
         else
         {
-            value = (int)OnTimeResettableCounter / 3600000;
+            value = (int)(OnTimeResettableCounter / 3600000);
             type = ParameteryType.OnTimeResetable;
         }
 
