@@ -250,7 +250,7 @@ public partial class DimmingTimeViewModel : BaseViewModel, IPageNavigation
 
     private bool ValidateTimeBasedTime(DateTime newTime)
     {
-        return CheckDateRange(TimePrev, newTime, TimeNext);
+        return CheckDateRange(TimePrev, newTime, itemSelected == 6 ? DateTime.MaxValue : TimeNext);
     }
 
 
