@@ -28,6 +28,7 @@ namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures
             CurrentValue = (int)ClassParameter?.Value;
             MinValue = ClassParameter?.MinValue is { } min ? (int)min : null;
             MaxValue = ClassParameter?.MaxValue is { } max ? (int)max : null;
+            OnCurrentValueChanging(CurrentValue);
             _setValue = ClassParameter?.SetValue;
         }
 
