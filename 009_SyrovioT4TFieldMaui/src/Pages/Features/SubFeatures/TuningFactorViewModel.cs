@@ -145,7 +145,7 @@ namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures
             {
                 if (ReferenceLumenOutput == 0)
                 {
-                    _tuningFactorFeature.TuningFactor = (int)Math.Round((value / (float)_operatingCurrentFeature.OperatingCurrent) * 100);
+                    _tuningFactorFeature.TuningFactor = (IsLEDSet2 || _operatingCurrentFeature.OperatingCurrent == 0) ? value : (int)Math.Round((value / (float)_operatingCurrentFeature.OperatingCurrent) * 100);
                 }
                 else
                 {
