@@ -159,6 +159,7 @@ namespace Syrovio.T4TField.Maui.Pages
 
             if (_isLiabilityPopupShown && !_isOnlineServicesPopupShown)
             {
+                _isOnlineServicesPopupShown = true;
                 await _navigationService.NavigateToPageAsync(typeof(OnlineServicesView));
             }
         }
@@ -198,6 +199,13 @@ namespace Syrovio.T4TField.Maui.Pages
         {
             _isLiabilityPopupShown = _settings.Get("IsLiabilityPopupShown", false);
             _isOnlineServicesPopupShown = _settings.Get("IsOnlineServicesViewModelPopupShownShown", false);
+            if (!WeakReferenceMessenger.Default.IsRegistered<OnNfcReaderChangedEvent>(this))
+            {
+                WeakReferenceMessenger.Default.Register<OnNfcReaderChangedEvent>(this, (r, m) =>
+                {
+                    RegisterBluetoothReader(m);
+                });
+            }
             SetCurrentNFCReader();
             AutoLogin();
             CheckLiability();
