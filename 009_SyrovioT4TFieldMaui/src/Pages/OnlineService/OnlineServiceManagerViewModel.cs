@@ -88,6 +88,10 @@ public partial class OnlineServiceManagerViewModel : ConnectionBaseViewModel
             {
                 _userDialogs.Alert(Resources.AppResources.F_ConnectionError);
             }
+            else
+            {
+                _userDialogs.Alert(e.Message);
+            }
 
             Preferences.Default.Set<bool>("isImportingNewConfigurations", false);
             IsImportingNewConfigurations = false;
