@@ -49,7 +49,14 @@ public partial class OnlineServicesViewModel : ConnectionBaseViewModel
         //need to create instance of OnlineServiceManagerViewModel to start listen for notification configurations
         IoCProvider.Resolve<OnlineServiceManagerViewModel>();
         //import configurations after activation of online services, in case homescreen was not opened
-        await _restService.ImportNewConfigurations();
+        try
+        {
+            await _restService.ImportNewConfigurations();
+        }
+        catch (Exception e)
+        {
+            Logger.Exception(nameof(OnActive), e);
+        }
         await _navigationService.GoToHomeAsync();
     }
 
