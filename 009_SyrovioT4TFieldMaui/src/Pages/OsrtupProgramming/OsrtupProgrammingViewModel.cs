@@ -119,8 +119,8 @@ namespace Syrovio.T4TField.Maui.Pages.OsrtupProgramming
             try
             {
                 ZipEntry theEntry = new ZipEntry(Path.GetFileNameWithoutExtension(zipFilePath));
-                FileStream fileStreamIn = new FileStream(zipFilePath, FileMode.Open, FileAccess.Read);
-                ZipInputStream zipInStream = new ZipInputStream(fileStreamIn);
+                using FileStream fileStreamIn = new FileStream(zipFilePath, FileMode.Open, FileAccess.Read);
+                using ZipInputStream zipInStream = new ZipInputStream(fileStreamIn);
 
                 theEntry = zipInStream.GetNextEntry();
 
@@ -149,7 +149,7 @@ namespace Syrovio.T4TField.Maui.Pages.OsrtupProgramming
 
                     if (theEntry.IsFile)
                     {
-                        FileStream fileStreamOut = new FileStream(unzippedFilePath, FileMode.Create, FileAccess.Write);
+                        using FileStream fileStreamOut = new FileStream(unzippedFilePath, FileMode.Create, FileAccess.Write);
                         byte[] buffer = new byte[4096];
                         int size;
                         do
@@ -317,7 +317,7 @@ namespace Syrovio.T4TField.Maui.Pages.OsrtupProgramming
                         {
                             MemoryStream ms = new MemoryStream();
                             string OsrtupfilePath = Path.Combine(Syrovio.TFTBackend.ImportService.ImportService.InternalStoragePath, this.configuration.FileName);
-                            File.OpenRead(OsrtupfilePath).CopyTo(ms);
+                            using (FileStream osrtupStream = File.OpenRead(OsrtupfilePath)) { osrtupStream.CopyTo(ms); }
 
                             //get family for new passwords
                             familyProperties = _restService.PostAsyncProgrammingFamilyData(ms, gtinFwHw[0], gtinFwHw[1], gtinFwHw[2],AppResources.F_WaitingCloudResponse,AppResources.F_Error_FamilyProgramming).Result.PropertyDictonary.Values.ToList();
@@ -347,6 +347,12 @@ namespace Syrovio.T4TField.Maui.Pages.OsrtupProgramming
                     }
                     else
                     {
+                        if (!selectionResult.EqualsWithoutHwVersion(configuration.Selector))
+                        {
+                            throw new DeviceNotSupportedException(AppResources.ErrorDeviceNotSupported + "\n" +
+                                        $"GTIN: {configuration.Gtin.GtinValue} " + "FW: " + configuration.FW_Major
+                                        , (int)Syrovio.TFTBackend.BaseTypes.ValidationResult.NotProductedBySyrovio);
+                        }
                         onlyPasswordsConfig = properties.Where(p => p.PropertyName == "BIO-0:MasterPwd" || p.PropertyName == "MSK-0:MasterPwd" || p.PropertyName == "PwmConfig-0:MasterPwd" || p.PropertyName == "Pwd1-1:EncryptedPassword" || p.PropertyName == "Pwd1-1:Password");
 
                         programmingService.GetPropertyValues(onlyPasswordsConfig);
@@ -525,6 +531,8 @@ namespace Syrovio.T4TField.Maui.Pages.OsrtupProgramming
                     }
 
                     base.Close();
+                    this.IsOsrtupFileCorrect = false;
+                    return;
                 }
                 catch (Exception e)
                 {
