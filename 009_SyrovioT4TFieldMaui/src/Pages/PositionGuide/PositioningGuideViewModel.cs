@@ -37,7 +37,7 @@ public class PositioningGuideViewModel : ConnectionBaseViewModel, IPageNavigatio
         ConfirmCommand = new Command(OnConfirmCommand);
     }
 
-    private void OnConfirmCommand()
+    private async void OnConfirmCommand()
     {
         if (IsSwitchSelected)
         {
@@ -47,8 +47,8 @@ public class PositioningGuideViewModel : ConnectionBaseViewModel, IPageNavigatio
         {
             uq.Set<bool>(IsPositioningGuidePopupShown, false);
         }
-        _navigationService.ClosePageAsync();
-        _action.Invoke();
+        await _navigationService.ClosePageAsync();
+        await _action.Invoke();
     }
 
     public override void Start()
