@@ -80,11 +80,11 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
         {
             if (DeviceInfo.Platform == DevicePlatform.iOS && this._nfcReader.ReaderType == NfcReaderType.Mobile)
             {
-                this.isVisibleForPlatform = false;
+                this.IsVisibleForPlatform = false;
             }
             else
             {
-                this.isVisibleForPlatform = true;
+                this.IsVisibleForPlatform = true;
             }
         }
 
@@ -129,6 +129,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
                     AppResources.F_WriteNotStoppable,
                     AppResources.F_DialogProgrammingSuccessfulTitle,
                     null);
+                return;
             }
             else
             {
@@ -417,10 +418,16 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
 
                     // Set status and start transmission.
                     this.StatusTextNFC = AppResources.F_StartProgramming;
-                    bool writeDataIsSuccessful =
-                        await this._programmingAction?.Invoke(this, this._programmingService, this._cancellationToken.Token);
-
-                    this._nfcReader.Disconnect();
+                    bool writeDataIsSuccessful;
+                    try
+                    {
+                        writeDataIsSuccessful =
+                            await this._programmingAction?.Invoke(this, this._programmingService, this._cancellationToken.Token);
+                    }
+                    finally
+                    {
+                        this._nfcReader.Disconnect();
+                    }
 
                     if (writeDataIsSuccessful)
                     {
@@ -429,6 +436,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
                             await this._dialog.AlertAsync("Successful", AppResources.F_DialogProgrammingSuccessfulTitle);
                             await this._navigationService.ClosePopupAsync();
                             await this.Cleanup();
+                            return;
                         }
 
                         if (this._textDialogAfterAction != null)
@@ -565,7 +573,7 @@ namespace Syrovio.T4TField.Maui.Pages.ProgrammingInterface
                     }
                     else
                     {
-                        this._navigationService.ClosePopupAsync();
+                        await this._navigationService.ClosePopupAsync();
                         // Show NFC system UI and hide progress UI.
                         await this._dialog.AlertAsync(new Acr.UserDialogs.AlertConfig().Message = AppResources.F_TagOperationFailed);
                     }
