@@ -65,6 +65,7 @@ namespace Syrovio.T4TField.Maui.Pages.QrCodeScanner
 
                 if (barcode == null)
                 {
+                    cameraView.BarcodeDetected += cameraView_BarcodeDetected;
                     return;
                 }
                 var result = barcode.Text;
@@ -95,6 +96,7 @@ namespace Syrovio.T4TField.Maui.Pages.QrCodeScanner
                             {
                                 Logger.TaggedTrace("Mobile Barcode Reader", "Mobile Barcode Reader Error:" + exc.Message);
                                 await _userDialogs.AlertAsync("Error during code reading");
+                                cameraView.BarcodeDetected += cameraView_BarcodeDetected;
                                 return;
                             }
                         }
@@ -103,11 +105,12 @@ namespace Syrovio.T4TField.Maui.Pages.QrCodeScanner
                     {
                         await _userDialogs.AlertAsync("Connect to Internet to scan the code");
                         Logger.TaggedError("Error during matching:", ex.Message);
+                        cameraView.BarcodeDetected += cameraView_BarcodeDetected;
                         return;
                     }
                     
-                    cameraView.BarcodeDetected += cameraView_BarcodeDetected;
                 }
+                cameraView.BarcodeDetected += cameraView_BarcodeDetected;
             });
         }
     }
