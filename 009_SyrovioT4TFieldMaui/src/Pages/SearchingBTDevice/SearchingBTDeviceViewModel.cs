@@ -113,9 +113,11 @@ namespace Syrovio.T4TField.Maui.Pages.SearchingBTDevice
                 {
                     await _bluetoothNfcReader.StartScanningForDevicesAsync();
                 }else{
+                    SetScanStatusInUserInterface(false);
                     await _userDialogs.AlertAsync(AppResources.F_LocationPermissionNeeded);
                 }
             }else{
+                SetScanStatusInUserInterface(false);
                 await _userDialogs.AlertAsync(AppResources.AndroidBluetoothDisabled);
             }
         }
