@@ -24,9 +24,9 @@ namespace Syrovio.T4TField.Maui.Pages
             BindableProperty.Create(nameof(SelectedFeature), typeof(FeatureType),
                 typeof(SelectableView), default(FeatureType));
 
-        public string SwitchCommand
+        public ICommand SwitchCommand
         {
-            get => (string)GetValue(SwitchCommandCommandProperty);
+            get => (ICommand)GetValue(SwitchCommandCommandProperty);
             set => SetValue(SwitchCommandCommandProperty, value);
         }
 
