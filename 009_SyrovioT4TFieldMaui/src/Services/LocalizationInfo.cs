@@ -19,9 +19,9 @@ namespace Syrovio.T4TField.Maui.Services
 
         public CultureInfo GetCurrentCultureInfo()
         {
-            // Android writes locales like en_US; swapping the underscore gives en-US, the form
+            // The BCP 47 language tag (for example en-US or zh-Hans-CN) is the form
             // CultureInfo accepts.
-            string androidLocale = Android.App.Application.Context.Resources.Configuration.Locale.ToString().Replace("_", "-");
+            string androidLocale = Android.App.Application.Context.Resources.Configuration.Locale.ToLanguageTag();
 
             try
             {
@@ -48,6 +48,7 @@ namespace Syrovio.T4TField.Maui.Services
             config.SetLocale(androidLocale);
             config.SetLayoutDirection(androidLocale);
             Android.App.Application.Context.CreateConfigurationContext(config);
+            Android.App.Application.Context.Resources.UpdateConfiguration(config, Android.App.Application.Context.Resources.DisplayMetrics);
 
         }
 
