@@ -20,7 +20,7 @@ internal class InfoUtils : IInfoUtils
         return $"http://play.google.com/store/apps/details?id={Android.App.Application.Context.PackageName}";
     }
 
-    public bool ExistExternalStorage() => !Android.OS.Environment.IsExternalStorageEmulated;
+    public bool ExistExternalStorage() => Android.OS.Environment.ExternalStorageState == Android.OS.Environment.MediaMounted;
 
     public string GetDownloadFolderPath()
     {
