@@ -913,7 +913,7 @@ internal class ReportUtils
                 corridorReportFeature.ReportProperties.Add(new ReportProperty { Name = Resources.AppResources.F_Report_TouchDimSetResetLevel, Value = _corridor.SetResetLevel ? Resources.AppResources.F_Report_Yes : Resources.AppResources.F_Report_No });
 
                 corridorReportFeature.ReportProperties.Add(new ReportProperty { Name = Resources.AppResources.F_Report_TouchDimDim, Value = _corridor.DimUpDown ? Resources.AppResources.F_Report_Yes : Resources.AppResources.F_Report_No });
-                var FadeTime1Front = ConstantListValues.Instance.TouchDimFadeTimes.Find(x => x.Key == _touchDim.FadeTime1).Value;
+                var FadeTime1Front = ConstantListValues.Instance.TouchDimFadeTimes.Find(x => x.Key == _corridor.FadeTime1).Value;
                 corridorReportFeature.ReportProperties.Add(new ReportProperty { Name = Resources.AppResources.F_Report_CorridorOFadeTime, Value = TimeSpan.FromSeconds(double.Parse(FadeTime1Front)).ToString("mm\\:ss\\.fff", CultureInfo.InvariantCulture) + " " + Resources.AppResources.F_Report_mmss });
                 var HoldTime2FrontCorridor = ConstantListValues.Instance.TouchDimHoldTimes2RangeValues.Find(x => x.Key == _corridor.HoldTime2).Value;
                 corridorReportFeature.ReportProperties.Add(new ReportProperty { Name = Resources.AppResources.F_Report_CorridorOHoldTime, Value = HoldTime2FrontCorridor == "" ? Resources.AppResources.Infinite : TimeSpan.FromSeconds(double.Parse(HoldTime2FrontCorridor)).ToString("hh\\:mm\\:ss", CultureInfo.InvariantCulture) + " " + Resources.AppResources.F_Report_hhmmss });
