@@ -436,6 +436,7 @@ namespace Syrovio.TFTBackend.BluetoothService
         }
 
         private bool searchKnownDevice = false;
+        private EventHandler<DeviceEventArgs> knownDeviceFoundHandler;
         public async Task StopScanningForKnownDevicesAsync()
         {
             searchKnownDevice = false;
@@ -462,7 +463,8 @@ namespace Syrovio.TFTBackend.BluetoothService
             try
             {
                 searchKnownDevice = true;
-                _adapter.DeviceDiscovered -= backgroundDeviceFound;
+                _adapter.DeviceDiscovered -= knownDeviceFoundHandler;
+                knownDeviceFoundHandler = backgroundDeviceFound;
                 _adapter.DeviceDiscovered += backgroundDeviceFound;
                 await _adapter.StartScanningForDevicesAsync(scanFilterOptions: null, deviceFilter: dev => FilterDevices(dev));
             }
@@ -665,6 +667,10 @@ namespace Syrovio.TFTBackend.BluetoothService
                 RetryCount = oldRetryCount;
                 return false;
             }
+            finally
+            {
+                RetryCount = oldRetryCount;
+            }
         }
 
         private void SetUseProtocolExtension(byte[] tagId)
@@ -715,7 +721,11 @@ namespace Syrovio.TFTBackend.BluetoothService
             {
                 Logger.TaggedTrace("BluetoothNfcReader BluetoothNfcReader.SendBluetoothMessage mex= " + BitConverter.ToString(command.ToArray()), "");
                 _responseQueue.ResetQueue();
-                var ProcessMessageresult = SendMessageAsync(command);
+                var ProcessMessageresult = Task.Run(() => SendMessageAsync(command)).GetAwaiter().GetResult();
+                if (!ProcessMessageresult)
+                {
+                    throw new BluetoothReaderException("Bluetooth write failed");
+                }
                 return WaitForTheBluetoothResponse();
             } catch (OperationCanceledException e)
             {
