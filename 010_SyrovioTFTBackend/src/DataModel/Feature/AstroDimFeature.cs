@@ -392,7 +392,7 @@ namespace Syrovio.TFTBackend.DataModel.Feature
         {
             TimeSpan timeDifference = new TimeSpan(Convert.ToInt32(0), 0, 0);
             DateTime timeToStopDimming = time2;
-            DateTime startTime = realMidnightTime;
+            DateTime startTime = DateTime.Now.Date;
             timeDifference = timeToStopDimming - startTime;
             return Convert.ToInt32(timeDifference.TotalMinutes);
         }
