@@ -21,7 +21,7 @@ namespace Syrovio.TFTBackend.DataModel.Feature
         [EcgMapping("MD-0:StopVoltage", isRequired: true)]
         IEcgPropertyValue _stopVoltage;
 
-        [EcgMapping("MD:StopLevel", isRequired: true)]
+        [EcgMapping("MD-0:StopLevel", isRequired: true)]
         IEcgPropertyValue _stopLevel;
 
         public long MainsVoltage
