@@ -51,7 +51,7 @@ namespace Syrovio.TFTBackend.DataModel.Feature
         [EcgMapping("TDiCorridor-1:TDConfig-PSEnable", false, "TDiCorridor-5:TDConfig-PSEnable")]
         private IEcgPropertyValue _pdActive;
 
-        [EcgMapping("TDiCorridor-1:TDConfig-HolidayEnable", false, "TDiCorridor-1:TDConfig-HolidayEnable")]
+        [EcgMapping("TDiCorridor-1:TDConfig-HolidayEnable", false, "TDiCorridor-5:TDConfig-HolidayEnable")]
         private IEcgPropertyValue _pdHolidayMode;
 
         [EcgMapping("TDiCorridor-1:TDConfig-AutoDisPSEnable", false, "TDiCorridor-5:TDConfig-AutoDisPSEnable")]
