@@ -54,7 +54,10 @@ namespace Syrovio.TFTBackend.KeyService
 				: ValidatePassword(decryptedPassword, (uint) _masterAndServiceKeyData.EncryptedMasterPassword);
 			if (valid)
 			{
-				_masterAndServiceKeyData.MasterPassword = decryptedPassword;
+				_masterAndServiceKeyData.MasterPassword =
+					nfcTagType == NfcTagType.NFC2 && _masterAndServiceKeyData.IsPwmConfig == 1 && decryptedPassword != 0x00
+						? Pin.EncryptMsk(decryptedPassword)
+						: decryptedPassword;
 				if (nfcTagType == NfcTagType.NFC1)
 				{
 					_masterAndServiceKeyData.NewMasterPassword = decryptedPassword;
