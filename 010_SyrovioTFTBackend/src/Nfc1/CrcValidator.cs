@@ -66,6 +66,7 @@ namespace Syrovio.TFTBackend.Nfc1
                         else
                         {
                             memory.tagBlocks[blockIdx].Error = true;
+                            return false;
                         }
                     }
                 }
@@ -73,6 +74,7 @@ namespace Syrovio.TFTBackend.Nfc1
             catch (Exception ex)
             {
                 Logger.TaggedException("Exception in CrcValidator" + ex.Message, "", ex);
+                return false;
             }
             #endregion
 
