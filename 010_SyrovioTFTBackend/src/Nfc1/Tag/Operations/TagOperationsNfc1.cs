@@ -85,6 +85,7 @@ namespace Syrovio.TFTBackend.Nfc1.Tag.Operations
             catch (NfcReaderException e)
             {
                 log.Error(e);
+                result = false;
 
                 switch (e.Message)
                 {
