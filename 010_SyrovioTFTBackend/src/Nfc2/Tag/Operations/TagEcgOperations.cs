@@ -169,7 +169,10 @@ namespace Syrovio.TFTBackend.Nfc2.Tag.Operations
         void WaitForEndOfProgrammingMemoryBanks(Nfc2Tag tag, int timeout)
         {
             log.Info("Poll for end of programming (MLR = 0)");
-            PollControlRegisters(tag, reg => reg.Mlr == 0, timeout);
+            if (!PollControlRegisters(tag, reg => reg.Mlr == 0, timeout))
+            {
+                throw new TimeoutException("Timeout waiting for Mlr = 0");
+            }
         }
 
         bool IsEcgOnline(Nfc2Tag tag)
