@@ -107,7 +107,7 @@ namespace Syrovio.TFTBackend.Nfc3.Tag.Operations
                 log.Error(ex);
                 return false;
             }
-            return true;
+            return false;
         }
 
         public void ReadContentPropertyValues(Nfc3Tag tag)
