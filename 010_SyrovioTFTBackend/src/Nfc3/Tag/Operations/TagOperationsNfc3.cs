@@ -114,7 +114,10 @@ namespace Syrovio.TFTBackend.Nfc3.Tag.Operations
                 _lowLevelOperationsNfc3.ReadBlockLock(tag);
 
                 _progressEvent.Invoke(this, 15);
-                _lowLevelOperationsNfc3.PresentAccessCodes(tag);
+                if (!_lowLevelOperationsNfc3.PresentAccessCodes(tag))
+                {
+                    throw new NfcReaderException("PresentAccessCodes");
+                }
 
                 _progressEvent.Invoke(this, 20);
                
