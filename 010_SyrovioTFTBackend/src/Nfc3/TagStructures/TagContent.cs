@@ -298,6 +298,15 @@ namespace Syrovio.TFTBackend.Nfc3.TagStructures
             byte eccCheck = (byte)(eccCalc ^ eccSource);
             bool eccIsOk = eccCheck == 0;
 
+            if (!eccIsOk)
+            {
+                // single bit error: the syndrome gives the position of the flipped bit
+                if (eccCheck == 0b00000111) value ^= 0b00001000;
+                else if (eccCheck == 0b00000110) value ^= 0b00000100;
+                else if (eccCheck == 0b00000101) value ^= 0b00000010;
+                else if (eccCheck == 0b00000011) value ^= 0b00000001;
+            }
+
             return value;
         }
 
