@@ -19,8 +19,7 @@ namespace Syrovio.TFTBackend.Nfc3.TagStructures
             }
             set
             {
-                UInt64 number = (UInt64)Math.Pow(2, this.LengthInBits); // equal to Math.Pow(2,LengthInBits) -1
-                number--;
+                UInt64 number = this.LengthInBits >= 64 ? UInt64.MaxValue : (UInt64)Math.Pow(2, this.LengthInBits) - 1; // equal to Math.Pow(2,LengthInBits) -1
                 internalValue = value & number;
             }
         }
