@@ -26,6 +26,8 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
             BindableProperty.Create("ItemsSource", typeof (IEnumerable), typeof (BindablePicker), default(object),
                 BindingMode.OneWay, null, OnItemsSourcePropertyChanged);
 
+        private NotifyCollectionChangedEventHandler _collectionChangedHandler;
+
         public BindablePicker()
         {
             SelectedIndexChanged += OnSelectedIndexChanged;
@@ -54,14 +56,27 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
         private static void OnItemsSourcePropertyChanged(BindableObject bindable, object value, object newValue)
         {
             var picker = (BindablePicker) bindable;
+            if (value is INotifyCollectionChanged oldCollection && picker._collectionChangedHandler != null)
+            {
+                oldCollection.CollectionChanged -= picker._collectionChangedHandler;
+                picker._collectionChangedHandler = null;
+            }
             var notifyCollectionChanged = newValue as INotifyCollectionChanged;
             if (notifyCollectionChanged != null)
             {
                 // Added items are appended at the end whatever their position in the source.
                 // Removed items are matched by their text, so the first entry with equal text is
                 // the one removed.
-                notifyCollectionChanged.CollectionChanged += (sender, args) =>
+                picker._collectionChangedHandler = (sender, args) =>
                 {
+                    if (args.Action == NotifyCollectionChangedAction.Reset)
+                    {
+                        picker.Items.Clear();
+                        foreach (var i in (IEnumerable)sender)
+                        {
+                            picker.Items.Add((i ?? "").ToString());
+                        }
+                    }
                     if (args.NewItems != null)
                     {
                         foreach (var i in args.NewItems)
@@ -77,14 +92,15 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
                         }
                     }
                 };
+                notifyCollectionChanged.CollectionChanged += picker._collectionChangedHandler;
             }
 
+            // Each new source replaces all existing entries.
+            picker.Items.Clear();
             if (newValue == null)
             {
                 return;
             }
-            // Each new source replaces all existing entries.
-            picker.Items.Clear();
             foreach (var i in (IEnumerable)newValue)
             {
                 picker.Items.Add((i ?? "").ToString());
@@ -142,7 +158,6 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
         private int IndexOf(object obj)
         {
             var e = ItemsSource.GetEnumerator();
-            e.Reset();
             int index = 0;
             while (e.MoveNext())
             {
@@ -161,7 +176,6 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
         private object ElementAt(int index)
         {
             var e = ItemsSource.GetEnumerator();
-            e.Reset();
             int myIndex = 0;
             while (e.MoveNext())
             {
