@@ -84,8 +84,8 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
 
         protected virtual void ItemsSourceCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            // Added items are appended at the end regardless of their index; Replace and Move
-            // leave the children as they are, and Reset rebuilds them from the list.
+            // Added items are appended at the end regardless of their index; Replace, Move and
+            // Reset rebuild the children from the list.
             switch (e.Action)
             {
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
@@ -96,7 +96,6 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Replace:
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Move:
-                    break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
                     Children.Clear();
                     AddItems(ItemsSource);
