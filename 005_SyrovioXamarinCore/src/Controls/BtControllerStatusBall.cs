@@ -41,7 +41,7 @@ namespace Syrovio.Xamarin.Core.Controls
         public BtControllerStatusBall()
         {
             _grid = new Grid {HeightRequest = 16, WidthRequest = 16};
-            _imageConnected = new Image {Source = "connected.png", HeightRequest = 16, BackgroundColor = Color.Transparent};
+            _imageConnected = new Image {Source = "connected.png", HeightRequest = 16, BackgroundColor = Color.Transparent, IsVisible = false};
             _imageNotConnected = new Image {Source = "notconnected.png", HeightRequest = 16, BackgroundColor = Color.Transparent};
             _imageBlinkingOn = new Image {Source = "blinkon.png", HeightRequest = 16, BackgroundColor = Color.Transparent, IsVisible = false};
             _activityIndicator = new ActivityIndicator {HeightRequest = 16, Color = Styles.ActivityIndicatorColor};

@@ -36,7 +36,8 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
             {
                 Source = "blinkon.png",
                 HeightRequest = 16,
-                BackgroundColor = Color.Transparent
+                BackgroundColor = Color.Transparent,
+                IsVisible = false
             };
             _imageNotConnected = new Image
             {

@@ -34,7 +34,8 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
             {
                 Source = "connected.png",
                 HeightRequest = 16,
-                BackgroundColor = Color.Transparent
+                BackgroundColor = Color.Transparent,
+                IsVisible = false
             };
             _imageNotConnected = new Image
             {
