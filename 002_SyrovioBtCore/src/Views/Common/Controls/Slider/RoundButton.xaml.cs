@@ -7,6 +7,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Slider
 	{
 		public RoundButton()
 		{
+			InitializeComponent();
 		}
 	}
 }

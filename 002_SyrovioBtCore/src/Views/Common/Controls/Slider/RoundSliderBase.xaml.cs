@@ -218,11 +218,11 @@ namespace Syrovio.Bt.Core.Views.Common.Controls.Slider
         protected override void LayoutChildren(double x, double y, double width, double height)
         {
             base.LayoutChildren(x, y, width, height);
+            _controlCenterPosition = new Point(width * 0.5, height * 0.5);
             if (Math.Abs(_controlDiameter - Math.Min(height, width)) > double.Epsilon)
             {
                 _controlDiameter = Math.Min(height, width);
                 _controlRadix = _controlDiameter * 0.5;
-                _controlCenterPosition = new Point(width * 0.5, height * 0.5);
                 CentralButton.SetBounds(_controlRadix);
                 CentralButtonIconImage.SetBounds(_controlRadix * 0.6);
                 CentralButtonText.SetBounds(_controlRadix * Math.Sqrt(2));
