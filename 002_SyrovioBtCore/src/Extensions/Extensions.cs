@@ -67,8 +67,7 @@ namespace Syrovio.Bt.Core.Extensions
         }
 
         /// <summary>
-        /// If any type fails to load, the error is logged and an empty array is returned, so no
-        /// types from that assembly are listed at all.
+        /// If any type fails to load, the error is logged and the types that did load are returned.
         /// </summary>
         public static IEnumerable<Type> ExceptionSafeGetTypes(this Assembly assembly)
         {
@@ -79,14 +78,13 @@ namespace Syrovio.Bt.Core.Extensions
             catch (ReflectionTypeLoadException e)
             {
                 Logger.Current.Exception("ExceptionSafeGetTypes", e);
-                return new Type[] { };
+                return e.Types.Where(t => t != null);
             }
         }
 
         /// <summary>
-        /// Starts at the outermost exception and appends each message prefixed with "\n--&gt; "
-        /// until it reaches the innermost, whose message is appended last with no prefix. For "A"
-        /// wrapping "B", the result is "\n--&gt; A" followed directly by "B".
+        /// Starts at the outermost exception and appends each message, the innermost last, prefixed
+        /// with "\n--&gt; ". For "A" wrapping "B", the result is "\n--&gt; A\n--&gt; B".
         /// </summary>
         public static string GetFullMessage(this Exception ex)
         {
@@ -96,7 +94,7 @@ namespace Syrovio.Bt.Core.Extensions
                 sb.Append("\n--> " + ex.Message);
                 ex = ex.InnerException;
             }
-            sb.Append(ex.Message);
+            sb.Append("\n--> " + ex.Message);
             return sb.ToString();
         }
 
