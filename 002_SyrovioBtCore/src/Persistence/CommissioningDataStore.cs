@@ -88,16 +88,16 @@ namespace Syrovio.Bt.Core.Persistence
             StringBuilder queryBuilder = new StringBuilder($"SELECT {selectAsterisk} FROM Commissioning");
 
             // The project join applies only when ControllerIds is null; given controller ids, rows
-            // are limited by device id alone. ProjectIds must hold at least one id here, since
-            // First throws on an empty sequence. Example: ProjectIds {3, 5} gives "WHERE ProjectId
-            // IN (?, ?)" with parameters [3, 5].
+            // are limited by device id alone; empty ProjectIds give "IN ()", which matches no row.
+            // Example: ProjectIds {3, 5} gives "WHERE ProjectId IN (?, ?)" with parameters [3, 5].
             if (filter.ProjectIds != null && filter.ControllerIds == null)
             {
-                queryBuilder.Append($" INNER JOIN ControllerInfo ON Commissioning.DeviceId = ControllerInfo.Id WHERE ProjectId IN (?");
-                parameters.Add(filter.ProjectIds.First());
-                foreach (var projectId in filter.ProjectIds.Skip(1))
+                queryBuilder.Append($" INNER JOIN ControllerInfo ON Commissioning.DeviceId = ControllerInfo.Id WHERE ProjectId IN (");
+                var separator = "";
+                foreach (var projectId in filter.ProjectIds)
                 {
-                    queryBuilder.Append($", ?");
+                    queryBuilder.Append(separator + "?");
+                    separator = ", ";
                     parameters.Add(projectId);
                 }
                 queryBuilder.Append(")");
