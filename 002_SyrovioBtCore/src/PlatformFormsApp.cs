@@ -97,7 +97,11 @@ namespace Syrovio.Bt.Core
                         MessagingCenter.Send(new WaitForDisconnectingMessage(token), AppGoOfflineMessage);
 
                         MessagingCenter.Unsubscribe<DisconnectMessage>(this, DisconnectMessage.Name);
-                        MessagingCenter.Subscribe<DisconnectMessage>(this, DisconnectMessage.Name, m => Device.BeginInvokeOnMainThread(() => MessagingCenter.Send(this, AppGoOfflineMessage)));
+                        MessagingCenter.Subscribe<DisconnectMessage>(this, DisconnectMessage.Name, m => Device.BeginInvokeOnMainThread(() =>
+                        {
+                            if (!token.IsCancellationRequested)
+                                MessagingCenter.Send(this, AppGoOfflineMessage);
+                        }));
                     }
                     else
                     {
