@@ -36,6 +36,7 @@ namespace Syrovio.Bt.Core.ViewModels
         private string? _countDown;
         private ICommand? _checkForControllerPasswordCommand;
         private JoinNetwork? _joinNetwork;
+        private bool _countDownStarted;
 
         public AddControllerToNetworkViewModel(IBluetoothService bleService,
             IKnownControllersDataStore knownControllersDataStore, 
@@ -101,7 +102,7 @@ namespace Syrovio.Bt.Core.ViewModels
 
                     var isController = DeviceUtils.GetControllerType(device);
                     if (isController != ControllerTypes.Unknown &&
-                        ConnectedItem != null && ConnectedItem.Device.Id != device.Id)
+                        (ConnectedItem == null || ConnectedItem.Device.Id != device.Id))
                     {
                         ControllerDiscovered(device, isController);
                     }
@@ -201,43 +202,50 @@ namespace Syrovio.Bt.Core.ViewModels
         {
             if (DeviceInConnection != null && DeviceInConnection.Id == controllerConnectionStateMessage.BleController.Id)
             {
-                var parameterFactory = new ParameterFactory(controllerConnectionStateMessage.BleController.BleDevice);
-                _joinNetwork = parameterFactory.CreateJoinNetwork(ViewParameter.PANID, ViewParameter.ChannelId);
-
-                await _joinNetwork.SetAsync();
-
-                await Task.Delay(10000);
-
-                for (var i = 0; i < 10; i++)
-                {
-                    await _joinNetwork.GetAsync(forceUpdate: true);
-                    if (_joinNetwork.Result != JoiningNetworkNodeResult.NotJoined)
-                    { 
-                        //result found exit loop, everyhing else waiting for result is set
-                        break;
-                    }
-                    await Task.Delay(1000);
-                }
-
-                switch (_joinNetwork.Result)
-                {
-                    case JoiningNetworkNodeResult.NotJoined:
-                        //Report network not joined
-                        await UserDialogs.ShowErrorDialogAsync(AppResources.TimeExpiredForJoinNetwork);
-                        break;
-                    case JoiningNetworkNodeResult.Joined:
-                        await UserDialogs.ShowSuccessDialogAsync(AppResources.DeviceJoinedToNetwork);
-                        ViewParameter.OnClose?.Invoke(true);
-                        await Close();
-                        break;
-                    case JoiningNetworkNodeResult.Error:
-                        await UserDialogs.ShowErrorDialogAsync(AppResources.ErrorDuringJoiningTheNetwork);
-                        break;
-                    default:
-                        throw new ArgumentOutOfRangeException();
-                }
-
                 DeviceInConnection = null;
+                try
+                {
+                    var parameterFactory = new ParameterFactory(controllerConnectionStateMessage.BleController.BleDevice);
+                    _joinNetwork = parameterFactory.CreateJoinNetwork(ViewParameter.PANID, ViewParameter.ChannelId);
+
+                    await _joinNetwork.SetAsync();
+
+                    await Task.Delay(10000);
+
+                    for (var i = 0; i < 10; i++)
+                    {
+                        await _joinNetwork.GetAsync(forceUpdate: true);
+                        if (_joinNetwork.Result != JoiningNetworkNodeResult.NotJoined)
+                        { 
+                            //result found exit loop, everyhing else waiting for result is set
+                            break;
+                        }
+                        await Task.Delay(1000);
+                    }
+
+                    switch (_joinNetwork.Result)
+                    {
+                        case JoiningNetworkNodeResult.NotJoined:
+                            //Report network not joined
+                            await UserDialogs.ShowErrorDialogAsync(AppResources.TimeExpiredForJoinNetwork);
+                            break;
+                        case JoiningNetworkNodeResult.Joined:
+                            await UserDialogs.ShowSuccessDialogAsync(AppResources.DeviceJoinedToNetwork);
+                            ViewParameter.OnClose?.Invoke(true);
+                            await Close();
+                            break;
+                        case JoiningNetworkNodeResult.Error:
+                            await UserDialogs.ShowErrorDialogAsync(AppResources.ErrorDuringJoiningTheNetwork);
+                            break;
+                        default:
+                            throw new ArgumentOutOfRangeException();
+                    }
+                }
+                catch (Exception e)
+                {
+                    Logger.Current.Exception(nameof(OnGenericControllerConnectionStateChanged), e);
+                }
+
                 IsBusy = false;
             }
         }
@@ -385,6 +393,10 @@ namespace Syrovio.Bt.Core.ViewModels
 
         private async void StartCountDown()
         {
+            if (_countDownStarted)
+                return;
+            _countDownStarted = true;
+
             var finishTime = DateTime.Now;
             finishTime = finishTime.AddMinutes(3);
             var countDown = new CountDown(TimeSpan.FromTicks(finishTime.Ticks), CountDownTicker, CountDownElapsed);
