@@ -212,7 +212,7 @@ namespace Syrovio.Bt.Core.ViewModels.DiscoveryControllers
         {
             try
             {
-                var deviceViewModel = Controllers.First(controllerVm => controllerVm.Device.Id == bleController.Id);
+                var deviceViewModel = Controllers.FirstOrDefault(controllerVm => controllerVm.Device.Id == bleController.Id);
 
                 if (deviceViewModel != null)
                 {
@@ -549,7 +549,12 @@ namespace Syrovio.Bt.Core.ViewModels.DiscoveryControllers
 
                 if (deviceViewModel == null)
                 {
-                    AddOrUpdateDevicePositionOnList(await CreateControllerVmFromDeviceAsync(device));
+                    var newDeviceViewModel = await CreateControllerVmFromDeviceAsync(device);
+                    if (Controllers.Any(d => d.Device.Id == device.Id))
+                    {
+                        return;
+                    }
+                    AddOrUpdateDevicePositionOnList(newDeviceViewModel);
                     await RaisePropertyChanged(() => NoControllersAvailable);
                 }
                 else
