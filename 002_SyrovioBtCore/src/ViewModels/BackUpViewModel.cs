@@ -107,7 +107,7 @@ namespace Syrovio.Bt.Core.ViewModels
 
 
                 UserDialogs.ShowLoading(AppResources.PleaseWait);
-                await _shareService.ShareDbAsync(FileName!, Password!);
+                await _shareService.ShareDbAsync(FileName!, IsEncryptActive ? Password! : string.Empty);
 
                 UserDialogs.HideLoading();
 
