@@ -463,6 +463,7 @@ namespace Syrovio.Bt.Core.ViewModels
             catch (Exception ex)
             {
                 Track.TrackWarning(ex, GetType().Name, nameof(LoadDeviceCommissioningsAsync));
+                await UserDialogs.ShowErrorDialogAsync(ex.Message);
                 return new List<Models.App.Commissioning>();
             }
         }

@@ -91,7 +91,7 @@ namespace Syrovio.Bt.Core.ViewModels.Commissioning
                     break;
                 case PeriodType.Day:
                     Filter.From = Filter.MinimumDate;
-                    Filter.To = Filter.From.Value.Date.AddDays(1).AddSeconds(-1);
+                    Filter.To = Filter.From?.Date.AddDays(1).AddSeconds(-1);
                     break;
                 case PeriodType.Period:
                     Filter.From = Filter.MinimumDate;
