@@ -432,6 +432,8 @@ namespace Syrovio.Bt.Core.ViewModels.Common
 
             UpdateToolBarItems();
             await RaisePropertyChanged(nameof(ShowSearchBar));
+            await RaisePropertyChanged(nameof(NoItemsAvailableText));
+            await RaisePropertyChanged(nameof(NoItemsAvailable));
         }
 
         protected async Task SendSelectedItems()
