@@ -1716,7 +1716,7 @@ namespace Syrovio.Bt.Core.ViewModels.ConfigurationPage
             catch (Exception ex)
             {
                 ex.TrackWarning(GetType().Name, "StopPirTestAsync");
-                await UserDialogs.ShowErrorDialogAsync("StopPirTestAsync");
+                await UserDialogs.ShowErrorDialogAsync(ex.Message);
             }
         }
 
