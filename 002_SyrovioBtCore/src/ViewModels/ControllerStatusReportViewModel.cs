@@ -589,6 +589,7 @@ namespace Syrovio.Bt.Core.ViewModels
 			catch (Exception e)
 			{
 				Track.TrackWarning(e, nameof(ControllerStatusReportViewModel), nameof(LoadDeviceCommissionings));
+				await UserDialogs.ShowErrorDialogAsync(e.Message);
 				return new List<Models.App.Commissioning>();
 			}
 		}
