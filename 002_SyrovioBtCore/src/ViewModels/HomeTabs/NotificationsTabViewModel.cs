@@ -445,11 +445,19 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
             {
                 foreach (var error in _controllerErrorService.Errors)
                 {
-                    AddErrorInList(error);
+                    try
+                    {
+                        AddErrorInList(error);
+                    }
+                    catch (Exception ex)
+                    {
+                        Track.TrackWarning(ex, nameof(NotificationsTabViewModel), nameof(LoadErrors));
+                    }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Track.TrackWarning(ex, nameof(NotificationsTabViewModel), nameof(LoadErrors));
             }
         }
 
