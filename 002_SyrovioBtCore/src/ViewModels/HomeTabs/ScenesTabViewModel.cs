@@ -29,6 +29,7 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
         private readonly ISceneDataStore _sceneDataStore;
         private readonly ISceneGroupcastDataStore _sceneGroupcastDataStore;
 
+        private readonly System.Threading.SemaphoreSlim _refreshLock = new System.Threading.SemaphoreSlim(1, 1);
         private bool _isSceneListRefreshing;
         private System.Threading.Timer _sceneIdTimer;
 
@@ -357,11 +358,12 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
 
         private async Task RefreshSceneGroupcastAsync(bool forceRead = false)
         {
-            SceneGroupcastList.Clear();
+            await _refreshLock.WaitAsync();
             IsBusy = true;
 
             try
             {
+                SceneGroupcastList.Clear();
                 switch (CurrentDeviceState)
                 {
                     case ControllerState.Demo:
@@ -392,16 +394,18 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
             finally
             {
                 IsBusy = false;
+                _refreshLock.Release();
             }
         }
 
         private async Task RefreshSceneListBroadcastAsync(bool forceRead = false)
         {
-            SceneList.Clear();
+            await _refreshLock.WaitAsync();
             IsBusy = true;
 
             try
             {
+                SceneList.Clear();
                 switch (CurrentDeviceState)
                 {
                     case ControllerState.Demo:
@@ -428,6 +432,7 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
             finally
             {
                 IsBusy = false;
+                _refreshLock.Release();
             }
         }
 
@@ -562,8 +567,8 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
                 {
                     return;
                 }
-                DeleteScene(sceneViewModel);
                 await _sceneDataStore.RemoveAsync(sceneViewModel.Scene);
+                DeleteScene(sceneViewModel);
             }
             catch (Exception exp)
             {
@@ -580,8 +585,8 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
                 {
                     return;
                 }
-                DeleteSceneGroupcast(sceneViewModel);
                 await _sceneGroupcastDataStore.RemoveAsync(sceneViewModel.Scene);
+                DeleteSceneGroupcast(sceneViewModel);
             }
             catch (Exception exp)
             {
@@ -598,8 +603,8 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
                 {
                     return;
                 }
-                DeleteScene(sceneViewModel);
                 await ActiveController.ControllerInfo.ControllerScenes.DeleteScene(sceneViewModel.Scene.Index);
+                DeleteScene(sceneViewModel);
             }
             catch (Exception exp)
             {
@@ -616,8 +621,8 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
                 {
                     return;
                 }
-                DeleteSceneGroupcast(sceneViewModel);
                 await ActiveController.ControllerInfo.ControllerScenesGroupcast.DeleteScene(sceneViewModel.Scene.Index);
+                DeleteSceneGroupcast(sceneViewModel);
                 await RefreshSceneGroupcastAsync();
             }
             catch (Exception exp)
@@ -866,7 +871,7 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
                 {
                     Scene nameInUse = controllerScene ? ActiveController?.ControllerInfo.ControllerScenes.ControllerScenesList.FirstOrDefault(s => s.Value.Name == config.Text).Value : await _sceneDataStore.GetSceneByName(sceneViewModel.Scene.ControllerId, config.Text);
 
-                    if (nameInUse == null)
+                    if (nameInUse == null || config.Text == sceneViewModel.Name)
                     {
                         sceneViewModel.Name = config.Text;
                         hasRenameSucceeded = true;
@@ -911,7 +916,7 @@ namespace Syrovio.Bt.Core.ViewModels.HomeTabs
                 {
                     SceneGroupcast nameInUse = controllerScene ? ActiveController?.ControllerInfo.ControllerScenesGroupcast.ControllerScenesList.FirstOrDefault(s => s.Value.Name == config.Text).Value : await _sceneGroupcastDataStore.GetSceneByName(sceneViewModel.Scene.ControllerId, config.Text);
 
-                    if (nameInUse == null)
+                    if (nameInUse == null || config.Text == sceneViewModel.Name)
                     {
                         sceneViewModel.Name = config.Text;
                         hasRenameSucceeded = true;
