@@ -83,7 +83,14 @@ namespace Syrovio.Bt.Core.ViewModels
 
         private async void ClickZigbeeControllerAction(ListItemViewModel listItemViewModel)
         {
+            try
+            {
                 await ((NetworkDeviceViewModel)listItemViewModel).ZigBeeController.LoadPeripheralsAsync();
+            }
+            catch (Exception ex)
+            {
+                UserDialogs.Alert(ex.Message);
+            }
         }
 
         private void SelectZigbeeControllerAction(ListItemViewModel listItemViewModel)
