@@ -81,14 +81,15 @@ namespace Syrovio.Bt.Core.ViewModels
             switch (_sortby)
             {
                 case SortBy.Name:
-                    global::Syrovio.Bt.Core.Utils.Utils.Sort(Projects, p => p.Name, false);
+                    global::Syrovio.Bt.Core.Utils.Utils.Sort(_projects, p => p.Name, false);
                     break;
                 case SortBy.Time:
-                    global::Syrovio.Bt.Core.Utils.Utils.Sort(Projects, p => p.Project.CreationDate, false);
+                    global::Syrovio.Bt.Core.Utils.Utils.Sort(_projects, p => p.Project.CreationDate, false);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
+            RaisePropertyChanged("Projects");
             RaisePropertyChanged("SortIcon");
         }
 
