@@ -53,7 +53,7 @@ namespace Syrovio.Bt.Core.ViewModels.Troubleshooting.NoDALIDetected
                     }
                     break;
                 default:
-                    throw new ArgumentOutOfRangeException();
+                    break;
             }
         }
 
