@@ -243,6 +243,8 @@ namespace Syrovio.Bt.Core.ViewModels
 			{
 				Track.TrackError(ex, nameof(UpdateFirmwareViewModel), nameof(StartFirmwareUpdate));
 				ResultMessage = AppResources.FwTransmissionError;
+				FinishedUpdatingImageSrc = "error.png";
+				ViewStates = UpdateViewStates.FinishedUpdating;
 			}
 			finally
 			{
@@ -271,6 +273,8 @@ namespace Syrovio.Bt.Core.ViewModels
 				Console.WriteLine(ex);
 				Track.TrackError(ex, nameof(UpdateFirmwareViewModel), nameof(StartBtModFirmwareUpdate));
 				ResultMessage = AppResources.FwTransmissionError;
+				FinishedUpdatingImageSrc = "error.png";
+				ViewStates = UpdateViewStates.FinishedUpdating;
 			}
 		}
 
