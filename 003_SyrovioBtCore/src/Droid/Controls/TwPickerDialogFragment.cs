@@ -72,7 +72,7 @@ namespace Syrovio.Bt.Core.Droid.Controls
             this.TwPicker.SetDisplayedValues(values.ToArray());
             if (this._twValue > this.TwPicker.MaxValue * this._step + this._minValue)
             {
-                this._twValue = this.TwPicker.Value * this._step + this._minValue;
+                this._twValue = this.TwPicker.MaxValue * this._step + this._minValue;
             }
 
             this.TwPicker.Value = (this._twValue - this._minValue) / this._step;
