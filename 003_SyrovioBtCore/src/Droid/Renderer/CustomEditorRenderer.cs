@@ -34,7 +34,8 @@ namespace Syrovio.Bt.Core.Droid.Renderer
 
             if (Control != null)
             {
-                _originalBackground = Control.Background;
+                if (_originalBackground == null)
+                    _originalBackground = Control.Background;
                 Control.TextAlignment = Android.Views.TextAlignment.ViewEnd;
                 Control.Gravity = GravityFlags.Right;
             }
