@@ -46,17 +46,22 @@ namespace Syrovio.Bt.Core.Droid.Services
             };
 
             // The cursor is closed in finally, so it is released whether the query returns a row,
-            // returns none or throws. A null cursor or an empty result gives null.
+            // returns none or throws. A null cursor, an empty result, a missing column or a query
+            // the provider rejects gives null.
             try
             {
                 cursor = context.ContentResolver.Query(uri, projection, selection, selectionArgs, null);
                 if (cursor != null && cursor.MoveToFirst())
                 {
-                    // If the provider left the requested column out, GetColumnIndexOrThrow throws,
-                    // and the exception reaches the caller after the cursor has been closed.
                     var index = cursor.GetColumnIndexOrThrow(column);
                     return cursor.GetString(index);
                 }
+            }
+            catch (Java.Lang.IllegalArgumentException)
+            {
+            }
+            catch (Android.Database.Sqlite.SQLiteException)
+            {
             }
             finally
             {
