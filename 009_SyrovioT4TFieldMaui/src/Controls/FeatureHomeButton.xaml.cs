@@ -100,9 +100,9 @@ public partial class FeatureHomeButton : ContentView
         }
     });
 
-    public bool LockType
+    public ProtectionLock LockType
     {
-        get => (bool)GetValue(LockTypeProperty);
+        get => (ProtectionLock)GetValue(LockTypeProperty);
         set => SetValue(LockTypeProperty, value);
     }
 
