@@ -292,7 +292,7 @@ namespace Syrovio.T4TField.Maui.Utils
             }
             catch (Exception)
             {
-                throw new Exception();
+                throw;
             }
         }
 
