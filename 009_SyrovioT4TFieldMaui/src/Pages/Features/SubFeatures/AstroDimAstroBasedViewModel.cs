@@ -521,7 +521,10 @@ namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures
                 }
                 OnPropertyChanged(nameof(ScheduleTime));
             }
-            catch { }
+            catch (System.Exception ex)
+            {
+                Logger.Exception("AstroDim CalculateSchedulerValues", ex);
+            }
             lockLocationChange = false;
         }
 
