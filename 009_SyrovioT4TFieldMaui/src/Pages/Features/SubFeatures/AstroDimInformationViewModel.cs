@@ -297,6 +297,7 @@ namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures
                         WeakReferenceMessenger.Default.Send(new SelectedAstroLocationEvent(location));
                     }
                     locationSelected = location;
+                    OnPropertyChanged(nameof(LocationSelected));
                     UpdateLocationInfo();
                 }
             }
