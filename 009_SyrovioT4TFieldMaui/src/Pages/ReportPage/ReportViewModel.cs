@@ -144,7 +144,10 @@ namespace Syrovio.T4TField.Maui.Pages.ReportPage
                         return;
                     }
 
-                    Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Uri(url));
+                    if (Uri.TryCreate(url, UriKind.Absolute, out var uri))
+                        Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(uri);
+                    else
+                        _userDialogs.AlertAsync(AppResources.ErrorNoData).GetAwaiter();
                 }
                 else
                 {
@@ -174,20 +177,22 @@ namespace Syrovio.T4TField.Maui.Pages.ReportPage
                         {
                             string fileName = FilePickerProd.FileName;
 
-                            Stream stream = await FilePickerProd.OpenReadAsync();
                             MemoryStream FilePickerStream = new MemoryStream();
-                            stream.CopyTo(FilePickerStream);
+                            using (Stream stream = await FilePickerProd.OpenReadAsync())
+                                stream.CopyTo(FilePickerStream);
 
                             await Task.Factory.StartNew(() =>
                             {
                                 _reportFromFilePicker = ReportFromXmlUtils.Instance.GetReportFromFilePicker(FilePickerStream, fileName).Result;
+                                FilePickerStream.Dispose();
                                 ReportFlatList = ReportFromXmlUtils.Instance.GetFlatReport(_reportFromFilePicker);
                             });                        
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        throw new Exception();
+                        Logger.Exception(nameof(OnOpenOstrurFilePicker), ex);
+                        _userDialogs.Alert(AppResources.ErrorNoData);
                     }
                 }
                 else
