@@ -86,7 +86,7 @@ namespace Syrovio.T4TField.Maui.Pages.Features.SubFeatures
             }
             if (!_tuningFactorFeature.Info.IsEnabled)
             {
-                if (!IsMasterPasswordProtected || _operatingCurrentFeature.OperatingCurrent != 0)
+                if (_operatingCurrentFeature.OperatingCurrent != 0)
                 {
                     IsEnabled = true;
                 }
