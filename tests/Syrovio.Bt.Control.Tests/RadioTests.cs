@@ -56,6 +56,8 @@ namespace Syrovio.Bt.Control.Tests
             try
             {
                 Assert.Contains("+++ User password +++", ScanAndConnect("DaliEcoBt,Office,1234", "Office"));
+                // its row shows it not connected, without the connected image
+                Assert.Contains("| Office | DALI Eco BT | File: notconnected.png |", _program.Screen);
                 Assert.Contains("Wrong password", _program.Type("1 abcd"));
                 _program.Type("1 1234");
 
