@@ -105,6 +105,8 @@ namespace Syrovio.Bt.Control.Tests
             Assert.Single(scenes.SceneGroupcastList, scene => scene.Name == "Evening");
             _program.Type(_program.Item("tap: Evening"));
             Assert.Equal(50, ReadLightLevel());
+            // renamed to the name it has: no warning that the name is taken
+            Assert.DoesNotContain("Scene with the same name exists", _program.Type(_program.Item("tap: File: more.png"), "2", "1 Evening"));
         }
 
         [Fact]
