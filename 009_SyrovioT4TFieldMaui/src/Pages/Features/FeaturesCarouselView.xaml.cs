@@ -56,19 +56,8 @@ public partial class FeaturesCarouselView: SelectableView
         base.OnBindingContextChanged();
     }
 
-    private int IndexOfAstroView()
-    {
-        var index = 0;
-        foreach (var item in FeaturesCarousel.ItemsSource)
-        {
-            if (item is AstroDimAstroBasedView)
-            {
-                return index;
-            }
-            index++;
-        }
-        return -1;
-    }
+    private int IndexOfAstroView() =>
+        FeaturesCarousel.ItemsSource.Cast<object>().ToList().FindIndex(item => item is AstroDimAstroBasedView);
 
     private void OnChidAddedd()
     {
