@@ -1,8 +1,0 @@
-namespace Syrovio.Xamarin.Core.ViewModels.Troubleshooting.NoDALIDetected
-{
-    public enum TryDimmingStepPhases
-    {
-        AskingLightControl,
-        AskingToMuteError
-    }
-}
