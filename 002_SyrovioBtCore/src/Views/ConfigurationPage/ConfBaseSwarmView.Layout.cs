@@ -31,12 +31,12 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             swarmEnabledParameter.SetValue(GroupContentCellView.NameProperty, AppResources.SwarmEnable);
             swarmEnabledParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "SwarmEnabled.IsModified");
             swarmEnabledParameter.SetValue(GroupContentCellView.DescriptionProperty, AppResources.SwarmEnableDescription);
-            var stackLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var swarmEnabledValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var SwarmSwitch = new Switch();
             SwarmSwitch.SetBinding(Switch.IsToggledProperty, "SwarmEnabled.Value");
             SwarmSwitch.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReadOnly", converter: boolInvertConverter));
-            stackLayout.Children.Add(SwarmSwitch);
-            swarmEnabledParameter.ParameterView = stackLayout;
+            swarmEnabledValueView.Children.Add(SwarmSwitch);
+            swarmEnabledParameter.ParameterView = swarmEnabledValueView;
             swarmCellView.Children.Add(swarmEnabledParameter);
 
             var swarmParametersView = new StackLayout();
@@ -49,13 +49,13 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             swarmAreaParameter.SetValue(GroupContentCellView.NameProperty, AppResources.SwarmArea);
             swarmAreaParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "SwarmArea.IsModified");
             swarmAreaParameter.SetValue(GroupContentCellView.DescriptionProperty, AppResources.SwarmAreaDescription);
-            var stackLayout1 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var swarmAreaValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var SwarmAreaPicker = new BindablePicker();
             SwarmAreaPicker.SetBinding(BindablePicker.ItemsSourceProperty, "BaseSwarmVM.SwarmAreaList");
             SwarmAreaPicker.WidthRequest = 60.0;
             SwarmAreaPicker.SetBinding(BindablePicker.SelectedItemProperty, "SwarmArea.Value");
-            stackLayout1.Children.Add(SwarmAreaPicker);
-            swarmAreaParameter.ParameterView = stackLayout1;
+            swarmAreaValueView.Children.Add(SwarmAreaPicker);
+            swarmAreaParameter.ParameterView = swarmAreaValueView;
             swarmParametersView.Children.Add(swarmAreaParameter);
 
             // Swarm room
@@ -63,13 +63,13 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             swarmRoomParameter.SetValue(GroupContentCellView.NameProperty, AppResources.SwarmRoom);
             swarmRoomParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "SwarmRoom.IsModified");
             swarmRoomParameter.SetValue(GroupContentCellView.DescriptionProperty, AppResources.SwarmRoomDescription);
-            var stackLayout2 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var swarmRoomValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var SwarmRoomPicker = new BindablePicker();
             SwarmRoomPicker.SetBinding(BindablePicker.ItemsSourceProperty, "BaseSwarmVM.SwarmRoomList");
             SwarmRoomPicker.WidthRequest = 60.0;
             SwarmRoomPicker.SetBinding(BindablePicker.SelectedItemProperty, "SwarmRoom.Value");
-            stackLayout2.Children.Add(SwarmRoomPicker);
-            swarmRoomParameter.ParameterView = stackLayout2;
+            swarmRoomValueView.Children.Add(SwarmRoomPicker);
+            swarmRoomParameter.ParameterView = swarmRoomValueView;
             swarmParametersView.Children.Add(swarmRoomParameter);
 
             // Swarm zone
@@ -77,13 +77,13 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             swarmZoneParameter.SetValue(GroupContentCellView.NameProperty, AppResources.SwarmZone);
             swarmZoneParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "SwarmZone.IsModified");
             swarmZoneParameter.SetValue(GroupContentCellView.DescriptionProperty, AppResources.SwarmZoneDescription);
-            var stackLayout3 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var swarmZoneValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var SwarmZonePicker = new BindablePicker();
             SwarmZonePicker.SetBinding(BindablePicker.ItemsSourceProperty, "BaseSwarmVM.SwarmZoneList");
             SwarmZonePicker.WidthRequest = 60.0;
             SwarmZonePicker.SetBinding(BindablePicker.SelectedItemProperty, "SwarmZone.Value");
-            stackLayout3.Children.Add(SwarmZonePicker);
-            swarmZoneParameter.ParameterView = stackLayout3;
+            swarmZoneValueView.Children.Add(SwarmZonePicker);
+            swarmZoneParameter.ParameterView = swarmZoneValueView;
             swarmParametersView.Children.Add(swarmZoneParameter);
 
             // Swarm trigger zones
@@ -91,12 +91,12 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             swarmTriggerZonesParameter.SetValue(GroupContentCellView.NameProperty, AppResources.SwarmTriggerZones);
             swarmTriggerZonesParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "SwarmTriggerZones.IsModified");
             swarmTriggerZonesParameter.SetValue(GroupContentCellView.DescriptionProperty, AppResources.SwarmTriggerZonesDescription);
-            var stackLayout4 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var swarmTriggerZonesValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var SwarmTriggerZonesButton = new Button();
             SwarmTriggerZonesButton.Text = AppResources.Configure;
             SwarmTriggerZonesButton.SetBinding(Button.CommandProperty, "OpenSwarmTriggerZoneConfiguratorCommand");
-            stackLayout4.Children.Add(SwarmTriggerZonesButton);
-            swarmTriggerZonesParameter.ParameterView = stackLayout4;
+            swarmTriggerZonesValueView.Children.Add(SwarmTriggerZonesButton);
+            swarmTriggerZonesParameter.ParameterView = swarmTriggerZonesValueView;
             swarmParametersView.Children.Add(swarmTriggerZonesParameter);
 
             // Swarm motion detector command
@@ -104,14 +104,14 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             swarmMdCmdParameter.SetValue(GroupContentCellView.NameProperty, AppResources.SwarmMDcmd);
             swarmMdCmdParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "SwarmMdCmd.IsModified");
             swarmMdCmdParameter.SetValue(GroupContentCellView.DescriptionProperty, AppResources.SwarmMDcmdDescription);
-            var stackLayout5 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var swarmMdCmdValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var SwarmMdCmdPicker = new BindablePicker();
             SwarmMdCmdPicker.SetBinding(BindablePicker.ItemsSourceProperty, "BaseSwarmVM.SwarmMdCmdList");
             SwarmMdCmdPicker.WidthRequest = 120.0;
             SwarmMdCmdPicker.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReadOnly", converter: boolInvertConverter));
             SwarmMdCmdPicker.SetBinding(BindablePicker.SelectedItemProperty, "SwarmMdCmd.Value");
-            stackLayout5.Children.Add(SwarmMdCmdPicker);
-            swarmMdCmdParameter.ParameterView = stackLayout5;
+            swarmMdCmdValueView.Children.Add(SwarmMdCmdPicker);
+            swarmMdCmdParameter.ParameterView = swarmMdCmdValueView;
             swarmParametersView.Children.Add(swarmMdCmdParameter);
 
             // Swarm central on command
@@ -119,14 +119,14 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             swarmCentralOnCmdParameter.SetValue(GroupContentCellView.NameProperty, AppResources.SwarmCentralOnCmd);
             swarmCentralOnCmdParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "SwarmCentralOnCmd.IsModified");
             swarmCentralOnCmdParameter.SetValue(GroupContentCellView.DescriptionProperty, AppResources.SwarmCentralOnCmdDescription);
-            var stackLayout6 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var swarmCentralOnCmdValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var SwarmCentralOnCmdPicker = new BindablePicker();
             SwarmCentralOnCmdPicker.SetBinding(BindablePicker.ItemsSourceProperty, "BaseSwarmVM.SwarmCentralOnCmdList");
             SwarmCentralOnCmdPicker.WidthRequest = 120.0;
             SwarmCentralOnCmdPicker.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReadOnly", converter: boolInvertConverter));
             SwarmCentralOnCmdPicker.SetBinding(BindablePicker.SelectedItemProperty, "SwarmCentralOnCmd.Value");
-            stackLayout6.Children.Add(SwarmCentralOnCmdPicker);
-            swarmCentralOnCmdParameter.ParameterView = stackLayout6;
+            swarmCentralOnCmdValueView.Children.Add(SwarmCentralOnCmdPicker);
+            swarmCentralOnCmdParameter.ParameterView = swarmCentralOnCmdValueView;
             swarmParametersView.Children.Add(swarmCentralOnCmdParameter);
 
             // Swarm central off command
@@ -134,14 +134,14 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             swarmCentralOffCmdParameter.SetValue(GroupContentCellView.NameProperty, AppResources.SwarmCentralOffCmd);
             swarmCentralOffCmdParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "SwarmCentralOffCmd.IsModified");
             swarmCentralOffCmdParameter.SetValue(GroupContentCellView.DescriptionProperty, AppResources.SwarmCentralOffCmdDescription);
-            var stackLayout7 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var swarmCentralOffCmdValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var SwarmCentralOffCmdPicker = new BindablePicker();
             SwarmCentralOffCmdPicker.SetBinding(BindablePicker.ItemsSourceProperty, "BaseSwarmVM.SwarmCentralOffCmdList");
             SwarmCentralOffCmdPicker.WidthRequest = 120.0;
             SwarmCentralOffCmdPicker.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReadOnly", converter: boolInvertConverter));
             SwarmCentralOffCmdPicker.SetBinding(BindablePicker.SelectedItemProperty, "SwarmCentralOffCmd.Value");
-            stackLayout7.Children.Add(SwarmCentralOffCmdPicker);
-            swarmCentralOffCmdParameter.ParameterView = stackLayout7;
+            swarmCentralOffCmdValueView.Children.Add(SwarmCentralOffCmdPicker);
+            swarmCentralOffCmdParameter.ParameterView = swarmCentralOffCmdValueView;
             swarmParametersView.Children.Add(swarmCentralOffCmdParameter);
 
             // Swarm repeat message
@@ -149,12 +149,12 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             swarmRepeatMessageParameter.SetValue(GroupContentCellView.NameProperty, AppResources.SwarmRepeatMessage);
             swarmRepeatMessageParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "SwarmRepeatMessage.IsModified");
             swarmRepeatMessageParameter.SetValue(GroupContentCellView.DescriptionProperty, AppResources.SwarmRepeatMessageDescription);
-            var stackLayout8 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var swarmRepeatMessageValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var SwarmRepeatMessageSwitch = new Switch();
             SwarmRepeatMessageSwitch.SetBinding(Switch.IsToggledProperty, "SwarmRepeatMessage.Value");
             SwarmRepeatMessageSwitch.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReadOnly", converter: boolInvertConverter));
-            stackLayout8.Children.Add(SwarmRepeatMessageSwitch);
-            swarmRepeatMessageParameter.ParameterView = stackLayout8;
+            swarmRepeatMessageValueView.Children.Add(SwarmRepeatMessageSwitch);
+            swarmRepeatMessageParameter.ParameterView = swarmRepeatMessageValueView;
             swarmParametersView.Children.Add(swarmRepeatMessageParameter);
 
             // Swarm RTC sync
@@ -163,54 +163,54 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             swarmRtcSyncParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "SwarmRtcSync.IsModified");
             swarmRtcSyncParameter.SetValue(GroupContentCellView.DescriptionProperty, AppResources.SwarmRtcSyncDescription);
             swarmRtcSyncParameter.SetBinding(VisualElement.IsVisibleProperty, "IsSwarmRtcSyncEnabled");
-            var stackLayout9 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var swarmRtcSyncValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var SwarmRtcSyncSwitch = new Switch();
             SwarmRtcSyncSwitch.SetBinding(Switch.IsToggledProperty, "SwarmRtcSync.Value");
             SwarmRtcSyncSwitch.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReadOnly", converter: boolInvertConverter));
-            stackLayout9.Children.Add(SwarmRtcSyncSwitch);
-            swarmRtcSyncParameter.ParameterView = stackLayout9;
+            swarmRtcSyncValueView.Children.Add(SwarmRtcSyncSwitch);
+            swarmRtcSyncParameter.ParameterView = swarmRtcSyncValueView;
             swarmParametersView.Children.Add(swarmRtcSyncParameter);
 
             // Separator
-            var boxView = new BoxView();
-            boxView.Margin = new Thickness(5, 10, 5, 0);
-            boxView.HeightRequest = 1.0;
-            boxView.HorizontalOptions = LayoutOptions.FillAndExpand;
-            boxView.BackgroundColor = Styles.LvTvLineSeparatorColor;
-            swarmParametersView.Children.Add(boxView);
+            var separator = new BoxView();
+            separator.Margin = new Thickness(5, 10, 5, 0);
+            separator.HeightRequest = 1.0;
+            separator.HorizontalOptions = LayoutOptions.FillAndExpand;
+            separator.BackgroundColor = Styles.LvTvLineSeparatorColor;
+            swarmParametersView.Children.Add(separator);
 
-            var label = new Label();
-            label.Margin = new Thickness(10, 5, 10, 5);
-            label.SetBinding(Label.TextProperty, "SwarmWarningParameter");
-            swarmParametersView.Children.Add(label);
+            var swarmWarningLabel = new Label();
+            swarmWarningLabel.Margin = new Thickness(10, 5, 10, 5);
+            swarmWarningLabel.SetBinding(Label.TextProperty, "SwarmWarningParameter");
+            swarmParametersView.Children.Add(swarmWarningLabel);
 
             // Switch-off delay
             var switchOffDelayParameter = new GroupContentCellView();
             switchOffDelayParameter.SetValue(GroupContentCellView.NameProperty, AppResources.SwitchOffDelay);
             switchOffDelayParameter.SetBinding(GroupContentCellView.DescriptionProperty, "SwitchOffDelayDescription");
             switchOffDelayParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "SwitchOffDelayValue.IsModified");
-            var stackLayout11 = new StackLayout();
-            var stackLayout10 = new StackLayout { Orientation = StackOrientation.Horizontal };
-            stackLayout10.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsTestMode", converter: boolInvertConverter));
+            var switchOffDelayValueView = new StackLayout();
+            var switchOffDelayEditView = new StackLayout { Orientation = StackOrientation.Horizontal };
+            switchOffDelayEditView.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsTestMode", converter: boolInvertConverter));
             var SwitchOffDelayEntry = new TimePickerEntry();
             SwitchOffDelayEntry.SetValue(global::Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.MinValueInSecondsProperty, 0);
             SwitchOffDelayEntry.SetBinding(global::Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.WithInfinityProperty, "IsInfiniteAllowedInDelayTime");
             SwitchOffDelayEntry.SetBinding(global::Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.ValueProperty, new Binding("SwitchOffDelayValue.Value", converter: pirToTimeSpanConverter));
             SwitchOffDelayEntry.SetValue(Entry.TextColorProperty, Styles.SecondaryDarkTextColor);
             SwitchOffDelayEntry.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReadOnly", converter: boolInvertConverter));
-            stackLayout10.Children.Add(SwitchOffDelayEntry);
+            switchOffDelayEditView.Children.Add(SwitchOffDelayEntry);
             var SwitchOffDelayLabel = new Label();
             SwitchOffDelayLabel.SetBinding(VisualElement.IsVisibleProperty, "IsReadOnly");
             SwitchOffDelayLabel.SetBinding(Label.TextProperty, new Binding("SwitchOffDelayValue.Value", converter: timeToStringConverter));
             SwitchOffDelayLabel.TextColor = Styles.SecondaryDarkTextColor;
-            stackLayout10.Children.Add(SwitchOffDelayLabel);
-            stackLayout11.Children.Add(stackLayout10);
-            var label1 = new Label();
-            label1.Text = AppResources.TestMode;
-            label1.TextColor = Styles.SecondaryDarkTextColor;
-            label1.SetBinding(VisualElement.IsVisibleProperty, "IsTestMode");
-            stackLayout11.Children.Add(label1);
-            switchOffDelayParameter.ParameterView = stackLayout11;
+            switchOffDelayEditView.Children.Add(SwitchOffDelayLabel);
+            switchOffDelayValueView.Children.Add(switchOffDelayEditView);
+            var testModeLabel = new Label();
+            testModeLabel.Text = AppResources.TestMode;
+            testModeLabel.TextColor = Styles.SecondaryDarkTextColor;
+            testModeLabel.SetBinding(VisualElement.IsVisibleProperty, "IsTestMode");
+            switchOffDelayValueView.Children.Add(testModeLabel);
+            switchOffDelayParameter.ParameterView = switchOffDelayValueView;
             swarmParametersView.Children.Add(switchOffDelayParameter);
 
             // Activate standby level
@@ -218,17 +218,17 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             activateStandbyLevelParameter.SetValue(GroupContentCellView.NameProperty, AppResources.ActivateStandbyLevel);
             activateStandbyLevelParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "ActivateStandbyLevel.IsModified");
             activateStandbyLevelParameter.SetBinding(GroupContentCellView.DescriptionProperty, "ActivateStandbyLevelDescription");
-            var stackLayout12 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var activateStandbyLevelValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var StandbyLevelSwitch = new Switch();
             StandbyLevelSwitch.SetBinding(Switch.IsToggledProperty, "ActivateStandbyLevel.Value");
             StandbyLevelSwitch.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReadOnly", converter: boolInvertConverter));
-            stackLayout12.Children.Add(StandbyLevelSwitch);
-            var label2 = new Label();
-            label2.SetBinding(VisualElement.IsVisibleProperty, "IsReadOnly");
-            label2.SetBinding(Label.TextProperty, new Binding("ActivateStandbyLevel.Value", converter: boolToStringConverter));
-            label2.TextColor = Styles.SecondaryDarkTextColor;
-            stackLayout12.Children.Add(label2);
-            activateStandbyLevelParameter.ParameterView = stackLayout12;
+            activateStandbyLevelValueView.Children.Add(StandbyLevelSwitch);
+            var activateStandbyLevelLabel = new Label();
+            activateStandbyLevelLabel.SetBinding(VisualElement.IsVisibleProperty, "IsReadOnly");
+            activateStandbyLevelLabel.SetBinding(Label.TextProperty, new Binding("ActivateStandbyLevel.Value", converter: boolToStringConverter));
+            activateStandbyLevelLabel.TextColor = Styles.SecondaryDarkTextColor;
+            activateStandbyLevelValueView.Children.Add(activateStandbyLevelLabel);
+            activateStandbyLevelParameter.ParameterView = activateStandbyLevelValueView;
             swarmParametersView.Children.Add(activateStandbyLevelParameter);
 
             var standbyLevelView = new StackLayout();
@@ -241,59 +241,59 @@ namespace Syrovio.Bt.Core.Views.ConfigurationPage {
             standbyLevelParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "IsStandbyLevelGroupModified");
             standbyLevelParameter.SetBinding(VisualElement.IsVisibleProperty, "IsDimController");
             standbyLevelParameter.SetBinding(GroupContentCellView.DescriptionProperty, "StandbyLevelDescription");
-            var stackLayout13 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var standbyLevelValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var StandbyLevelPicker = new PercentPicker();
             StandbyLevelPicker.SetValue(PercentPicker.MinValueProperty, 0);
             StandbyLevelPicker.SetValue(PercentPicker.MaxValueProperty, 100);
             StandbyLevelPicker.SetBinding(PercentPicker.PercentProperty, "StandbyLevelBroadcastOrGroup1.Value");
             StandbyLevelPicker.SetBinding(VisualElement.IsVisibleProperty, new Binding("StandbyLevelGroupConfigurationProperty.IsExpertSettingsEnabled", converter: boolInvertConverter));
             StandbyLevelPicker.SetValue(Entry.TextColorProperty, Styles.SecondaryDarkTextColor);
-            stackLayout13.Children.Add(StandbyLevelPicker);
+            standbyLevelValueView.Children.Add(StandbyLevelPicker);
             var MoreStandbySettingsButton = new Button();
             MoreStandbySettingsButton.Text = ">";
             MoreStandbySettingsButton.FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Button));
             MoreStandbySettingsButton.SetBinding(VisualElement.IsVisibleProperty, "StandbyLevelGroupConfigurationProperty.IsExpertSettingsEnabled");
             MoreStandbySettingsButton.SetBinding(Button.CommandProperty, "LaunchExpertSettingsCommand");
             MoreStandbySettingsButton.CommandParameter = "StandbyLevel";
-            stackLayout13.Children.Add(MoreStandbySettingsButton);
-            standbyLevelParameter.ParameterView = stackLayout13;
+            standbyLevelValueView.Children.Add(MoreStandbySettingsButton);
+            standbyLevelParameter.ParameterView = standbyLevelValueView;
             standbyLevelView.Children.Add(standbyLevelParameter);
 
             // Expert settings
-            var stackLayout14 = new StackLayout();
-            stackLayout14.Orientation = StackOrientation.Vertical;
-            stackLayout14.Padding = new Thickness(40, 0, 0, 0);
-            stackLayout14.SetBinding(VisualElement.IsVisibleProperty, "IsGroupingActive");
+            var expertSettingsView = new StackLayout();
+            expertSettingsView.Orientation = StackOrientation.Vertical;
+            expertSettingsView.Padding = new Thickness(40, 0, 0, 0);
+            expertSettingsView.SetBinding(VisualElement.IsVisibleProperty, "IsGroupingActive");
             var expertSettingsSwitchParameter = new GroupContentCellView();
             expertSettingsSwitchParameter.SetValue(GroupContentCellView.NameProperty, AppResources.ExpertSettingsTitle);
             expertSettingsSwitchParameter.SetValue(GroupContentCellView.DescriptionProperty, ConfigurationBaseViewModel.StandbyLevelExpertSettingsSwitchDescription);
-            var stackLayout15 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var expertSettingsValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var ExpertSettingsSwitch = new Switch();
             ExpertSettingsSwitch.SetBinding(Switch.IsToggledProperty, "StandbyLevelGroupConfigurationProperty.IsExpertSettingsEnabled");
-            stackLayout15.Children.Add(ExpertSettingsSwitch);
-            expertSettingsSwitchParameter.ParameterView = stackLayout15;
-            stackLayout14.Children.Add(expertSettingsSwitchParameter);
-            standbyLevelView.Children.Add(stackLayout14);
+            expertSettingsValueView.Children.Add(ExpertSettingsSwitch);
+            expertSettingsSwitchParameter.ParameterView = expertSettingsValueView;
+            expertSettingsView.Children.Add(expertSettingsSwitchParameter);
+            standbyLevelView.Children.Add(expertSettingsView);
 
             // Standby time
             var standByTimeParameter = new GroupContentCellView();
             standByTimeParameter.SetValue(GroupContentCellView.NameProperty, AppResources.StandByTime);
             standByTimeParameter.SetBinding(GroupContentCellView.IsModifiedProperty, "StandByTime.IsModified");
             standByTimeParameter.SetBinding(GroupContentCellView.DescriptionProperty, "StandByTimeDescription");
-            var stackLayout16 = new StackLayout { Orientation = StackOrientation.Horizontal };
+            var standByTimeValueView = new StackLayout { Orientation = StackOrientation.Horizontal };
             var TimePickerEntry = new TimePickerEntry();
             TimePickerEntry.SetValue(global::Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.MinValueInSecondsProperty, 0);
             TimePickerEntry.SetBinding(global::Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.WithInfinityProperty, "IsInfiniteAllowedInStandByTime");
             TimePickerEntry.SetBinding(global::Syrovio.Bt.Core.Views.Common.Controls.TimePickerEntry.ValueProperty, new Binding("StandByTime.Value", converter: pirToTimeSpanConverter));
             TimePickerEntry.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsReadOnly", converter: boolInvertConverter));
             TimePickerEntry.SetValue(Entry.TextColorProperty, Styles.SecondaryDarkTextColor);
-            stackLayout16.Children.Add(TimePickerEntry);
-            var label3 = new Label();
-            label3.SetBinding(VisualElement.IsVisibleProperty, "IsReadOnly");
-            label3.SetBinding(Label.TextProperty, new Binding("StandByTime.Value", converter: pirToStringConverter));
-            label3.TextColor = Styles.SecondaryDarkTextColor;
-            stackLayout16.Children.Add(label3);
-            standByTimeParameter.ParameterView = stackLayout16;
+            standByTimeValueView.Children.Add(TimePickerEntry);
+            var standByTimeLabel = new Label();
+            standByTimeLabel.SetBinding(VisualElement.IsVisibleProperty, "IsReadOnly");
+            standByTimeLabel.SetBinding(Label.TextProperty, new Binding("StandByTime.Value", converter: pirToStringConverter));
+            standByTimeLabel.TextColor = Styles.SecondaryDarkTextColor;
+            standByTimeValueView.Children.Add(standByTimeLabel);
+            standByTimeParameter.ParameterView = standByTimeValueView;
             standbyLevelView.Children.Add(standByTimeParameter);
 
             swarmParametersView.Children.Add(standbyLevelView);
