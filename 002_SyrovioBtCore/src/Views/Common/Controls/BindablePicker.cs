@@ -71,11 +71,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
                 {
                     if (args.Action == NotifyCollectionChangedAction.Reset)
                     {
-                        picker.Items.Clear();
-                        foreach (var i in (IEnumerable)sender)
-                        {
-                            picker.Items.Add((i ?? "").ToString());
-                        }
+                        picker.ReplaceItems((IEnumerable)sender);
                     }
                     if (args.NewItems != null)
                     {
@@ -96,14 +92,19 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
             }
 
             // Each new source replaces all existing entries.
-            picker.Items.Clear();
-            if (newValue == null)
+            picker.ReplaceItems((IEnumerable)newValue);
+        }
+
+        private void ReplaceItems(IEnumerable source)
+        {
+            Items.Clear();
+            if (source == null)
             {
                 return;
             }
-            foreach (var i in (IEnumerable)newValue)
+            foreach (var i in source)
             {
-                picker.Items.Add((i ?? "").ToString());
+                Items.Add((i ?? "").ToString());
             }
         }
 
