@@ -242,9 +242,7 @@ namespace Syrovio.Bt.Core.ViewModels
 			catch (Exception ex)
 			{
 				Track.TrackError(ex, nameof(UpdateFirmwareViewModel), nameof(StartFirmwareUpdate));
-				ResultMessage = AppResources.FwTransmissionError;
-				FinishedUpdatingImageSrc = "error.png";
-				ViewStates = UpdateViewStates.FinishedUpdating;
+				ShowTransmissionError();
 			}
 			finally
 			{
@@ -272,9 +270,7 @@ namespace Syrovio.Bt.Core.ViewModels
 			{
 				Console.WriteLine(ex);
 				Track.TrackError(ex, nameof(UpdateFirmwareViewModel), nameof(StartBtModFirmwareUpdate));
-				ResultMessage = AppResources.FwTransmissionError;
-				FinishedUpdatingImageSrc = "error.png";
-				ViewStates = UpdateViewStates.FinishedUpdating;
+				ShowTransmissionError();
 			}
 		}
 
@@ -282,9 +278,7 @@ namespace Syrovio.Bt.Core.ViewModels
 		{
 			if (packageTransmissionEventArgs.TransmissionError == TransmissionError.Error)
 			{
-				ResultMessage = AppResources.FwTransmissionError;
-				FinishedUpdatingImageSrc = "error.png";
-				ViewStates = UpdateViewStates.FinishedUpdating;
+				ShowTransmissionError();
 				Logger.Current.Debug($"FirmWare transmission ERROR!!!");
 			}
 			else
@@ -292,6 +286,13 @@ namespace Syrovio.Bt.Core.ViewModels
 				Logger.Current.Debug($"FirmWare transmission OK!");
 				ViewStates = UpdateViewStates.WaitForControllerRestart;
 			}
+		}
+
+		private void ShowTransmissionError()
+		{
+			ResultMessage = AppResources.FwTransmissionError;
+			FinishedUpdatingImageSrc = "error.png";
+			ViewStates = UpdateViewStates.FinishedUpdating;
 		}
 
 		private void OnTransferProgress(PackageTransmissionEventArgs packageTransmissionEventArgs)
