@@ -43,11 +43,7 @@ namespace Syrovio.Xamarin.Core.Controls
                 {
                     if (args.Action == NotifyCollectionChangedAction.Reset)
                     {
-                        picker.Items.Clear();
-                        foreach (var o in (IEnumerable)sender)
-                        {
-                            picker.Items.Add((o ?? "").ToString());
-                        }
+                        picker.ReplaceItems((IEnumerable)sender);
                     }
 
                     if (args.NewItems != null)
@@ -69,12 +65,17 @@ namespace Syrovio.Xamarin.Core.Controls
                 obsCollection.CollectionChanged += picker._collectionChangedHandler;
             }
 
-            picker.Items.Clear();
-            if (newValue == null)
+            picker.ReplaceItems((IEnumerable)newValue);
+        }
+
+        private void ReplaceItems(IEnumerable source)
+        {
+            Items.Clear();
+            if (source == null)
                 return;
-            foreach (var o in (IEnumerable)newValue)
+            foreach (var o in source)
             {
-                picker.Items.Add((o ?? "").ToString());
+                Items.Add((o ?? "").ToString());
             }
         }
 
