@@ -664,7 +664,6 @@ namespace Syrovio.TFTBackend.BluetoothService
                 {
                     throw e;
                 }
-                RetryCount = oldRetryCount;
                 return false;
             }
             finally
