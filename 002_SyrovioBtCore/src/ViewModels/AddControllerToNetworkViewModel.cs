@@ -143,8 +143,6 @@ namespace Syrovio.Bt.Core.ViewModels
             var isFirstTime = true;
             var message = string.Empty;
 
-            var selectedDevicePwd = "1234";
-
             while (!devicePwdAccepted)
             {
                 message = isFirstTime
@@ -165,7 +163,9 @@ namespace Syrovio.Bt.Core.ViewModels
                     return;
                 }
 
-                devicePwdAccepted = selectedDevicePwd.Equals(result.Text);
+                // the controller itself checks the password
+                (devicePwdAccepted, _) = await _bluetoothService.DirectSecureConnectionAsync(SelectedController.Device, result.Text);
+                await _bluetoothService.DirectDisconnectionAsync(SelectedController.Device);
                 isFirstTime = false;
             }
 
