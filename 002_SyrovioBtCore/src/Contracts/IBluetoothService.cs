@@ -42,10 +42,10 @@ namespace Syrovio.Bt.Core.Contracts
         bool RemoveFromConnectionList(Guid deviceId);
 
         public Task<(bool response, IPcsParameterHandler parameterHandler)> DirectBtConnectionAsync(IDevice device);
-        public Task<(bool response, IPcsParameterHandler parameterHandler)> DirectSecureConnectionAsync(IDevice device, string password = "", System.Threading.CancellationTokenSource cancellationToken = null);
+        public Task<(bool response, IPcsParameterHandler parameterHandler)> DirectSecureConnectionAsync(IDevice device, string password = "", System.Threading.CancellationTokenSource cancellationToken = null, UserType userType = UserType.Admin);
         public Task<bool> DirectDisconnectionAsync(IDevice device);
         public Task<(bool response, AnswerType answer)> DirectCheckAdminTypeAuthenticationAsync(IPcsParameterHandler parameterHandler);
-        public Task<bool> DirectAuthenticationAsync(IPcsParameterHandler parameterHandler, IDevice device, string password = "");
+        public Task<bool> DirectAuthenticationAsync(IPcsParameterHandler parameterHandler, IDevice device, string password = "", UserType userType = UserType.Admin);
         public Task<bool> DirectIdentifyAsync(IDevice device, IdentifyParameters parameter);
     }
 }

@@ -312,7 +312,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
             return (isConnected, parameterHandler);
         }
 
-        public async Task<(bool, IPcsParameterHandler)> DirectSecureConnectionAsync(IDevice device, string password = "", CancellationTokenSource cancellationToken = null)
+        public async Task<(bool, IPcsParameterHandler)> DirectSecureConnectionAsync(IDevice device, string password = "", CancellationTokenSource cancellationToken = null, UserType userType = UserType.Admin)
         {
             int RetryConnection = 3;
             var isSuccessful = false;
@@ -353,7 +353,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication
                         parameterHandler = new PcsParameterHandler(device, null);
 
                         //Try to authentify the controller
-                        isAuthenticated = await DirectAuthenticationAsync(parameterHandler, device, password);
+                        isAuthenticated = await DirectAuthenticationAsync(parameterHandler, device, password, userType);
                     }
 
                     isSuccessful = isConnected && isAuthenticated;
@@ -374,13 +374,13 @@ namespace Syrovio.Bt.Core.ControllerCommunication
             return (isSuccessful, parameterHandler);
         }
 
-        public async Task<bool> DirectAuthenticationAsync(IPcsParameterHandler parameterHandler, IDevice device, string password = "")
+        public async Task<bool> DirectAuthenticationAsync(IPcsParameterHandler parameterHandler, IDevice device, string password = "", UserType userType = UserType.Admin)
         {
 
             ulong token = 0;
             var packageChallengeRequest = new GetChallengePackage(parameterHandler)
             {
-                UserType = UserType.Admin,
+                UserType = userType,
                 Token = token
             };
 
@@ -394,10 +394,10 @@ namespace Syrovio.Bt.Core.ControllerCommunication
                         return true;
 
                     case AnswerType.WaitingDefaultPassword:
-                        return await TrySecureConnectionWithPassword(parameterHandler, UserType.Admin, packageChallengeRequest.ScNonce, AuthenticationUtils.DefaultPassword);
+                        return await TrySecureConnectionWithPassword(parameterHandler, userType, packageChallengeRequest.ScNonce, AuthenticationUtils.DefaultPassword);
 
                     case AnswerType.WaitingCustomPassword:
-                        return await TrySecureConnectionWithPassword(parameterHandler, UserType.Admin, packageChallengeRequest.ScNonce, DeviceUtils.EncryptPwd(password));
+                        return await TrySecureConnectionWithPassword(parameterHandler, userType, packageChallengeRequest.ScNonce, DeviceUtils.EncryptPwd(password));
 
                     case AnswerType.ChallengeForAdminButNoPasswordSet:
                     default:

@@ -426,7 +426,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
                     if (await controller.BtService.DirectDisconnectionAsync(controller.Device))
                     {
                         await Task.Delay(200);
-                        if (await TryToConnectAndAuthenticateAsync(controller, cancellationToken, SecureAuthentication.UserType.User))
+                        if (await TryToConnectAndAuthenticateAsync(controller, cancellationToken, SecureAuthentication.UserType.User, pwd))
                         {
                             isPwdSettedOnController = true;
                             var ki = await controller.KnownControllersDataStore.LoadControllerByIdNumberAsync(controller.Device.Id);
@@ -534,14 +534,14 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
         }
 
 
-        protected async Task<bool> TryToConnectAndAuthenticateAsync(MucotaControllerViewModel controller, System.Threading.CancellationTokenSource cancellationToken, SecureAuthentication.UserType userType = SecureAuthentication.UserType.Admin)
+        protected async Task<bool> TryToConnectAndAuthenticateAsync(MucotaControllerViewModel controller, System.Threading.CancellationTokenSource cancellationToken, SecureAuthentication.UserType userType = SecureAuthentication.UserType.Admin, string password = null)
         {
-            var pwd = controller.KnownAdminPassword ?? "";
+            var pwd = password ?? controller.KnownAdminPassword ?? "";
 
             // Direct connection to ble device with secure authentication
             controller.IsConnected = false;
 
-            (bool pcsResult, IPcsParameterHandler pcsHandler) = await controller.BtService.DirectSecureConnectionAsync(controller.Device, pwd, cancellationToken);
+            (bool pcsResult, IPcsParameterHandler pcsHandler) = await controller.BtService.DirectSecureConnectionAsync(controller.Device, pwd, cancellationToken, userType);
             if (pcsResult)
             {
                 var knownController = await controller.KnownControllersDataStore.LoadControllerByIdNumberAsync(controller.Device.Id);
