@@ -344,7 +344,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration
             clonedConfig.Group4Name = Group4Name;
 
 
-            clonedConfig.Scenes = Scenes;
+            clonedConfig.Scenes = new Scenes { ControllerSceneList = Scenes.ControllerSceneList.ToList() };
             clonedConfig.HclCurve1 = HclCurve1.Clone();
 
             return clonedConfig;
