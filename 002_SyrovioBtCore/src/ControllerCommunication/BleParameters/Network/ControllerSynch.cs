@@ -40,11 +40,11 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
         {
             get
             {
-                return GetPbSynchTypeFromByte(Data[1]);
+                return GetPirSynchTypeFromByte(Data[1]);
             }
             set
             {
-                Data[1] = SetPbSynchTypeToByte(Data[1], value);
+                Data[1] = SetPirSynchTypeToByte(Data[1], value);
             }
         }
 
@@ -52,11 +52,11 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
         {
             get
             {
-                return GetPirSynchTypeFromByte(Data[1]);
+                return GetPbSynchTypeFromByte(Data[1]);
             }
             set
             {
-                Data[1] = SetPirSynchTypeToByte(Data[1], value);
+                Data[1] = SetPbSynchTypeToByte(Data[1], value);
             }
         }
 
@@ -70,26 +70,26 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
             {
                 case SynchType.NoSynch:
                     {
-                        data = BitUtils.ResetBit(data, 0x08);
-                        data = BitUtils.ResetBit(data, 0x04);
+                        data = BitUtils.ResetBit(data, 3);
+                        data = BitUtils.ResetBit(data, 2);
                         break;
                     }
                 case SynchType.FullySynched:
                     {
-                        data = BitUtils.SetBit(data, 0x08);
-                        data = BitUtils.SetBit(data, 0x04);
+                        data = BitUtils.SetBit(data, 3);
+                        data = BitUtils.SetBit(data, 2);
                         break;
                     }
                 case SynchType.OnlySend:
                     {
-                        data = BitUtils.ResetBit(data, 0x08);
-                        data = BitUtils.SetBit(data, 0x04);
+                        data = BitUtils.ResetBit(data, 3);
+                        data = BitUtils.SetBit(data, 2);
                         break;
                     }
                 case SynchType.OnlyListen:
                     {
-                        data = BitUtils.SetBit(data, 0x08);
-                        data = BitUtils.ResetBit(data, 0x04);
+                        data = BitUtils.SetBit(data, 3);
+                        data = BitUtils.ResetBit(data, 2);
                         break;
                     }
                 default:
@@ -105,26 +105,26 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
             {
                 case SynchType.NoSynch:
                     {
-                        data = BitUtils.ResetBit(data, 0x02);
-                        data = BitUtils.ResetBit(data, 0x01);
+                        data = BitUtils.ResetBit(data, 1);
+                        data = BitUtils.ResetBit(data, 0);
                         break;
                     }
                 case SynchType.FullySynched:
                     {
-                        data = BitUtils.SetBit(data, 0x02);
-                        data = BitUtils.SetBit(data, 0x01);
+                        data = BitUtils.SetBit(data, 1);
+                        data = BitUtils.SetBit(data, 0);
                         break;
                     }
                 case SynchType.OnlySend:
                     {
-                        data = BitUtils.ResetBit(data, 0x02);
-                        data = BitUtils.SetBit(data, 0x01);
+                        data = BitUtils.ResetBit(data, 1);
+                        data = BitUtils.SetBit(data, 0);
                         break;
                     }
                 case SynchType.OnlyListen:
                     {
-                        data = BitUtils.SetBit(data, 0x02);
-                        data = BitUtils.ResetBit(data, 0x01);
+                        data = BitUtils.SetBit(data, 1);
+                        data = BitUtils.ResetBit(data, 0);
                         break;
                     }
                 default:
@@ -136,9 +136,9 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
 
         public static SynchType GetPbSynchTypeFromByte(byte data)
         {
-            if (BitUtils.IsBitSet(data, 0x04))
+            if (BitUtils.IsBitSet(data, 2))
             {
-                if (BitUtils.IsBitSet(data, 0x08))
+                if (BitUtils.IsBitSet(data, 3))
                 {
                     return SynchType.FullySynched;
                 }
@@ -146,7 +146,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
                 return SynchType.OnlySend;
             }
 
-            if (BitUtils.IsBitSet(data, 0x08))
+            if (BitUtils.IsBitSet(data, 3))
             {
                 return SynchType.OnlyListen;
             }
@@ -156,9 +156,9 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
 
         public static SynchType GetPirSynchTypeFromByte(byte data)
         {
-            if (BitUtils.IsBitSet(data, 0x01))
+            if (BitUtils.IsBitSet(data, 0))
             {
-                if (BitUtils.IsBitSet(data, 0x02))
+                if (BitUtils.IsBitSet(data, 1))
                 {
                     return SynchType.FullySynched;
                 }
@@ -166,7 +166,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network
                 return SynchType.OnlySend;
             }
 
-            if (BitUtils.IsBitSet(data, 0x02))
+            if (BitUtils.IsBitSet(data, 1))
             {
                 return SynchType.OnlyListen;
             }
