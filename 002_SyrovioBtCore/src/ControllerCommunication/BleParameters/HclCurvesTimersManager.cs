@@ -251,9 +251,11 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
         /// <returns></returns>
         public async Task<bool> LoadCurveFromControllerAsync(byte curveId)
         {
-            if (await UpdateStatusAsync(true))
+            bool isCommandSucess = await UpdateStatusAsync(true);
+            if (isCommandSucess)
             {
-                if (_hclCurveTimerSummary.IsCurveValid(curveId))
+                isCommandSucess = _hclCurveTimerSummary.IsCurveValid(curveId);
+                if (isCommandSucess)
                 {
                     var operationResult = await _hclCuveConf.GetDataAsync(curveId);
                     bool retVal = operationResult.sucess;
@@ -270,7 +272,7 @@ namespace Syrovio.Bt.Core.ControllerCommunication.BleParameters
                     }
                 }
             }
-            return true;
+            return isCommandSucess;
         }
 
         /// <summary>
