@@ -59,27 +59,34 @@ namespace Syrovio.Bt.Core.ControllerCommunication.Controllers
 
         public async void LoadControllerParametersInBackgroundAsync()
         {
-            var forceUpdate = true;
-            // load all callback based parameters if the the app supports the appropriate controller feature 
-            if (IsSupportedByApp(AppFeaturesType.TopicConnectedDevicesInfo) && IsAppShowedInputDevice)
+            try
             {
-                await InpDevicesManager.InputDevicesList_UpdateAsync(forceUpdate);
+                var forceUpdate = true;
+                // load all callback based parameters if the the app supports the appropriate controller feature 
+                if (IsSupportedByApp(AppFeaturesType.TopicConnectedDevicesInfo) && IsAppShowedInputDevice)
+                {
+                    await InpDevicesManager.InputDevicesList_UpdateAsync(forceUpdate);
+                }
+                if (IsSupportedByApp(AppFeaturesType.TopicRtcTime) && IsRtcSupported)
+                {
+                    await RtcManager.CheckSynchronizationAsync(forceUpdate, false);
+                }
+                if (IsSupportedByApp(AppFeaturesType.TopicCurvesTimers) && IsHclSupported)
+                {
+                    await HclManager.LoadCurvesFromControllerAsync(forceUpdate);
+                }
+                if (IsSupportedByApp(AppFeaturesType.TopicCurvesTimers) && IsTimerSupported && IsAppShowedConfTimer)
+                {
+                    await TimsManager.LoadInitTimersFromControllerAsync();
+                }
+                if (IsSupportedByApp(AppFeaturesType.TopicSwarm) && IsSupportedByController(ControllerFeaturesType.Swarm))
+                {
+                    await LoadSwarmConfigurationParametersBulkAsync(forceUpdate);
+                }
             }
-            if (IsSupportedByApp(AppFeaturesType.TopicRtcTime) && IsRtcSupported)
+            catch (Exception ex)
             {
-                await RtcManager.CheckSynchronizationAsync(forceUpdate, false);
-            }
-            if (IsSupportedByApp(AppFeaturesType.TopicCurvesTimers) && IsHclSupported)
-            {
-                await HclManager.LoadCurvesFromControllerAsync(forceUpdate);
-            }
-            if (IsSupportedByApp(AppFeaturesType.TopicCurvesTimers) && IsTimerSupported && IsAppShowedConfTimer)
-            {
-                await TimsManager.LoadInitTimersFromControllerAsync();
-            }
-            if (IsSupportedByApp(AppFeaturesType.TopicSwarm) && IsSupportedByController(ControllerFeaturesType.Swarm))
-            {
-                await LoadSwarmConfigurationParametersBulkAsync(forceUpdate);
+                Logger.Current.Exception(nameof(LoadControllerParametersInBackgroundAsync), ex);
             }
         }
 
