@@ -34,7 +34,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
             };
             _imageConnected = new Image
             {
-                Source = "blinkon.png",
+                Source = "connected.png",
                 HeightRequest = 16,
                 BackgroundColor = Color.Transparent,
                 IsVisible = false
