@@ -104,7 +104,7 @@ namespace Syrovio.Xamarin.Core.Controls
                 return picker.Data.Equals(selectedItem);
             }
 
-            return enumerableObj.Equals(selectedItem);
+            return Equals(enumerableObj, selectedItem);
         }
 
         private object SpecialPickerItemGet(object obj)

@@ -138,7 +138,7 @@ namespace Syrovio.Bt.Core.Views.Common.Controls
             {
                 return item.Data.Equals(selectedItem);
             }
-            return enumerableObj.Equals(selectedItem);
+            return Equals(enumerableObj, selectedItem);
         }
 
 
