@@ -19,14 +19,15 @@ namespace Syrovio.Bt.Core.Extensions
         }
 
         /// <summary>
-        /// Never returns false: it either returns true or throws TimeoutException. The timeout is
-        /// in milliseconds and defaults to 1000.
+        /// Never returns false: it either returns true or throws TimeoutException, or the task's own
+        /// exception when it fails in time. The timeout is in milliseconds and defaults to 1000.
         /// </summary>
         public static async Task<bool> WithTimeoutAndException(this Task workTask, int timeout = 1000)
         {
             var success = await workTask.WithTimeout(timeout);
             if (!success)
                 throw new TimeoutException("Task timed out");
+            await workTask;
 
             return true;
         }

@@ -53,7 +53,8 @@ namespace Syrovio.Xamarin.Core.Extensions
         /// <summary>
         /// Use in this way
         /// var result = await DoSomething().WithTimeoutAndException(1000); //timeout after 1000 ms
-        /// They will perform the requested task and throw an exception if a Timeout occurs.
+        /// They will perform the requested task and throw an exception if a Timeout occurs,
+        /// or the task's own exception if it fails.
         /// </summary>
         public static async Task<bool> WithTimeoutAndException(this Task workTask, int timeout = 1000)
         {
@@ -61,6 +62,7 @@ namespace Syrovio.Xamarin.Core.Extensions
             {
                 throw new TimeoutException("Task timed out");
             }
+            await workTask;
             return true;
         }
 
