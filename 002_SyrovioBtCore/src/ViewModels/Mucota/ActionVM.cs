@@ -24,7 +24,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
         /// Task storing the action in execution for checking state 
         /// and execution termination
         /// </summary>
-        Task<bool> _actionTask;
+        Task _actionTask;
  
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace Syrovio.Bt.Core.ViewModels.Mucota
             State = ActionStates.Undefined;
             Result = ActionResults.None;
             StateText = "";
-            _actionTask = null;
+            _actionTask = actionAsync;
         }
 
         public void UpdateUiState()
