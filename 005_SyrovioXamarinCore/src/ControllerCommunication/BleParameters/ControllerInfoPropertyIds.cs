@@ -11,6 +11,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters
 		AdminPassword,                      // 6
 		Description,                        //7
 		UserPasswordLockedState,                            //8
-		FactoryNewState //9
+		FactoryNewState, //9
+		IsInNetwork //10
 	}
 }

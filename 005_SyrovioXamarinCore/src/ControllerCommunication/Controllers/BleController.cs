@@ -102,7 +102,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.Controllers
             LiveDataPage = ParameterFactory.CreateLiveDataPage();
 
             _isProgrammed = _parameterFactory.CreateParameter<bool>(ControllerInfoPropertyIds.FactoryNewState);
-            _isInNetwork = _parameterFactory.CreateParameter<bool>(ControllerInfoPropertyIds.FactoryNewState);
+            _isInNetwork = _parameterFactory.CreateParameter<bool>(ControllerInfoPropertyIds.IsInNetwork);
         }
 
         public bool SupportsTunnableWhite =>
@@ -1111,7 +1111,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.Controllers
         public bool IsProgrammed => DeviceUtils.IsProgrammed(_bleDevice);
         public bool IsInNetwork => _isInNetwork.Value;
         bool IBleController.IsInPirTest { get; set; }
-        public bool IsInPirTest => _isInNetwork.Value;
+        public bool IsInPirTest => LiveData.PirTestMode > PirTestModeState.NotInTestMode;
         public bool HasTunableWhite => LiveData.TwPresent == TwPresent.Yes;
 
         public async Task UpdateNetworkInfoAsync(bool forceLoad = false)
