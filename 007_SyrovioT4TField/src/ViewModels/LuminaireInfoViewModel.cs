@@ -73,16 +73,16 @@ namespace Syrovio.T4TField.ViewModels
         {
             MobileBarcodeScanner QrScanner = new MobileBarcodeScanner();
             var result = await QrScanner.Scan();
-            // A null result makes the comparison false, so the else branch stores null. Text
+            // A null result (the scan cancelled) keeps the information as it is. Text
             // longer than 60 characters keeps only its first 60, so a 75-character code loses its
             // last 15.
             if (result?.Text.Length > 60)
             {
                 AdditionalLuminaireInformation = result?.Text.Substring(0, 60);
             }
-            else
+            else if (result != null)
             {
-                AdditionalLuminaireInformation = result?.Text;
+                AdditionalLuminaireInformation = result.Text;
             }
         }
 

@@ -90,11 +90,12 @@ namespace Syrovio.T4TField.ViewModels
         {
             base.Start();
 
-            // The cast to int throws InvalidOperationException when ClassParameter is missing or
-            // of another type, because the null-conditional then yields a null int?.
-            Value = (int)(ClassParameter as TuningFactorViewModel.SetTuningFactorPopupParameter)?.Value;
             MinValue = (int?)(ClassParameter as TuningFactorViewModel.SetTuningFactorPopupParameter)?.MinValue;
             MaxValue = (int?)(ClassParameter as TuningFactorViewModel.SetTuningFactorPopupParameter)?.MaxValue;
+            // The cast to int throws InvalidOperationException when ClassParameter is missing or
+            // of another type, because the null-conditional then yields a null int?. Set after the
+            // limits, so that it is checked against them.
+            Value = (int)(ClassParameter as TuningFactorViewModel.SetTuningFactorPopupParameter)?.Value;
             _setValue = (ClassParameter as TuningFactorViewModel.SetTuningFactorPopupParameter)?.SetValue;
         }
 
