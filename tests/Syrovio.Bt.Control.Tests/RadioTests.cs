@@ -64,6 +64,9 @@ namespace Syrovio.Bt.Control.Tests
                 Assert.Contains("=== Control ===", _program.Until("=== Control ==="));
                 Assert.Equal(ControllerState.Online, Manager.ActiveController.State);
                 Assert.Equal("1234", Manager.ActiveController.ControllerInfo.UserPassword);
+                // once connected, its row shows the connected image
+                _program.Type("1", "2");
+                Assert.Contains("| Office | DALI Eco BT | File: connected.png |", _program.Until("| Office | DALI Eco BT | File: connected.png |"));
             }
             finally
             {

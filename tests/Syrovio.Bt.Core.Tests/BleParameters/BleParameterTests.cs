@@ -2,6 +2,10 @@ using System;
 using System.Threading.Tasks;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Configuration;
+using Syrovio.Bt.Core.ControllerCommunication;
+using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Network;
+using Syrovio.Bt.Core.ControllerCommunication.Controller.Configuration;
+using Syrovio.Bt.Core.Models;
 using Syrovio.Bt.Core.ControllerCommunication.BleParameters.Rtc;
 using Syrovio.Bt.Core.Models.Enums;
 using Xunit;
@@ -80,6 +84,43 @@ namespace Syrovio.Bt.Core.Tests.BleParameters
             Assert.False(read.ConfBitSynchTimeAllowedByUserApp);
             Assert.True(read.ConfBitSynchTimeAllowedByAdminApp);
             Assert.Equal(RtcTime.TimeZoneOffsetTimeInDh(), read.TimeZoneOffsetTime);
+        }
+
+        /// <summary>The PIR and push-button synch of a controller each keep their own two bits, as the network list reads them.</summary>
+        [Fact]
+        public void ControllerSynchKeepsPirAndPushButtonApart()
+        {
+            var synch = new ControllerSynch(null) { PbSynchType = SynchType.OnlyListen, PirSynchType = SynchType.FullySynched };
+            var list = new ControllersList(null);
+            list.Data[1] = synch.Data[1];
+
+            Assert.Equal(SynchType.OnlyListen, synch.PbSynchType);
+            Assert.Equal(SynchType.FullySynched, synch.PirSynchType);
+            Assert.Equal(SynchType.OnlyListen, list.GetPbSynchType(1));
+            Assert.Equal(SynchType.FullySynched, list.GetPirSynchType(1));
+        }
+
+        [Fact]
+        public async Task CurveNotOnTheControllerIsNotReportedLoaded()
+        {
+            var (_, handler) = DemoControllerConnection.Open();
+            var curves = new HclCurvesTimersManager(handler);
+
+            Assert.False(await curves.LoadCurveFromControllerAsync(1));
+            Assert.Empty(curves.HclCurves);
+        }
+
+        [Fact]
+        public void ClonedConfigurationKeepsItsOwnScenes()
+        {
+            var (device, _) = DemoControllerConnection.Open();
+            var original = new ConfigParameters(new ParameterFactory(device), ControllerTypes.DaliEcoBt);
+            original.Scenes.ControllerSceneList.Add(new SceneModel { Id = 1, Name = "Meeting" });
+
+            var clone = original.Clone();
+            clone.Scenes.ControllerSceneList.Clear();
+
+            Assert.Equal("Meeting", Assert.Single(original.Scenes.ControllerSceneList).Name);
         }
     }
 }
