@@ -1658,8 +1658,8 @@ namespace Syrovio.TFTBackend.ProgrammingService
         /// and requests the family variant for the destination GTIN, firmware and hardware. That
         /// variant is then programmed onto the destination. The .Result calls block the calling
         /// thread until the backend answers. Without internet access it falls back to a plain
-        /// paste: NFC3 when destNfc2Tag is null, NFC2 otherwise. Exceptions are logged and
-        /// rethrown.
+        /// paste: NFC3 when destNfc2Tag is null, NFC2 otherwise; an NFC1 destination has none and
+        /// returns false. Exceptions are logged and rethrown.
         /// </summary>
         public bool FamilyProgrammingDevice(Nfc1Tag sourceNfc1Tag, Nfc2Tag sourceNfc2Tag, Nfc3Tag sourceNfc3Tag,
                                                Nfc1Tag destNfc1Tag, Nfc2Tag destNfc2Tag, Nfc3Tag destNfc3Tag,
@@ -1738,7 +1738,7 @@ namespace Syrovio.TFTBackend.ProgrammingService
                     throw ex;
                 }
             }
-            else
+            else if (destNfc1Tag == null)
             {
                 result = destNfc2Tag == null ? PasteDeviceNFC3(sourceNfc3Tag) : PasteDevice(sourceNfc2Tag);
             }
