@@ -5,8 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Syrovio.Bt.Core.Views.InputDeviceList
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [Permission(Contracts.AppType.Config)]
     public partial class InpDevConf_LsPdView : Common.Controls.ExpandableViewCell
     {
     }

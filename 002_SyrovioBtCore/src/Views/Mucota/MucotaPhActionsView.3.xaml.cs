@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Syrovio.Bt.Core.Views.Mucota
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MucotaPhActionsView : ContentView
     {
     }
