@@ -13,7 +13,7 @@ namespace Syrovio.Xamarin.Core.ControllerCommunication.BleParameters.Scenes
 
         public ScenesMetadataParameter(IPcsParameterHandler parameterHandler)
             : base(new ParameterMetaData(TopicIds.Scenes,
-                (byte)ScenesPropertyIds.SceneMetadata,
+                (byte)ScenesPropertyIds.ScenesMetadata,
                 PropertyType.Medium,
                 nameof(ScenesMetadataParameter),
                 StopCondition.None,
